@@ -1,0 +1,83 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Specialist worker that sends itself after wasps; it cannot be dazed.
+/// </summary>
+public class InsectGuy : Worker
+{
+	protected override void Awake()
+	{
+		base.Awake();
+		m_HumanResourceType = HumanResourceType.InsectGuy;
+		base.CanBeDazed = false;
+	}
+
+	public override void StartExpertWork()
+	{
+		if (m_ExpertType == ExpertType.Insect)
+		{
+			List<Wasp> wasps;
+			GetBurglarList(out wasps);
+			if (wasps.Count != 0)
+			{
+				Wasp wasp;
+				FindShortestPath(out wasp, wasps);
+				// Skips wasps that already have a creature sent or have no home hive, so two
+				// workers never target the same wasp through this path.
+				if (wasp != null && !wasp.ObstacleCreatureFake.areAnyCreaturesSent() && wasp.HomeHive != null)
+				{
+					wasp.ObstacleCreatureFake.startAction(this);
+					wasp.ObstacleCreatureFake.SwitchChainTick(true);
+					// One action is spent only when a wasp was actually targeted.
+					ActionCount--;
+				}
+			}
+			TMPro.TextMeshPro componentInChildren = m_Home.GetComponentInChildren<TMPro.TextMeshPro>();
+			if (componentInChildren != null)
+			{
+				componentInChildren.text = "Actions : " + ActionCount;
+			}
+		}
+		base.StartExpertWork();
+	}
+
+	/// <summary>
+	/// Picks the reachable fake-dead wasp with the smallest cached path distance; wasp stays null
+	/// when none qualifies.
+	/// </summary>
+	private void FindShortestPath(out Wasp wasp, List<Wasp> wasps)
+	{
+		wasp = null;
+		float num = float.MaxValue;
+		foreach (Wasp wasp2 in wasps)
+		{
+			if (wasp2.ObstacleCreatureFake.FakeDead && findPath(wasp2.ObstacleCreatureFake))
+			{
+				// m_cachedDistanceToTarget is read right after findPath, which it depends on for
+				// this wasp.
+				float cachedDistanceToTarget = m_cachedDistanceToTarget;
+				if (num > cachedDistanceToTarget)
+				{
+					num = cachedDistanceToTarget;
+					wasp = wasp2;
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Every object tagged "Wasp" is expected to carry a Wasp component; one without it adds a null
+	/// entry.
+	/// </summary>
+	private void GetBurglarList(out List<Wasp> wasps)
+	{
+		GameObject[] array = GameObject.FindGameObjectsWithTag("Wasp");
+		wasps = new List<Wasp>();
+		GameObject[] array2 = array;
+		foreach (GameObject gameObject in array2)
+		{
+			wasps.Add(gameObject.GetComponent<Wasp>());
+		}
+	}
+}
