@@ -1,0 +1,20 @@
+using System.Runtime.CompilerServices;
+
+// The engine stand-in and the scripts keep static state, so the tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests;
+
+/// <summary>Points GAME_DATA_PATH at a fresh temporary folder for the whole test run.</summary>
+static class DataFolder
+{
+	public static string Path { get; private set; }
+
+	[ModuleInitializer]
+	internal static void Init()
+	{
+		Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path);
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path);
+	}
+}
