@@ -121,7 +121,7 @@ public class BonusMenu : MonoBehaviour
 		// On easy difficulty, outside the coin and animal frenzy modes, the time halt bonus is
 		// dropped from the unlocked list. The count is recomputed so the layout above centres on
 		// the reduced list.
-		if (Singleton<SaveManager>.Instance.ProfileData.DifficultyMode == DE_DifficultyMode.EASY && !GameWorld.Instance.CoinFrenzy && !GameWorld.Instance.AnimalFrenzy)
+		if (Singleton<SaveManager>.Instance.ProfileData.DifficultyMode == (int)SaveManager.DifficultyModes.RelaxedMode && !GameWorld.Instance.CoinFrenzy && !GameWorld.Instance.AnimalFrenzy)
 		{
 			List<String> list = m_UnlockedBonuses.ToList();
 			if (list.Contains("timeHalt"))

@@ -161,7 +161,7 @@ public class Clock : MonoBehaviour
                     {
                         // Only Extreme difficulty fails the level; on others the clock keeps
                         // running into Bronze.
-                        if( Singleton<SaveManager>.Instance.ProfileData.DifficultyMode == (int)DifficultyMode.Extreme)
+                        if( Singleton<SaveManager>.Instance.ProfileData.DifficultyMode == (int)SaveManager.DifficultyModes.ExpertMode)
                         {
                             GameWorld.Instance.OnLevelFailed();
                         }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using Game;
-using Game.Data;
 
 
 /// <summary>

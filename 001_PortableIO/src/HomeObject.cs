@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using Game.Data;
-using Game.Runtime;
 
 [Serializable]
 public class HomeHead

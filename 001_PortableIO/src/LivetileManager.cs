@@ -1,5 +1,4 @@
 using UnityEngine;
-using EvneNor.UI.Components;
 
 /// <summary>
 /// Singleton with no members.

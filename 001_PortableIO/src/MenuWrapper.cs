@@ -10,7 +10,8 @@ public class MenuWrapper : MonoBehaviour
 	{
 		MainMenu,
 		LevelMenuWorldMap,
-		LevelMenuRegionMap
+		LevelMenuRegionMap,
+		IN_APP
 	}
 	#endregion
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Boomlagoon.JSON;
 
 /// <summary>
 /// Holds one worker to keep the linked leveling building boosted; the worker leaves only when that

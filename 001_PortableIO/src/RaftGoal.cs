@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Boomlagoon.JSON;
 
 public class RaftGoal : ObjectBase {
 

@@ -107,7 +107,7 @@ class MockStore : IStore
 
     private void HandlePurchase(IStoreEventHandler handler, string productId)
     {
-        handler.OnPurchaseFinished(m_RequestId, productId, PurchaseRequestState.Success, null);
+        handler.OnPurchaseFinished(m_RequestId, productId, PurchaseRequestState.Purchased, null);
     }
 
     private void HandleRestorePurchase(IStoreEventHandler handler)

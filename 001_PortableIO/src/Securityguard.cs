@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Charon;
 
 /// <summary>
 /// A worker type whose expert work does nothing.

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using EvneNor.Utilities;
 using EvneNor.Bridge;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System.Xml.Serialization;
 using System.Linq;
 using UnityEngine;
-using EvneNor.Utilities;
 using EvneNor.Bridge;
 
 /// <summary>

@@ -174,7 +174,7 @@ public class SummaryMenu : MonoBehaviour
 
         // Time left
         int timeLeftBonus = Mathf.FloorToInt(m_TimeLeft) * m_TimeBonus;
-        if (Singleton<SaveManager>.Instance.ProfileData.DifficultyMode == (int)SaveData.DifficultyModeTypeList.expert)
+        if (Singleton<SaveManager>.Instance.ProfileData.DifficultyMode == (int)SaveManager.DifficultyModes.ExpertMode)
         {
             timeLeftBonus += 60 * m_TimeBonus;
         }
@@ -423,7 +423,7 @@ public class SummaryMenu : MonoBehaviour
         
         switch (profileData.DifficultyMode)
         {
-            case (int)SaveData.DifficultyModeTypeList.expert:
+            case (int)SaveManager.DifficultyModes.ExpertMode:
                 // Only a strictly lower time replaces the stored best.
                 if (levelData.ExpertBestTime > time)
                 {
@@ -444,7 +444,7 @@ public class SummaryMenu : MonoBehaviour
                     levelData.IsBronzeEarnedOnTimed = true;                   
                 }
                 break;
-            case (int)SaveData.DifficultyModeTypeList.timed:
+            case (int)SaveManager.DifficultyModes.TimedMode:
                 if (levelData.TimedBestTime > time)
                 {
                     levelData.TimedBestTime = time;
@@ -465,7 +465,7 @@ public class SummaryMenu : MonoBehaviour
                     levelData.IsBronzeEarnedOnTimed = true;
                 }
                 break;
-            case (int)SaveData.DifficultyModeTypeList.relaxed:
+            case (int)SaveManager.DifficultyModes.RelaxedMode:
                 // Any relaxed completion marks gold on relaxed, whatever the time.
                 levelData.IsGoldEarnedOnRelaxed = true;
                 if (levelData.RelaxedBestTime > time)

@@ -250,7 +250,7 @@ public class SwitchableWorkerStand : Creaturestand
 		if ( Singleton<SocialManager>.Instance.IsProgressive )
 		{
 			float currentValue = saveData.TrophyData.TrophyWorkerStandCount ;
-			BalanceTrophy pTrophy = Singleton<BalanceManager>.Instance.GetTrophyByRealId ( "trophyRealWorkerStand" ) ;
+			BalanceManager.TrophyData pTrophy = Singleton<BalanceManager>.Instance.GetTrophyByRealId ( "trophyRealWorkerStand" ) ;
 			float targetValue = pTrophy.TrophyForGold ;
 			// Progress as a percentage, clamped to 0..100. For example, 5 stands with a gold
 			// target of 25 gives 20.

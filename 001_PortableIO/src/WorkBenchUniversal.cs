@@ -1,5 +1,4 @@
 using UnityEngine;
-using ChoiceTypes = ChoiceMenu.ChoiceTypes;
 
 public class WorkBenchUniversal : WorkBench
 {

@@ -6,6 +6,10 @@ namespace UnityEngine
 {
 	public static class Application
 	{
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+		public static event LogCallback logMessageReceived;
+
 		// GAME_DATA_PATH points the data folder elsewhere, for the start and the tests.
 		public static string persistentDataPath
 		{
@@ -19,6 +23,24 @@ namespace UnityEngine
 				Directory.CreateDirectory(path);
 				return path;
 			}
+		}
+
+		public static string loadedLevelName { get; internal set; } = "";
+
+		public static void LoadLevel(string name) { Host.RequestLoad(name); }
+		public static AsyncOperation LoadLevelAsync(string name) { return Host.RequestLoadAsync(name); }
+
+		/// <summary>Ends the run: the host stops stepping frames.</summary>
+		public static void Quit() { PlayerPrefs.Save(); Host.QuitRequested = true; }
+
+		public static bool HasProLicense() { return false; }
+
+		/// <summary>Nothing is drawn, so a screenshot writes nothing.</summary>
+		public static void CaptureScreenshot(string filename) {}
+
+		internal static void RaiseLog(string condition, string stackTrace, LogType type)
+		{
+			logMessageReceived?.Invoke(condition, stackTrace, type);
 		}
 	}
 }

@@ -1,0 +1,9 @@
+/// <summary>
+/// State of a level's bonus design goal.
+/// </summary>
+public enum BonusResult
+{
+	Neutral,
+	Complete,
+	Fail,
+}

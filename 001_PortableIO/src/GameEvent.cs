@@ -1,0 +1,40 @@
+/// <summary>
+/// Events of EventManager, which keeps one listener list per value in a 33-slot array: there must
+/// be at most 33 values, numbered from 0.
+/// </summary>
+public enum GameEvent
+{
+	ActorNotifiesBurglar,
+	ActorNotifiesScorpion,
+	ActorNotifiesWolf,
+	AnimalFrenzyCreatureEscaped,
+	AnimalFrenzyPlantStartDestroyed,
+	BoatArrivesLeaves,
+	BonusAddOneWorker,
+	BonusFastRun,
+	BonusFastStand,
+	BonusFastWork,
+	BonusHalfPrice,
+	BurglarArrivedOnField,
+	BurglarCanRestartSpawn,
+	BurglarNotifiesActor,
+	GhostAllCleared,
+	GhostCanRestartSpawn,
+	GhostHunterActive,
+	GhostSpawned,
+	GoalUpdated,
+	LevelFinished,
+	LevelStarted,
+	ObjectActionFinish,
+	ObjectDestroyed,
+	OutroDialogue,
+	PlantActionFinished,
+	ProfileChanged,
+	ResourceChanged,
+	ScorpionNotifiesActor,
+	StandStartRespawn,
+	VandalCanRestartSpawn,
+	WolfArrivedOnField,
+	WolfCanRestartSpawn,
+	WolfNotifiesActor,
+}
