@@ -130,7 +130,7 @@ public class Crow : ObstacleCreature {
 			}
 		}
 
-		ObjectLevelObject levelObj = m_FakeObstacle.ObjectLevelObject;
+		LevelObject levelObj = m_FakeObstacle.ObjectLevelObject;
 
 		float indicatorMod = levelObj.Balance.IndicatorWidthSizeMod;
 		// A zero width modifier falls back to 1, which gives an indicator width of 0.5.

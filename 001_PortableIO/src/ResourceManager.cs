@@ -362,7 +362,7 @@ public class ResourceManager : Singleton<ResourceManager> {
 
         if (source != null)
         {
-            IngameMenu.Instance.SpawnResourceIndicators(source, amounts);
+            IngameMenu.Instance.SpawnResourceIndicators(source, amounts, null);
         }
 
         if (current < 100 && m_ProfileData.TrophyData.TrophyResourceCount >= 100)
@@ -443,12 +443,12 @@ public class ResourceManager : Singleton<ResourceManager> {
         if (AmountTNT > 0)
         {
             IngameMenu.Instance.SpawnResourceIndicators(source, null, amounts);
-            GameWorld.Instance.Demostand.CollectTNT(AmountTNT);
+            GameWorld.Instance.Demostand.CollectTNT(AmountTNT, false);
         }
         if (AmountOxygen > 0)
         {
             IngameMenu.Instance.SpawnResourceIndicators(source, null, amounts);
-            GameWorld.Instance.DiverStand.CollectOxygen(AmountOxygen);
+            GameWorld.Instance.DiverStand.CollectOxygen(AmountOxygen, false);
         }
         
         OnResourceChanged();

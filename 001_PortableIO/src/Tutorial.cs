@@ -309,7 +309,7 @@ public class Tutorial : MonoBehaviour
         //display the arrow
         if (arrow_pos.HasValue)
         {
-            m_CustomArrow.show(arrow_pos.Value, arrow_dir);
+            m_CustomArrow.show(arrow_pos.Value, arrow_dir, null);
         }
         else
         {

@@ -433,7 +433,7 @@ public class VillaGui : MonoBehaviour
     private void showUnlockedExtrasMessage()
     {
 
-        m_MessageMenu.setMessage(Singleton<LangManager>.Instance.GetText("villaExtrasUnlocked"));
+        m_MessageMenu.setMessage(Singleton<LangManager>.Instance.GetText("villaExtrasUnlocked"), null);
         m_MessageMenu.show();
     }
 

@@ -1,0 +1,89 @@
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using UnityEngine;
+
+/// <summary>
+/// Restores a level saved by GameStateSave: a GameState file per player under the data folder,
+/// and the saved level's name in PlayerPrefs under the player's key.
+/// </summary>
+public class GameStateManager : Singleton<GameStateManager>
+{
+	private const string STATE_PATH = "Saves/STATE/";
+	private const string STATE_FILE_EXT = ".dat";
+
+	public string CurrentPlayer
+	{
+		get { return Singleton<SaveManager>.Instance.CurrentPlayer; }
+	}
+
+	/// <summary>
+	/// Relative to the persistent data folder, as PortableIO takes it; e.g. "Saves/STATE/anna.dat".
+	/// </summary>
+	public string PlayerFilePath(string player)
+	{
+		return STATE_PATH + player + STATE_FILE_EXT;
+	}
+
+	public string PlayerPrefsKey(string player)
+	{
+		return "gameState_" + player;
+	}
+
+	/// <summary>
+	/// Gives each StateBehaviour of the scene the context saved under its UniqueID, or calls its
+	/// StateContextNotFound, then runs every Postload. Does nothing when no state is saved.
+	/// </summary>
+	public void LoadInternal()
+	{
+		string path = PlayerFilePath(CurrentPlayer);
+		if (!PortableIO.File.Exists(path))
+		{
+			return;
+		}
+
+		Stream stream = PortableIO.File.GetReadStream(path);
+		BinaryFormatter bformatter = new BinaryFormatter();
+		bformatter.Binder = new VersionDeserializationBinder();
+		GameState gameState = (GameState)bformatter.Deserialize(stream);
+		stream.Close();
+
+		// Taken before any Load, so objects that loading creates or destroys do not change the set.
+		StateBehaviour[] behaviours = FindObjectsOfType<StateBehaviour>();
+		foreach (StateBehaviour behaviour in behaviours)
+		{
+			string id = behaviour.UniqueID;
+			StateContext ctx;
+			if (id != null && gameState.TryGetValue(id, out ctx))
+			{
+				behaviour.Load(ctx);
+			}
+			else
+			{
+				behaviour.StateContextNotFound();
+			}
+		}
+
+		foreach (StateBehaviour behaviour in behaviours)
+		{
+			if (behaviour != null)
+			{
+				behaviour.Postload();
+			}
+		}
+	}
+
+	/// <summary>
+	/// Removes the current player's saved level: its file and its PlayerPrefs entry.
+	/// </summary>
+	public void Delete()
+	{
+		string player = CurrentPlayer;
+		string path = PlayerFilePath(player);
+		if (PortableIO.File.Exists(path))
+		{
+			PortableIO.File.Delete(path);
+		}
+		PlayerPrefs.DeleteKey(PlayerPrefsKey(player));
+		PlayerPrefs.Save();
+	}
+}
