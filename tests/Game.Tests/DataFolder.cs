@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 
 namespace Game.Tests;
 
-/// <summary>Points GAME_DATA_PATH at a fresh temporary folder for the whole test run.</summary>
+/// <summary>Points GAME_DATA_PATH at a fresh temporary folder; NewRun starts the game afresh in another.</summary>
 static class DataFolder
 {
 	public static string Path { get; private set; }
@@ -16,5 +16,18 @@ static class DataFolder
 		Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(Path);
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path);
+	}
+
+	/// <summary>A new data folder and an empty engine: as a first start of the program.</summary>
+	public static void NewRun()
+	{
+		Init();
+		UnityEngine.Host.Reset();
+	}
+
+	/// <summary>The engine emptied but the data folder kept: as the program started again.</summary>
+	public static void Restart()
+	{
+		UnityEngine.Host.Reset();
 	}
 }
