@@ -7,6 +7,7 @@ namespace UnityEngine
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> m_Components = new List<Component>();
+		readonly List<Type> m_Adding = new List<Type>();
 		internal bool m_ActiveSelf = true;
 		internal bool m_Persistent;
 		internal bool m_IsPrefab;
@@ -50,10 +51,13 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
 		{
-			// What the component requires is added first, as the engine does.
+			// What the component requires is added first, as the engine does; two that require each
+			// other are each added once.
+			m_Adding.Add(type);
 			foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (Type t in required.m_Types)
-					if (GetComponent(t) == null) AddComponent(t);
+					if (GetComponent(t) == null && !m_Adding.Contains(t)) AddComponent(t);
+			m_Adding.Remove(type);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.m_GameObject = this;
 			m_Components.Add(c);

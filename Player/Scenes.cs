@@ -1,0 +1,17 @@
+// The scenes the scripts load, each with the builder that makes what that scene held.
+using UnityEngine;
+
+namespace Player
+{
+	public static class Scenes
+	{
+		public static void RegisterAll()
+		{
+			Host.RegisterScene("splashScreen", SplashScreenScene.Make);
+			Host.RegisterScene("loadingMenu", LoadingMenuScene.Make);
+			// "mainMenu", "levelMenuWorldView" and "levelMenuRegionView" are LoadingMenu's names for it.
+			Host.RegisterScene("menu", MenuScene.Make);
+			LevelScenes.Register();
+		}
+	}
+}

@@ -1,0 +1,586 @@
+// The levels: each is a scene the scripts load by its id. A level's builder makes what its scene
+// held: the cameras and managers, GameWorld, the in-game menu with its parts as prefabs, the walk
+// graph of fields and the objects standing on them. The rows the scripts read for it ship in
+// 001_PortableIO/Resources (config/levelManager, config/balanceManager, config/animationManager and
+// the language sheet).
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Player
+{
+	public static class LevelScenes
+	{
+		/// <summary>What one level's scene holds beyond the parts every level shares.</summary>
+		public class Layout
+		{
+			public string Id;
+			public float[][] Fields;        // x, y of each field
+			public int[][] Neighbors;       // each field's neighbours, by index; the first is NORTH
+			public List<Placed> Objects = new List<Placed>();
+		}
+
+		/// <summary>An object on a field: its kind of script, its name in the scene, its balance row and its frame.</summary>
+		public class Placed
+		{
+			public string Kind;             // Obstacle, Stand, Van, WorkerStand
+			public string Name;
+			public string BalanceID;
+			public int Field;
+			public int Frame;
+			public string Generates;        // a stand: the name of the resource object it regrows
+		}
+
+		static Placed At(string kind, string name, string balanceID, int field, int frame = 0, string generates = null)
+		{
+			return new Placed { Kind = kind, Name = name, BalanceID = balanceID, Field = field, Frame = frame, Generates = generates };
+		}
+
+		/// <summary>The first level: the van with its worker, resources to pick up, weeds in the way, a tool
+		/// stand that regrows tools and a worker stand; named as a01's tutorial looks them up.</summary>
+		public static readonly Layout A01 = new Layout
+		{
+			Id = "a01",
+			Fields = new[]
+			{
+				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -300f, -100f },
+				new[] { -100f, -200f }, new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { 100f, -100f },
+				new[] { -300f, 0f }, new[] { -300f, 100f }, new[] { 0f, -300f },
+			},
+			Neighbors = new[]
+			{
+				new[] { 1 }, new[] { 0, 2, 3 }, new[] { 1, 4 }, new[] { 1, 8 },
+				new[] { 2, 5 }, new[] { 4, 6, 10 }, new[] { 5, 7 }, new[] { 6 },
+				new[] { 3, 9 }, new[] { 8 }, new[] { 5 },
+			},
+			Objects =
+			{
+				At("Van", "Van", "Van", 0),
+				At("Obstacle", "toolRes", "toolRes", 2),
+				At("Obstacle", "seedRes (1)", "seedRes", 3),
+				At("Obstacle", "Weed2", "Weed", 4),
+				At("Obstacle", "Weed3 (1)", "Weed", 8),
+				At("Obstacle", "seedRes", "seedRes", 9),
+				At("Stand", "toolResStand", "ToolStand", 6, 0, "toolResStandRes"),
+				At("Obstacle", "toolResStandRes", "toolResStand", 7),
+				At("WorkerStand", "WorkerStand", "WorkerStand", 10),
+			},
+		};
+
+		public static void Register()
+		{
+			Register(A01);
+		}
+
+		public static void Register(Layout layout)
+		{
+			Host.RegisterScene(layout.Id, () => Build(layout));
+		}
+
+		// ---- the level ----
+
+		static void Build(Layout layout)
+		{
+			new GameObject("LevelStart").AddComponent<ProfileGuard>();
+
+			Camera main = Add<Camera>(Obj("Main Camera", null, 0f, 0f, -1000f));
+			main.orthographicSize = 384f;
+			main.gameObject.tag = "MainCamera";
+			main.gameObject.AddComponent<SortedRaycast>();
+			Camera gui = Add<Camera>(Obj("GuiCamera", null, 0f, 0f, -1000f));
+			gui.orthographicSize = 384f;
+			gui.gameObject.tag = "GuiCamera";
+
+			Sprite("background", null, 0f, 0f, 100f);
+
+			Obj("ResourceManager").AddComponent<ResourceManager>();
+			Obj("ChainManager").AddComponent<ChainManager>();
+			Obj("PathfindingManager").AddComponent<PathfindingManager>();
+			Obj("SortedRaycastManager").AddComponent<SortedRaycastManager>();
+
+			// The menu starts before GameWorld, which hands the clock its time in its own Start.
+			GameObject menu = Obj("IngameMenu", null, 0f, 0f, -50f);
+			menu.tag = "IngameMenu";
+			IngameMenuParts(menu.AddComponent<IngameMenu>());
+
+			GameObject world = Obj("GameWorld");
+			world.AddComponent<GameWorld>();
+			Set(world.GetComponent<GameWorld>(), "m_AllResources", new List<Obstacle>());
+
+			Field[] fields = new Field[layout.Fields.Length];
+			GameObject walk = Obj("fields");
+			for (int i = 0; i < fields.Length; i++)
+				fields[i] = Add<Field>(Obj("field" + i, walk, layout.Fields[i][0], layout.Fields[i][1]));
+			for (int i = 0; i < fields.Length; i++)
+			{
+				Field[] neighbors = new Field[layout.Neighbors[i].Length];
+				for (int n = 0; n < neighbors.Length; n++) neighbors[n] = fields[layout.Neighbors[i][n]];
+				fields[i].Neighbors = neighbors;
+			}
+
+			Dictionary<string, GameObject> placed = new Dictionary<string, GameObject>();
+			foreach (Placed p in layout.Objects)
+				placed[p.Name] = Place(p, fields[p.Field]);
+			foreach (Placed p in layout.Objects)
+				if (p.Generates != null) Set(placed[p.Name].GetComponent<Stand>(), "m_GeneratedResource", placed[p.Generates]);
+		}
+
+		static GameObject Place(Placed p, Field field)
+		{
+			Vector3 at = field.transform.position;
+			GameObject go = Sprite(p.Name, null, at.x, at.y, 0f);
+			BoxCollider2D box = go.AddComponent<BoxCollider2D>();
+			box.size = new Vector2(60f, 60f);
+			go.AddComponent<LevelObject>().BalanceID = p.BalanceID;
+			Set(go.GetComponent<FrameAssist>(), "m_Frame", p.Frame);
+			ObjectBase obj;
+			switch (p.Kind)
+			{
+				case "Van":
+					Van van = go.AddComponent<Van>();
+					HomeObject vanHome = go.AddComponent<HomeObject>();
+					vanHome.m_HeadPrefabs = new List<HomeHead> { new HomeHead("worker", Head()) };
+					van.m_UpgradeIcon = Icon("upgradeIcon", go);
+					van.m_spawnPrefabs = new Object[] { WorkerPrefab() };
+					obj = van;
+					break;
+				case "Stand":
+					Stand stand = go.AddComponent<Stand>();
+					stand.m_BuildIcon = Icon("buildIcon", go);
+					stand.m_UpgradeIcon = Icon("upgradeIcon", go);
+					obj = stand;
+					break;
+				case "WorkerStand":
+					WorkerStand home = go.AddComponent<WorkerStand>();
+					HomeObject standHome = go.AddComponent<HomeObject>();
+					standHome.m_HeadPrefabs = new List<HomeHead> { new HomeHead("worker", Head()) };
+					home.m_BuildIcon = Icon("buildIcon", go);
+					home.m_UpgradeIcon = Icon("upgradeIcon", go);
+					home.m_spawnPrefab = WorkerPrefab();
+					obj = home;
+					break;
+				default:
+					obj = go.AddComponent<Obstacle>();
+					break;
+			}
+			obj.m_ParentField = field;
+			return go;
+		}
+
+		static GameObject WorkerPrefab()
+		{
+			GameObject worker = Sprite("worker", null, 0f, 0f, -5f);
+			worker.AddComponent<Creature>().BalanceID = "worker";
+			Worker w = worker.AddComponent<Worker>();
+			w.IsPlayerCreature = true;
+			GameObject carry = Sprite("carryIcon", worker, 0f, 40f, 0f);
+			carry.AddComponent<FrameAssist>();
+			w.m_CarryIcon = carry;
+			return Host.Prefab(worker);
+		}
+
+		static GameObject Head()
+		{
+			return Host.Prefab(Sprite("workerHead", null, 0f, 0f, 0f));
+		}
+
+		static GameObject Icon(string name, GameObject parent)
+		{
+			return Sprite(name, parent, 0f, 50f, -1f);
+		}
+
+		// ---- the in-game menu ----
+
+		static void IngameMenuParts(IngameMenu menu)
+		{
+			menu.m_ResourceImage = ResourceImagePrefab();
+			menu.m_CostTooltipPrefab = CostTooltipPrefab();
+			menu.m_IndicatorPrefab = Host.Prefab(Add<Indicator>(Sprite("indicator", null, 0f, 0f, 0f)).gameObject);
+			menu.m_ChoiceMenuPrefab = ChoiceMenuPrefab();
+			menu.m_GoalPrefab = GoalPrefab();
+			menu.m_ClockPrefab = ClockPrefab();
+			menu.m_ScorePrefab = ScorePrefab();
+			menu.m_BriefingMenuPrefab = BriefingMenuPrefab();
+			menu.m_DialogueMenuPrefab = DialogueMenuPrefab();
+			menu.m_SummaryMenuPrefab = SummaryMenuPrefab();
+			menu.m_IngameSubtitlesPrefab = SubtitlesPrefab();
+			menu.m_MenuButtonPrefab = MenuButtonPrefab();
+			menu.m_TutorialPrefab = TutorialPrefab();
+			menu.m_BonusMenuPrefab = BonusMenuPrefab();
+			menu.m_TrophyPrefab = TrophyPrefab();
+			menu.m_ProgressBarPrefab = ProgressBarPrefab();
+			menu.m_FailScreenPrefab = FailScreenPrefab();
+			menu.m_finishButtonPrefab = FinishButtonPrefab();
+			menu.m_FadeObjectPrefab = Host.Prefab(Add<FadingObject>(Obj("fadeObject")).gameObject);
+			menu.m_ChainTickPrefab = Host.Prefab(Sprite("chainTick", null, 0f, 0f, 0f));
+			menu.m_GoalEffectPrefab = Effect("goalEffect");
+			menu.m_GoalStarsPrefab = Effect("goalStars");
+			menu.m_FireworksPrefab = Effect("fireworks");
+			menu.m_SpawnResDist = 30f;
+			menu.m_SpawnResFadeIn = 0.2f;
+			menu.m_SpawnResVisible = 0.5f;
+			menu.m_SpawnResFadeOut = 0.2f;
+			menu.m_SummaryMenuFadeInDelay = 1f;
+		}
+
+		static GameObject ResourceImagePrefab()
+		{
+			GameObject image = Sprite("resourceImage", null, 0f, 0f, 0f);
+			image.AddComponent<ResourceImage>().m_Map = new List<ResourceImage.ResourceMap>();
+			Label("amount", image, "");
+			return Host.Prefab(image);
+		}
+
+		static GameObject CostTooltipPrefab()
+		{
+			GameObject tip = Obj("costTooltip", null, 0f, 0f, -60f);
+			foreach (string part in new[] { "title", "cost", "gain", "problem", "desc" }) Label(part, tip, "");
+			CostTooltip cost = tip.AddComponent<CostTooltip>();
+			cost.m_BackgroundGreenPrefab = Host.Prefab(Sprite("costTooltipGreen", null, 0f, 0f, 0f));
+			cost.m_BackgroundRedPrefab = Host.Prefab(Sprite("costTooltipRed", null, 0f, 0f, 0f));
+			cost.m_ResourcePrefab = Host.Prefab(Frame("resourceFrame", null, 0f, 0f));
+			return Host.Prefab(tip);
+		}
+
+		static GameObject ChoiceMenuPrefab()
+		{
+			GameObject button = Button<ChoiceMenuBtn>("choiceMenuButton", null, 0f, 0f);
+			Sprite("icon", button, 0f, 0f, -1f);
+			GameObject choice = Obj("choiceMenu", null, 0f, 0f, -55f);
+			ChoiceMenu menu = choice.AddComponent<ChoiceMenu>();
+			menu.m_Button = Host.Prefab(button);
+			menu.m_Radius = 60f;
+			menu.m_ChoiceSets = new[] { new ChoiceMenu.ChoiceSet { Name = "default", Icons = new Sprite[0] } };
+			return Host.Prefab(choice);
+		}
+
+		static GameObject GoalPrefab()
+		{
+			GameObject tile = Sprite("goalMenuTile", null, 0f, 340f, -50f);
+			tile.AddComponent<GuiResponsive>();
+			GoalMenuTile t = tile.AddComponent<GoalMenuTile>();
+			Set(t, "m_GoalIncomplete", Resources.Load<Sprite>("game/menu/goalIncomplete"));
+			Set(t, "m_GoalComplete", Resources.Load<Sprite>("game/menu/goalComplete"));
+			Set(t, "m_TickRenderer", Sprite("tick", tile, 0f, 0f, -1f).GetComponent<SpriteRenderer>());
+			Set(t, "m_Label", Label("label", tile, "").GetComponent<TMPro.TextMeshPro>());
+			Set(t, "m_IconRenderer", Sprite("icon", tile, 0f, 0f, -1f).GetComponent<SpriteRenderer>());
+			GameObject goal = Obj("goal");
+			goal.AddComponent<Goal>().m_GoalMenuTilePrefab = Host.Prefab(tile);
+			return Host.Prefab(goal);
+		}
+
+		static GameObject ClockPrefab()
+		{
+			GameObject clock = Frame("clock", null, -500f, 340f);
+			clock.AddComponent<GuiResponsive>();
+			Clock c = clock.AddComponent<Clock>();
+			Bar("gold", clock);
+			Bar("silver", clock);
+			Sprite("tag", clock, 0f, 0f, -1f);
+			c.m_Label = Label("time", clock, "").GetComponent<TMPro.TextMeshPro>();
+			c.m_ResFrames = new ResFrame[4];
+			for (int i = 0; i < 4; i++)
+			{
+				GameObject frame = Frame("resFrame" + i, clock, 100f * (i + 1), 0f);
+				Frame("resRedFrame", frame, 0f, 0f);
+				c.m_ResFrames[i] = frame.AddComponent<ResFrame>();
+			}
+			return Host.Prefab(clock);
+		}
+
+		static void Bar(string name, GameObject parent)
+		{
+			GameObject bar = Sprite(name, parent, 0f, -20f, -1f);
+			bar.AddComponent<GuiProgressbar>().m_Width = 100f;
+		}
+
+		static GameObject ScorePrefab()
+		{
+			GameObject score = Frame("score", null, 500f, 340f);
+			score.AddComponent<GuiResponsive>();
+			score.AddComponent<Score>();
+			return Host.Prefab(score);
+		}
+
+		static GameObject BriefingMenuPrefab()
+		{
+			GameObject brief = Sprite("briefingMenu", null, 0f, 0f, -70f);
+			BriefingMenu b = brief.AddComponent<BriefingMenu>();
+			b.m_Heads = new List<Sprite>();
+			b.m_BriefGoalScale = 1f;
+			b.m_BriefFadeTime = 0.2f;
+			b.m_InitPosition = Vector2.zero;
+			Sprite("briefBgLong", brief, 0f, 0f, 1f);
+			Label("briefTitle", brief, "");
+			Label("briefChapter", brief, "");
+			GameObject bonus = Sprite("briefBonus", brief, 0f, -100f, -1f);
+			Label("label", bonus, "");
+			GameObject story = Sprite("briefIntroFrameLong", brief, 0f, 100f, -1f);
+			Label("label", story, "");
+			Sprite("briefHead", story, -200f, 0f, -1f);
+			Button("button", brief, 0f, -250f);
+
+			GameObject goal = Sprite("briefGoal", null, 0f, 0f, 0f);
+			Sprite("cross", goal, 0f, 0f, -1f);
+			Label("briefGoalText", goal, "");
+			goal.AddComponent<BriefGoal>();
+			b.m_BriefGoalPrefab = Host.Prefab(goal);
+			return Host.Prefab(brief);
+		}
+
+		static GameObject DialogueMenuPrefab()
+		{
+			GameObject dialogue = Obj("dialogueMenu", null, 0f, 0f, -80f);
+			dialogue.AddComponent<BoxCollider2D>();
+			Sprite("characterLeft", dialogue, -400f, 0f, 0f);
+			Sprite("characterRight", dialogue, 400f, 0f, 0f);
+			Sprite("dialogueUp", dialogue, 0f, 450f, 0f);
+			Sprite("dialogueDown", dialogue, 0f, -450f, 0f);
+			foreach (string side in new[] { "Left", "Right" })
+			{
+				GameObject field = Sprite("fieldFor" + side, dialogue, 0f, -300f, -1f);
+				Label("nameFor" + side, field, "");
+				Label("textFor" + side, field, "");
+				Label("continueFor" + side, field, "");
+			}
+			GameObject skip = Button("button", dialogue, 500f, -330f);
+			skip.AddComponent<GuiResponsive>();
+			dialogue.AddComponent<DialogueMenu>();
+			return Host.Prefab(dialogue);
+		}
+
+		static GameObject SummaryMenuPrefab()
+		{
+			GameObject summary = Sprite("summaryMenu", null, 0f, 0f, -90f);
+			SummaryMenu s = summary.AddComponent<SummaryMenu>();
+			s.m_TimeBonus = 5;
+			s.m_ResBonus = 10;
+			s.m_SummaryBlendTime = 0.3f;
+			s.m_ComponentsBlendTime = 0.3f;
+			s.m_LevelScoreCounterSpeed = 1f;
+			s.m_TimeBonusCounterSpeed = 1f;
+			s.m_ResBonusCounterSpeed = 1f;
+			s.m_TotalScoreCounterSpeed = 1f;
+			s.m_TotalFundsCounterSpeed = 1f;
+			s.m_Awards = new[] { Resources.Load<Sprite>("game/menu/summary/awardSilver"), Resources.Load<Sprite>("game/menu/summary/awardBronze") };
+			s.m_SummaryRewardEffectPrefab = Effect("summaryRewardEffect");
+			s.m_SummaryLineEffectPrefab = Effect("summaryLineEffect");
+			string[] rewards = { "summaryTime", "summaryReward1", "summaryReward2", "summaryReward3", "summaryRewardTotal", "summaryRewardFunds" };
+			for (int i = 0; i < rewards.Length; i++)
+			{
+				GameObject line = Sprite(rewards[i], summary, 0f, 150f - 40f * i, -1f);
+				Label("summaryRewardText", line, "");
+				Label("summaryRewardAmountText", line, "");
+				line.AddComponent<SummaryReward>();
+			}
+			Sprite("summaryAward", summary, -250f, 0f, -1f);
+			Sprite("summaryRibbon", summary, -250f, -60f, -1f);
+			Label("summaryTypeText", summary, "");
+			Label("summaryBravoText", summary, "");
+			Label("summarySuccessText", summary, "");
+			Sprite("summaryOrnament", summary, 0f, 250f, -1f);
+			Button("summaryContinueButton", summary, 150f, -250f);
+			Button("summaryRestartButton", summary, -150f, -250f);
+			return Host.Prefab(summary);
+		}
+
+		static GameObject SubtitlesPrefab()
+		{
+			GameObject subtitles = Obj("ingameSubtitles", null, 0f, 0f, -60f);
+			subtitles.AddComponent<IngameSubtitles>().m_ResourcePrefab = Host.Prefab(Frame("subtitleResource", null, 0f, 0f));
+			IngameSubtitles sub = subtitles.GetComponent<IngameSubtitles>();
+			sub.m_SubtitlePosition = new Vector2(0f, 250f);
+			sub.m_FadeInTime = 0.2f;
+			sub.m_FadeOutTime = 0.2f;
+			sub.m_FadeOutDelay = 2f;
+			Sprite("ingameProblemMid", subtitles, 0f, 0f, 0f);
+			Sprite("ingameProblemE", subtitles, 60f, 0f, 0f);
+			Sprite("ingameProblemW", subtitles, -60f, 0f, 0f);
+			Label("ingameSubtitlesText", subtitles, "");
+			return Host.Prefab(subtitles);
+		}
+
+		static GameObject MenuButtonPrefab()
+		{
+			GameObject button = Frame<MenuButton>("menuButton", null, 600f, 340f);
+			button.AddComponent<GuiResponsive>();
+			button.GetComponent<MenuButton>().m_PauseMenuPrefab = PauseMenuPrefab();
+			return Host.Prefab(button);
+		}
+
+		static GameObject PauseMenuPrefab()
+		{
+			GameObject pause = Sprite("pauseMenu", null, 0f, 0f, -100f);
+			pause.AddComponent<BoxCollider2D>();
+			PauseMenu p = pause.AddComponent<PauseMenu>();
+			p.m_ConfirmMenuPrefab = ConfirmMenuPrefab();
+			p.m_StandaloneSettingsMenuPrefab = SettingsMenuPrefab();
+			string[] buttons = { "pauseButtonResume", "pauseButtonRestart", "pauseButtonSettings", "pauseButtonMap", "pauseButtonMainMenu", "pauseUnlockNowButton" };
+			for (int i = 0; i < buttons.Length; i++) Button(buttons[i], pause, 0f, 150f - 60f * i);
+			return Host.Prefab(pause);
+		}
+
+		static GameObject ConfirmMenuPrefab()
+		{
+			GameObject confirm = Sprite("confirmMenu", null, 0f, 0f, -120f);
+			confirm.AddComponent<ConfirmMenu>();
+			Button("confirmYes", confirm, -100f, -80f);
+			Button("confirmNo", confirm, 100f, -80f);
+			Label("confirmText", confirm, "");
+			return Host.Prefab(confirm);
+		}
+
+		static GameObject SettingsMenuPrefab()
+		{
+			GameObject settings = Sprite("settingsMenu", null, 0f, 0f, -120f);
+			settings.AddComponent<SettingsMenu>();
+			Label("settingsLabel", settings, "");
+			Button("profileMenuButtonOK", settings, 0f, -200f);
+			return Host.Prefab(settings);
+		}
+
+		static GameObject TutorialPrefab()
+		{
+			GameObject tutorial = Sprite("tutorial", null, 0f, 0f, -110f);
+			Tutorial t = tutorial.AddComponent<Tutorial>();
+			t.m_FadeInTime = 0.2f;
+			t.m_FadeOutTime = 0.2f;
+			GameObject arrow = Sprite("tutorialArrow", null, 0f, 0f, 0f);
+			arrow.AddComponent<TutorialArrow>().m_ArrowLightTransform = Sprite("arrowLight", arrow, 0f, 0f, 0f).transform;
+			t.m_TutorialArrowPrefab = Host.Prefab(arrow);
+			Label("tutorialDesc", tutorial, "");
+			Button("tutorialOkButton", tutorial, 100f, -80f);
+			Button("tutorialSkipButton", tutorial, -100f, -80f);
+			return Host.Prefab(tutorial);
+		}
+
+		static GameObject BonusMenuPrefab()
+		{
+			GameObject bonus = Obj("bonusMenu", null, -600f, 0f, -50f);
+			BonusMenu b = bonus.AddComponent<BonusMenu>();
+			b.m_ActivationEffectPrefab = Effect("bonusActivation");
+			b.m_RespawnEffectPrefab = Effect("bonusRespawn");
+			return Host.Prefab(bonus);
+		}
+
+		static GameObject TrophyPrefab()
+		{
+			GameObject trophy = Sprite("ingameTrophy", null, 0f, 300f, -60f);
+			Sprite("trophyIcon", trophy, -100f, 0f, -1f);
+			Label("trophyDescTitle", trophy, "");
+			trophy.AddComponent<IngameTrophy>();
+			return Host.Prefab(trophy);
+		}
+
+		static GameObject ProgressBarPrefab()
+		{
+			GameObject bar = Sprite("progressBar", null, 0f, 0f, -10f);
+			Sprite("GoldenBar", bar, 0f, 0f, -1f);
+			bar.AddComponent<ProgressBar>().m_GoldenBarWidth = 50;
+			return Host.Prefab(bar);
+		}
+
+		static GameObject FailScreenPrefab()
+		{
+			GameObject fail = Sprite("failScreen", null, 0f, 0f, -90f);
+			fail.AddComponent<FailScreen>().m_FadeInTime = 0.3f;
+			Label("label", fail, "");
+			Button("retryButton", fail, -150f, -150f);
+			Button("menuButton", fail, 150f, -150f);
+			return Host.Prefab(fail);
+		}
+
+		static GameObject FinishButtonPrefab()
+		{
+			GameObject finish = Obj("finishButton", null, 0f, 0f, -40f);
+			Button("button", finish, 0f, 0f);
+			return Host.Prefab(finish);
+		}
+
+		// ---- parts ----
+
+		static GameObject Obj(string name, GameObject parent = null, float x = 0f, float y = 0f, float z = 0f)
+		{
+			GameObject go = new GameObject(name);
+			if (parent != null) go.transform.SetParent(parent.transform, false);
+			go.transform.localPosition = new Vector3(x, y, z);
+			return go;
+		}
+
+		static T Add<T>(GameObject go) where T : Component
+		{
+			return go.AddComponent<T>();
+		}
+
+		static void Set(object target, string field, object value)
+		{
+			Host.SetField(target, field, value);
+		}
+
+		/// <summary>An object drawn by a sprite (blank, named after the object), with the frame assist
+		/// that sprites are shown through.</summary>
+		static GameObject Sprite(string name, GameObject parent, float x, float y, float z)
+		{
+			GameObject go = Obj(name, parent, x, y, z);
+			go.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("game/" + name);
+			go.AddComponent<FrameAssist>();
+			return go;
+		}
+
+		static GameObject Label(string name, GameObject parent, string text)
+		{
+			GameObject go = Obj(name, parent, 0f, 0f, -1f);
+			go.AddComponent<TMPro.TextMeshPro>().text = text;
+			return go;
+		}
+
+		/// <summary>A GUI sprite that takes no clicks of its own.</summary>
+		static GameObject Frame(string name, GameObject parent, float x, float y)
+		{
+			return Frame<GuiBehavior>(name, parent, x, y);
+		}
+
+		static GameObject Frame<T>(string name, GameObject parent, float x, float y) where T : GuiBehavior
+		{
+			GameObject go = Sprite(name, parent, x, y, parent == null ? 0f : -1f);
+			go.AddComponent<T>();
+			Label("label", go, "");
+			return go;
+		}
+
+		/// <summary>A clickable GUI button with its label, in front of its panel.</summary>
+		static GameObject Button(string name, GameObject parent, float x, float y)
+		{
+			return Button<GuiBehavior>(name, parent, x, y);
+		}
+
+		static GameObject Button<T>(string name, GameObject parent, float x, float y) where T : GuiBehavior
+		{
+			GameObject go = Frame<T>(name, parent, x, y);
+			go.transform.localPosition = new Vector3(x, y, -2f);
+			go.AddComponent<PolygonCollider2D>().points = new[] { new Vector2(-60f, -20f), new Vector2(60f, -20f), new Vector2(60f, 20f), new Vector2(-60f, 20f) };
+			return go;
+		}
+
+		static GameObject Effect(string name)
+		{
+			GameObject fx = Obj(name);
+			fx.AddComponent<ParticleSystem>();
+			return Host.Prefab(fx);
+		}
+
+		/// <summary>A level opened directly, with no profile made yet through the menus, plays on a
+		/// profile named "Player", as the first start of the main menu would make one.</summary>
+		class ProfileGuard : MonoBehaviour
+		{
+			void Awake()
+			{
+				SaveManager saves = Singleton<SaveManager>.Instance;
+				if (string.IsNullOrEmpty(saves.CurrentPlayer))
+				{
+					saves.AddPlayer("Player");
+					saves.CurrentPlayer = "Player";
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,93 @@
+// The menu scene ("mainMenu" and the level-map aliases all load it): MenuWrapper and the main menu
+// with its view, buttons, welcome board and decorations, and the dialog prefabs MainMenu makes.
+// The level map (LevelMenu) that MenuWrapper also holds is not built here yet.
+using UnityEngine;
+
+namespace Player
+{
+	static class MenuScene
+	{
+		public static void Make()
+		{
+			Build.Camera();
+
+			GameObject wrapperObject = Build.Object("MenuWrapper", null);
+			wrapperObject.tag = "MenuWrapper";
+			MenuWrapper wrapper = wrapperObject.AddComponent<MenuWrapper>();
+
+			GameObject menuObject = Build.Object("MainMenu", null);
+			MainMenu menu = menuObject.AddComponent<MainMenu>();
+			Build.Set(wrapper, "m_MainMenu", menu);
+			Build.Set(menu, "m_MenuWrapper", wrapper);
+			Build.Set(menu, "m_PlayerListPrefab", MenuDialogs.PlayerList());
+			Build.Set(menu, "m_PlayerCreateMenuPrefab", MenuDialogs.PlayerCreateMenu());
+			Build.Set(menu, "m_StandaloneSettingMenuPrefab", MenuDialogs.SettingsMenu());
+			Build.Set(menu, "m_CreditsMenuPrefab", MenuDialogs.CreditsMenu());
+			Build.Set(menu, "m_DifficultyMenuPrefab", MenuDialogs.DifficultyMenu());
+			Build.Set(menu, "m_ConfirmMenuPrefab", MenuDialogs.ConfirmMenu());
+			Build.Set(menu, "m_MessageMenuPrefab", MenuDialogs.MessageMenu());
+			View(menuObject.GetComponent<MainMenuView>());
+		}
+
+		/// <summary>The view's elements, each placed by a GuiResponsive at its offset from the middle.</summary>
+		static void View(MainMenuView view)
+		{
+			GameObject root = view.gameObject;
+
+			Build.Set(view, "m_Logo", Placed(Build.Object("logo", root), 0f, 200f));
+			Build.Set(view, "m_StartButton", Placed(Build.TextButton("mainStartBtn", root, 0f, 0f, "mainMenuStart"), 0f, -248f));
+			Build.Set(view, "m_UnlockNowButton", Placed(Build.TextButton("mainUnlockNowBtn", root, 0f, 0f, "mainMenuUnlockNow"), 0f, -334f));
+			Build.Set(view, "m_ExtrasButton", Placed(Build.TextButton("mainExtrasBtn", root, 0f, 0f, "mainMenuExtras"), -560f, -20f));
+			Build.Set(view, "m_SettingsButton", Placed(Build.TextButton("mainSettingsBtn", root, 0f, 0f, "mainMenuSettings"), -560f, -100f));
+			Build.Set(view, "m_CreditsButton", Placed(Build.TextButton("mainCreditsBtn", root, 0f, 0f, "mainMenuCredits"), -560f, -180f));
+			Build.Set(view, "m_QuitButton", Placed(Build.TextButton("mainQuitBtn", root, 0f, 0f, "mainMenuQuit"), -560f, -260f));
+
+			GameObject board = Placed(Build.Object("playerBoard", root), 520f, 260f);
+			Build.Set(view, "m_PlayerBoard", board);
+			Build.Set(view, "m_WelcomeLabel", Build.Text("welcomeLabel", board));
+			Build.Set(view, "m_ChangePlayerButton", Placed(Build.TextButton("mainChangePlayerBtn", root, 0f, 0f, "mainMenuChangePlayer"), 520f, 180f));
+			Build.Set(view, "m_DiffModeButton", Placed(Build.TextButton("mainDifficultyBtn", root, 0f, 0f, "mainMenuDifficulty"), 520f, 100f));
+
+			// The promotion and platform buttons start hidden: this build shows neither (SetupVisibility
+			// hides the promotion ones, a desktop build has no platform sign-in), and an active
+			// SpriteButton would be localized by the view before its own Awake, and throw.
+			string[] promos = { "m_AMMoreGamesButton", "m_AMNewsletterButton", "m_AMRateButton" };
+			for (int i = 0; i < promos.Length; i++)
+			{
+				SpriteButton promo = Build.Button<SpriteButton>("am" + promos[i].Substring(4), root, 0f, 0f);
+				Placed(promo, 560f, -100f - 80f * i).gameObject.SetActive(false);
+				Build.Set(view, promos[i], promo);
+			}
+			string[] socials = { "m_GameCenterButton", "m_GameCircleButton", "m_GoogleAchievementsButton", "m_GoogleLeaderboardsButton" };
+			for (int i = 0; i < socials.Length; i++)
+			{
+				GameObject social = Placed(Build.Object(socials[i].Substring(2), root), 380f + 80f * i, -340f);
+				social.SetActive(false);
+				Build.Set(view, socials[i], social);
+			}
+
+			Build.Set(view, "m_BuildVersionLabel", Build.Text("buildVersion", root, 600f, -370f));
+
+			Build.Set(view, "m_DecoBlurBg", Build.Object("decoBlurBg", root));
+			Build.Set(view, "m_DecoCharacters", Build.Object("decoCharacters", root));
+			Build.Set(view, "m_DecoCharacterRim", Build.Object("decoCharacterRim", root));
+			Build.Set(view, "m_DecoLensPulse", Build.Object("decoLensPulse", root).AddComponent<ParticleSystem>());
+			Build.Set(view, "m_DecoLensFlare", Build.Object("decoLensFlare", root).AddComponent<ParticleSystem>());
+			Build.Set(view, "m_DecoStars", Build.Object("decoStars", root).AddComponent<ParticleSystem>());
+			Build.Set(view, "m_DecoBeam", Build.Object("decoBeam", root).AddComponent<ParticleSystem>());
+		}
+
+		static T Placed<T>(T part, float x, float y) where T : Component
+		{
+			Placed(part.gameObject, x, y);
+			return part;
+		}
+
+		static GameObject Placed(GameObject part, float x, float y)
+		{
+			part.transform.position = new Vector3(x, y, part.transform.position.z);
+			Build.Set(part.AddComponent<GuiResponsive>(), "mOffset", new Vector2(x, y));
+			return part;
+		}
+	}
+}

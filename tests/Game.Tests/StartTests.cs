@@ -1,0 +1,360 @@
+using System.Globalization;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests;
+
+/// <summary>The start's jobs, played as a player plays them: Player's scenes, stepped and clicked
+/// through Player.Program's commands.</summary>
+public class StartTests
+{
+	const string Create = "PlayerCreateMenu(Clone)";
+	const string List = "PlayerList(Clone)";
+	const string Settings = "SettingsMenu(Clone)";
+	const string Confirm = "ConfirmMenu(Clone)";
+	const string Message = "MessageMenu(Clone)";
+
+	static string Run(string command) { return Player.Program.Run(command); }
+
+	static void Click(string path) { Assert.Equal("", Run("click " + path)); }
+
+	/// <summary>The first scene, stepped through the splash screens and the loading menu to the main menu.</summary>
+	static void Boot()
+	{
+		Player.Scenes.RegisterAll();
+		Host.LoadScene("splashScreen");
+		Host.Step();
+		Run("frames 300");
+		Assert.Equal("menu", Application.loadedLevelName);
+	}
+
+	/// <summary>In the open create dialog: the shown name erased, the name typed, Return.</summary>
+	static void CreateProfile(string name)
+	{
+		Run("type " + string.Concat(Enumerable.Repeat("\\b", 16)) + name);
+		Run("key Return");
+	}
+
+	static void CreateFromList(string name)
+	{
+		Click("MainMenu/mainChangePlayerBtn");
+		Click(List + "/playerListCreateBtn");
+		CreateProfile(name);
+	}
+
+	/// <summary>Drags a settings slider to a value, 0 at its left end and 1 at its right.</summary>
+	static void SetSlider(string path, float value)
+	{
+		SettingsSlider slider = GameObject.Find("/" + path).GetComponent<SettingsSlider>();
+		Vector3 world = slider.transform.position + new Vector3((value - 0.5f) * slider.m_SliderSizeX, 0f, 0f);
+		Vector3 point = Camera.main.WorldToScreenPoint(world);
+		Run("clickat " + point.x.ToString(CultureInfo.InvariantCulture) + " " + point.y.ToString(CultureInfo.InvariantCulture));
+	}
+
+	static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+	static SaveManager Saves { get { return Singleton<SaveManager>.Instance; } }
+	static string Text(string path) { return GameObject.Find("/" + path).GetComponent<TextMeshPro>().text; }
+	static string Welcome { get { return Text("MainMenu/playerBoard/welcomeLabel"); } }
+	static float Alpha(string path) { return GameObject.Find("/" + path).GetComponent<SpriteRenderer>().color.a; }
+	static string[] SaveFiles(string name) { return SaveBackupUtils.GetSortedFileList(name, ".sav", false).ToArray(); }
+
+	[Fact]
+	public void BootFadesTheSplashScreensInTurnThenAsksTheFirstPlayerForAProfile()
+	{
+		DataFolder.NewRun();
+		Player.Scenes.RegisterAll();
+		Host.LoadScene("splashScreen");
+		Host.Step(60);
+		Assert.Equal(1f, Alpha("SplashScreen/splashscreenPublisher"), 3);
+		Assert.Equal(0f, Alpha("SplashScreen/splashscreenDeveloper"), 3);
+
+		Click("SplashScreen");
+		Run("frames 60");
+		Assert.Equal(0f, Alpha("SplashScreen/splashscreenPublisher"), 3);
+		Assert.True(Alpha("SplashScreen/splashscreenDeveloper") > 0f);
+
+		List<string> scenes = new List<string>();
+		for (int i = 0; i < 300 && Application.loadedLevelName != "menu"; i++)
+		{
+			Host.Step();
+			if (!scenes.Contains(Application.loadedLevelName)) scenes.Add(Application.loadedLevelName);
+		}
+		Assert.Equal(new[] { "splashScreen", "loadingMenu", "menu" }, scenes);
+		Host.Step(2);
+		Assert.True(Find<PlayerCreateMenu>().IsVisible);
+		Assert.Contains(Create + "/playerCreateBox \"Player\"", Host.Screen());
+		Assert.False(Find<MainMenu>().IsEnabled);
+	}
+
+	[Fact]
+	public void ACreatedProfileIsGreetedAndSavedAcrossARestart()
+	{
+		DataFolder.NewRun();
+		Boot();
+		CreateProfile("Anna");
+		Assert.Equal("Welcome, Anna!", Welcome);
+		Assert.False(Find<PlayerCreateMenu>().IsVisible);
+		Assert.True(Find<MainMenu>().IsEnabled);
+		Assert.True(File.Exists(Path.Combine(DataFolder.Path, "Saves", "SAVE", "Anna_1.sav")));
+
+		DataFolder.Restart();
+		Boot();
+		Run("frames 2");
+		Assert.Equal("Welcome, Anna!", Welcome);
+		Assert.False(Find<PlayerCreateMenu>().IsVisible);
+	}
+
+	[Fact]
+	public void ASecondProfileIsMadeAndThePlayerListSwitchesBetweenThem()
+	{
+		DataFolder.NewRun();
+		Boot();
+		CreateProfile("Anna");
+		CreateFromList("Ben");
+		Assert.Equal("Welcome, Ben!", Welcome);
+		Assert.True(Find<PlayerList>().Visible);
+		Assert.Equal("Anna", Text(List + "/playerListPlayer1/label"));
+		Assert.Equal("Ben", Text(List + "/playerListPlayer2/label"));
+
+		Click(List + "/playerListPlayer1");
+		Click(List + "/playerListSelectBtn");
+		Assert.False(Find<PlayerList>().Visible);
+		Assert.Equal("Anna", Saves.CurrentPlayer);
+		Assert.Equal("Welcome, Anna!", Welcome);
+	}
+
+	[Fact]
+	public void AProfileIsDeletedOnlyAfterTheConfirmMenu()
+	{
+		DataFolder.NewRun();
+		Boot();
+		CreateProfile("Anna");
+		CreateFromList("Ben");
+		Click(List + "/playerListDeleteBtn");
+		Assert.True(GameObject.Find("/" + Confirm).GetComponent<ConfirmMenu>().Visible);
+		Assert.Equal("Are you sure you want to delete this profile?", Text(Confirm + "/confirmText"));
+		Assert.Equal(2, Saves.GeneralData.PlayerCount);
+
+		Click(Confirm + "/confirmYes");
+		Assert.Equal(1, Saves.GeneralData.PlayerCount);
+		Assert.Equal("Anna", Saves.CurrentPlayer);
+		Assert.Empty(SaveFiles("Ben"));
+		Assert.NotEmpty(SaveFiles("Anna"));
+	}
+
+	[Fact]
+	public void ANameTakenInAnyCaseGetsTheMessageMenuAndNoSecondProfile()
+	{
+		DataFolder.NewRun();
+		Boot();
+		CreateProfile("Anna");
+		CreateFromList("aNNA");
+		Assert.True(Find<MessageMenu>().Visable);
+		Assert.Equal("A profile with this name\nalready exists.", Text(Message + "/messageText"));
+		Assert.Equal(1, Saves.GeneralData.PlayerCount);
+
+		Click(Message + "/messageOk");
+		Assert.False(Find<MessageMenu>().Visable);
+		Assert.True(Find<PlayerCreateMenu>().IsVisible);
+	}
+
+	[Fact]
+	public void AnEmptyNameGetsTheNextFreeDefaultName()
+	{
+		DataFolder.NewRun();
+		Boot();
+		CreateProfile("");
+		Assert.Equal("Welcome, Player!", Welcome);
+		CreateFromList("");
+		Assert.Equal("Welcome, Player1!", Welcome);
+		Assert.Equal("Player1", Saves.GeneralData.PlayerName2);
+	}
+
+	[Fact]
+	public void FiveProfilesFillTheListAndItCreatesNoMore()
+	{
+		DataFolder.NewRun();
+		Boot();
+		CreateProfile("Anna");
+		foreach (string name in new[] { "Ben", "Cleo", "Dan", "Eve" })
+			CreateFromList(name);
+		Assert.Equal(5, Saves.GeneralData.PlayerCount);
+		Assert.Equal("Eve", Text(List + "/playerListPlayer5/label"));
+
+		Click(List + "/playerListCreateBtn");
+		Assert.False(Find<PlayerCreateMenu>().IsVisible);
+		Assert.True(Find<PlayerList>().Visible);
+	}
+
+	[Fact]
+	public void SettingsOkKeepsThemInTheProfileAndTheAudioFollowsAcrossARestart()
+	{
+		DataFolder.NewRun();
+		Boot();
+		CreateProfile("Anna");
+		Click("MainMenu/mainSettingsBtn");
+		Assert.True(Find<SettingsMenu>().Visible);
+		Click(Settings + "/profileMenuSettingsMusicMute");
+		Click(Settings + "/profileMenuSettingsTutorials");
+		Click(Settings + "/profileMenuSettingsProgressBars");
+		SetSlider(Settings + "/profileMenuSettingsMusic", 0.2f);
+		SetSlider(Settings + "/profileMenuSettingsFX", 0.4f);
+		Assert.True(Find<AudioManager>().MuteMusic);
+		Assert.Equal(0.2f, Find<AudioManager>().VolumeMusic, 2);
+		Assert.Equal(0.4f, Find<AudioManager>().VolumeFX, 2);
+		Click(Settings + "/profileMenuButtonOK");
+		Assert.False(Find<SettingsMenu>().Visible);
+		Assert.True(Find<MainMenu>().IsEnabled);
+
+		DataFolder.Restart();
+		Boot();
+		SaveData profile = Saves.ProfileData;
+		Assert.True(profile.MuteMusic);
+		Assert.False(profile.Tutorials);
+		Assert.False(profile.ProgressBars);
+		Assert.Equal(0.2f, profile.MusicVolume, 2);
+		Assert.Equal(0.4f, profile.SoundVolume, 2);
+		Assert.True(Find<AudioManager>().MuteMusic);
+		Assert.Equal(0.2f, Find<AudioManager>().VolumeMusic, 2);
+		Assert.Equal(0.4f, Find<AudioManager>().VolumeFX, 2);
+	}
+
+	[Fact]
+	public void SettingsDefaultRestoresTheDefaults()
+	{
+		DataFolder.NewRun();
+		Boot();
+		CreateProfile("Anna");
+		Click("MainMenu/mainSettingsBtn");
+		Click(Settings + "/profileMenuSettingsMusicMute");
+		Click(Settings + "/profileMenuSettingsFXMute");
+		Click(Settings + "/profileMenuSettingsTutorials");
+		SetSlider(Settings + "/profileMenuSettingsMusic", 0.1f);
+		Click(Settings + "/profileMenuButtonDefault");
+		SaveData profile = Saves.ProfileData;
+		Assert.False(profile.MuteMusic);
+		Assert.False(profile.MuteSound);
+		Assert.True(profile.Tutorials);
+		Assert.Equal(SaveManager.DEFAULT_MUSIC_VOLUME, profile.MusicVolume, 3);
+		Assert.True(Saves.GeneralData.FullScreen);
+		Assert.False(Find<AudioManager>().MuteMusic);
+		Assert.Equal(SaveManager.DEFAULT_MUSIC_VOLUME, Find<AudioManager>().VolumeMusic, 3);
+	}
+
+	[Fact]
+	public void SettingsSwitchFullScreenAndChooseTheResolution()
+	{
+		DataFolder.NewRun();
+		Boot();
+		CreateProfile("Anna");
+		Click("MainMenu/mainSettingsBtn");
+		bool wasFull = Saves.GeneralData.FullScreen;
+		Click(Settings + "/profileMenuSettingsFullscreen");
+		Assert.Equal(!wasFull, Saves.GeneralData.FullScreen);
+		Run("frames 60");
+		Assert.Equal(!wasFull, Screen.fullScreen);
+		SetSlider(Settings + "/profileMenuSettingsResolutions", 0f);
+		Run("frames 60");
+		Assert.Equal(!wasFull, Screen.fullScreen);
+		Assert.Equal(1024, Screen.width);
+		Assert.Equal(768, Screen.height);
+	}
+
+	[Fact]
+	public void CreditsOpenTurnThePageAndClose()
+	{
+		DataFolder.NewRun();
+		Boot();
+		CreateProfile("Anna");
+		Click("MainMenu/mainCreditsBtn");
+		Run("frames 10");
+		Assert.True(Find<CreditsMenu>().Visible);
+		Assert.False(Find<MainMenu>().IsEnabled);
+		Assert.Contains("creditsText(Clone) \"Made by the game's development team\"", Host.Screen());
+
+		Click("CreditsMenu(Clone)/background");
+		Run("frames 10");
+		Assert.Contains("creditsText(Clone) \"Thanks for playing!\"", Host.Screen());
+
+		Click("CreditsMenu(Clone)/btnBack");
+		Run("frames 10");
+		Assert.False(Find<CreditsMenu>().Visible);
+		Assert.True(Find<MainMenu>().IsEnabled);
+	}
+
+	[Fact]
+	public void EscapeOnTheMainMenuAsksAndYesEndsTheGame()
+	{
+		DataFolder.NewRun();
+		Boot();
+		CreateProfile("Anna");
+		Run("key Escape");
+		Assert.True(GameObject.Find("/" + Confirm).GetComponent<ConfirmMenu>().Visible);
+		Assert.Equal("Are you sure you want\nto quit the game?", Text(Confirm + "/confirmText"));
+		Assert.False(Host.QuitRequested);
+
+		Click(Confirm + "/confirmYes");
+		Assert.True(Host.QuitRequested);
+	}
+
+	[Fact]
+	public void ADamagedProfileIsRestoredFromItsBackup()
+	{
+		DataFolder.NewRun();
+		Boot();
+		CreateProfile("Anna");
+		Click("MainMenu/mainSettingsBtn");
+		Click(Settings + "/profileMenuSettingsMusicMute");
+		Click(Settings + "/profileMenuButtonOK");
+		string[] files = SaveFiles("Anna");
+		Assert.Equal(new[] { "Anna_2.sav", "Anna_1.sav" }, files);
+		File.WriteAllText(Path.Combine(DataFolder.Path, "Saves", "SAVE", files[0]), "damaged");
+
+		DataFolder.Restart();
+		Boot();
+		Run("frames 2");
+		Assert.Equal("Welcome, Anna!", Welcome);
+		Assert.False(Find<MessageMenu>().Visable);
+		Assert.False(Saves.ProfileData.MuteMusic);
+	}
+
+	[Fact]
+	public void AProfileWithNoGoodBackupIsRemovedAndTheMenuSaysSo()
+	{
+		DataFolder.NewRun();
+		Boot();
+		CreateProfile("Anna");
+		foreach (string file in SaveFiles("Anna"))
+			File.WriteAllText(Path.Combine(DataFolder.Path, "Saves", "SAVE", file), "damaged");
+
+		DataFolder.Restart();
+		Boot();
+		Run("frames 2");
+		Assert.True(Find<MessageMenu>().Visable);
+		Assert.Equal("Your profile could not be read\nand has been removed.", Text(Message + "/messageText"));
+		Assert.Equal(0, Saves.GeneralData.PlayerCount);
+		Assert.Empty(SaveFiles("Anna"));
+
+		Click(Message + "/messageOk");
+		Assert.True(Find<PlayerCreateMenu>().IsVisible);
+	}
+
+	[Fact]
+	public void ANewProfileStartsWithTheDefaultSettings()
+	{
+		DataFolder.NewRun();
+		Saves.AddPlayer("Anna");
+		Saves.CurrentPlayer = "Anna";
+		SaveData profile = Saves.ProfileData;
+		Assert.Equal(SaveManager.DEFAULT_MUSIC_VOLUME, profile.MusicVolume);
+		Assert.Equal(SaveManager.DEFAULT_SOUND_VOLUME, profile.SoundVolume);
+		Assert.Equal(SaveManager.DEFAULT_VO_VOLUME, profile.VOVolume);
+		Assert.Equal(SaveManager.DEFAULT_MUTE_MUSIC == 1, profile.MuteMusic);
+		Assert.Equal(SaveManager.DEFAULT_MUTE_SOUND == 1, profile.MuteSound);
+		Assert.Equal(SaveManager.DEFAULT_MUTE_VO == 1, profile.MuteVO);
+		Assert.Equal(SaveManager.DEFAULT_TUTORIALS == 1, profile.Tutorials);
+		Assert.Equal(SaveManager.DEFAULT_PROGRESSBARS == 1, profile.ProgressBars);
+		Assert.Equal((int)SaveManager.DEFAULT_DIFFICULTY_MODE, profile.DifficultyMode);
+	}
+}
