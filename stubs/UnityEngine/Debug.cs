@@ -23,7 +23,7 @@ namespace UnityEngine
 		static void Write(object message, LogType type, string stack = null)
 		{
 			string text = message == null ? "Null" : message.ToString();
-			if (Echo || type != LogType.Log) Console.Error.WriteLine("[" + type + "] " + text);
+			if (Echo || type != LogType.Log) Console.Error.WriteLine("[" + type + "] " + text + (Echo && stack != null ? "\n" + stack : ""));
 			Application.RaiseLog(text, stack ?? Environment.StackTrace, type);
 		}
 	}
