@@ -1,13 +1,16 @@
 // Stand-in for the game engine: not the engine itself. A desktop window of 1280x720 on a 1920x1080
-// display; SetResolution changes the window at once.
+// display at first; SetResolution changes the window at once, and the next run starts in the mode
+// last set, kept in PlayerPrefs as the engine keeps it.
 namespace UnityEngine
 {
 	public static class Screen
 	{
 		static readonly Resolution s_Desktop = new Resolution { width = 1920, height = 1080 };
 
-		public static int width { get; private set; } = 1280;
-		public static int height { get; private set; } = 720;
+		static Screen() { Reset(); }
+
+		public static int width { get; private set; }
+		public static int height { get; private set; }
 		public static bool fullScreen { get; set; }
 		public static ScreenOrientation orientation { get { return ScreenOrientation.LandscapeLeft; } }
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
@@ -42,12 +45,17 @@ namespace UnityEngine
 			Screen.width = width;
 			Screen.height = height;
 			fullScreen = fullscreen;
+			PlayerPrefs.SetInt("screen.width", width);
+			PlayerPrefs.SetInt("screen.height", height);
+			PlayerPrefs.SetInt("screen.fullscreen", fullscreen ? 1 : 0);
 		}
 
-		/// <summary>Back to the window the game starts in, for the host between runs.</summary>
+		/// <summary>The mode the last run set (a 1280x720 window the first time), for the host at a start.</summary>
 		internal static void Reset()
 		{
-			SetResolution(1280, 720, false);
+			width = PlayerPrefs.GetInt("screen.width", 1280);
+			height = PlayerPrefs.GetInt("screen.height", 720);
+			fullScreen = PlayerPrefs.GetInt("screen.fullscreen", 0) == 1;
 			sleepTimeout = SleepTimeout.SystemSetting;
 		}
 	}

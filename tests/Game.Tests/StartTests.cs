@@ -259,6 +259,12 @@ public class StartTests
 		Assert.Equal(!wasFull, Screen.fullScreen);
 		Assert.Equal(1024, Screen.width);
 		Assert.Equal(768, Screen.height);
+		Click(Settings + "/profileMenuButtonOK");
+
+		DataFolder.Restart();
+		Boot();
+		Assert.Equal(!wasFull, Screen.fullScreen);
+		Assert.Equal(1024, Screen.width);
 	}
 
 	[Fact]
