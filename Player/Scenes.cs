@@ -12,6 +12,11 @@ namespace Player
 			// "mainMenu", "levelMenuWorldView" and "levelMenuRegionView" are LoadingMenu's names for it.
 			Host.RegisterScene("menu", MenuScene.Make);
 			LevelScenes.Register();
+			SpecialObjectLevels.Register();
+			HazardLevels.Register();
+			MenuScenes.Register();
+			PromoScenes.Register();
+			QAScenes.Register();
 		}
 	}
 }

@@ -16,7 +16,8 @@ public class CutsceneSelectionButton : GuiBehavior
     set
     {
       base.Clickable = value;
-      // m_CutscenePreview is set in Awake, so Clickable must not be set before Awake runs.
+      // The selection menu sets this from its own Awake, which may run before this button's.
+      if (m_CutscenePreview == null) m_CutscenePreview = transform.FindChild("preview");
       Utils.SetVisible(m_CutscenePreview.gameObject, value);
     }
   }

@@ -156,12 +156,14 @@ public class DebugMenu : MonoBehaviour
 
         if (GUI.Button(new Rect(0, iPosition, xsize, ysize), "Save", defaultStyle))
         {
+            Singleton<GameStateManager>.Instance.Save();
         }
 
         iPosition += ysize + ydMargin;
 
         if (GUI.Button(new Rect(0, iPosition, xsize, ysize), "Load", defaultStyle))
         {
+            Singleton<GameStateManager>.Instance.LoadInternal();
         }
 
         if (GUI.Button(new Rect(xsize * 1.1f, iPosition, xsize, ysize), "Fix All\nBeta", defaultStyle))

@@ -3,8 +3,8 @@ using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 
 /// <summary>
-/// Restores a level saved by GameStateSave: a GameState file per player under the data folder,
-/// and the saved level's name in PlayerPrefs under the player's key.
+/// Saves a level's GameState through GameStateSave and restores it: a GameState file per player
+/// under the data folder, and the saved level's name in PlayerPrefs under the player's key.
 /// </summary>
 public class GameStateManager : Singleton<GameStateManager>
 {
@@ -30,13 +30,35 @@ public class GameStateManager : Singleton<GameStateManager>
 	}
 
 	/// <summary>
+	/// Stores the context of each StateBehaviour of the scene that has a UniqueID under that id,
+	/// together with the loaded level's name.
+	/// </summary>
+	public void Save()
+	{
+		GameState gameState = new GameState();
+		foreach (StateBehaviour behaviour in FindObjectsOfType<StateBehaviour>())
+		{
+			string id = behaviour.UniqueID;
+			if (id == null)
+			{
+				continue;
+			}
+			StateContext ctx = new StateContext();
+			behaviour.Save(ctx);
+			gameState[id] = ctx;
+		}
+		new GameStateSave(gameState).Save();
+	}
+
+	/// <summary>
 	/// Gives each StateBehaviour of the scene the context saved under its UniqueID, or calls its
-	/// StateContextNotFound, then runs every Postload. Does nothing when no state is saved.
+	/// StateContextNotFound, then runs every Postload. Does nothing when no state is saved, or when
+	/// the saved state is of another level.
 	/// </summary>
 	public void LoadInternal()
 	{
 		string path = PlayerFilePath(CurrentPlayer);
-		if (!PortableIO.File.Exists(path))
+		if (!PortableIO.File.Exists(path) || PlayerPrefs.GetString(PlayerPrefsKey(CurrentPlayer)) != Application.loadedLevelName)
 		{
 			return;
 		}

@@ -688,6 +688,8 @@ public class GameWorld : StateBehaviour
 
     public void OnLevelFailed()
     {
+        // A finished or failed level has nothing left to continue.
+        Singleton<GameStateManager>.Instance.Delete();
         IngameMenu.Instance.ShowFailScreen();
     }
 
@@ -708,6 +710,7 @@ public class GameWorld : StateBehaviour
     public void OnLevelFinishedAfterDialoguePart()
     {
         m_bLevelFinished = true;
+        Singleton<GameStateManager>.Instance.Delete();
         m_IngameMenu.ShowSummaryWithCoroutine();
         SocialManager sm = Singleton<SocialManager>.Instance;
         LevelManager lm = Singleton<LevelManager>.Instance;

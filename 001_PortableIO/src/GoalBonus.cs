@@ -163,7 +163,7 @@ public class GoalBonus : MonoBehaviour
     public string SetQAText
     {
         set{
-            if(m_Beh == null)return;
+            if(m_Beh == null) m_Beh = gameObject.GetComponent<GuiBehavior> ();
             m_Beh.TMProLabel.text = value;
         }
     }

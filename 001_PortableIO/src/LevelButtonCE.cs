@@ -96,6 +96,7 @@ public class LevelButtonCE : LevelButton
                 // The flag is set before the cutscene plays, so the intro is shown once and the
                 // next second click loads x01 directly.
                 SaveManager.Instance.ProfileData.CEIntroViewed = true;
+                SaveManager.Instance.SaveProfile();
                 CutsceneMenu.PlayCutscene("CutCEIntro", false);
             }
             else

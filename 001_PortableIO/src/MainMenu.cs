@@ -319,14 +319,17 @@ public class MainMenu: MonoBehaviour
 
     public void OnMoreGamesButtonClicked()
     {
+        Singleton<EvneNorManager>.Instance.ShowMoreGames();
     }
 
     public void OnNewsletterButtonClicked()
     {
+        Singleton<EvneNorManager>.Instance.SendNewsletter();
     }
 
     public void OnRateMeButtonClicked()
     {
+        Singleton<EvneNorManager>.Instance.RateApp();
     }
 
     public void OnStartButtonClicked()
@@ -335,8 +338,37 @@ public class MainMenu: MonoBehaviour
         // the paywall instead.
         if (Singleton<SaveManager>.Instance.ProfileData.GetLevelData("b04").LevelCompleted && !Singleton<EvneNorManager>.Instance.IsFullgamePurchased)
             LoadingMenu.LoadScene("paywall");
+        else if (PlayerPrefs.HasKey(Singleton<GameStateManager>.Instance.PlayerPrefsKey(Singleton<SaveManager>.Instance.CurrentPlayer)))
+            ShowContinueLevelMenu();
         else
             OnStartButtonClickedInternal(); 
+    }
+
+    /// <summary>
+    /// Asks whether to continue the level the player left. Yes loads it, and the level restores its
+    /// saved state; No drops that state and starts as usual.
+    /// </summary>
+    private void ShowContinueLevelMenu()
+    {
+        GameStateManager gameStateManager = Singleton<GameStateManager>.Instance;
+        string level = PlayerPrefs.GetString(gameStateManager.PlayerPrefsKey(gameStateManager.CurrentPlayer));
+
+        GuiBehavior.MouseDelegate yesDelegate = delegate(GuiBehavior o)
+        {
+            LoadingMenu.LoadScene(level);
+        };
+
+        GuiBehavior.MouseDelegate noDelegate = delegate(GuiBehavior o)
+        {
+            gameStateManager.Delete();
+            EnableInput(true);
+            OnStartButtonClickedInternal();
+        };
+
+        m_ContinueLevelMenu.setConfirmMenu(m_ContinueLevelMessage, yesDelegate, noDelegate);
+        m_ContinueLevelMenu.show();
+
+        EnableInput(false);
     }
 
     private void OnStartButtonClickedInternal()

@@ -286,10 +286,14 @@ public class MainMenuView : MonoBehaviour {
             m_MainMenuController.OnNewsletterButtonClicked();
         };
 
-        // The rate button calls the same controller method as the extras button.
         m_AMRateButton.OnMouseClick = (GuiBehavior o) => {
             // Forward event to controller.
-            m_MainMenuController.OnExtrasButtonClick();
+            m_MainMenuController.OnRateMeButtonClicked();
+        };
+
+        m_UnlockNowButton.OnMouseClick = (GuiBehavior o) => {
+            // Forward event to controller.
+            m_MainMenuController.OnUnlockNowClicked();
         };
     }
 

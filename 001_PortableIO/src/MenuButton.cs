@@ -50,12 +50,6 @@ public class MenuButton : GuiBehavior
         Clickable = false;
     }
 
-    private void Update()
-    { 
-        if (Input.GetKeyUp(KeyCode.Escape))
-            OnApplicationPause(true);
-    }
-
     /// <summary>
     /// Also reached through Escape, so the same guards decide whether a key press or losing focus
     /// opens the pause menu.

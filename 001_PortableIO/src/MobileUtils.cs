@@ -1,13 +1,15 @@
 using UnityEngine;
 
 /// <summary>
-/// Which layout the device gets. This is a desktop build: never a phone or a tablet, so the
-/// standalone menus and goals are used unless the QA tools switch the mobile HUD on.
+/// Which layout the device gets. This is a desktop build: never a phone, and a tablet in the sense
+/// the menus use the word, a Windows device played with clicks (the pause menu's settings, the
+/// "click" texts), so the standalone menus and goals are used unless the QA tools switch the mobile
+/// HUD on.
 /// </summary>
 public static class MobileUtils
 {
 	private static bool m_IsMobileDevice;
-	private static bool m_IsTablet;
+	private static bool m_IsTablet = true;
 
 	public static bool IsTablet
 	{
@@ -32,11 +34,11 @@ public static class MobileUtils
 	}
 
 	/// <summary>
-	/// Called by the main menu on start. A desktop is neither a phone nor a tablet.
+	/// Called by the main menu on start. A desktop is not a phone; it is a tablet.
 	/// </summary>
 	public static void CheckMobileDevice()
 	{
 		m_IsMobileDevice = false;
-		m_IsTablet = false;
+		m_IsTablet = true;
 	}
 }

@@ -242,6 +242,11 @@ public class ObjectBase : StateBehaviour
 		m_DynamicFields = GetComponent<DynamicFields>();
 		m_Collider2D = GetComponent<Collider2D>();
 		m_Renderer = GetComponent<Renderer>();
+		// A creature's obstacle (ObstacleCreatureFake) is controlled by the creature beside it.
+		if (m_ControllingCreature == null)
+		{
+			m_ControllingCreature = GetComponent<ObstacleCreature>();
+		}
 
 		if (m_ParentField != null)
 		{
@@ -334,12 +339,14 @@ public class ObjectBase : StateBehaviour
 	}
 
 	/// <summary>
-	/// Puts the object back to be worked on, with fresh creature counters.
+	/// Puts the object back to be worked on, with fresh creature counters. isDead is asked at once,
+	/// as an obstacle's collider follows its state there, so the object takes clicks again.
 	/// </summary>
 	public void makeDead()
 	{
 		SetFrame(0);
 		resetCreatureCounters();
+		isDead();
 	}
 
 	/// <summary>
@@ -440,6 +447,7 @@ public class ObjectBase : StateBehaviour
 		if (resetToDead)
 		{
 			SetFrame(0);
+			isDead();
 		}
 		if (keepCreatures)
 		{
@@ -824,6 +832,11 @@ public class ObjectBase : StateBehaviour
 		if (chained)
 		{
 			SwitchChainTick(true);
+		}
+		// A creature chased by the one sent stops what it was doing.
+		if (m_ControllingCreature != null)
+		{
+			m_ControllingCreature.OnFakeActionStarted();
 		}
 		creature.Goto(this, sendDelay);
 	}

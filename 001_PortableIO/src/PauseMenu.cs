@@ -505,6 +505,8 @@ public class PauseMenu : MonoBehaviour
 			// Active bonuses are cleared before the same level reloads, so they do not carry into
 			// the restart.
 			BonusMenu.Instance.TurnOffAllBonuses();
+			// A level left earlier and saved is not restored into the new start.
+			Singleton<GameStateManager>.Instance.Delete();
 			LoadingMenu.LoadScene(Singleton<LevelManager>.Instance.LevelID, string.Empty);
 		};
 		GuiBehavior.MouseDelegate cancelDelegate = this.m_EnableComponentsDelegate;
@@ -529,6 +531,8 @@ public class PauseMenu : MonoBehaviour
 			okDelegate = delegate (GuiBehavior ooo)
 			{
 				Time.timeScale = 1f;
+				// Leaving keeps the level as it is, for the main menu to continue it.
+				Singleton<GameStateManager>.Instance.Save();
 				LoadingMenu.LoadScene("CEMenu", string.Empty);
 			};
 		}
@@ -537,6 +541,7 @@ public class PauseMenu : MonoBehaviour
 			okDelegate = delegate (GuiBehavior ooo)
 			{
 				Time.timeScale = 1f;
+				Singleton<GameStateManager>.Instance.Save();
 				LoadingMenu.LoadScene("menu", string.Empty);
 			};
 		}
@@ -551,6 +556,7 @@ public class PauseMenu : MonoBehaviour
 		GuiBehavior.MouseDelegate okDelegate = delegate (GuiBehavior ooo)
 		{
 			Time.timeScale = 1f;
+			Singleton<GameStateManager>.Instance.Save();
 			LoadingMenu.LoadScene("mainMenu", string.Empty);
 		};
 		GuiBehavior.MouseDelegate cancelDelegate = this.m_EnableComponentsDelegate;

@@ -120,7 +120,7 @@ public class ResourceManager : Singleton<ResourceManager> {
         }
 
         int[] costs = new int[5];
-        int[] specialCosts = new int[5];
+        int[] specialCosts = new int[6];
 
         Worker[] workers = GameObject.FindObjectsOfType<Worker>();
 

@@ -31,7 +31,9 @@ public class VillaSummary : MonoBehaviour
     /// </summary>
     public void Initialize()
     {
-        Cash = Singleton<SaveManager>.Instance.ProfileData.VillaMoneyAmount;
+        // The menu scene also opens before any profile exists.
+        SaveData profile = Singleton<SaveManager>.Instance.ProfileData;
+        Cash = profile != null ? profile.VillaMoneyAmount : 0;
     }
 
     public void show(bool isTrue)

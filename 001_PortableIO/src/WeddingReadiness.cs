@@ -36,7 +36,9 @@ public class WeddingReadiness : MonoBehaviour
                 m_Total++;
             }
         }
-        m_Count = Singleton<SaveManager>.Instance.ProfileData.TrophyData.TrophyWeddingReadinesCount;
+        // The menu scene also opens before any profile exists.
+        SaveData profile = Singleton<SaveManager>.Instance.ProfileData;
+        m_Count = profile != null ? profile.TrophyData.TrophyWeddingReadinesCount : 0;
         ShowCount();
     }
 

@@ -17,6 +17,8 @@ namespace Player
 			public float[][] Fields;        // x, y of each field
 			public int[][] Neighbors;       // each field's neighbours, by index; the first is NORTH
 			public List<Placed> Objects = new List<Placed>();
+			public System.Action<Dictionary<string, GameObject>> Link;   // once all are placed: what refers to what, by name
+			public System.Type FieldType;   // the fields' script when not Field (a thief's level clicks FieldThiefMode)
 		}
 
 		/// <summary>An object on a field: its kind of script, its name in the scene, its balance row and its frame.</summary>
@@ -28,6 +30,8 @@ namespace Player
 			public int Field;
 			public int Frame;
 			public string Generates;        // a stand: the name of the resource object it regrows
+			public System.Func<GameObject, ObjectBase> Make;   // any other kind: adds its script and parts
+			public float Dx, Dy, Z;         // where it stands from its field's middle; the lower z in front
 		}
 
 		static Placed At(string kind, string name, string balanceID, int field, int frame = 0, string generates = null)
@@ -35,22 +39,29 @@ namespace Player
 			return new Placed { Kind = kind, Name = name, BalanceID = balanceID, Field = field, Frame = frame, Generates = generates };
 		}
 
+		/// <summary>The resource a stand regrows: on the stand's own field, in front of it.</summary>
+		static Placed Regrown(string name, string balanceID, int field)
+		{
+			return new Placed { Kind = "Obstacle", Name = name, BalanceID = balanceID, Field = field, Dy = 30f, Z = -1f };
+		}
+
 		/// <summary>The first level: the van with its worker, resources to pick up, weeds in the way, a tool
-		/// stand that regrows tools and a worker stand; named as a01's tutorial looks them up.</summary>
+		/// stand that regrows tools, a worker stand and a stump that takes two workers; named as a01's
+		/// tutorial looks them up.</summary>
 		public static readonly Layout A01 = new Layout
 		{
 			Id = "a01",
 			Fields = new[]
 			{
 				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -300f, -100f },
-				new[] { -100f, -200f }, new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { 100f, -100f },
-				new[] { -300f, 0f }, new[] { -300f, 100f }, new[] { 0f, -300f },
+				new[] { -100f, -200f }, new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { -300f, 0f },
+				new[] { -300f, 100f }, new[] { 0f, -300f }, new[] { -200f, -100f },
 			},
 			Neighbors = new[]
 			{
-				new[] { 1 }, new[] { 0, 2, 3 }, new[] { 1, 4 }, new[] { 1, 8 },
-				new[] { 2, 5 }, new[] { 4, 6, 10 }, new[] { 5, 7 }, new[] { 6 },
-				new[] { 3, 9 }, new[] { 8 }, new[] { 5 },
+				new[] { 1 }, new[] { 0, 2, 3 }, new[] { 1, 4, 9 }, new[] { 1, 7, 10 },
+				new[] { 2, 5, 10 }, new[] { 4, 6, 9 }, new[] { 5 }, new[] { 3, 8 },
+				new[] { 7 }, new[] { 5, 2 }, new[] { 3, 4 },
 			},
 			Objects =
 			{
@@ -58,12 +69,33 @@ namespace Player
 				At("Obstacle", "toolRes", "toolRes", 2),
 				At("Obstacle", "seedRes (1)", "seedRes", 3),
 				At("Obstacle", "Weed2", "Weed", 4),
-				At("Obstacle", "Weed3 (1)", "Weed", 8),
-				At("Obstacle", "seedRes", "seedRes", 9),
+				At("Obstacle", "Weed3 (1)", "Weed", 7),
+				At("Obstacle", "seedRes", "seedRes", 8),
 				At("Stand", "toolResStand", "ToolStand", 6, 0, "toolResStandRes"),
-				At("Obstacle", "toolResStandRes", "toolResStand", 7),
-				At("WorkerStand", "WorkerStand", "WorkerStand", 10),
+				Regrown("toolResStandRes", "toolResStand", 6),
+				At("WorkerStand", "WorkerStand", "WorkerStand", 9),
+				At("Obstacle", "Stump", "Stump", 10),
 			},
+		};
+
+		/// <summary>The trophies the scripts award.</summary>
+		static readonly string[] Trophies =
+		{
+			"trophyCEBonusDesign", "trophyCEChalNicole", "trophyCECoins", "trophyCEDevScore", "trophyCEGardenProtectorA",
+			"trophyCEGardenProtectorB", "trophyCEGhost", "trophyCEGoldTimes", "trophyCEInfiltrate", "trophyCEMole",
+			"trophyCEPirahnas", "trophyCEX09", "trophyRealA01", "trophyRealA06", "trophyRealAll8Bonuses", "trophyRealAllTrophies",
+			"trophyRealAltar", "trophyRealAnimalFrenzy", "trophyRealAnimals", "trophyRealB10", "trophyRealBalloons",
+			"trophyRealBirth", "trophyRealBonusDesign", "trophyRealBonusUsed", "trophyRealBuildings", "trophyRealBuoys",
+			"trophyRealBurglars", "trophyRealC10", "trophyRealChalFailDefend", "trophyRealChalFailMole", "trophyRealChalNoWater",
+			"trophyRealChalSecurity", "trophyRealChalWasp", "trophyRealChestsA", "trophyRealChestsB", "trophyRealChestsC",
+			"trophyRealChestsD", "trophyRealChestsE", "trophyRealCoinFrenzy", "trophyRealCoins", "trophyRealD10",
+			"trophyRealDevScore", "trophyRealDiver", "trophyRealE09", "trophyRealExpertDiff", "trophyRealExpertHunter",
+			"trophyRealGlider", "trophyRealGoldTimes", "trophyRealHeli", "trophyRealHunt", "trophyRealMole", "trophyRealPier",
+			"trophyRealPlants", "trophyRealPuzzleB05", "trophyRealPuzzleC10", "trophyRealResources", "trophyRealRubbles",
+			"trophyRealSaveFriends", "trophyRealSpecials", "trophyRealStoryA04", "trophyRealStoryA05", "trophyRealStoryB02",
+			"trophyRealStoryB08", "trophyRealStoryC02", "trophyRealStoryC09", "trophyRealSucker", "trophyRealSupplier",
+			"trophyRealSwitches", "trophyRealTrader", "trophyRealUpgrades", "trophyRealVan", "trophyRealVilla", "trophyRealWasp",
+			"trophyRealWatering", "trophyRealWolfes", "trophyRealWorkbench", "trophyRealWorkerStand",
 		};
 
 		public static void Register()
@@ -82,6 +114,14 @@ namespace Player
 		{
 			new GameObject("LevelStart").AddComponent<ProfileGuard>();
 
+			// Each trophy's picture is a sheet of three, one for each level of the trophy.
+			foreach (string trophy in Trophies)
+			{
+				string sheet = "game/assets/common/images/trophies/" + trophy + "_3x1";
+				for (int level = 1; level <= 3; level++)
+					Host.RegisterAsset(sheet + "/" + level, Resources.Load<Sprite>(sheet + "_" + level));
+			}
+
 			Camera main = Add<Camera>(Obj("Main Camera", null, 0f, 0f, -1000f));
 			main.orthographicSize = 384f;
 			main.gameObject.tag = "MainCamera";
@@ -89,6 +129,10 @@ namespace Player
 			Camera gui = Add<Camera>(Obj("GuiCamera", null, 0f, 0f, -1000f));
 			gui.orthographicSize = 384f;
 			gui.gameObject.tag = "GuiCamera";
+
+			// The testers' tools: the console that shows logged errors, and the QA tools kept from scene to scene.
+			Obj("DebugConsole").AddComponent<DebugConsole>();
+			QAScenes.Tools();
 
 			Sprite("background", null, 0f, 0f, 100f);
 
@@ -109,7 +153,7 @@ namespace Player
 			Field[] fields = new Field[layout.Fields.Length];
 			GameObject walk = Obj("fields");
 			for (int i = 0; i < fields.Length; i++)
-				fields[i] = Add<Field>(Obj("field" + i, walk, layout.Fields[i][0], layout.Fields[i][1]));
+				fields[i] = (Field)Obj("field" + i, walk, layout.Fields[i][0], layout.Fields[i][1]).AddComponent(layout.FieldType ?? typeof(Field));
 			for (int i = 0; i < fields.Length; i++)
 			{
 				Field[] neighbors = new Field[layout.Neighbors[i].Length];
@@ -122,12 +166,16 @@ namespace Player
 				placed[p.Name] = Place(p, fields[p.Field]);
 			foreach (Placed p in layout.Objects)
 				if (p.Generates != null) Set(placed[p.Name].GetComponent<Stand>(), "m_GeneratedResource", placed[p.Generates]);
+			if (layout.Link != null) layout.Link(placed);
+
+			// Restores the level as the player left it, when its state was saved (GameStateManager).
+			Obj("GameStateInitializer").AddComponent<GameStateInitializer>();
 		}
 
 		static GameObject Place(Placed p, Field field)
 		{
 			Vector3 at = field.transform.position;
-			GameObject go = Sprite(p.Name, null, at.x, at.y, 0f);
+			GameObject go = Sprite(p.Name, null, at.x + p.Dx, at.y + p.Dy, p.Z);
 			BoxCollider2D box = go.AddComponent<BoxCollider2D>();
 			box.size = new Vector2(60f, 60f);
 			go.AddComponent<LevelObject>().BalanceID = p.BalanceID;
@@ -147,6 +195,9 @@ namespace Player
 					Stand stand = go.AddComponent<Stand>();
 					stand.m_BuildIcon = Icon("buildIcon", go);
 					stand.m_UpgradeIcon = Icon("upgradeIcon", go);
+					GameObject standWorker = Sprite("standWorker", null, 0f, 0f, 0f);
+					standWorker.AddComponent<Animator>();
+					Obj("standWorkerDummy", go, 30f, 0f, -1f).AddComponent<standWorkerDummy>().standWorkerPrefab = Host.Prefab(standWorker);
 					obj = stand;
 					break;
 				case "WorkerStand":
@@ -159,7 +210,7 @@ namespace Player
 					obj = home;
 					break;
 				default:
-					obj = go.AddComponent<Obstacle>();
+					obj = p.Make != null ? p.Make(go) : go.AddComponent<Obstacle>();
 					break;
 			}
 			obj.m_ParentField = field;
@@ -197,6 +248,7 @@ namespace Player
 			menu.m_IndicatorPrefab = Host.Prefab(Add<Indicator>(Sprite("indicator", null, 0f, 0f, 0f)).gameObject);
 			menu.m_ChoiceMenuPrefab = ChoiceMenuPrefab();
 			menu.m_GoalPrefab = GoalPrefab();
+			menu.m_GoalBonusPrefab = GoalBonusPrefab();
 			menu.m_ClockPrefab = ClockPrefab();
 			menu.m_ScorePrefab = ScorePrefab();
 			menu.m_BriefingMenuPrefab = BriefingMenuPrefab();
@@ -235,8 +287,8 @@ namespace Player
 			GameObject tip = Obj("costTooltip", null, 0f, 0f, -60f);
 			foreach (string part in new[] { "title", "cost", "gain", "problem", "desc" }) Label(part, tip, "");
 			CostTooltip cost = tip.AddComponent<CostTooltip>();
-			cost.m_BackgroundGreenPrefab = Host.Prefab(Sprite("costTooltipGreen", null, 0f, 0f, 0f));
-			cost.m_BackgroundRedPrefab = Host.Prefab(Sprite("costTooltipRed", null, 0f, 0f, 0f));
+			cost.m_BackgroundGreenPrefab = Host.Prefab(Resizable("costTooltipGreen"));
+			cost.m_BackgroundRedPrefab = Host.Prefab(Resizable("costTooltipRed"));
 			cost.m_ResourcePrefab = Host.Prefab(Frame("resourceFrame", null, 0f, 0f));
 			return Host.Prefab(tip);
 		}
@@ -253,7 +305,7 @@ namespace Player
 			return Host.Prefab(choice);
 		}
 
-		static GameObject GoalPrefab()
+		internal static GameObject GoalPrefab()
 		{
 			GameObject tile = Sprite("goalMenuTile", null, 0f, 340f, -50f);
 			tile.AddComponent<GuiResponsive>();
@@ -266,6 +318,21 @@ namespace Player
 			GameObject goal = Obj("goal");
 			goal.AddComponent<Goal>().m_GoalMenuTilePrefab = Host.Prefab(tile);
 			return Host.Prefab(goal);
+		}
+
+		/// <summary>The banner of the level's bonus design goal, display only; made when the level's row
+		/// names one.</summary>
+		internal static GameObject GoalBonusPrefab()
+		{
+			GameObject banner = Frame("goalBonus", null, 0f, 290f);
+			banner.AddComponent<GuiResponsive>();
+			banner.AddComponent<BoxCollider2D>().size = new Vector2(400f, 40f);
+			Sprite("background", banner, 0f, 0f, 1f);
+			GoalBonus goal = banner.AddComponent<GoalBonus>();
+			goal.m_NeutralBackground = Resources.Load<Sprite>("game/menu/goalBonusNeutral");
+			goal.m_GoodBackground = Resources.Load<Sprite>("game/menu/goalBonusGood");
+			goal.m_BadBackground = Resources.Load<Sprite>("game/menu/goalBonusBad");
+			return Host.Prefab(banner);
 		}
 
 		static GameObject ClockPrefab()
@@ -301,7 +368,7 @@ namespace Player
 			return Host.Prefab(score);
 		}
 
-		static GameObject BriefingMenuPrefab()
+		internal static GameObject BriefingMenuPrefab()
 		{
 			GameObject brief = Sprite("briefingMenu", null, 0f, 0f, -70f);
 			BriefingMenu b = brief.AddComponent<BriefingMenu>();
@@ -329,7 +396,11 @@ namespace Player
 
 		static GameObject DialogueMenuPrefab()
 		{
-			GameObject dialogue = Obj("dialogueMenu", null, 0f, 0f, -80f);
+			// The skip button is placed by its GuiResponsive, on the GUI plane (z 0); the menu's click
+			// catcher stands there too, drawn above the level's objects and below the button, so a
+			// click advances the dialogue and the button skips it.
+			GameObject dialogue = Sprite("dialogueMenu", null, 0f, 0f, 0f);
+			dialogue.GetComponent<SpriteRenderer>().sortingOrder = 50;
 			dialogue.AddComponent<BoxCollider2D>();
 			Sprite("characterLeft", dialogue, -400f, 0f, 0f);
 			Sprite("characterRight", dialogue, 400f, 0f, 0f);
@@ -343,7 +414,8 @@ namespace Player
 				Label("continueFor" + side, field, "");
 			}
 			GameObject skip = Button("button", dialogue, 500f, -330f);
-			skip.AddComponent<GuiResponsive>();
+			skip.GetComponent<SpriteRenderer>().sortingOrder = 60;
+			Set(skip.AddComponent<GuiResponsive>(), "mOffset", new Vector2(500f, -330f));
 			dialogue.AddComponent<DialogueMenu>();
 			return Host.Prefab(dialogue);
 		}
@@ -438,7 +510,7 @@ namespace Player
 			return Host.Prefab(settings);
 		}
 
-		static GameObject TutorialPrefab()
+		internal static GameObject TutorialPrefab()
 		{
 			GameObject tutorial = Sprite("tutorial", null, 0f, 0f, -110f);
 			Tutorial t = tutorial.AddComponent<Tutorial>();
@@ -453,21 +525,52 @@ namespace Player
 			return Host.Prefab(tutorial);
 		}
 
+		/// <summary>The bonuses a level's row can unlock, each with its button in the bonus column.</summary>
+		static readonly string[] Bonuses = { "fastRun", "fastWork", "fastStand", "timeHalt", "halfPrice", "addOneRes", "doubleCoins", "addOneWorker" };
+
+		/// <summary>The bonus column: a button for each bonus (e.g. bonusFastWorkButton), hidden until the
+		/// level's row unlocks it, placed by the menu down the left edge, and the tooltip they share.</summary>
 		static GameObject BonusMenuPrefab()
 		{
 			GameObject bonus = Obj("bonusMenu", null, -600f, 0f, -50f);
+			GameObject tip = Obj("bonusTooltip", bonus, 0f, 0f, -5f);
+			Sprite("background", tip, 0f, 0f, 1f);
+			foreach (string part in new[] { "bonusName", "bonusDesc", "bonusStatus" }) Label(part, tip, "");
+			tip.AddComponent<GuiResizable>();
+			tip.AddComponent<BonusTooltip>();
+			foreach (string name in Bonuses)
+			{
+				GameObject button = Button("bonus" + char.ToUpper(name[0]) + name.Substring(1) + "Button", bonus, 0f, 0f);
+				button.SetActive(false);
+				button.AddComponent<GuiResponsive>();
+				Sprite("bonusButtonActive", button, 0f, 0f, -1f);
+				button.AddComponent<BonusButton>().m_BonusName = name;
+			}
 			BonusMenu b = bonus.AddComponent<BonusMenu>();
-			b.m_ActivationEffectPrefab = Effect("bonusActivation");
-			b.m_RespawnEffectPrefab = Effect("bonusRespawn");
+			b.m_BtnPositionOffset = new Vector2(-600f, -80f);
+			b.m_ActivationEffectPrefab = DrawnEffect("bonusActivation");
+			b.m_RespawnEffectPrefab = DrawnEffect("bonusRespawn");
 			return Host.Prefab(bonus);
 		}
 
-		static GameObject TrophyPrefab()
+		/// <summary>An effect with the renderer its particles are drawn by, whose sorting the bonus
+		/// buttons set.</summary>
+		static GameObject DrawnEffect(string name)
+		{
+			GameObject fx = Obj(name);
+			fx.AddComponent<ParticleSystem>();
+			fx.AddComponent<MeshRenderer>();
+			return Host.Prefab(fx);
+		}
+
+		internal static GameObject TrophyPrefab()
 		{
 			GameObject trophy = Sprite("ingameTrophy", null, 0f, 300f, -60f);
 			Sprite("trophyIcon", trophy, -100f, 0f, -1f);
 			Label("trophyDescTitle", trophy, "");
-			trophy.AddComponent<IngameTrophy>();
+			IngameTrophy t = trophy.AddComponent<IngameTrophy>();
+			t.m_FadeTime = 0.5f;
+			t.m_TrophyVisibleTime = 3f;
 			return Host.Prefab(trophy);
 		}
 
@@ -523,6 +626,15 @@ namespace Player
 			GameObject go = Obj(name, parent, x, y, z);
 			go.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("game/" + name);
 			go.AddComponent<FrameAssist>();
+			return go;
+		}
+
+		/// <summary>A background that grows with its content.</summary>
+		static GameObject Resizable(string name)
+		{
+			GameObject go = Obj(name);
+			Sprite("background", go, 0f, 0f, 0f);
+			go.AddComponent<GuiResizable>();
 			return go;
 		}
 

@@ -15,6 +15,7 @@ namespace Player
 			wrapperObject.tag = "MenuWrapper";
 			MenuWrapper wrapper = wrapperObject.AddComponent<MenuWrapper>();
 
+			GameObject promoButtons = PromoScenes.MainMenuButtons();
 			GameObject menuObject = Build.Object("MainMenu", null);
 			MainMenu menu = menuObject.AddComponent<MainMenu>();
 			Build.Set(wrapper, "m_MainMenu", menu);
@@ -26,11 +27,11 @@ namespace Player
 			Build.Set(menu, "m_DifficultyMenuPrefab", MenuDialogs.DifficultyMenu());
 			Build.Set(menu, "m_ConfirmMenuPrefab", MenuDialogs.ConfirmMenu());
 			Build.Set(menu, "m_MessageMenuPrefab", MenuDialogs.MessageMenu());
-			View(menuObject.GetComponent<MainMenuView>());
+			View(menuObject.GetComponent<MainMenuView>(), promoButtons);
 		}
 
 		/// <summary>The view's elements, each placed by a GuiResponsive at its offset from the middle.</summary>
-		static void View(MainMenuView view)
+		static void View(MainMenuView view, GameObject promoButtons)
 		{
 			GameObject root = view.gameObject;
 
@@ -48,16 +49,11 @@ namespace Player
 			Build.Set(view, "m_ChangePlayerButton", Placed(Build.TextButton("mainChangePlayerBtn", root, 0f, 0f, "mainMenuChangePlayer"), 520f, 180f));
 			Build.Set(view, "m_DiffModeButton", Placed(Build.TextButton("mainDifficultyBtn", root, 0f, 0f, "mainMenuDifficulty"), 520f, 100f));
 
-			// The promotion and platform buttons start hidden: this build shows neither (SetupVisibility
-			// hides the promotion ones, a desktop build has no platform sign-in), and an active
-			// SpriteButton would be localized by the view before its own Awake, and throw.
+			// The promotion buttons (PromoScenes.MainMenuButtons) show only with the promotion SDK on; the
+			// platform buttons start hidden, as a desktop build has no platform sign-in.
 			string[] promos = { "m_AMMoreGamesButton", "m_AMNewsletterButton", "m_AMRateButton" };
 			for (int i = 0; i < promos.Length; i++)
-			{
-				SpriteButton promo = Build.Button<SpriteButton>("am" + promos[i].Substring(4), root, 0f, 0f);
-				Placed(promo, 560f, -100f - 80f * i).gameObject.SetActive(false);
-				Build.Set(view, promos[i], promo);
-			}
+				Build.Set(view, promos[i], Placed(promoButtons.transform.GetChild(i).GetComponent<SpriteButton>(), 560f, -100f - 80f * i));
 			string[] socials = { "m_GameCenterButton", "m_GameCircleButton", "m_GoogleAchievementsButton", "m_GoogleLeaderboardsButton" };
 			for (int i = 0; i < socials.Length; i++)
 			{

@@ -9,7 +9,8 @@ namespace UnityEngine
 {
 	static class Cloner
 	{
-		internal static Object Instantiate(Object original)
+		/// <summary>place, when given, puts the copy where it goes before it wakes, as the engine does.</summary>
+		internal static Object Instantiate(Object original, Action<Transform> place = null)
 		{
 			GameObject source = original as GameObject ?? (original as Component)?.gameObject;
 			if (source == null) return original;
@@ -18,6 +19,7 @@ namespace UnityEngine
 			copy.name = source.name + "(Clone)";
 			foreach (KeyValuePair<Object, Object> pair in new List<KeyValuePair<Object, Object>>(map))
 				if (pair.Key is Component c && !(c is Transform)) CopyFields(c, pair.Value, map, c.GetType().Assembly == typeof(Object).Assembly);
+			if (place != null) place(copy.transform);
 			Host.Wake(copy);
 			return original is GameObject ? copy : map[original];
 		}

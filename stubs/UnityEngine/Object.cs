@@ -46,10 +46,8 @@ namespace UnityEngine
 		public static Object Instantiate(Object original) { return Cloner.Instantiate(original); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			Object copy = Cloner.Instantiate(original);
-			Transform t = copy is GameObject go ? go.transform : (copy as Component)?.transform;
-			if (t != null) { t.position = position; t.rotation = rotation; }
-			return copy;
+			// Placed before it wakes: its Awake already sees where it stands.
+			return Cloner.Instantiate(original, t => { t.position = position; t.rotation = rotation; });
 		}
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
@@ -65,7 +63,14 @@ namespace UnityEngine
 			foreach (Object o in Host.FindAll(typeof(T))) found.Add((T)o);
 			return found.ToArray();
 		}
-		public static Object[] FindObjectsOfType(Type type) { return new List<Object>(Host.FindAll(type)).ToArray(); }
+		/// <summary>The array is of the type asked for, so the scripts' "as T[]" on it works, as in the engine.</summary>
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			List<Object> found = new List<Object>(Host.FindAll(type));
+			Object[] typed = typeof(Object).IsAssignableFrom(type) ? (Object[])Array.CreateInstance(type, found.Count) : new Object[found.Count];
+			found.CopyTo(typed);
+			return typed;
+		}
 	}
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }

@@ -1,0 +1,649 @@
+// The levels of the raiders, their helpers and the special modes, made with LevelScenes' Layout:
+// burglars and vandals (c02), wolves and other animals (b01), insects and ghosts (d03), and the four
+// modes that a level's SpecialValue turns on. Each object is built with the parts and serialized
+// values its script reads; the rows the scripts read for them ship in config/levelManager and
+// config/balanceManager.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Player
+{
+	public static class HazardLevels
+	{
+		public static void Register()
+		{
+			LevelScenes.Register(Burglars);
+			LevelScenes.Register(Animals);
+			LevelScenes.Register(Insects);
+			LevelScenes.Register(CoinFrenzy);
+			LevelScenes.Register(AnimalFrenzy);
+			LevelScenes.Register(ThiefMode);
+			LevelScenes.Register(ExploraMode);
+		}
+
+		static LevelScenes.Placed At(string kind, string name, string balanceID, int field, int frame = 0, System.Func<GameObject, ObjectBase> make = null, string generates = null)
+		{
+			return new LevelScenes.Placed { Kind = kind, Name = name, BalanceID = balanceID, Field = field, Frame = frame, Make = make, Generates = generates };
+		}
+
+		static LevelScenes.Placed Regrown(string name, string balanceID, int field)
+		{
+			return new LevelScenes.Placed { Kind = "Obstacle", Name = name, BalanceID = balanceID, Field = field, Dy = 30f, Z = -1f };
+		}
+
+		// ---- burglars and vandals (c02) ----
+
+		/// <summary>The van, a security stand with its guard, seeds that burglars steal, a tool stand that
+		/// vandals break, a shack that hires a guard who watches the crossing, and the spawners at the
+		/// east edge.</summary>
+		public static readonly LevelScenes.Layout Burglars = new LevelScenes.Layout
+		{
+			Id = "c02",
+			Fields = new[]
+			{
+				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -100f, -200f },
+				new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { 200f, -200f }, new[] { -300f, -100f },
+				new[] { -100f, -100f }, new[] { 100f, -100f }, new[] { 0f, -300f }, new[] { -200f, -300f },
+				new[] { 300f, -200f },
+			},
+			Neighbors = new[]
+			{
+				new[] { 1 }, new[] { 0, 2, 7 }, new[] { 1, 3, 11 }, new[] { 2, 4, 8 },
+				new[] { 3, 5, 10 }, new[] { 4, 6, 9 }, new[] { 5, 12 }, new[] { 1 },
+				new[] { 3 }, new[] { 5 }, new[] { 4 }, new[] { 2 },
+				new[] { 6 },
+			},
+			Objects =
+			{
+				At("Van", "Van", "Van", 0),
+				At("Securitystand", "SecurityStand", "SecurityStand", 7, 1, Securitystand),
+				At("Obstacle", "seedRes", "seedRes", 8, 0, Stealable),
+				At("Obstacle", "seedRes (1)", "seedRes", 9, 0, Stealable),
+				At("Stand", "ToolStand", "ToolStand", 11, 1, null, "toolResStandRes"),
+				Regrown("toolResStandRes", "toolResStand", 11),
+				At("AutoShack", "SecurityShack", "SecurityShack", 10, 0, SecurityShack),
+			},
+			Link = placed =>
+			{
+				Workers(placed["Van"]);
+				placed["SecurityShack"].GetComponent<AutoShack>().m_FieldToWatch = FieldOf(4);
+				BurglarSpawner burglars = Spawner<BurglarSpawner>("BurglarSpawner", 6);
+				burglars.m_SpawnPrefab = Raider<Burglar>("Burglar", "burglar", "BurglarObjFake", "Burglar");
+				burglars.m_SpawnChance = 100;
+				burglars.m_SpawnLimit = 2;
+				burglars.m_SpawnTime = new Vector2(4f, 8f);
+				VandalSpawner vandals = Spawner<VandalSpawner>("VandalSpawner", 12);
+				Fields(vandals.gameObject, "spawnChance", "100", "spawnLimit", "1", "spawnTime", "20 30");
+				GameObject vandal = Raider<Vandal>("Vandal", "vandal", "VandalObjFake");
+				vandal.GetComponent<Vandal>().m_DestroyEffectPrefab = Effect("vandalDestroy");
+				vandals.m_SpawnPrefab = vandal;
+			},
+		};
+
+		/// <summary>What burglars and crows look for: an object tagged Stealable.</summary>
+		static ObjectBase Stealable(GameObject go)
+		{
+			go.tag = "Stealable";
+			return go.AddComponent<Obstacle>();
+		}
+
+		static ObjectBase Securitystand(GameObject go)
+		{
+			return Creaturestand<Securitystand>(go, Helper<Securityguard>("securityguard", "securityguard"));
+		}
+
+		/// <summary>A shack whose guard, once hired, goes to the field it watches and chases every
+		/// burglar that steps on it, for as many jobs as its counter shows.</summary>
+		static ObjectBase SecurityShack(GameObject go)
+		{
+			return AutoShack(go, Helper<AutoSecurityGuy>("autoSecurityGuy", "securityguard"), "tool 1");
+		}
+
+		// ---- wolves and other animals (b01, whose tutorial points at the animal stand and the wolf) ----
+
+		/// <summary>The van, an animal stand to build, a wolf that sits in the way of a crate, a tool
+		/// stand that the spawner's wolves go for, a snake before another crate, seeds that crows come
+		/// for, a mole that pops up here and there, and a shack that hires a hunter for the crossing.</summary>
+		public static readonly LevelScenes.Layout Animals = new LevelScenes.Layout
+		{
+			Id = "b01",
+			Fields = new[]
+			{
+				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -100f, -200f },
+				new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { 200f, -200f }, new[] { -300f, -100f },
+				new[] { -200f, -100f }, new[] { -200f, 0f }, new[] { 0f, -100f }, new[] { 0f, -300f },
+				new[] { 100f, -300f }, new[] { 200f, -300f }, new[] { -100f, -300f },
+			},
+			Neighbors = new[]
+			{
+				new[] { 1 }, new[] { 0, 2, 7 }, new[] { 1, 3, 8 }, new[] { 2, 4, 14 },
+				new[] { 3, 5, 10, 11 }, new[] { 4, 6, 12 }, new[] { 5 }, new[] { 1 },
+				new[] { 2, 9 }, new[] { 8 }, new[] { 4 }, new[] { 4 },
+				new[] { 5, 13 }, new[] { 12 }, new[] { 3 },
+			},
+			Objects =
+			{
+				At("Van", "Van", "Van", 0),
+				At("Animalstand", "AnimalStand", "AnimalStand", 7, 0, Animalstand),
+				At("WolfStatic", "WolfStatic", "WolfStatic", 8, 0, WolfStatic),
+				At("Obstacle", "toolRes", "toolRes", 9),
+				At("Stand", "ToolStand", "ToolStand", 10, 1, null, "toolResStandRes"),
+				Regrown("toolResStandRes", "toolResStand", 10),
+				At("AutoShack", "AnimalShack", "AnimalShack", 11, 0, AnimalShack),
+				At("Snake", "Snake", "Snake", 12, 0, Snake),
+				At("Obstacle", "toolRes (1)", "toolRes", 13),
+				At("Obstacle", "seedRes", "seedRes", 14, 0, Stealable),
+			},
+			Link = placed =>
+			{
+				Workers(placed["Van"]);
+				placed["AnimalShack"].GetComponent<AutoShack>().m_FieldToWatch = FieldOf(4);
+				WolfSpawner wolves = Spawner<WolfSpawner>("WolfSpawner", 6);
+				wolves.m_SpawnPrefab = Wolf<WolfDynamic>("Wolf", "WolfDynamic");
+				wolves.m_SpawnChance = 100;
+				wolves.m_SpawnLimit = 2;
+				wolves.m_SpawnTime = new Vector2(6f, 12f);
+				CrowSpawner crows = Spawner<CrowSpawner>("CrowSpawner", 6);
+				crows.transform.position = new Vector3(300f, 100f, 0f);
+				Fields(crows.gameObject, "spawnChance", "100", "spawnLimit", "1", "spawnTime", "25 35");
+				crows.m_SpawnCrowPrefab = Crow("Crow");
+				MoleSpawner moles = Obj("MoleSpawner", null, 0f, 0f, 0f).AddComponent<MoleSpawner>();
+				moles.m_Mole = Mole();
+				moles.m_SpawnPoints = new[] { Obj("molePoint", moles.gameObject, -300f, 50f, 0f).transform, Obj("molePoint (1)", moles.gameObject, 150f, 0f, 0f).transform };
+				moles.m_SpawnTimeRange = new Vector2(8f, 15f);
+				moles.m_StayTimeRange = new Vector2(3f, 5f);
+			},
+		};
+
+		static ObjectBase Animalstand(GameObject go)
+		{
+			return Creaturestand<Animalstand>(go, Helper<Animalhunter>("animalhunter", "animalhunter"));
+		}
+
+		static ObjectBase AnimalShack(GameObject go)
+		{
+			return AutoShack(go, Helper<AutoAnimalHunter>("autoAnimalHunter", "animalhunter"), "tool 1");
+		}
+
+		/// <summary>A wolf that stays where it sits, in the way, until a hunter sends it off; after that
+		/// the spawner's wolves dare to go for the stands.</summary>
+		static ObjectBase WolfStatic(GameObject go)
+		{
+			return Sitter<WolfStatic>(go, "wolf");
+		}
+
+		static ObjectBase Snake(GameObject go)
+		{
+			return Sitter<Snake>(go, "snake");
+		}
+
+		/// <summary>A creature placed on its field, which it blocks until it is sent off.</summary>
+		static ObjectBase Sitter<T>(GameObject go, string creatureID) where T : Snake
+		{
+			go.AddComponent<Creature>().BalanceID = creatureID;
+			ObstacleCreatureFake fake = go.AddComponent<ObstacleCreatureFake>();
+			go.AddComponent<T>().m_DestroyEffectPrefab = Effect("destroyEffect");
+			return fake;
+		}
+
+		static GameObject Wolf<T>(string name, string fakeID) where T : WolfDynamic
+		{
+			GameObject wolf = Raider<T>(name, "wolf", fakeID);
+			T w = wolf.GetComponent<T>();
+			Build.Set(w, "m_AttackSoundName", "g_wolf_growl");
+			Build.Set(w, "m_DissapearSoundName", "g_wolf_growl");
+			return wolf;
+		}
+
+		/// <summary>A crow: it flies to the nearest seed, sits on it a while and flies off with it; its
+		/// collider is on while it sits.</summary>
+		static GameObject Crow(string name)
+		{
+			GameObject go = Sprite(name, null, 0f, 0f, -6f);
+			go.AddComponent<CircleCollider2D>().radius = 25f;
+			go.AddComponent<LevelObject>().BalanceID = "Crow";
+			go.AddComponent<Creature>().BalanceID = "crow";
+			go.AddComponent<CrowFake>();
+			go.AddComponent<Crow>();
+			return Host.Prefab(go);
+		}
+
+		/// <summary>The mole: a click while it is up pays its bonus; its mound shows where it dug.</summary>
+		static Mole Mole()
+		{
+			GameObject go = Sprite("Mole", null, 0f, 0f, -3f);
+			Build.Box(go, 40f, 40f);
+			go.AddComponent<LevelObject>().BalanceID = "Mole";
+			go.AddComponent<Animator>();
+			Mole mole = go.AddComponent<Mole>();
+			mole.m_Mound = Sprite("mound", go, 0f, -10f, 1f).GetComponent<SpriteRenderer>();
+			mole.m_DirtParticlesPrefab = Effect("moleDirt");
+			mole.m_PebbleParticlesPrefab = Effect("molePebbles");
+			mole.m_OnMouseUpParticlesPrefab = Effect("moleClick");
+			return mole;
+		}
+
+		// ---- insects, scorpions and ghosts (d03, whose tutorial points at the insect stand and the mosquitos) ----
+
+		/// <summary>The van, an insect stand to build and an animal stand with its hunter, mosquitos in the
+		/// way, a wasp hive whose swarm turns angry once a swarm is killed, a scorpion by the road, and a
+		/// ghost stand with a grave whose clearing lets the ghosts out.</summary>
+		public static readonly LevelScenes.Layout Insects = new LevelScenes.Layout
+		{
+			Id = "d03",
+			Fields = new[]
+			{
+				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -100f, -200f },
+				new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { 200f, -200f }, new[] { -300f, -100f },
+				new[] { -200f, -100f }, new[] { -200f, 0f }, new[] { 0f, -100f }, new[] { 0f, -300f },
+				new[] { 100f, -100f }, new[] { 200f, -100f }, new[] { -300f, -300f }, new[] { 300f, -200f },
+			},
+			Neighbors = new[]
+			{
+				new[] { 1 }, new[] { 0, 2, 7, 14 }, new[] { 1, 3, 8 }, new[] { 2, 4 },
+				new[] { 3, 5, 10, 11 }, new[] { 4, 6, 12 }, new[] { 5, 15 }, new[] { 1 },
+				new[] { 2, 9 }, new[] { 8 }, new[] { 4 }, new[] { 4 },
+				new[] { 5, 13 }, new[] { 12 }, new[] { 1 }, new[] { 6 },
+			},
+			Objects =
+			{
+				At("Van", "Van", "Van", 0),
+				At("InsectStand", "InsectStand", "InsectStand", 7, 0, InsectStand),
+				At("Wasp", "MosquitosObj", "Mosquitos", 8, 0, Mosquitos),
+				At("Obstacle", "toolRes", "toolRes", 9),
+				At("WaspHive", "WaspHive", "WaspHive", 10, 0, WaspHive),
+				At("Animalstand", "AnimalStand", "AnimalStand", 14, 1, Animalstand),
+				At("Scorpion", "ScorpionObj", "ScorpionObj", 3, 0, Scorpion),
+				At("Ghoststand", "GhostStand", "GhostStand", 11, 0, Ghoststand),
+				At("Obstacle", "Grave", "Grave", 12, 0, Grave),
+				At("Obstacle", "toolRes (1)", "toolRes", 13),
+			},
+			Link = placed =>
+			{
+				Workers(placed["Van"]);
+				GhostSpawner ghosts = Spawner<GhostSpawner>("GhostSpawner", 15);
+				Fields(ghosts.gameObject, "spawnChance", "100", "spawnLimit", "2", "spawnTime", "5 10");
+				ghosts.m_SpawnPrefab = Raider<Ghost>("Ghost", "ghost", "Ghost");
+			},
+		};
+
+		static ObjectBase InsectStand(GameObject go)
+		{
+			return Creaturestand<InsectStand>(go, Helper<InsectGuy>("insectguy", "insectguy"));
+		}
+
+		static ObjectBase Ghoststand(GameObject go)
+		{
+			return Creaturestand<Ghoststand>(go, Helper<Ghosthunter>("ghosthunter", "ghosthunter"));
+		}
+
+		/// <summary>A grave whose clearing tells the ghost spawner that its way is open.</summary>
+		static ObjectBase Grave(GameObject go)
+		{
+			Fields(go, "callGhostSpawner", "GhostSpawner");
+			return go.AddComponent<Obstacle>();
+		}
+
+		/// <summary>A swarm placed on its field, which it blocks until the insect man clears it.</summary>
+		static ObjectBase Mosquitos(GameObject go)
+		{
+			return Swarm(go, "MosquitoLeft", "MosquitoRight");
+		}
+
+		/// <summary>A hive: its swarm lives at it, still, until the first swarm dies, and then roams.</summary>
+		static ObjectBase WaspHive(GameObject go)
+		{
+			WaspHive hive = go.AddComponent<WaspHive>();
+			GameObject wasp = Sprite("Wasp", null, 0f, 0f, -6f);
+			Build.Box(wasp, 40f, 40f);
+			wasp.AddComponent<LevelObject>().BalanceID = "Wasp";
+			Swarm(wasp, "WaspLeft", "WaspRight");
+			wasp.tag = "Wasp";
+			hive.m_WaspPrefab = Host.Prefab(wasp);
+			return hive;
+		}
+
+		/// <summary>A swarm: two particle systems, and a glow it puts on the worker it dazes.</summary>
+		static ObjectBase Swarm(GameObject go, string left, string right)
+		{
+			Obj(left, go, -10f, 0f, 0f).AddComponent<ParticleSystem>();
+			Obj(right, go, 10f, 0f, 0f).AddComponent<ParticleSystem>();
+			go.AddComponent<Creature>().BalanceID = "wasp";
+			ObstacleCreatureFake fake = go.AddComponent<ObstacleCreatureFake>();
+			Wasp wasp = go.AddComponent<Wasp>();
+			wasp.m_GlowEffectPrefab = Effect("waspGlow");
+			wasp.m_AttackRange = 60;
+			wasp.m_AttackCooldown = 6f;
+			go.tag = "Wasp";
+			return fake;
+		}
+
+		static ObjectBase Scorpion(GameObject go)
+		{
+			go.AddComponent<Creature>().BalanceID = "scorpion";
+			ObstacleCreatureFake fake = go.AddComponent<ObstacleCreatureFake>();
+			// It keeps within this distance of where it started: the next fields but no further.
+			go.AddComponent<Scorpion>().SCORPION_MAX_DISTANCE = 150;
+			return fake;
+		}
+
+		// ---- Coin Frenzy (a07) ----
+
+		/// <summary>Coins to pick up against the clock, and a friend's van behind weeds: clearing them lets
+		/// the friend join. The finish button is there from the start.</summary>
+		public static readonly LevelScenes.Layout CoinFrenzy = new LevelScenes.Layout
+		{
+			Id = "a07",
+			Fields = new[]
+			{
+				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -100f, -200f },
+				new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { 200f, -200f }, new[] { 300f, -200f },
+				new[] { -200f, -100f }, new[] { -100f, -300f }, new[] { 0f, -100f },
+			},
+			Neighbors = new[]
+			{
+				new[] { 1 }, new[] { 0, 2 }, new[] { 1, 3, 8 }, new[] { 2, 4, 9 },
+				new[] { 3, 5, 10 }, new[] { 4, 6 }, new[] { 7, 5 }, new[] { 6 },
+				new[] { 2 }, new[] { 3 }, new[] { 4 },
+			},
+			Objects =
+			{
+				At("Van", "Van1", "Van", 0),
+				At("Coin", "Coin", "Coin", 2, 0, Coin),
+				At("Coin", "Coin (1)", "Coin", 4, 0, Coin),
+				At("Coin", "Coin (2)", "Coin", 8, 0, Coin),
+				At("Coin", "Coin (3)", "Coin", 9, 0, Coin),
+				At("Coin", "Coin (4)", "Coin", 10, 0, Coin),
+				At("Obstacle", "Weed", "Weed", 5),
+				At("Van", "Van2", "Van", 7),
+			},
+			Link = placed =>
+			{
+				Workers(placed["Van1"]);
+				Workers(placed["Van2"]);
+			},
+		};
+
+		static ObjectBase Coin(GameObject go)
+		{
+			go.AddComponent<Animator>();
+			return go.AddComponent<Coin>();
+		}
+
+		// ---- Animal Frenzy (b10) ----
+
+		/// <summary>Flowerbeds that waves of wolves come to eat, hunters to chase them off, an alarm that
+		/// warns of a wave, and a friend's van behind weeds.</summary>
+		public static readonly LevelScenes.Layout AnimalFrenzy = new LevelScenes.Layout
+		{
+			Id = "b10",
+			Fields = new[]
+			{
+				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -100f, -200f },
+				new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { 200f, -200f }, new[] { -200f, -100f },
+				new[] { 0f, -100f }, new[] { -100f, -300f }, new[] { 100f, -300f }, new[] { 100f, -400f },
+				new[] { 200f, -400f },
+			},
+			Neighbors = new[]
+			{
+				new[] { 1 }, new[] { 0, 2 }, new[] { 1, 3, 7 }, new[] { 2, 4, 9 },
+				new[] { 3, 5, 8 }, new[] { 4, 6, 10 }, new[] { 5 }, new[] { 2 },
+				new[] { 4 }, new[] { 3 }, new[] { 5, 11 }, new[] { 12, 10 },
+				new[] { 11 },
+			},
+			Objects =
+			{
+				At("Van", "Van1", "Van", 0),
+				At("Plant", "flowerPlant", "flowerPlant", 7, 5, Plant),
+				At("Plant", "flowerPlant (1)", "flowerPlant", 8, 5, Plant),
+				At("Plant", "flowerPlant (2)", "flowerPlant", 9, 5, Plant),
+				At("Obstacle", "Weed", "Weed", 10),
+				At("Van", "Van2", "Van", 12),
+			},
+			Link = placed =>
+			{
+				GameObject hunter = Helper<Animalhunter>("worker", "animalhunter");
+				foreach (string van in new[] { "Van1", "Van2" })
+				{
+					Workers(placed[van]);
+					Build.Set(placed[van].GetComponent<Van>(), "m_spawnPrefabAnimalFrenzy", hunter);
+				}
+				// The flowerbeds' particles when a wolf is at them.
+				Host.RegisterAsset("game/assets/common/fx/Repair", Effect("Repair"));
+				GameObject spawnerObject = Obj("WolfFrenzySpawner", null, 200f, -200f, 0f);
+				spawnerObject.AddComponent<HomeObject>().m_HeadPrefabs = new List<HomeHead>();
+				GameObject wolf = Wolf<WolfAnimalFrenzy>("WolfFrenzy", "WolfDynamicFrenzy");
+				Build.Set(wolf.GetComponent<WolfAnimalFrenzy>(), "m_DestroyEffectPrefab", Effect("plantDestroy"));
+				WolfFrenzySpawner waves = spawnerObject.AddComponent<WolfFrenzySpawner>();
+				waves.m_SpawnPrefab = wolf;
+				Build.Set(waves, "m_WaveList", new[] { new Vector3(5f, 2f, 3f), new Vector3(40f, 3f, 3f) });
+				Build.Set(waves, "m_TargetField", FieldOf(4));
+				Build.Set(waves, "m_Alarm", Alarm());
+				Build.Set(waves, "m_RandomSpawnerActivateOffset", 5f);
+				Build.Set(waves, "m_RandomSpawnerDeactivateOffset", 5f);
+				WolfFrenzyRandomSpawner random = spawnerObject.AddComponent<WolfFrenzyRandomSpawner>();
+				random.m_SpawnPrefab = wolf;
+				random.m_SpawnChance = 100;
+				random.m_SpawnLimit = 1;
+				random.m_SpawnTime = new Vector2(15f, 25f);
+			},
+		};
+
+		static ObjectBase Plant(GameObject go)
+		{
+			return go.AddComponent<Plant>();
+		}
+
+		/// <summary>The alarm that pulses before a wave: its light is a sprite with a sprite inside.</summary>
+		static AlarmFrenzy Alarm()
+		{
+			GameObject go = Sprite("AlarmFrenzy", null, 250f, -100f, 0f);
+			GameObject light = Sprite("AlarmLight", go, 0f, 20f, -1f);
+			Sprite("light", Sprite("light", light, 0f, 0f, 0f), 0f, 0f, 0f);
+			AlarmLight lights = light.AddComponent<AlarmLight>();
+			Build.Set(lights, "m_AngularVelocity", 90f);
+			Build.Set(lights, "m_FadeTime", 0.5f);
+			Build.Set(lights, "m_MaxAlpha", 200);
+			AlarmFrenzy alarm = go.AddComponent<AlarmFrenzy>();
+			Build.Set(alarm, "m_Light", lights);
+			Build.Set(alarm, "m_AlarmSound", "g_alarm");
+			return alarm;
+		}
+
+		// ---- Thief Mode (d11) ----
+
+		/// <summary>The thief comes out where the van stands and walks where the player clicks; loot to
+		/// take, and a guard who walks his round between two waypoints and sends the thief back to the
+		/// start when he comes near.</summary>
+		public static readonly LevelScenes.Layout ThiefMode = new LevelScenes.Layout
+		{
+			Id = "d11",
+			FieldType = typeof(FieldThiefMode),
+			Fields = new[]
+			{
+				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -100f, -200f },
+				new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { 0f, -100f }, new[] { 0f, 0f },
+				new[] { -100f, -100f },
+			},
+			Neighbors = new[]
+			{
+				new[] { 1 }, new[] { 0, 2 }, new[] { 1, 3, 8 }, new[] { 2, 4 },
+				new[] { 3, 5, 6 }, new[] { 4 }, new[] { 4, 7, 8 }, new[] { 6 },
+				new[] { 2, 6 },
+			},
+			Objects =
+			{
+				At("Van", "Van", "Van", 0),
+				At("Obstacle", "ThiefLoot", "ThiefLoot", 5),
+				At("Obstacle", "ThiefLoot (1)", "ThiefLoot", 7),
+				At("SecurityguardGoal", "SecurityguardGoal", "SecurityguardGoal", 6, 0, go => Waypoint(go, 1)),
+				At("SecurityguardGoal", "SecurityguardGoal (1)", "SecurityguardGoal", 8, 0, go => Waypoint(go, 2)),
+			},
+			Link = placed =>
+			{
+				Workers(placed["Van"]);
+				// The fields take the thief's clicks.
+				foreach (FieldThiefMode field in GameObject.Find("/fields").GetComponentsInChildren<FieldThiefMode>()) Build.Box(field.gameObject, 60f, 60f);
+				Vector3 at = FieldOf(7).transform.position;
+				GameObject guard = Sprite("SecurityGuard1", null, at.x, at.y, -5f);
+				guard.tag = "ThiefModeSecurityGuards";
+				guard.AddComponent<Creature>().BalanceID = "securityguardThief";
+				guard.AddComponent<SecurityguardThiefMode>();
+			},
+		};
+
+		/// <summary>A waypoint of the guard's round: its number and how long he waits there.</summary>
+		static ObjectBase Waypoint(GameObject go, int number)
+		{
+			Fields(go, "secgid", "SecurityGuard1", "secggoalid", number.ToString(), "secgwaittime", "1 3");
+			return go.AddComponent<SecurityguardGoal>();
+		}
+
+		// ---- Explora Mode (c10) ----
+
+		/// <summary>The explorer comes out of the van, which drives off, and has no home: what he picks up
+		/// goes straight to the level. The parked van ("Van", its script off) is where the finish
+		/// button shows.</summary>
+		public static readonly LevelScenes.Layout ExploraMode = new LevelScenes.Layout
+		{
+			Id = "c10",
+			Fields = new[]
+			{
+				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -100f, -200f },
+				new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { -200f, -100f }, new[] { -100f, -300f },
+				new[] { -400f, -100f },
+			},
+			Neighbors = new[]
+			{
+				new[] { 1 }, new[] { 0, 2 }, new[] { 1, 3, 6 }, new[] { 2, 4, 7 },
+				new[] { 3, 5 }, new[] { 4 }, new[] { 2 }, new[] { 3 },
+				new[] { 0 },
+			},
+			Objects =
+			{
+				At("Van", "Van1", "Van", 0),
+				At("Obstacle", "toolRes", "toolRes", 6),
+				At("Obstacle", "Weed", "Weed", 4),
+				At("Obstacle", "Weed (1)", "Weed", 7),
+				At("Obstacle", "seedRes", "seedRes", 5),
+				At("ParkedVan", "Van", "Van", 8, 0, go =>
+				{
+					go.AddComponent<HomeObject>().m_HeadPrefabs = new List<HomeHead>();
+					Van van = go.AddComponent<Van>();
+					van.enabled = false;
+					return van;
+				}),
+			},
+			Link = placed =>
+			{
+				Workers(placed["Van1"]);
+			},
+		};
+
+		// ---- parts ----
+
+		/// <summary>The van's workers, who are what the raiders go for: burglars pick their pockets,
+		/// wolves, scorpions and wasps daze them and ghosts scare them.</summary>
+		static void Workers(GameObject van)
+		{
+			GameObject worker = Sprite("worker", null, 0f, 0f, -5f);
+			worker.AddComponent<Creature>().BalanceID = "worker";
+			Worker w = worker.AddComponent<Worker>();
+			w.IsPlayerCreature = true;
+			w.CanBeStolenFrom = true;
+			w.CanBeDazed = true;
+			w.CanBeScared = true;
+			GameObject carry = Sprite("carryIcon", worker, 0f, 40f, 0f);
+			w.m_CarryIcon = carry;
+			van.GetComponent<Van>().m_spawnPrefabs = new Object[] { Host.Prefab(worker) };
+		}
+
+		/// <summary>A player's helper: a creature of the given script and balance row.</summary>
+		static GameObject Helper<T>(string name, string creatureID) where T : CreatureBase
+		{
+			GameObject guy = Sprite(name, null, 0f, 0f, -5f);
+			guy.AddComponent<Creature>().BalanceID = creatureID;
+			T helper = guy.AddComponent<T>();
+			helper.IsPlayerCreature = true;
+			helper.m_CarryIcon = Sprite("carryIcon", guy, 0f, 40f, 0f);
+			return Host.Prefab(guy);
+		}
+
+		/// <summary>A stand that houses helpers: built (frame 1) it has one from the start.</summary>
+		static ObjectBase Creaturestand<T>(GameObject go, GameObject helper) where T : Creaturestand
+		{
+			go.AddComponent<HomeObject>().m_HeadPrefabs = new List<HomeHead>();
+			T stand = go.AddComponent<T>();
+			stand.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
+			stand.m_spawnPrefab = helper;
+			return stand;
+		}
+
+		/// <summary>A shack of an auto helper: its job counter and lamp are frames of its children.</summary>
+		static ObjectBase AutoShack(GameObject go, GameObject helper, string hireCosts)
+		{
+			Sprite("ActionCounter", go, 20f, 30f, -1f);
+			Sprite("Lamp", go, -20f, 30f, -1f);
+			go.AddComponent<AutoWorkerHireCost>().m_HireCosts = hireCosts;
+			AutoShack shack = (AutoShack)Creaturestand<AutoShack>(go, helper);
+			shack.m_FieldsToWatch = new List<Field>();
+			return shack;
+		}
+
+		/// <summary>A raider as its spawner's prefab: the creature's script, and beside it the obstacle
+		/// the player clicks to send a helper after it.</summary>
+		static GameObject Raider<T>(string name, string creatureID, string fakeID, string tag = null) where T : ObstacleCreature
+		{
+			GameObject go = Sprite(name, null, 0f, 0f, -4f);
+			Build.Box(go, 40f, 40f);
+			go.AddComponent<LevelObject>().BalanceID = fakeID;
+			go.AddComponent<Creature>().BalanceID = creatureID;
+			go.AddComponent<ObstacleCreatureFake>();
+			go.AddComponent<T>();
+			if (tag != null) go.tag = tag;
+			return Host.Prefab(go);
+		}
+
+		/// <summary>A spawner on a field, with the home its creatures run back to.</summary>
+		static T Spawner<T>(string name, int field) where T : Component
+		{
+			Vector3 at = FieldOf(field).transform.position;
+			GameObject go = Obj(name, null, at.x, at.y, 0f);
+			go.AddComponent<HomeObject>().m_HeadPrefabs = new List<HomeHead>();
+			return go.AddComponent<T>();
+		}
+
+		static Field FieldOf(int index)
+		{
+			return GameObject.Find("/fields/field" + index).GetComponent<Field>();
+		}
+
+		static void Fields(GameObject go, params string[] nameValues)
+		{
+			List<DynamicFields.NameValue> fields = new List<DynamicFields.NameValue>();
+			for (int i = 0; i < nameValues.Length; i += 2) fields.Add(new DynamicFields.NameValue { Name = nameValues[i], Value = nameValues[i + 1] });
+			Build.Set(go.AddComponent<DynamicFields>(), "m_Fields", fields);
+		}
+
+		static GameObject Obj(string name, GameObject parent, float x, float y, float z)
+		{
+			return Build.Object(name, parent, x, y, z);
+		}
+
+		/// <summary>An object drawn by a (blank) sprite named after it, shown through its frame assist.</summary>
+		static GameObject Sprite(string name, GameObject parent, float x, float y, float z)
+		{
+			GameObject go = Obj(name, parent, x, y, z);
+			Build.Sprite(go, "game/" + name);
+			go.AddComponent<FrameAssist>();
+			return go;
+		}
+
+		static GameObject Effect(string name)
+		{
+			GameObject fx = Obj(name, null, 0f, 0f, 0f);
+			fx.AddComponent<ParticleSystem>();
+			return Host.Prefab(fx);
+		}
+	}
+}

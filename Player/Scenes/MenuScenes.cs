@@ -1,0 +1,28 @@
+// The menu scenes from the main menu's play button on: the level map in the menu scene, the trophy
+// rooms, the cutscene and cutscene selection scenes, the villa, and the collector's edition menu.
+using UnityEngine;
+
+namespace Player
+{
+	public static class MenuScenes
+	{
+		public static void Register()
+		{
+			// The menu scene holds the level map beside the main menu; the map is made first, as the
+			// menu wrapper's Start reads what the map's Start sets up.
+			Host.RegisterScene("menu", delegate
+			{
+				LevelMenu map = LevelMapScene.Make();
+				MenuScene.Make();
+				LevelMapScene.Join(map, Object.FindObjectOfType<MenuWrapper>());
+			});
+			Host.RegisterScene("trophyMenu", TrophyMenuScene.Make);
+			Host.RegisterScene("cutsceneSelectionMenu", CutsceneScenes.MakeSelection);
+			Host.RegisterScene("cutsceneMenu", CutsceneScenes.MakeCutscene);
+			Host.RegisterScene("villaMenu", VillaScene.Make);
+			Host.RegisterScene("CEMenu", CEMenuScene.Make);
+			Host.RegisterScene("CEtrophyMenu", TrophyMenuScene.MakeCE);
+			Host.RegisterScene("cutsceneSelectionMenuCE", CutsceneScenes.MakeSelectionCE);
+		}
+	}
+}

@@ -1,0 +1,343 @@
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests;
+
+/// <summary>A level as Player's builder makes it (a01), played through Player.Program's commands:
+/// the rules its objects rest on, and the jobs of playing it to the goal, failing and pausing.</summary>
+public class LevelTests : IDisposable
+{
+	// An exception in a script fails the test, as the engine would only have logged it.
+	readonly List<string> m_Exceptions = new List<string>();
+	readonly Application.LogCallback m_Log;
+
+	public LevelTests()
+	{
+		m_Log = (message, stack, type) => { if (type == LogType.Exception) m_Exceptions.Add(message + "\n" + stack); };
+		Application.logMessageReceived += m_Log;
+	}
+
+	public void Dispose()
+	{
+		Application.logMessageReceived -= m_Log;
+		Assert.True(m_Exceptions.Count == 0, string.Join("\n", m_Exceptions));
+	}
+
+	static string Run(string command) { return Player.Program.Run(command); }
+
+	static void Click(string path) { Assert.Equal("", Run("click " + path)); }
+
+	static T Get<T>(string path) { return GameObject.Find("/" + path).GetComponent<T>(); }
+
+	static string Text(string path) { return Get<TextMeshPro>(path).text; }
+
+	static int Res(ResourceType type) { return ResourceManager.Instance.GetResource(type); }
+
+	static IngameMenu Menu { get { return IngameMenu.Instance; } }
+
+	/// <summary>A profile of the given difficulty with the tutorials off, saved; then a fresh start.</summary>
+	static void Profile(SaveManager.DifficultyModes difficulty)
+	{
+		DataFolder.NewRun();
+		SaveManager saves = Singleton<SaveManager>.Instance;
+		saves.AddPlayer("Anna");
+		saves.CurrentPlayer = "Anna";
+		saves.ToggleTutorials(false);
+		saves.SetDifficultyMode((int)difficulty);
+		saves.SaveProfile();
+		DataFolder.Restart();
+	}
+
+	/// <summary>a01 opened directly, its briefing closed and the level started with a click on the ground.</summary>
+	static void StartA01()
+	{
+		Player.Scenes.RegisterAll();
+		Host.LoadScene("a01");
+		Host.Step();
+		Run("frames 5");
+		LevelPlay.SkipDialogue();
+		Assert.True(Menu.BriefingMenu.m_Visible);
+		Click("briefingMenu(Clone)/button");
+		Run("frames 10");
+		Run("clickat 1000 600");
+		Run("frames 2");
+		Assert.True(GameWorld.Instance.IsLevelStarted);
+	}
+
+	/// <summary>Steps frames until the condition holds; fails after the given number.</summary>
+	static void StepUntil(System.Func<bool> condition, int frames = 3000)
+	{
+		for (int i = 0; i < frames && !condition(); i++) Host.Step();
+		Assert.True(condition());
+	}
+
+	static ObjectBase Obj(string name) { return Get<ObjectBase>(name); }
+
+	/// <summary>Finishes the object's work at once, as the first commit's fix-all does.</summary>
+	static void Finish(string name) { ((Obstacle)Obj(name)).OnFixAllButtonPressed(); }
+
+	// ---- the rules of a level's objects (issue 5) ----
+
+	[Fact]
+	public void ActionTheResourcesCoverIsPaidAndStarts()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartA01();
+		Obj("toolRes").makeAlive();
+		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 1);
+		ObjectBase weed = Obj("Weed2");
+		Assert.True(weed.canAffordAction());
+
+		Click("Weed2");
+
+		Assert.Equal(0, Res(ResourceType.Tool));
+		Assert.True(weed.areAnyCreaturesSent());
+		StepUntil(() => weed.IsInvoking("OnActionFinish"));
+	}
+
+	[Fact]
+	public void ActionTheResourcesDoNotCoverIsRefused()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartA01();
+		Obj("toolRes").makeAlive();
+		ObjectBase weed = Obj("Weed2");
+		Assert.False(weed.canAffordAction());
+
+		Click("Weed2");
+
+		Assert.False(weed.areAnyCreaturesSent());
+		Assert.False(weed.Chained);
+		Assert.True(Get<Worker>("worker1").IsAtHome);
+	}
+
+	[Fact]
+	public void WorkWaitsUntilAllItsCreaturesHaveArrived()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartA01();
+		foreach (string opened in new[] { "toolRes", "seedRes (1)", "Weed2", "Weed3 (1)", "seedRes" }) Obj(opened).makeAlive();
+		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 2);
+		ResourceManager.Instance.ChangeResource(ResourceType.Seed, 1);
+		Click("WorkerStand");
+		StepUntil(() => UnityEngine.Object.FindObjectsOfType<Worker>().Length == 2);
+
+		ObjectBase stump = Obj("Stump");
+		Click("Stump");
+		Assert.Equal(2, stump.CreaturesSentTable.Count);
+		StepUntil(() => stump.CreaturesArrivedTable.Count == 1);
+		Assert.False(stump.haveAllCreaturesArrived());
+		Assert.False(stump.IsInvoking("OnActionFinish"));
+		StepUntil(() => stump.CreaturesArrivedTable.Count == 2);
+		Assert.True(stump.haveAllCreaturesArrived());
+		Assert.True(stump.IsInvoking("OnActionFinish"));
+	}
+
+	[Fact]
+	public void FinishedActionReachesTheGoalThroughItsEvent()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartA01();
+		Goal weeds = Menu.Goals[0];
+		Assert.Equal("heal", weeds.m_Type);
+		Assert.Equal("Weed", weeds.m_Subtype);
+		object heard = null;
+		Singleton<EventManager>.Instance.Bind(GameEvent.ObjectActionFinish, this, o => heard = o);
+
+		Finish("Weed2");
+
+		Assert.Same(Obj("Weed2"), heard);
+		Assert.Equal("1/2", Text("goal(Clone)/goalMenuTile(Clone)/label"));
+		Assert.False(weeds.Completed);
+		Assert.Equal("Clear the weeds (1/2)", weeds.Text);
+	}
+
+	// ---- the jobs (issue 8) ----
+
+	[Fact]
+	public void PlayingA01ToItsGoalsFinishesTheLevelAndRecordsIt()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartA01();
+		Click("toolRes");
+		Click("seedRes (1)");
+		StepUntil(() => Res(ResourceType.Tool) == 2 && Res(ResourceType.Seed) == 2);
+		Assert.Equal("2", Text("clock(Clone)/resFrame0/label"));
+		Click("Weed2");
+		StepUntil(() => Res(ResourceType.Tool) == 1);
+		StepUntil(() => Obj("toolResStand").IsReachable);
+		Click("toolResStand");
+		Click("Weed3 (1)");
+		Assert.Equal(0, Res(ResourceType.Tool));
+		Assert.Equal(0, Res(ResourceType.Seed));
+		StepUntil(() => Menu.AreGoalsCompleted());
+		Assert.Equal("2/2", Text("goal(Clone)/goalMenuTile(Clone)/label"));
+
+		StepUntil(() => Menu.FinishButton != null);
+		Click("finishButton(Clone)/button");
+		LevelPlay.SkipDialogue();
+		StepUntil(() => Menu.SummaryFinished);
+
+		int score = (int)GameWorld.Instance.ScoreNumber;
+		Assert.True(score > 0);
+		// The level's score with the silver (10%) and gold (20%) time bonuses of its row.
+		int levelScore = score + Mathf.CeilToInt(0.1f * score) + Mathf.CeilToInt(0.2f * score);
+		Assert.Equal("Level score: " + levelScore, Text("summaryMenu(Clone)/summaryReward1/summaryRewardText") + Text("summaryMenu(Clone)/summaryReward1/summaryRewardAmountText"));
+		Assert.Equal("Gold time!", Text("summaryMenu(Clone)/summaryTypeText"));
+		Assert.StartsWith("Level time: ", Text("summaryMenu(Clone)/summaryTime/summaryRewardText") + Text("summaryMenu(Clone)/summaryTime/summaryRewardAmountText"));
+
+		DataFolder.Restart();
+		SaveData profile = Singleton<SaveManager>.Instance.ProfileData;
+		ProfileLevelData a01 = profile.GetLevelData("a01");
+		Assert.True(a01.LevelCompleted);
+		Assert.True(a01.GoldRewardEarned);
+		Assert.True(a01.BestCompletionTime > 0f && a01.BestCompletionTime < 120f);
+		Assert.True(profile.GetLevelData("a02").LevelUnlocked);
+		Assert.Equal("a02", profile.SelectedLevel);
+	}
+
+	[Fact]
+	public void ExpertClockRunningOutShowsTheFailScreenAndRetryRestarts()
+	{
+		Profile(SaveManager.DifficultyModes.ExpertMode);
+		StartA01();
+		Assert.Equal(120f, GameWorld.Instance.TimeLeft + GameWorld.Instance.GameTime, 3);
+
+		Run("frames 3650");
+		Assert.True(Menu.FailScreen.Visible);
+		Assert.False(Menu.MenuButton.Clickable);
+
+		Click("failScreen(Clone)/retryButton");
+		StepUntil(() => Application.loadedLevelName == "a01" && GameWorld.Instance != null && Menu.Clock != null, 60);
+		Assert.False(GameWorld.Instance.IsLevelStarted);
+		Assert.False(Menu.FailScreen.Visible);
+	}
+
+	[Fact]
+	public void EscapePausesResumeGoesOnAndRestartStartsOver()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartA01();
+		Click("toolRes");
+
+		Run("key Escape");
+		Assert.True(Menu.MenuButton.PauseMenu.Visible);
+		Assert.Equal(0f, Time.timeScale);
+		float paused = GameWorld.Instance.GameTime;
+		Run("frames 30");
+		Assert.Equal(paused, GameWorld.Instance.GameTime);
+
+		Click("pauseMenu(Clone)/pauseButtonResume");
+		Assert.False(Menu.MenuButton.PauseMenu.Visible);
+		StepUntil(() => Res(ResourceType.Tool) == 2);
+
+		Run("key Escape");
+		Click("pauseMenu(Clone)/pauseButtonRestart");
+		Click("confirmMenu(Clone)/confirmYes");
+		StepUntil(() => Application.loadedLevelName == "a01" && Menu != null && Menu.Clock != null, 60);
+		Run("frames 2");
+		Assert.False(GameWorld.Instance.IsLevelStarted);
+		Assert.Equal(0, Res(ResourceType.Tool));
+		Assert.Equal(0, Obj("toolRes").FrameAssist.Frame);
+	}
+
+	// ---- the rules beneath ----
+
+	[Fact]
+	public void AllGoalsMetBringsTheFinishButton()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartA01();
+		Finish("Weed2");
+		Finish("toolResStand");
+		Assert.Equal(1, Menu.GetGoalsCompletedCount());
+		Assert.Null(Menu.FinishButton);
+
+		Finish("Weed3 (1)");
+
+		Assert.True(Menu.AreGoalsCompleted());
+		Assert.NotNull(Menu.FinishButton);
+		Assert.False(GameWorld.Instance.IsLevelFinished);
+	}
+
+	[Fact]
+	public void FinishingAfterTheGoldTimeEarnsSilver()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartA01();
+		Run("frames 1830");
+		Assert.Equal(Clock.ELevelTimeState.Silver, Menu.Clock.LevelTimeState);
+		foreach (string done in new[] { "Weed2", "toolResStand", "Weed3 (1)" }) Finish(done);
+		Click("finishButton(Clone)/button");
+		LevelPlay.SkipDialogue();
+		StepUntil(() => Menu.SummaryFinished);
+
+		Assert.Equal("Silver time", Text("summaryMenu(Clone)/summaryTypeText"));
+		ProfileLevelData a01 = Singleton<SaveManager>.Instance.ProfileData.GetLevelData("a01");
+		Assert.True(a01.SilverRewardEarned);
+		Assert.False(a01.GoldRewardEarned);
+		Assert.True(a01.IsSilverEarnedOnTimed);
+	}
+
+	[Fact]
+	public void RelaxedClockHasNoLimit()
+	{
+		Profile(SaveManager.DifficultyModes.RelaxedMode);
+		StartA01();
+		Run("frames 300");
+		Assert.Equal("", Text("clock(Clone)/time"));
+		Assert.Equal(Clock.ELevelTimeState.Gold, Menu.Clock.LevelTimeState);
+		Assert.True(GameWorld.Instance.GameTime > 9f);
+	}
+
+	[Fact]
+	public void TimedClockRunsOutToBronzeWithoutFailing()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartA01();
+		Assert.Equal(180f, GameWorld.Instance.TimeLeft + GameWorld.Instance.GameTime, 3);
+		GameWorld.Instance.ModifyTime(-178);
+		Run("frames 90");
+
+		Assert.Equal(0f, GameWorld.Instance.TimeLeft);
+		Assert.Equal(Clock.ELevelTimeState.Bronze, Menu.Clock.LevelTimeState);
+		Assert.False(Menu.FailScreen.Visible);
+	}
+
+	[Fact]
+	public void SavedLevelStateComesBackIntoANewlyLoadedLevel()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartA01();
+		Click("toolRes");
+		StepUntil(() => Res(ResourceType.Tool) == 2);
+		Finish("Weed2");
+		float time = GameWorld.Instance.GameTime;
+
+		// What the missing saver does: each saved object's context under its id.
+		GameState state = new GameState();
+		foreach (StateBehaviour behaviour in UnityEngine.Object.FindObjectsOfType<StateBehaviour>())
+		{
+			if (behaviour.UniqueID == null) continue;
+			StateContext ctx = new StateContext();
+			behaviour.Save(ctx);
+			state[behaviour.UniqueID] = ctx;
+		}
+		new GameStateSave(state).Save();
+
+		DataFolder.Restart();
+		Player.Scenes.RegisterAll();
+		Host.LoadScene("a01");
+		new GameObject("GameStateInitializer").AddComponent<GameStateInitializer>();
+		Run("frames 3");
+
+		Assert.Equal(2, Res(ResourceType.Tool));
+		Assert.Equal(time, GameWorld.Instance.GameTime, 3);
+		Assert.Equal(1, Obj("toolRes").FrameAssist.Frame);
+		Assert.Equal(1, Obj("Weed2").FrameAssist.Frame);
+		Assert.True(Get<Field>("fields/field5").IsReachable);
+		Assert.Equal("1/2", Text("goal(Clone)/goalMenuTile(Clone)/label"));
+		Assert.Null(GameObject.Find("GameStateInitializer"));
+	}
+}
