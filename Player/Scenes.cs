@@ -9,8 +9,6 @@ namespace Player
 		{
 			Host.RegisterScene("splashScreen", SplashScreenScene.Make);
 			Host.RegisterScene("loadingMenu", LoadingMenuScene.Make);
-			// "mainMenu", "levelMenuWorldView" and "levelMenuRegionView" are LoadingMenu's names for it.
-			Host.RegisterScene("menu", MenuScene.Make);
 			LevelScenes.Register();
 			SpecialObjectLevels.Register();
 			HazardLevels.Register();

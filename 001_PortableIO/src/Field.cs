@@ -163,7 +163,7 @@ public class Field : MonoBehaviour
 
 	/// <summary>
 	/// Marks the field reachable and spreads on to its neighbours, except past an object that still
-	/// blocks the way, and from land onto water: water opens from a field with a boat.
+	/// blocks the way. Water is reached as land is; only creatures that travel on water go there.
 	/// </summary>
 	public void makeReachable(Field from = null)
 	{
@@ -179,10 +179,6 @@ public class Field : MonoBehaviour
 		foreach (Field neighbor in Neighbors)
 		{
 			if (neighbor == null || neighbor == from || neighbor.IsReachable)
-			{
-				continue;
-			}
-			if (neighbor.IsWater && !IsWater)
 			{
 				continue;
 			}

@@ -8,7 +8,7 @@ namespace Player
 {
 	static class CEMenuScene
 	{
-		public const int Levels = 9;
+		const int Levels = 9;
 
 		public static void Make()
 		{

@@ -14,8 +14,9 @@ namespace Player
 		const int FramesPerCutscene = 3;
 		const int PictureObjects = 2;
 
-		public static readonly string[] Replays = { "CutIntro", "CutOne", "CutTwo", "CutThree", "CutFour", "CutOutro" };
-		public static readonly string[] ReplaysCE = { "CutCEIntro", "CutCEOutro" };
+		/// <summary>The replay buttons of the two selection menus.</summary>
+		static readonly string[] s_Replays = { "CutIntro", "CutOne", "CutTwo", "CutThree", "CutFour", "CutOutro" };
+		static readonly string[] s_ReplaysCE = { "CutCEIntro", "CutCEOutro" };
 
 		public static void MakeCutscene()
 		{
@@ -30,24 +31,23 @@ namespace Player
 			Build.Sprite(Build.Object("cutsceneUp", root, 0f, 330f, -1f), "game/menu/cutsceneMenu/images/cutsceneBar");
 			Build.Sprite(Build.Object("cutsceneDown", root, 0f, -330f, -1f), "game/menu/cutsceneMenu/images/cutsceneBar");
 			Build.Sprite(Build.Object("cutsceneCurtain", root, 0f, 0f, -2f), "game/menu/cutsceneMenu/images/cutsceneCurtain");
-			Build.Text("cutsceneBigText", root, 0f, 0f).transform.localPosition = new Vector3(0f, 0f, -3f);
-			Build.Text("cutsceneLabel", root, 0f, 100f).transform.localPosition = new Vector3(0f, 100f, -3f);
-			Build.Text("cutsceneCaption", root, 0f, -330f).transform.localPosition = new Vector3(0f, -330f, -3f);
+			Build.Text("cutsceneBigText", root, 0f, 0f);
+			Build.Text("cutsceneLabel", root, 0f, 100f);
+			Build.Text("cutsceneCaption", root, 0f, -330f);
 			GuiBehavior skip = MenuParts.IconButton("cutsceneSkipButton", root, 560f, -330f, 160f, 50f);
 			Build.Text("label", skip.gameObject);
 			MenuParts.Placed(skip, 560f, -330f);
-			skip.transform.position = new Vector3(560f, -330f, -5f);
 			root.AddComponent<CutsceneMenu>();
 		}
 
 		public static void MakeSelection()
 		{
-			MakeSelection(Replays, false);
+			MakeSelection(s_Replays, false);
 		}
 
 		public static void MakeSelectionCE()
 		{
-			MakeSelection(ReplaysCE, true);
+			MakeSelection(s_ReplaysCE, true);
 		}
 
 		static void MakeSelection(string[] cutscenes, bool ce)

@@ -210,10 +210,13 @@ namespace Player
 		}
 
 		/// <summary>The dialogue window: the mattes, the two characters and their text fields, the skip
-		/// button, and the collider over the view that a click anywhere lands on to go on.</summary>
+		/// button, and the collider over the view that a click anywhere lands on to go on. The skip button
+		/// is placed by its GuiResponsive on the GUI plane (z 0); the click catcher stands there too,
+		/// drawn above the rest and below the button, so a click goes on and the button skips.</summary>
 		public static DialogueMenu Dialogue(GameObject parent)
 		{
-			GameObject go = Build.Object("dialogueMenu", parent, 0f, 0f, -50f);
+			GameObject go = Build.Object("dialogueMenu", parent);
+			Build.Sprite(go, null).sortingOrder = 50;
 			Build.Box(go, 1f, 1f);
 			Build.Sprite(Build.Object("dialogueUp", go, 0f, 500f), "game/menu/dialogueMenu/images/dialogueMatte");
 			Build.Sprite(Build.Object("dialogueDown", go, 0f, -500f), "game/menu/dialogueMenu/images/dialogueMatte");
@@ -228,7 +231,7 @@ namespace Player
 				Build.Text("continueFor" + side, field, 0f, -40f);
 			}
 			GameObject skip = Build.Object("button", go, 560f, 330f, -1f);
-			Build.Sprite(skip, "gui/dialogueSkipButton");
+			Build.Sprite(skip, "gui/dialogueSkipButton").sortingOrder = 60;
 			Polygon(skip, 160f, 50f);
 			Build.Text("label", skip);
 			skip.AddComponent<GuiBehavior>();

@@ -8,7 +8,8 @@ namespace Player
 	{
 		public static void Register()
 		{
-			// The menu scene holds the level map beside the main menu; the map is made first, as the
+			// The menu scene holds the level map beside the main menu ("mainMenu", "levelMenuWorldView"
+			// and "levelMenuRegionView" are LoadingMenu's names for it); the map is made first, as the
 			// menu wrapper's Start reads what the map's Start sets up.
 			Host.RegisterScene("menu", delegate
 			{

@@ -13,6 +13,10 @@ namespace Player
 			LevelScenes.Register(Water);
 			LevelScenes.Register(Treasures);
 			LevelScenes.Register(Offerings);
+			LevelScenes.Register(Helicopter);
+			LevelScenes.Register(Boats);
+			LevelScenes.Register(Divers);
+			LevelScenes.Register(Sailboat);
 		}
 
 		static LevelScenes.Placed At(string kind, string name, string balanceID, int field, int frame = 0, System.Func<GameObject, ObjectBase> make = null)
@@ -306,7 +310,385 @@ namespace Player
 			return statue;
 		}
 
+		// ---- the helicopter (c01, whose tutorial points at the pad) ----
+
+		/// <summary>A helicopter waiting by its goals for its pad to be built; then, on a choice of
+		/// resource, it flies its round over the goals and comes back with the resource, which it
+		/// unpacks by the pad for a worker to carry home.</summary>
+		public static readonly LevelScenes.Layout Helicopter = new LevelScenes.Layout
+		{
+			Id = "c01",
+			Fields = new[]
+			{
+				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -200f, -300f },
+				new[] { -100f, -200f }, new[] { -300f, -100f }, new[] { 200f, 100f }, new[] { 300f, 200f },
+				new[] { 100f, 250f },
+			},
+			Neighbors = new[]
+			{
+				new[] { 1 }, new[] { 0, 2, 5 }, new[] { 1, 3, 4 }, new[] { 2 },
+				new[] { 2 }, new[] { 1 }, new int[0], new int[0],
+				new int[0],
+			},
+			Objects =
+			{
+				At("Van", "Van", "Van", 0),
+				At("HeliLanding", "HeliPad", "HeliPad", 3, 0, HeliPad),
+				At("Heli", "Heli", "Heli", 3, 0, Heli),
+				At("Obstacle", "heliRes", "toolResStandOne", 4),
+				At("ObjectBase", "HeliGoal1", "HeliGoal", 6, 0, Marker),
+				At("ObjectBase", "HeliGoal2", "HeliGoal", 7, 0, Marker),
+				At("ObjectBase", "HeliGoal3", "HeliGoal", 8, 0, Marker),
+				At("Obstacle", "toolRes", "toolRes", 5),
+			},
+			Link = placed =>
+			{
+				Heli heli = placed["Heli"].GetComponent<Heli>();
+				heli.m_HeliFirstGoal = placed["HeliGoal1"].GetComponent<ObjectBase>();
+				heli.m_HeliSecondGoal = placed["HeliGoal2"].GetComponent<ObjectBase>();
+				heli.m_HeliThirdGoal = placed["HeliGoal3"].GetComponent<ObjectBase>();
+				heli.m_GeneratedResource = placed["heliRes"];
+				placed["HeliPad"].GetComponent<HeliLanding>().m_ConnectedHeli = heli;
+				ChoiceSet("Heli", "tool", "seed", "rock", "wood");
+			},
+		};
+
+		/// <summary>The clickable half of the helicopter is its obstacle; the flying half carries the
+		/// pilot, the propeller, the load it brings and the resources it can fetch as templates.</summary>
+		static ObjectBase Heli(GameObject go)
+		{
+			go.transform.position += new Vector3(0f, 0f, -2f);
+			ObstacleCreatureFake fake = go.AddComponent<ObstacleCreatureFake>();
+			go.AddComponent<Creature>().BalanceID = "heli";
+			Heli heli = go.AddComponent<Heli>();
+			heli.m_BodyCarryObject = Sprite("heliLoad", go, 0f, -10f, -1f).GetComponent<SpriteRenderer>();
+			heli.m_PropelerrA = Sprite("heliPropeller", go, 0f, 20f, -1f).GetComponent<SpriteRenderer>();
+			GameObject pilot = Sprite("heliPilot", go, 20f, -10f, -1f);
+			pilot.AddComponent<Animator>();
+			pilot.AddComponent<NicoleWorker>().m_Direction = "sw";
+			heli.m_ToolResPrefab = Resource("toolRes");
+			heli.m_SeedResPrefab = Resource("seedRes");
+			heli.m_WoodResPrefab = Resource("woodRes");
+			heli.m_RockResPrefab = Resource("rockRes");
+			heli.m_SwitchTypes = "tool seed wood";
+			heli.m_PreparingTime = 1f;
+			return fake;
+		}
+
+		/// <summary>The pad shows the resources the helicopter fetches.</summary>
+		static ObjectBase HeliPad(GameObject go)
+		{
+			GameObject sign = Sprite("heliSign", go, 30f, 20f, -1f);
+			NicoleSing sing = sign.AddComponent<NicoleSing>();
+			sing.m_SwitchIcon = Sprite("heliSignIcon", sign, 0f, 0f, -1f);
+			HeliLanding pad = go.AddComponent<HeliLanding>();
+			pad.m_NicoleSing = sing;
+			return pad;
+		}
+
+		/// <summary>A spot the helicopter flies over: off the walk graph, and never clicked.</summary>
+		static ObjectBase Marker(GameObject go)
+		{
+			go.GetComponent<BoxCollider2D>().size = Vector2.zero;
+			return go.AddComponent<ObjectBase>();
+		}
+
+		// ---- boats and rafts (b02, whose tutorial points at the boat shack) ----
+
+		/// <summary>A boat shack at the shore that opens the water beyond it once built, with a buoy
+		/// out on the water; and a channel where rafts come in from their spawner, moor at a dock with
+		/// a load to take off, and sail on.</summary>
+		public static readonly LevelScenes.Layout Boats = new LevelScenes.Layout
+		{
+			Id = "b02",
+			Fields = new[]
+			{
+				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -200f, -300f },
+				new[] { -100f, -200f }, new[] { 0f, -200f }, new[] { -300f, -100f }, new[] { 0f, -100f },
+				new[] { 100f, -100f }, new[] { 100f, -200f }, new[] { 100f, -300f }, new[] { 200f, -300f },
+				new[] { 300f, -300f }, new[] { -100f, -300f }, new[] { 0f, -300f },
+			},
+			Neighbors = new[]
+			{
+				new[] { 1 }, new[] { 0, 2, 6 }, new[] { 1, 3, 4, 13 }, new[] { 2 },
+				new[] { 2, 5 }, new[] { 4, 7, 9 }, new[] { 1 }, new[] { 5, 8 },
+				new[] { 7, 9 }, new[] { 5, 8 }, new[] { 14, 11 }, new[] { 10, 12 },
+				new[] { 11 }, new[] { 2, 14 }, new[] { 13, 10 },
+			},
+			Objects =
+			{
+				At("Van", "Van", "Van", 0),
+				At("Obstacle", "toolRes", "toolRes", 3),
+				At("Obstacle", "toolRes (1)", "toolRes", 6),
+				At("Boatshack", "BoatShackB", "BoatShackB", 4, 0, BoatShack),
+				At("Obstacle", "Buoy", "BuoyCoin", 8),
+			},
+			// The water, the workers that go on it, and the rafts' spawner with the docks on their way.
+			Link = placed =>
+			{
+				WaterFields(5, 7, 8, 9, 10, 11, 12, 14);
+				((GameObject)placed["Van"].GetComponent<Van>().m_spawnPrefabs[0]).GetComponent<Worker>().CanTravelOnWater = true;
+				RaftSpawner(300f, -300f);
+				RaftGoal("RaftDock", -100f, -300f, "1", "8 10");
+				RaftGoal("RaftExit", 300f, -300f, "2", "0 0");
+			},
+		};
+
+		/// <summary>The shack's boats are made from its prefab, as many as the scene's dynamic field says;
+		/// its front shows once it is built.</summary>
+		static ObjectBase BoatShack(GameObject go)
+		{
+			Fields(go, "boatcount", "1");
+			Boatshack shack = go.AddComponent<Boatshack>();
+			shack.m_Front = Sprite("boatShackFront", go, 0f, 0f, -1f);
+			shack.m_Front.SetActive(false);
+			shack.m_BoatPrefab = Boat();
+			return shack;
+		}
+
+		static GameObject Boat()
+		{
+			GameObject boat = Sprite("boat", null, 0f, 0f, -4f);
+			Obj("wake", boat, 0f, 0f, 1f).AddComponent<ParticleSystem>();
+			boat.AddComponent<LevelObject>().BalanceID = "Boat";
+			Boat b = boat.AddComponent<Boat>();
+			b.m_BoatNormalSprites = new[] { Resources.Load<Sprite>("game/boat") };
+			b.m_BoatCarrySprites = new[] { Resources.Load<Sprite>("game/boatCarry") };
+			return Host.Prefab(boat);
+		}
+
+		/// <summary>The spawner keeps its rafts hidden and sends one out now and then, as its dynamic
+		/// fields say: the chance and time of a start, how many at once, their loads and speeds.</summary>
+		static void RaftSpawner(float x, float y)
+		{
+			GameObject go = Obj("RaftSpawner", null, x, y, 0f);
+			Build.Sprite(go, "game/raftSpawner");
+			Fields(go, "spawnchance", "100", "spawnlimit", "1", "spawntime", "2 4", "restypes", "Wood Tool", "raftspeed", "100 150");
+			go.AddComponent<HomeObject>();
+			RaftSpawner spawner = go.AddComponent<RaftSpawner>();
+			spawner.m_SpawnPrefab = Raft();
+			spawner.m_ResourceTypes = "";
+			spawner.m_Time = "";
+			spawner.m_CoinProbabs = "";
+			spawner.m_RaftSpeed = "";
+		}
+
+		/// <summary>A raft carries one load of each kind, shown one at a time, and a coin for the
+		/// frenzy levels; what the worker clicks is the load.</summary>
+		static GameObject Raft()
+		{
+			GameObject raft = Sprite("raft", null, 0f, 0f, -3f);
+			raft.AddComponent<LevelObject>().BalanceID = "Raft";
+			raft.AddComponent<ObstacleCreatureFake>();
+			raft.AddComponent<Animator>();
+			raft.AddComponent<Creature>().BalanceID = "raft";
+			Raft r = raft.AddComponent<Raft>();
+			r.CanTravelOnWater = true;
+			string[] loads = { "Tool", "Wood", "Rock", "Seed" };
+			foreach (string load in loads)
+			{
+				GameObject res = Sprite(load, raft, 0f, 10f, -1f);
+				Build.Box(res, 40f, 40f);
+				res.AddComponent<LevelObject>().BalanceID = load.ToLower() + "Res";
+				res.AddComponent<Obstacle>();
+			}
+			GameObject coin = Sprite("CoinRaft", raft, 0f, 10f, -1f);
+			coin.AddComponent<CircleCollider2D>().radius = 20f;
+			coin.AddComponent<Animator>();
+			coin.AddComponent<LevelObject>().BalanceID = "Coin";
+			coin.AddComponent<CoinRaft>();
+			Obj("Wake", raft, 0f, 0f, 1f).AddComponent<ParticleSystem>();
+			return Host.Prefab(raft);
+		}
+
+		/// <summary>A dock on the rafts' way: its number in the way, the spawner, and the wait there.</summary>
+		static void RaftGoal(string name, float x, float y, string id, string wait)
+		{
+			GameObject go = Sprite(name, null, x, y, 0f);
+			Fields(go, "raftgoalid", id, "raftspawnerid", "RaftSpawner", "raftwaittime", wait);
+			go.AddComponent<LevelObject>().BalanceID = "RaftGoal";
+			go.AddComponent<RaftGoal>().RaftWaitTime = "";
+		}
+
+		static void WaterFields(params int[] fields)
+		{
+			foreach (int i in fields) GameObject.Find("/fields/field" + i).GetComponent<Field>().IsWater = true;
+		}
+
+		// ---- the pier and the diver (b03, whose tutorial points at the diver's stand) ----
+
+		/// <summary>A built pier with a boat at it and a second one for its upgrade, a diver's stand,
+		/// an oxygen station on the shore, and a wreck out on the water that the diver dives to.</summary>
+		public static readonly LevelScenes.Layout Divers = new LevelScenes.Layout
+		{
+			Id = "b03",
+			Fields = new[]
+			{
+				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -200f, -300f },
+				new[] { -100f, -200f }, new[] { 0f, -200f }, new[] { -300f, -100f }, new[] { 0f, -100f },
+				new[] { 100f, -200f }, new[] { 200f, -200f }, new[] { -100f, -300f },
+			},
+			Neighbors = new[]
+			{
+				new[] { 1 }, new[] { 0, 2, 6 }, new[] { 1, 3, 4, 10 }, new[] { 2 },
+				new[] { 2, 5, 7 }, new[] { 4, 8 }, new[] { 1 }, new[] { 4, 8 },
+				new[] { 5, 7, 9 }, new[] { 8 }, new[] { 2 },
+			},
+			Objects =
+			{
+				At("Boat", "Boat", "Boat", 5, 0, PierBoat),
+				At("Boat", "Boat (1)", "Boat", 7, 0, PierBoat),
+				At("Pier", "Pier", "Pier", 4, 1, Pier),
+				At("DiverStand", "DiverStand", "DiverStand", 3, 1, DiverStand),
+				At("Obstacle", "OxygenStation", "OxygenStation", 10),
+				At("Obstacle", "Shipwreck", "Shipwreck", 9),
+				At("Obstacle", "toolRes", "toolRes", 6),
+				// The way opens from the van once the pier has launched its boat.
+				At("Van", "Van", "Van", 0),
+			},
+			Link = placed =>
+			{
+				WaterFields(5, 7, 8, 9);
+				placed["Pier"].GetComponent<Pier>().m_BoatBase = new[] { placed["Boat"].GetComponent<Boat>(), placed["Boat (1)"].GetComponent<Boat>() };
+			},
+		};
+
+		static ObjectBase PierBoat(GameObject go)
+		{
+			go.GetComponent<BoxCollider2D>().size = Vector2.zero;
+			Obj("wake", go, 0f, 0f, 1f).AddComponent<ParticleSystem>();
+			Boat boat = go.AddComponent<Boat>();
+			boat.m_BoatNormalSprites = new[] { Resources.Load<Sprite>("game/boat") };
+			boat.m_BoatCarrySprites = new[] { Resources.Load<Sprite>("game/boatCarry") };
+			return boat;
+		}
+
+		/// <summary>The pier's level is its frame; each level launches one more of its boats.</summary>
+		static ObjectBase Pier(GameObject go)
+		{
+			Pier pier = go.AddComponent<Pier>();
+			pier.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
+			pier.m_UpgradeIcon = Sprite("upgradeIcon", go, 0f, 50f, -1f);
+			return pier;
+		}
+
+		/// <summary>The stand counts its oxygen on its "Counter"; its diver dives from a boat.</summary>
+		static ObjectBase DiverStand(GameObject go)
+		{
+			Sprite("Counter", go, 20f, 30f, -1f);
+			HomeObject home = go.AddComponent<HomeObject>();
+			home.m_HeadPrefabs = new List<HomeHead>();
+			DiverStand stand = go.AddComponent<DiverStand>();
+			stand.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
+			stand.m_spawnPrefab = Diver();
+			return stand;
+		}
+
+		static GameObject Diver()
+		{
+			GameObject diver = Sprite("diver", null, 0f, 0f, -5f);
+			diver.AddComponent<Creature>().BalanceID = "diver";
+			Diver d = diver.AddComponent<Diver>();
+			d.IsPlayerCreature = true;
+			d.CanTravelOnWater = true;
+			d.m_CarryIcon = Sprite("carryIcon", diver, 0f, 40f, 0f);
+			GameObject bubbles = Obj("diverParticles", null, 0f, 0f, -1f);
+			foreach (string name in new[] { "BubbleWakeBig", "BubbleWakeSmall", "CircleWake", "CircleWakeShadow" })
+				Obj(name, bubbles, 0f, 0f, 0f).AddComponent<ParticleSystem>();
+			bubbles.AddComponent<DiverParticles>();
+			d.m_WaterParticlesPrefab = Host.Prefab(bubbles);
+			return Host.Prefab(diver);
+		}
+
+		// ---- the sailboat (x01, whose tutorial points at the sailboat's pier) ----
+
+		/// <summary>A sailboat waiting out on the water for its pier to be built; then, on a choice of
+		/// resource, it sails its round over two goals and brings the resource back, unpacked on the
+		/// shore for a worker to carry home.</summary>
+		public static readonly LevelScenes.Layout Sailboat = new LevelScenes.Layout
+		{
+			Id = "x01",
+			Fields = new[]
+			{
+				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -200f, -300f },
+				new[] { -100f, -200f }, new[] { -300f, -100f }, new[] { 100f, -100f }, new[] { -100f, -300f },
+				new[] { 200f, 0f },
+			},
+			Neighbors = new[]
+			{
+				new[] { 1 }, new[] { 0, 2, 5 }, new[] { 1, 3, 4, 7 }, new[] { 2 },
+				new[] { 2, 6 }, new[] { 1 }, new[] { 4, 8 }, new[] { 2 },
+				new[] { 6 },
+			},
+			Objects =
+			{
+				At("Van", "Van", "Van", 0),
+				At("SailboatPier", "SailDockC", "SailDockC", 3, 0, SailDock),
+				At("NicoleBoat", "Sailboat", "Nicole", 4, 0, NicoleBoat),
+				At("Obstacle", "sailboatRes", "toolResStandOne", 7),
+				At("ObjectBase", "SailGoal1", "HeliGoal", 6, 0, Marker),
+				At("ObjectBase", "SailGoal2", "HeliGoal", 8, 0, Marker),
+				At("Obstacle", "toolRes", "toolRes", 5),
+			},
+			Link = placed =>
+			{
+				WaterFields(4, 6, 8);
+				NicoleBoat boat = placed["Sailboat"].GetComponent<NicoleBoat>();
+				boat.m_NicoleFirstGoal = placed["SailGoal1"];
+				boat.m_NicoleSecondGoal = placed["SailGoal2"];
+				boat.m_GeneratedResource = placed["sailboatRes"];
+				// The goals are only spots on the water: they stand on no field, so they bar no way.
+				placed["SailGoal1"].GetComponent<ObjectBase>().m_ParentField = null;
+				placed["SailGoal2"].GetComponent<ObjectBase>().m_ParentField = null;
+				placed["SailDockC"].GetComponent<SailboatPier>().m_ConnectedSailBoat = boat;
+				ChoiceSet("Nicole", "none", "tool", "seed", "wood", "rock");
+			},
+		};
+
+		static ObjectBase NicoleBoat(GameObject go)
+		{
+			go.transform.position += new Vector3(0f, 0f, -2f);
+			ObstacleCreatureFake fake = go.AddComponent<ObstacleCreatureFake>();
+			go.AddComponent<Creature>().BalanceID = "sailboat";
+			NicoleBoat boat = go.AddComponent<NicoleBoat>();
+			boat.CanTravelOnWater = true;
+			Obj("NicoleWake", go, 0f, -40f, 1f).AddComponent<ParticleSystem>();
+			Obj("NicoleKilwater", go, 0f, -40f, 1f).AddComponent<ParticleSystem>();
+			GameObject sailor = Sprite("sailor", go, 15f, 0f, -1f);
+			sailor.AddComponent<Animator>();
+			sailor.AddComponent<NicoleWorker>().m_Direction = "sw";
+			boat.m_ToolResPrefab = Resource("toolRes");
+			boat.m_SeedResPrefab = Resource("seedRes");
+			boat.m_WoodResPrefab = Resource("woodRes");
+			boat.m_RockResPrefab = Resource("rockRes");
+			boat.m_SwitchTypes = "tool wood";
+			boat.m_PreparingTime = 1f;
+			return fake;
+		}
+
+		static ObjectBase SailDock(GameObject go)
+		{
+			GameObject sign = Sprite("sailSign", go, 30f, 20f, -1f);
+			NicoleSing sing = sign.AddComponent<NicoleSing>();
+			sing.m_SwitchIcon = Sprite("sailSignIcon", sign, 0f, 0f, -1f);
+			SailboatPier pier = go.AddComponent<SailboatPier>();
+			pier.m_NicoleSing = sing;
+			return pier;
+		}
+
 		// ---- parts ----
+
+		/// <summary>A set of icons of the in-game choice menu, under the name of the object it is shown
+		/// for; the objects' choices index the icons.</summary>
+		static void ChoiceSet(string name, params string[] icons)
+		{
+			ChoiceMenu menu = ((GameObject)Object.FindObjectOfType<IngameMenu>().m_ChoiceMenuPrefab).GetComponent<ChoiceMenu>();
+			ChoiceMenu.ChoiceSet set = new ChoiceMenu.ChoiceSet { Name = name, Icons = new Sprite[icons.Length] };
+			for (int i = 0; i < icons.Length; i++) set.Icons[i] = Resources.Load<Sprite>("game/menu/choice/" + icons[i]);
+			List<ChoiceMenu.ChoiceSet> sets = new List<ChoiceMenu.ChoiceSet>(menu.m_ChoiceSets);
+			sets.Add(set);
+			menu.m_ChoiceSets = sets.ToArray();
+		}
 
 		static void Fields(GameObject go, params string[] nameValues)
 		{

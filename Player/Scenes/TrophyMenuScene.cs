@@ -8,25 +8,25 @@ namespace Player
 {
 	static class TrophyMenuScene
 	{
-		public static readonly string[] Trophies =
+		static readonly string[] s_Trophies =
 		{
 			"trophyRealVilla", "trophyRealSpecials", "trophyRealGoldTimes", "trophyRealBonusDesign",
 			"trophyRealDevScore", "trophyRealTime", "trophyRealBirth", "trophyRealAllTrophies",
 		};
 
-		public static readonly string[] TrophiesCE =
+		static readonly string[] s_TrophiesCE =
 		{
 			"trophyCEMole", "trophyCEGhost", "trophyCECoins", "trophyCEGoldTimes",
 		};
 
 		public static void Make()
 		{
-			Make(Trophies, "trophyGeneric_3x1");
+			Make(s_Trophies, "trophyGeneric_3x1");
 		}
 
 		public static void MakeCE()
 		{
-			Make(TrophiesCE, "trophyCEGeneric_3x1");
+			Make(s_TrophiesCE, "trophyCEGeneric_3x1");
 		}
 
 		static void Make(string[] trophies, string generic)

@@ -12,7 +12,7 @@ namespace Player
 	static class VillaScene
 	{
 		/// <summary>The pieces and where they stand in the villa picture.</summary>
-		public static readonly string[] Upgrades = { "villaUpGarden", "villaUpFountain", "villaUpPool", "villaUpGazebo", "villaUpCribBedding", "villaUpCribBeddingSec" };
+		static readonly string[] s_Upgrades = { "villaUpGarden", "villaUpFountain", "villaUpPool", "villaUpGazebo", "villaUpCribBedding", "villaUpCribBeddingSec" };
 		static readonly float[][] s_Places = { new[] { -350f, -150f }, new[] { 0f, -180f }, new[] { 350f, -150f }, new[] { 0f, 120f }, new[] { -300f, 150f }, new[] { 300f, 100f } };
 
 		public static void Make()
@@ -21,8 +21,8 @@ namespace Player
 
 			GameObject villa = Build.Object("villa", null, 0f, 0f, 5f);
 			Build.Sprite(villa, "game/menu/villaMenu/images/villaBg");
-			for (int i = 0; i < Upgrades.Length; i++)
-				Piece(Upgrades[i], villa, s_Places[i][0], s_Places[i][1]);
+			for (int i = 0; i < s_Upgrades.Length; i++)
+				Piece(s_Upgrades[i], villa, s_Places[i][0], s_Places[i][1]);
 
 			GameObject root = Build.Object("villaGui", null);
 			MenuParts.VillaSummary(root, "VillaSummary", -560f, -320f);

@@ -94,6 +94,27 @@ public class LevelJobsTests : IDisposable
 		Assert.Equal(0, Obj("toolRes").FrameAssist.Frame);
 	}
 
+	[Fact]
+	public void ALevelsSavedStateIsNotRestoredIntoAnotherLevel()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("a01");
+		Click("toolRes");
+		StepUntil(() => Res(ResourceType.Tool) == 2);
+		States.Save();
+
+		// a02 laid out as a01, so that every saved id has its object there.
+		Player.LevelScenes.Layout a01 = Player.LevelScenes.A01;
+		Player.LevelScenes.Register(new Player.LevelScenes.Layout { Id = "a02", Fields = a01.Fields, Neighbors = a01.Neighbors, Objects = a01.Objects });
+		Host.LoadScene("a02");
+		Run("frames 5");
+
+		Assert.Equal(0, Res(ResourceType.Tool));
+		Assert.Equal(0f, GameWorld.Instance.GameTime);
+		Assert.Equal(0, Obj("toolRes").FrameAssist.Frame);
+		Assert.True(HasSavedLevel);
+	}
+
 	// ---- bonuses (job 4) ----
 
 	const string FastWork = "bonusMenu(Clone)/bonusFastWorkButton";
@@ -115,7 +136,7 @@ public class LevelJobsTests : IDisposable
 		Click("Weed2");
 		StepUntil(() => weed.IsInvoking("OnActionFinish"));
 		int frames = 0;
-		StepUntil(() => { frames++; return Menu.GetGoalsCompletedCount() == 0 && Text("goal(Clone)/goalMenuTile(Clone)/label") == "1/2"; });
+		StepUntil(() => { frames++; return Text("goal(Clone)/goalMenuTile(Clone)/label") == "1/2"; });
 		// The weed's two seconds of work (sixty frames), halved, and the few frames its finish takes.
 		Assert.InRange(frames, 30, 36);
 
@@ -290,7 +311,7 @@ public class LevelJobsTests : IDisposable
 		Click("finishButton(Clone)/button");
 		WaitForFirstLine();
 		Assert.Equal("Mother: The garden is clear, and the stand is working. Well done! [DialMother]", Line("Right"));
-		Assert.False(GameWorld.Instance.IsLevelFinished && Menu.SummaryFinished);
+		Assert.False(Menu.SummaryFinished);
 
 		Click(Dialogue + "/button");
 		StepUntil(() => Menu.SummaryFinished);

@@ -315,21 +315,12 @@ public class LevelTests : IDisposable
 		Finish("Weed2");
 		float time = GameWorld.Instance.GameTime;
 
-		// What the missing saver does: each saved object's context under its id.
-		GameState state = new GameState();
-		foreach (StateBehaviour behaviour in UnityEngine.Object.FindObjectsOfType<StateBehaviour>())
-		{
-			if (behaviour.UniqueID == null) continue;
-			StateContext ctx = new StateContext();
-			behaviour.Save(ctx);
-			state[behaviour.UniqueID] = ctx;
-		}
-		new GameStateSave(state).Save();
+		Singleton<GameStateManager>.Instance.Save();
 
+		// The level's scene holds a GameStateInitializer, which restores what was saved.
 		DataFolder.Restart();
 		Player.Scenes.RegisterAll();
 		Host.LoadScene("a01");
-		new GameObject("GameStateInitializer").AddComponent<GameStateInitializer>();
 		Run("frames 3");
 
 		Assert.Equal(2, Res(ResourceType.Tool));

@@ -1,0 +1,211 @@
+using UnityEngine;
+using Xunit;
+using static Game.Tests.LevelPlay;
+
+namespace Game.Tests;
+
+/// <summary>The raiders and their helpers (c02 burglars, b01 wolves) and the special modes (a07 Coin
+/// Frenzy, b10 Animal Frenzy, d11 Thief Mode, c10 Explora Mode), as Player's builders make the
+/// levels, played through Player.Program's commands; and the rules beneath them.</summary>
+public class HazardTests : IDisposable
+{
+	readonly ExceptionLog m_Log = new ExceptionLog();
+
+	public void Dispose() { m_Log.Dispose(); }
+
+	static SaveData ProfileData { get { return Singleton<SaveManager>.Instance.ProfileData; } }
+
+	static T[] All<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectsOfType<T>(); }
+
+	static Burglar[] LiveBurglars() { return System.Array.FindAll(All<Burglar>(), b => b.IsAlive); }
+
+	/// <summary>Clicks where the object is now: the raiders are clones of one name, and they move.</summary>
+	static void ClickAt(Component target)
+	{
+		Vector3 point = Host.ScreenPointOf(target.gameObject).Value;
+		Assert.Equal("", Run("clickat " + point.x + " " + point.y));
+	}
+
+	/// <summary>Steps until the raider has walked off its spawner, where its pooled fellows wait.</summary>
+	static void AwayFromSpawner(Component raider, string spawner)
+	{
+		Vector3 home = GameObject.Find(spawner).transform.position;
+		StepUntil(() => Vector3.Distance(raider.transform.position, home) > 60f);
+	}
+
+	// ---- raiders (job 1) ----
+
+	[Fact]
+	public void BurglarsComeStealAndTheGuardChasesThemOff()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("c02");
+		Assert.True(GameWorld.Instance.BurglarsPresent);
+		Assert.False(GameWorld.Instance.AreAnyBurglarsActive());
+
+		// Both burglars come; one of them gets away with a seed.
+		StepUntil(() => LiveBurglars().Length == 2);
+		Assert.True(GameWorld.Instance.AreAnyBurglarsActive());
+		StepUntil(() => Obj("seedRes").FrameAssist.Frame == 1 || Obj("seedRes (1)").FrameAssist.Frame == 1);
+		Assert.False(GameWorld.Instance.TrophyBurglarsNothingDestroyed);
+
+		// The other one is clicked: the guard comes and it runs home, into its spawner's pool.
+		Burglar chased = System.Array.Find(LiveBurglars(), b => b.CurrentAction != "escape");
+		AwayFromSpawner(chased, "BurglarSpawner");
+		ClickAt(chased);
+		Securityguard guard = Get<Securityguard>("Securityguard1");
+		Assert.True(guard.Busy);
+		StepUntil(() => chased.CurrentAction == "escape");
+		Assert.Equal("Chase away burglars (1/2)", Menu.Goals[0].Text);
+		Assert.Equal(1, ProfileData.TrophyData.TrophyBurglarCount);
+		StepUntil(() => !chased.IsAlive);
+		Assert.False(chased.ObstacleCreatureFake.isDead());
+	}
+
+	[Fact]
+	public void BurglarSpawnerStopsAtItsLimitAndStartsAgainWhenOneIsHome()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("c02");
+		BurglarSpawner spawner = Get<BurglarSpawner>("BurglarSpawner");
+		StepUntil(() => LiveBurglars().Length == 2);
+		Assert.False(spawner.IsInvoking("SpawnBurglar"));
+
+		Burglar burglar = LiveBurglars()[0];
+		burglar.PerformAIAction("escape");
+		StepUntil(() => !burglar.IsAlive);
+
+		Assert.True(spawner.IsInvoking("SpawnBurglar"));
+		StepUntil(() => LiveBurglars().Length == 2);
+	}
+
+	[Fact]
+	public void WolfAtAStandStopsItsRegrowthUntilTheHunterChasesItOff()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("b01");
+		Finish("AnimalStand");
+		// Once the sitting wolf is sent off, the others dare to go for the stands.
+		Click("WolfStatic");
+		StepUntil(() => WolfDynamic.m_CanAttack);
+		WolfDynamic wolf = null;
+		StepUntil(() => (wolf = System.Array.Find(All<WolfDynamic>(), w => w.IsAlive)) != null);
+
+		// The worker picks up the stand's tools, so the stand starts regrowing them; the wolf goes for it.
+		Stand stand = Get<Stand>("ToolStand");
+		Click("toolResStandRes");
+		StepUntil(() => wolf.AttackedStand == stand && !stand.IsInvoking("respawnResource"), 1500);
+		Assert.True(stand.IsAttacked);
+
+		AwayFromSpawner(wolf, "WolfSpawner");
+		ClickAt(wolf);
+		StepUntil(() => wolf.CurrentAction == "escape");
+		Assert.False(stand.IsAttacked);
+		Assert.True(stand.IsInvoking("respawnResource"));
+		Assert.Equal("Chase away wolves (1/2)", Menu.Goals[0].Text);
+	}
+
+	// ---- special modes (job 3) ----
+
+	[Fact]
+	public void CoinFrenzyRunsToTheEndOfItsClockAndSavesTheFriend()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("a07");
+		Assert.True(GameWorld.Instance.CoinFrenzy && GameWorld.Instance.ExploraMode);
+		Assert.NotNull(Menu.FinishButton);
+		Assert.Equal(1, GameWorld.Instance.CoinFrenzyTotalFriends);
+
+		Click("Coin");
+		StepUntil(() => GameWorld.Instance.TrophyCoinsCollected == 1);
+		Assert.Equal(100, (int)GameWorld.Instance.ScoreNumber);
+		Click("Weed");
+		StepUntil(() => GameWorld.Instance.CoinFrenzyCollectedFriends == 1);
+
+		GameWorld.Instance.ModifyTime(-(int)GameWorld.Instance.TimeLeft + 1);
+		StepUntil(() => Menu.SummaryFinished, 600);
+		Assert.True(GameWorld.Instance.IsLevelFinished);
+		Assert.Equal(1, ProfileData.TrophyData.TrophyCoinFrenzyFriends);
+		Assert.True(ProfileData.GetLevelData("a07").TrophyCoinFrenzyFriendsOnLevel);
+	}
+
+	[Fact]
+	public void AnimalFrenzyEndsFailedOnceTheWolvesHaveEatenEveryBed()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("b10");
+		Assert.True(GameWorld.Instance.AnimalFrenzy);
+		Plant[] beds = All<Plant>();
+		foreach (Plant bed in beds) bed.DamageMe();
+		Assert.False(GameWorld.Instance.IsLevelFinished);
+		Assert.All(beds, bed => Assert.Equal(1, bed.FrameAssist.Frame));
+
+		foreach (Plant bed in beds) bed.DamageMe();
+
+		Assert.True(GameWorld.Instance.FailedByWolfes);
+		Assert.True(GameWorld.Instance.IsLevelFinished);
+		StepUntil(() => Menu.SummaryFinished, 600);
+		Assert.Equal(3, ProfileData.GetTrophyLevel("trophyRealChalFailDefend"));
+	}
+
+	[Fact]
+	public void ThiefModeEndsAsTheLootIsTakenAndCountsAThiefNeverCaught()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("d11");
+		Worker thief = GameWorld.Instance.ThiefModeWorker;
+		Assert.Equal("worker1", thief.name);
+		Assert.False(GameObject.Find("Van"));
+
+		Finish("ThiefLoot");
+		Assert.False(GameWorld.Instance.IsLevelFinished);
+		Finish("ThiefLoot (1)");
+
+		Assert.True(GameWorld.Instance.IsLevelFinished);
+		Assert.Null(Menu.FinishButton);
+		StepUntil(() => Menu.SummaryFinished, 600);
+		Assert.Equal(1, ProfileData.TrophyData.TrophyThiefModeCaught);
+	}
+
+	[Fact]
+	public void ThiefCaughtByTheGuardGoesBackToTheStart()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("d11");
+		Worker thief = GameWorld.Instance.ThiefModeWorker;
+		SecurityguardThiefMode guard = Get<SecurityguardThiefMode>("SecurityGuard1");
+		thief.transform.position = guard.transform.position;
+
+		GameWorld.Instance.ThiefMode_CheckCatchToleration();
+
+		Assert.True(thief.ThiefModeEscaping);
+		Assert.Equal(1, GameWorld.Instance.ThiefModeTrophyCaughtCounter);
+		StepUntil(() => !thief.ThiefModeEscaping);
+		Assert.Same(thief.ThiefModeStartingPosition, thief.ParentField);
+	}
+
+	[Fact]
+	public void ExploraModeEndsThroughTheFinishButtonOnceItsGoalsAreMet()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("c10");
+		Assert.True(GameWorld.Instance.ExploraMode);
+		Worker explorer = Get<Worker>("worker1");
+		Assert.Null(explorer.Home);
+
+		// What he picks up is the level's at once; he carries nothing home.
+		Click("toolRes");
+		StepUntil(() => Res(ResourceType.Tool) == 2);
+		Assert.False(explorer.isCarrying());
+		Click("Weed");
+		StepUntil(() => Obj("Weed").FrameAssist.Frame == 1);
+		Finish("Weed (1)");
+		Finish("seedRes");
+		Assert.True(Menu.AreGoalsCompleted());
+		Assert.NotNull(Menu.FinishButton);
+
+		Click("finishButton(Clone)/button");
+		StepUntil(() => Menu.SummaryFinished, 600);
+		Assert.True(ProfileData.GetLevelData("c10").LevelCompleted);
+	}
+}

@@ -1,0 +1,240 @@
+using UnityEngine;
+using Xunit;
+using static Game.Tests.LevelPlay;
+
+namespace Game.Tests;
+
+/// <summary>The levels of the special objects as Player's builders make them (b04 water, a04
+/// treasures, c05 offerings): the job of playing them, and the rules of the objects beneath.</summary>
+public class SpecialObjectTests : IDisposable
+{
+	readonly ExceptionLog m_Log = new ExceptionLog();
+
+	public void Dispose() { m_Log.Dispose(); }
+
+	static void Start(string level)
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel(level);
+	}
+
+	// ---- the job (issue 9, job 2) ----
+
+	[Fact]
+	public void WaterIsCarriedToTheBedsAndThePumpServesTheFarOne()
+	{
+		Start("b04");
+		Waterguy carrier = Get<Waterguy>("waterguy1");
+		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 1);
+
+		Click("Flowerbed");
+		StepUntil(() => !Obj("Flowerbed").isDead());
+		Assert.Equal(0, carrier.GetWater());
+		Click("Pump");
+		StepUntil(() => !Obj("Pump").isDead());
+		Assert.Equal(0, Res(ResourceType.Tool));
+		StepUntil(() => carrier.GetWater() == 1);
+		Click("Flowerbed (1)");
+		StepUntil(() => Menu.AreGoalsCompleted());
+		Assert.Equal("2/2", Text("goal(Clone)/goalMenuTile(Clone)/label"));
+
+		// Empty by the far bed, the carrier fills at the pump rather than at his stand.
+		StepUntil(() => ((Pump)Obj("Pump")).Reserved);
+		StepUntil(() => carrier.GetWater() == 1);
+		Assert.Equal("field6", carrier.ParentField.name);
+	}
+
+	// ---- the rules beneath ----
+
+	[Fact]
+	public void TheStandsRegrowthIsPaidFromTheTankAndAnEmptyTankSlowsIt()
+	{
+		Start("b04");
+		WaterTank tank = Get<WaterTank>("WaterTank");
+		FrameAssist water = Get<FrameAssist>("WaterTank/Tank");
+		ParticleSystem slowed = Get<ParticleSystem>("ToolStand/standWorker(Clone)/waterTankEmpty(Clone)");
+		ObjectBase tools = Obj("toolResStandRes");
+		Assert.Equal(1, water.Frame);
+
+		// A full eighth holds two actions: one regrowth each.
+		Finish("toolResStandRes");
+		Assert.Equal(1, water.Frame);
+		StepUntil(() => tools.isDead(), 400);
+		Finish("toolResStandRes");
+		Assert.True(tank.IsEmpty);
+		Assert.Equal(0, water.Frame);
+		Assert.False(GameWorld.Instance.TrophyWatertankNeverEmpty);
+		Assert.Equal(3, SaveManager.Instance.ProfileData.GetTrophyLevel("trophyRealChalNoWater"));
+		Assert.False(slowed.isPlaying);
+		StepUntil(() => tools.isDead(), 400);
+		Finish("toolResStandRes");
+		Assert.True(slowed.isPlaying);
+
+		// The carrier pours a unit into the tank, which refills it by four eighths.
+		Click("WaterTank");
+		StepUntil(() => water.Frame == 4);
+		Assert.False(tank.IsEmpty);
+		Assert.True(tank.isDead());
+	}
+
+	[Fact]
+	public void UpgradingTheVanBringsAnotherWorkerUpToTheLevelsCap()
+	{
+		Start("b04");
+		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 1);
+		Assert.True(Obj("Van").isDead());
+
+		Click("Van");
+		Assert.Equal(0, Res(ResourceType.Tool));
+		StepUntil(() => GameObject.Find("worker2") != null);
+
+		Assert.False(Obj("Van").isDead());
+		Assert.Equal(1, Obj("Van").FrameAssist.Frame);
+		Assert.Equal(1, SaveManager.Instance.ProfileData.GetTrophyLevel("trophyRealVan"));
+		Click("Van");
+		Assert.False(Obj("Van").Chained);
+	}
+
+	[Fact]
+	public void ACratesContentIsGivenOnce()
+	{
+		Start("a04");
+		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 1);
+		Click("CrateSeed");
+		StepUntil(() => !Obj("CrateSeed").isDead());
+		Obstacle seeds = Get<Obstacle>("seedRes(Clone)");
+		StepUntil(() => seeds.isDead());
+		// The crate cost one tool and holds one more than that.
+		Assert.Equal(new[] { 0, 2, 0, 0, 0 }, seeds.getObjectCosts());
+
+		Click("seedRes(Clone)");
+		StepUntil(() => Res(ResourceType.Seed) == 2);
+		Assert.False(seeds.isDead());
+		Click("CrateSeed");
+		Click("seedRes(Clone)");
+		Assert.False(Obj("CrateSeed").Chained);
+		Assert.False(seeds.Chained);
+		Run("frames 300");
+		Assert.Equal(2, Res(ResourceType.Seed));
+	}
+
+	[Fact]
+	public void TheRockBreaksInTwoHalvesAndThenOpensTheWay()
+	{
+		Start("a04");
+		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 2);
+		Assert.False(Get<Field>("fields/field10").IsReachable);
+
+		Click("TheRock");
+		StepUntil(() => Obj("TheRock").FrameAssist.Frame != 0);
+		Assert.True(Obj("TheRock").isDead());
+		Assert.False(Get<Field>("fields/field10").IsReachable);
+		Assert.Equal(1, Res(ResourceType.Tool));
+
+		Click("TheRock");
+		StepUntil(() => Obj("TheRock").FrameAssist.Frame == 3);
+		Assert.False(Obj("TheRock").isDead());
+		Assert.True(Get<Field>("fields/field10").IsReachable);
+		Assert.True(Menu.Goals[0].Completed);
+	}
+
+	[Fact]
+	public void TheLockedChestOpensOnlyWhenPaidAndMarksTheLevelsChest()
+	{
+		Start("a04");
+		Finish("TheRock/TheRockLeft");
+		Finish("TheRock/TheRockRight");
+		ObjectBase lockObject = Get<ObjectBase>("ChestSilverLocked/Lock");
+
+		Click("ChestSilverLocked");
+		Assert.False(Obj("ChestSilverLocked").Chained);
+		Assert.True(Get<LockedChest>("ChestSilverLocked").IsInvoking("removeGlowEvent"));
+		Assert.True(lockObject.IsInvoking("removeGlowEvent"));
+
+		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 2);
+		Click("ChestSilverLocked");
+		StepUntil(() => !Obj("ChestSilverLocked").isDead());
+		Assert.Equal(1, lockObject.FrameAssist.Frame);
+		ProfileLevelData a04 = SaveManager.Instance.ProfileData.GetLevelData("a04");
+		Assert.True(a04.HasCompletedChest);
+		Assert.True(a04.ChestFound);
+		Assert.Equal(1, SaveManager.Instance.ProfileData.TrophyData.TrophyChestsCollectedA);
+	}
+
+	[Fact]
+	public void ACoinIsCollectedOnceForItsScore()
+	{
+		Start("a04");
+		Click("Coin");
+		StepUntil(() => GameObject.Find("Coin") == null);
+		Assert.Equal(1, GameWorld.Instance.TrophyCoinsCollected);
+		Assert.Equal(100, (int)GameWorld.Instance.ScoreNumber);
+	}
+
+	[Fact]
+	public void TheChapelBecomesAnAltarThatAsksForAnOfferingAndThenRests()
+	{
+		Start("c05");
+		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 5);
+		ResourceManager.Instance.ChangeResource(ResourceType.Seed, 5);
+		ResourceManager.Instance.ChangeResource(ResourceType.Wood, 5);
+		Click("Chapel");
+		StepUntil(() => Obj("Chapel").ObjectLevelObject.BalanceID == "ChapelChapel");
+		Assert.Equal(4, Res(ResourceType.Tool));
+		Assert.Equal(4, Res(ResourceType.Seed));
+
+		// The offering: wood 0-1, seeds 0-2, tools 0-2, one to three in all.
+		int[] offering = Obj("Chapel").getObjectCosts();
+		int sum = -(offering[0] + offering[1] + offering[2] + offering[3] + offering[4]);
+		Assert.InRange(sum, 1, 2);
+		Assert.InRange(-offering[(int)ResourceType.Wood], 0, 1);
+		StepUntil(() => Get<Worker>("worker1").IsAtHome);
+		Click("Chapel");
+		Assert.Equal(4 + offering[(int)ResourceType.Tool], Res(ResourceType.Tool));
+		StepUntil(() => Obj("Chapel").IsInvoking("OnTimeoutEnd"));
+		Assert.Equal(1, SaveManager.Instance.ProfileData.GetTrophyLevel("trophyRealAltar"));
+		Assert.True(Menu.Goals[0].Completed);
+
+		Run("frames 850");
+		Assert.False(Obj("Chapel").isDead());
+		StepUntil(() => Obj("Chapel").isDead(), 100);
+	}
+
+	[Fact]
+	public void TheRebuiltTraderTradesAgainAndAgain()
+	{
+		Start("c05");
+		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 1);
+		ResourceManager.Instance.ChangeResource(ResourceType.Seed, 4);
+		Click("Trader");
+		StepUntil(() => Obj("Trader").ObjectLevelObject.BalanceID == "TraderTrader");
+		Assert.Equal(0, Res(ResourceType.Tool));
+
+		for (int trade = 1; trade <= 2; trade++)
+		{
+			StepUntil(() => Get<Worker>("worker1").IsAtHome);
+			Click("Trader");
+			Assert.Equal(4 - 2 * trade, Res(ResourceType.Seed));
+			StepUntil(() => Res(ResourceType.Tool) == trade);
+		}
+		Click("Trader");
+		Assert.False(Obj("Trader").Chained);
+	}
+
+	[Fact]
+	public void TheCashStatueThrowsAnotherCoinOnceOneIsCollected()
+	{
+		Start("c05");
+		ObjectBase coin = Get<Field>("fields/field6").AssignedObjects[0];
+		Assert.False(coin.gameObject.activeSelf);
+		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 1);
+		ResourceManager.Instance.ChangeResource(ResourceType.Wood, 1);
+
+		Click("CashStatue");
+		StepUntil(() => coin.gameObject.activeSelf && coin.isDead());
+		Click("CashStatueCoin");
+		StepUntil(() => !coin.gameObject.activeSelf);
+		Assert.Equal(1, GameWorld.Instance.TrophyCoinsCollected);
+		StepUntil(() => coin.gameObject.activeSelf && coin.isDead());
+	}
+}
