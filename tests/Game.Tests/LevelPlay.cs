@@ -85,6 +85,9 @@ static class LevelPlay
 			Application.logMessageReceived += m_Log;
 		}
 
+		/// <summary>Forgets what was logged so far: for a test that logs an exception on purpose.</summary>
+		public void Clear() { m_Exceptions.Clear(); }
+
 		public void Dispose()
 		{
 			Application.logMessageReceived -= m_Log;

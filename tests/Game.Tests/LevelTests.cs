@@ -1,6 +1,7 @@
 using TMPro;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.LevelPlay;
 
 namespace Game.Tests;
 
@@ -8,74 +9,11 @@ namespace Game.Tests;
 /// the rules its objects rest on, and the jobs of playing it to the goal, failing and pausing.</summary>
 public class LevelTests : IDisposable
 {
-	// An exception in a script fails the test, as the engine would only have logged it.
-	readonly List<string> m_Exceptions = new List<string>();
-	readonly Application.LogCallback m_Log;
+	readonly ExceptionLog m_Log = new ExceptionLog();
 
-	public LevelTests()
-	{
-		m_Log = (message, stack, type) => { if (type == LogType.Exception) m_Exceptions.Add(message + "\n" + stack); };
-		Application.logMessageReceived += m_Log;
-	}
+	public void Dispose() { m_Log.Dispose(); }
 
-	public void Dispose()
-	{
-		Application.logMessageReceived -= m_Log;
-		Assert.True(m_Exceptions.Count == 0, string.Join("\n", m_Exceptions));
-	}
-
-	static string Run(string command) { return Player.Program.Run(command); }
-
-	static void Click(string path) { Assert.Equal("", Run("click " + path)); }
-
-	static T Get<T>(string path) { return GameObject.Find("/" + path).GetComponent<T>(); }
-
-	static string Text(string path) { return Get<TextMeshPro>(path).text; }
-
-	static int Res(ResourceType type) { return ResourceManager.Instance.GetResource(type); }
-
-	static IngameMenu Menu { get { return IngameMenu.Instance; } }
-
-	/// <summary>A profile of the given difficulty with the tutorials off, saved; then a fresh start.</summary>
-	static void Profile(SaveManager.DifficultyModes difficulty)
-	{
-		DataFolder.NewRun();
-		SaveManager saves = Singleton<SaveManager>.Instance;
-		saves.AddPlayer("Anna");
-		saves.CurrentPlayer = "Anna";
-		saves.ToggleTutorials(false);
-		saves.SetDifficultyMode((int)difficulty);
-		saves.SaveProfile();
-		DataFolder.Restart();
-	}
-
-	/// <summary>a01 opened directly, its briefing closed and the level started with a click on the ground.</summary>
-	static void StartA01()
-	{
-		Player.Scenes.RegisterAll();
-		Host.LoadScene("a01");
-		Host.Step();
-		Run("frames 5");
-		LevelPlay.SkipDialogue();
-		Assert.True(Menu.BriefingMenu.m_Visible);
-		Click("briefingMenu(Clone)/button");
-		Run("frames 10");
-		Run("clickat 1000 600");
-		Run("frames 2");
-		Assert.True(GameWorld.Instance.IsLevelStarted);
-	}
-
-	/// <summary>Steps frames until the condition holds; fails after the given number.</summary>
-	static void StepUntil(System.Func<bool> condition, int frames = 3000)
-	{
-		for (int i = 0; i < frames && !condition(); i++) Host.Step();
-		Assert.True(condition());
-	}
-
-	static ObjectBase Obj(string name) { return Get<ObjectBase>(name); }
-
-	/// <summary>Finishes the object's work at once, as the first commit's fix-all does.</summary>
-	static void Finish(string name) { ((Obstacle)Obj(name)).OnFixAllButtonPressed(); }
+	static void StartA01() { StartLevel("a01"); }
 
 	// ---- the rules of a level's objects (issue 5) ----
 

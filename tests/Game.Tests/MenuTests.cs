@@ -1,6 +1,7 @@
 using TMPro;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.LevelPlay;
 
 namespace Game.Tests;
 
@@ -9,25 +10,9 @@ namespace Game.Tests;
 /// villa and the collector's edition menu; and the rules beneath them.</summary>
 public class MenuTests : IDisposable
 {
-	// An exception in a script fails the test, as the engine would only have logged it.
-	readonly List<string> m_Exceptions = new List<string>();
-	readonly Application.LogCallback m_Log;
+	readonly ExceptionLog m_Log = new ExceptionLog();
 
-	public MenuTests()
-	{
-		m_Log = (message, stack, type) => { if (type == LogType.Exception) m_Exceptions.Add(message + "\n" + stack); };
-		Application.logMessageReceived += m_Log;
-	}
-
-	public void Dispose()
-	{
-		Application.logMessageReceived -= m_Log;
-		Assert.True(m_Exceptions.Count == 0, string.Join("\n", m_Exceptions));
-	}
-
-	static string Run(string command) { return Player.Program.Run(command); }
-
-	static void Click(string path) { Assert.Equal("", Run("click " + path)); }
+	public void Dispose() { m_Log.Dispose(); }
 
 	/// <summary>The mouse moves over the object and stays there.</summary>
 	static void Hover(string path)
@@ -39,17 +24,7 @@ public class MenuTests : IDisposable
 
 	static GameObject Find(string path) { return GameObject.Find("/" + path); }
 
-	static T Get<T>(string path) { return Find(path).GetComponent<T>(); }
-
-	static string Text(string path) { return Get<TextMeshPro>(path).text; }
-
 	static SaveData Profile() { return Singleton<SaveManager>.Instance.ProfileData; }
-
-	static void StepUntil(System.Func<bool> condition, int frames = 300)
-	{
-		for (int i = 0; i < frames && !condition(); i++) Host.Step();
-		Assert.True(condition());
-	}
 
 	/// <summary>A profile that has seen the intro, with the tutorials off and what the test sets up,
 	/// saved; then a fresh start of the program.</summary>

@@ -2,6 +2,7 @@ using System.Globalization;
 using TMPro;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.LevelPlay;
 
 namespace Game.Tests;
 
@@ -11,23 +12,9 @@ namespace Game.Tests;
 /// ENABLE_GOLD build only; what needs that build is shown by a run of it (README, "The start").</summary>
 public class QAToolsTests : IDisposable
 {
-	// An exception in a script fails the test, as the engine would only have logged it.
-	readonly List<string> m_Exceptions = new List<string>();
-	readonly Application.LogCallback m_Log;
+	readonly ExceptionLog m_Log = new ExceptionLog();
 
-	public QAToolsTests()
-	{
-		m_Log = (message, stack, type) => { if (type == LogType.Exception) m_Exceptions.Add(message + "\n" + stack); };
-		Application.logMessageReceived += m_Log;
-	}
-
-	public void Dispose()
-	{
-		Application.logMessageReceived -= m_Log;
-		Assert.True(m_Exceptions.Count == 0, string.Join("\n", m_Exceptions));
-	}
-
-	static string Run(string command) { return Player.Program.Run(command); }
+	public void Dispose() { m_Log.Dispose(); }
 
 	/// <summary>The scripts' OnGUI scale: their layout is for a screen 768 pixels high.</summary>
 	static float S { get { return Screen.height / 768f; } }
@@ -43,10 +30,6 @@ public class QAToolsTests : IDisposable
 	static void DebugMenuButton(float top, float left = 0f) { ClickGui((left + 35f) * S, (top + 20f) * S); }
 
 	static string[] Gui() { return Run("screen").Split('\n').Where(l => l.StartsWith("gui ")).ToArray(); }
-
-	static string Text(string path) { return GameObject.Find("/" + path).GetComponent<TextMeshPro>().text; }
-
-	static int Res(ResourceType type) { return ResourceManager.Instance.GetResource(type); }
 
 	/// <summary>What IngameMenu adds to itself for a gold or silver profile of the ENABLE_GOLD build.</summary>
 	static void AddDebugMenu()
@@ -84,7 +67,7 @@ public class QAToolsTests : IDisposable
 		Assert.Contains(gui, l => l.StartsWith("gui label: Field missing Stack trace: ") && l.Contains(nameof(ErrorOrExceptionLoggedInALevelShowsTheConsoleWithItsStack)));
 		try { throw new InvalidOperationException("Worker lost"); }
 		catch (InvalidOperationException e) { Debug.LogException(e); }
-		m_Exceptions.Clear();
+		m_Log.Clear();
 		Host.Step();
 		Assert.Contains(Gui(), l => l.StartsWith("gui label: InvalidOperationException: Worker lost Stack trace: ") && l.Contains(nameof(ErrorOrExceptionLoggedInALevelShowsTheConsoleWithItsStack)));
 	}
