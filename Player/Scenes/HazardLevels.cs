@@ -101,9 +101,10 @@ namespace Player
 
 		// ---- wolves and other animals (b01, whose tutorial points at the animal stand and the wolf) ----
 
-		/// <summary>The van, an animal stand to build, a wolf that sits in the way of a crate, a tool
-		/// stand that the spawner's wolves go for, a snake before another crate, seeds that crows come
-		/// for, a mole that pops up here and there, and a shack that hires a hunter for the crossing.</summary>
+		/// <summary>The van, an animal stand to build, wolves that sit in the way of crates and seeds, a
+		/// tool stand that the spawner's wolves go for, a snake before another crate, seeds that crows
+		/// come for, a mole that pops up here and there, and a shack that hires a hunter for the
+		/// crossing.</summary>
 		public static readonly LevelScenes.Layout Animals = new LevelScenes.Layout
 		{
 			Id = "b01",
@@ -112,14 +113,16 @@ namespace Player
 				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -100f, -200f },
 				new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { 200f, -200f }, new[] { -300f, -100f },
 				new[] { -200f, -100f }, new[] { -200f, 0f }, new[] { 0f, -100f }, new[] { 0f, -300f },
-				new[] { 100f, -300f }, new[] { 200f, -300f }, new[] { -100f, -300f },
+				new[] { 100f, -300f }, new[] { 200f, -300f }, new[] { -100f, -300f }, new[] { -100f, -100f },
+				new[] { -100f, 0f }, new[] { 100f, -100f }, new[] { 100f, 0f }, new[] { 200f, -100f },
 			},
 			Neighbors = new[]
 			{
-				new[] { 1 }, new[] { 0, 2, 7 }, new[] { 1, 3, 8 }, new[] { 2, 4, 14 },
-				new[] { 3, 5, 10, 11 }, new[] { 4, 6, 12 }, new[] { 5 }, new[] { 1 },
+				new[] { 1 }, new[] { 0, 2, 7 }, new[] { 1, 3, 8 }, new[] { 2, 4, 14, 15 },
+				new[] { 3, 5, 10, 11 }, new[] { 4, 6, 12, 17 }, new[] { 5, 19 }, new[] { 1 },
 				new[] { 2, 9 }, new[] { 8 }, new[] { 4 }, new[] { 4 },
-				new[] { 5, 13 }, new[] { 12 }, new[] { 3 },
+				new[] { 5, 13 }, new[] { 12 }, new[] { 3 }, new[] { 3, 16 },
+				new[] { 15 }, new[] { 5, 18 }, new[] { 17 }, new[] { 6 },
 			},
 			Objects =
 			{
@@ -133,6 +136,11 @@ namespace Player
 				At("Snake", "Snake", "Snake", 12, 0, Snake),
 				At("Obstacle", "toolRes (1)", "toolRes", 13),
 				At("Obstacle", "seedRes", "seedRes", 14, 0, Stealable),
+				At("WolfStatic", "WolfStatic (1)", "WolfStatic", 15, 0, WolfStatic),
+				At("Obstacle", "toolRes (2)", "toolRes", 16),
+				At("WolfStatic", "WolfStatic (2)", "WolfStatic", 17, 0, WolfStatic),
+				At("Obstacle", "seedRes (1)", "seedRes", 18, 0, Stealable),
+				At("WolfStatic", "WolfStatic (3)", "WolfStatic", 19, 0, WolfStatic),
 			},
 			Link = placed =>
 			{
@@ -225,8 +233,8 @@ namespace Player
 
 		// ---- insects, scorpions and ghosts (d03, whose tutorial points at the insect stand and the mosquitos) ----
 
-		/// <summary>The van, an insect stand to build and an animal stand with its hunter, mosquitos in the
-		/// way, a wasp hive whose swarm turns angry once a swarm is killed, a scorpion by the road, and a
+		/// <summary>The van, an insect stand to build and an animal stand with its hunter, mosquitos on the
+		/// ways, a wasp hive whose swarm turns angry once a swarm is killed, a scorpion by the road, and a
 		/// ghost stand with a grave whose clearing lets the ghosts out.</summary>
 		public static readonly LevelScenes.Layout Insects = new LevelScenes.Layout
 		{
@@ -237,13 +245,15 @@ namespace Player
 				new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { 200f, -200f }, new[] { -300f, -100f },
 				new[] { -200f, -100f }, new[] { -200f, 0f }, new[] { 0f, -100f }, new[] { 0f, -300f },
 				new[] { 100f, -100f }, new[] { 200f, -100f }, new[] { -300f, -300f }, new[] { 300f, -200f },
+				new[] { -100f, -100f }, new[] { 100f, -300f }, new[] { 200f, -300f }, new[] { -300f, -400f },
 			},
 			Neighbors = new[]
 			{
-				new[] { 1 }, new[] { 0, 2, 7, 14 }, new[] { 1, 3, 8 }, new[] { 2, 4 },
-				new[] { 3, 5, 10, 11 }, new[] { 4, 6, 12 }, new[] { 5, 15 }, new[] { 1 },
+				new[] { 1 }, new[] { 0, 2, 7, 14 }, new[] { 1, 3, 8 }, new[] { 2, 4, 16 },
+				new[] { 3, 5, 10, 11 }, new[] { 4, 6, 12, 17 }, new[] { 5, 15, 18 }, new[] { 1 },
 				new[] { 2, 9 }, new[] { 8 }, new[] { 4 }, new[] { 4 },
-				new[] { 5, 13 }, new[] { 12 }, new[] { 1 }, new[] { 6 },
+				new[] { 5, 13 }, new[] { 12 }, new[] { 1, 19 }, new[] { 6 },
+				new[] { 3 }, new[] { 5 }, new[] { 6 }, new[] { 14 },
 			},
 			Objects =
 			{
@@ -257,6 +267,10 @@ namespace Player
 				At("Ghoststand", "GhostStand", "GhostStand", 11, 0, Ghoststand),
 				At("Obstacle", "Grave", "Grave", 12, 0, Grave),
 				At("Obstacle", "toolRes (1)", "toolRes", 13),
+				At("Wasp", "MosquitosObj (2)", "Mosquitos", 16, 0, Mosquitos),
+				At("Wasp", "MosquitosObj (3)", "Mosquitos", 17, 0, Mosquitos),
+				At("Wasp", "MosquitosObj (4)", "Mosquitos", 18, 0, Mosquitos),
+				At("Wasp", "MosquitosObj (5)", "Mosquitos", 19, 0, Mosquitos),
 			},
 			Link = placed =>
 			{
@@ -413,7 +427,10 @@ namespace Player
 				GameObject spawnerObject = Obj("WolfFrenzySpawner", null, 200f, -200f, 0f);
 				spawnerObject.AddComponent<HomeObject>().m_HeadPrefabs = new List<HomeHead>();
 				GameObject wolf = Wolf<WolfAnimalFrenzy>("WolfFrenzy", "WolfDynamicFrenzy");
-				Build.Set(wolf.GetComponent<WolfAnimalFrenzy>(), "m_DestroyEffectPrefab", Effect("plantDestroy"));
+				WolfAnimalFrenzy frenzyWolf = wolf.GetComponent<WolfAnimalFrenzy>();
+				Build.Set(frenzyWolf, "m_DestroyEffectPrefab", Effect("plantDestroy"));
+				Build.Set(frenzyWolf, "m_DissapearSound", "g_wolf_growl");
+				Build.Set(frenzyWolf, "m_PlantAttackSound", "g_wolf_growl");
 				WolfFrenzySpawner waves = spawnerObject.AddComponent<WolfFrenzySpawner>();
 				waves.m_SpawnPrefab = wolf;
 				Build.Set(waves, "m_WaveList", new[] { new Vector3(5f, 2f, 3f), new Vector3(40f, 3f, 3f) });
@@ -482,8 +499,12 @@ namespace Player
 			Link = placed =>
 			{
 				Workers(placed["Van"]);
-				// The fields take the thief's clicks.
-				foreach (FieldThiefMode field in GameObject.Find("/fields").GetComponentsInChildren<FieldThiefMode>()) Build.Box(field.gameObject, 60f, 60f);
+				// The fields take the thief's clicks, behind the objects that stand on them.
+				foreach (FieldThiefMode field in GameObject.Find("/fields").GetComponentsInChildren<FieldThiefMode>())
+				{
+					Build.Box(field.gameObject, 60f, 60f);
+					field.transform.localPosition += new Vector3(0f, 0f, 1f);
+				}
 				Vector3 at = FieldOf(7).transform.position;
 				GameObject guard = Sprite("SecurityGuard1", null, at.x, at.y, -5f);
 				guard.tag = "ThiefModeSecurityGuards";

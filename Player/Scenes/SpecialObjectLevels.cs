@@ -1,6 +1,9 @@
-// The levels of the special objects, made with LevelScenes' Layout: water (b04), ... Each object is
-// built with the parts and serialized values its script reads; the rows the scripts read for them
-// ship in config/levelManager and config/balanceManager.
+// The levels of the special objects, made with LevelScenes' Layout: water and the van (b04),
+// treasures (a04), the helicopter and the chapel (c01), trading (c05), boats and rafts (b02), the
+// pier and the diver (b03) and the sailboat (x01). The ids are those the tutorial names each object
+// in, c05 one in the sheet's pattern. Each object is built with the parts, serialized values and
+// dynamic fields its script reads; the rows the scripts read for them ship in config/levelManager
+// and config/balanceManager, their texts in the language sheet.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -12,16 +15,16 @@ namespace Player
 		{
 			LevelScenes.Register(Water);
 			LevelScenes.Register(Treasures);
-			LevelScenes.Register(Offerings);
+			LevelScenes.Register(Trading);
 			LevelScenes.Register(Helicopter);
 			LevelScenes.Register(Boats);
 			LevelScenes.Register(Divers);
 			LevelScenes.Register(Sailboat);
 		}
 
-		static LevelScenes.Placed At(string kind, string name, string balanceID, int field, int frame = 0, System.Func<GameObject, ObjectBase> make = null)
+		static LevelScenes.Placed At(string kind, string name, string balanceID, int field, int frame = 0, System.Func<GameObject, ObjectBase> make = null, string generates = null)
 		{
-			return new LevelScenes.Placed { Kind = kind, Name = name, BalanceID = balanceID, Field = field, Frame = frame, Make = make };
+			return new LevelScenes.Placed { Kind = kind, Name = name, BalanceID = balanceID, Field = field, Frame = frame, Make = make, Generates = generates };
 		}
 
 		static LevelScenes.Placed Regrown(string name, string balanceID, int field)
@@ -56,7 +59,7 @@ namespace Player
 				At("Obstacle", "Flowerbed", "Flowerbed", 5),
 				At("Pump", "Pump", "Pump", 6, 0, Pump),
 				At("Obstacle", "Flowerbed (1)", "Flowerbed", 11),
-				new LevelScenes.Placed { Kind = "Stand", Name = "ToolStand", BalanceID = "ToolStand", Field = 8, Frame = 1, Generates = "toolResStandRes" },
+				At("Stand", "ToolStand", "ToolStand", 8, 1, null, "toolResStandRes"),
 				Regrown("toolResStandRes", "toolResStand", 8),
 				At("WaterTank", "WaterTank", "WaterTank", 9, 0, WaterTank),
 				At("Obstacle", "toolRes", "toolRes", 3),
@@ -222,12 +225,11 @@ namespace Player
 			return go.AddComponent<OilSpill>();
 		}
 
-		// ---- offerings (c05) ----
+		// ---- trading (c05) ----
 
-		/// <summary>A chapel that is built into an altar asking for offerings, a trader that is rebuilt
-		/// and then trades seeds for tools, and a cash statue that throws coins onto the field
-		/// beside it.</summary>
-		public static readonly LevelScenes.Layout Offerings = new LevelScenes.Layout
+		/// <summary>A trader that is rebuilt and then trades seeds for tools, and a cash statue that
+		/// throws coins onto the field beside it.</summary>
+		public static readonly LevelScenes.Layout Trading = new LevelScenes.Layout
 		{
 			Id = "c05",
 			Fields = new[]
@@ -235,47 +237,34 @@ namespace Player
 				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -200f, -300f },
 				new[] { -100f, -200f }, new[] { -100f, -300f }, new[] { 0f, -200f }, new[] { 0f, -300f },
 				new[] { -300f, -100f }, new[] { -300f, -300f }, new[] { -200f, -100f }, new[] { -400f, -100f },
+				new[] { -400f, -300f }, new[] { -400f, 0f },
 			},
 			Neighbors = new[]
 			{
-				new[] { 1 }, new[] { 0, 2, 8, 9 }, new[] { 1, 3, 4, 10 }, new[] { 2 },
+				new[] { 1 }, new[] { 0, 2, 8, 9, 12 }, new[] { 1, 3, 4, 10 }, new[] { 2 },
 				new[] { 2, 5, 6 }, new[] { 4 }, new[] { 4, 7 }, new[] { 6 },
-				new[] { 1, 11 }, new[] { 1 }, new[] { 2 }, new[] { 8 },
+				new[] { 1, 11 }, new[] { 1 }, new[] { 2 }, new[] { 8, 13 },
+				new[] { 1 }, new[] { 11 },
 			},
 			Objects =
 			{
 				At("Van", "Van", "Van", 0),
-				At("Chapel", "Chapel", "Chapel", 3, 0, Chapel),
 				At("Trader", "Trader", "Trader", 5, 0, Trader),
-				At("CashStatue", "CashStatue", "CashStatue", 7, 0, CashStatue),
+				At("CashStatue", "CashStatue", "CashStatue", 7, 0, CashStatue, "CashStatueCoin"),
 				At("Coin", "CashStatueCoin", "Coin", 6, 0, Coin),
 				At("Obstacle", "seedRes", "seedRes", 9),
 				At("Obstacle", "seedRes (1)", "seedRes", 11),
+				At("Obstacle", "seedRes (2)", "seedRes", 13),
 				At("Obstacle", "toolRes", "toolRes", 10),
+				At("Obstacle", "toolRes (1)", "toolRes", 12),
 				At("Obstacle", "woodRes", "woodRes", 8),
 			},
 			// The statue throws its coin across the coin's field, which is drawn.
 			Link = placed =>
 			{
-				Build.Set(placed["CashStatue"].GetComponent<Stand>(), "m_GeneratedResource", placed["CashStatueCoin"]);
 				Build.Sprite(placed["CashStatueCoin"].GetComponent<ObjectBase>().m_ParentField.gameObject, "game/field");
 			},
 		};
-
-		/// <summary>The offering asked for is drawn each time within the scene's bounds: "type min max"
-		/// for each resource and "min max" for the sum; a prayer takes its time in seconds, and the
-		/// altar then rests for its timeout.</summary>
-		static ObjectBase Chapel(GameObject go)
-		{
-			Chapel chapel = go.AddComponent<Chapel>();
-			chapel.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
-			chapel.m_FireObject = Sprite("altarFire", go, 0f, 0f, -1f);
-			chapel.m_PrayCosts = "wood 0 1 seed 0 2 tool 0 2";
-			chapel.m_PraySum = "1 3";
-			chapel.m_PrayTime = 2f;
-			chapel.m_PrayTimeout = 30f;
-			return chapel;
-		}
 
 		/// <summary>The trade is "type value" pairs, paid where negative and gained where positive, and
 		/// takes its time in milliseconds; its icons show them.</summary>
@@ -310,11 +299,12 @@ namespace Player
 			return statue;
 		}
 
-		// ---- the helicopter (c01, whose tutorial points at the pad) ----
+		// ---- the helicopter and the chapel (c01, whose tutorial points at the pad and the chapel) ----
 
 		/// <summary>A helicopter waiting by its goals for its pad to be built; then, on a choice of
 		/// resource, it flies its round over the goals and comes back with the resource, which it
-		/// unpacks by the pad for a worker to carry home.</summary>
+		/// unpacks by the pad for a worker to carry home. And a chapel that is built into an altar
+		/// asking for offerings.</summary>
 		public static readonly LevelScenes.Layout Helicopter = new LevelScenes.Layout
 		{
 			Id = "c01",
@@ -322,13 +312,15 @@ namespace Player
 			{
 				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -200f, -300f },
 				new[] { -100f, -200f }, new[] { -300f, -100f }, new[] { 200f, 100f }, new[] { 300f, 200f },
-				new[] { 100f, 250f },
+				new[] { 100f, 250f }, new[] { -100f, -300f }, new[] { -400f, -100f }, new[] { -200f, -100f },
+				new[] { -400f, -300f },
 			},
 			Neighbors = new[]
 			{
-				new[] { 1 }, new[] { 0, 2, 5 }, new[] { 1, 3, 4 }, new[] { 2 },
+				new[] { 1 }, new[] { 0, 2, 5, 10, 12 }, new[] { 1, 3, 4, 9, 11 }, new[] { 2 },
 				new[] { 2 }, new[] { 1 }, new int[0], new int[0],
-				new int[0],
+				new int[0], new[] { 2 }, new[] { 1 }, new[] { 2 },
+				new[] { 1 },
 			},
 			Objects =
 			{
@@ -339,7 +331,11 @@ namespace Player
 				At("ObjectBase", "HeliGoal1", "HeliGoal", 6, 0, Marker),
 				At("ObjectBase", "HeliGoal2", "HeliGoal", 7, 0, Marker),
 				At("ObjectBase", "HeliGoal3", "HeliGoal", 8, 0, Marker),
+				At("Chapel", "Chapel", "Chapel", 9, 0, Chapel),
 				At("Obstacle", "toolRes", "toolRes", 5),
+				At("Obstacle", "seedRes", "seedRes", 10),
+				At("Obstacle", "toolRes (1)", "toolRes", 11),
+				At("Obstacle", "woodRes", "woodRes", 12),
 			},
 			Link = placed =>
 			{
@@ -353,11 +349,25 @@ namespace Player
 			},
 		};
 
+		/// <summary>The offering asked for is drawn each time within the scene's bounds: "type min max"
+		/// for each resource and "min max" for the sum; a prayer takes its time in seconds, and the
+		/// altar then rests for its timeout.</summary>
+		static ObjectBase Chapel(GameObject go)
+		{
+			Chapel chapel = go.AddComponent<Chapel>();
+			chapel.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
+			chapel.m_FireObject = Sprite("altarFire", go, 0f, 0f, -1f);
+			chapel.m_PrayCosts = "wood 0 1 seed 0 2 tool 0 2";
+			chapel.m_PraySum = "1 3";
+			chapel.m_PrayTime = 2f;
+			chapel.m_PrayTimeout = 30f;
+			return chapel;
+		}
+
 		/// <summary>The clickable half of the helicopter is its obstacle; the flying half carries the
 		/// pilot, the propeller, the load it brings and the resources it can fetch as templates.</summary>
 		static ObjectBase Heli(GameObject go)
 		{
-			go.transform.position += new Vector3(0f, 0f, -2f);
 			ObstacleCreatureFake fake = go.AddComponent<ObstacleCreatureFake>();
 			go.AddComponent<Creature>().BalanceID = "heli";
 			Heli heli = go.AddComponent<Heli>();
@@ -396,7 +406,8 @@ namespace Player
 		// ---- boats and rafts (b02, whose tutorial points at the boat shack) ----
 
 		/// <summary>A boat shack at the shore that opens the water beyond it once built, with a buoy
-		/// out on the water; and a channel where rafts come in from their spawner, moor at a dock with
+		/// out on the water, and two bigger shacks by the way; the workbenches its tutorial points at
+		/// next; and a channel where rafts come in from their spawner, moor at a dock with
 		/// a load to take off, and sail on.</summary>
 		public static readonly LevelScenes.Layout Boats = new LevelScenes.Layout
 		{
@@ -406,22 +417,29 @@ namespace Player
 				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -200f, -300f },
 				new[] { -100f, -200f }, new[] { 0f, -200f }, new[] { -300f, -100f }, new[] { 0f, -100f },
 				new[] { 100f, -100f }, new[] { 100f, -200f }, new[] { 100f, -300f }, new[] { 200f, -300f },
-				new[] { 300f, -300f }, new[] { -100f, -300f }, new[] { 0f, -300f },
+				new[] { 300f, -300f }, new[] { -100f, -300f }, new[] { 0f, -300f }, new[] { -100f, -100f },
+				new[] { -200f, -100f }, new[] { -400f, -300f }, new[] { -300f, -300f }, new[] { -400f, -100f },
 			},
 			Neighbors = new[]
 			{
-				new[] { 1 }, new[] { 0, 2, 6 }, new[] { 1, 3, 4, 13 }, new[] { 2 },
-				new[] { 2, 5 }, new[] { 4, 7, 9 }, new[] { 1 }, new[] { 5, 8 },
+				new[] { 1 }, new[] { 0, 2, 6, 17, 18, 19 }, new[] { 1, 3, 4, 13, 16 }, new[] { 2 },
+				new[] { 2, 5, 15 }, new[] { 4, 7, 9 }, new[] { 1 }, new[] { 5, 8 },
 				new[] { 7, 9 }, new[] { 5, 8 }, new[] { 14, 11 }, new[] { 10, 12 },
-				new[] { 11 }, new[] { 2, 14 }, new[] { 13, 10 },
+				new[] { 11 }, new[] { 2, 14 }, new[] { 13, 10 }, new[] { 4 },
+				new[] { 2 }, new[] { 1 }, new[] { 1 }, new[] { 1 },
 			},
 			Objects =
 			{
 				At("Van", "Van", "Van", 0),
 				At("Obstacle", "toolRes", "toolRes", 3),
 				At("Obstacle", "toolRes (1)", "toolRes", 6),
-				At("Boatshack", "BoatShackB", "BoatShackB", 4, 0, BoatShack),
+				At("Boatshack", "BoatShackB", "BoatShackB", 4, 0, go => BoatShack(go, "1")),
+				At("Boatshack", "BoatShackC", "BoatShackC", 15, 0, go => BoatShack(go, "2")),
+				At("Boatshack", "BoatShackC (1)", "BoatShackC", 16, 0, go => BoatShack(go, "2")),
 				At("Obstacle", "Buoy", "BuoyCoin", 8),
+				At("WorkBench", "WorkBenchTool", "WorkBenchTool", 17, 0, WorkBench),
+				At("WorkBench", "WorkBenchRock", "WorkBenchRock", 18, 0, WorkBench),
+				At("WorkBench", "WorkBenchWood", "WorkBenchWood", 19, 0, WorkBench),
 			},
 			// The water, the workers that go on it, and the rafts' spawner with the docks on their way.
 			Link = placed =>
@@ -436,9 +454,9 @@ namespace Player
 
 		/// <summary>The shack's boats are made from its prefab, as many as the scene's dynamic field says;
 		/// its front shows once it is built.</summary>
-		static ObjectBase BoatShack(GameObject go)
+		static ObjectBase BoatShack(GameObject go, string boats)
 		{
-			Fields(go, "boatcount", "1");
+			Fields(go, "boatcount", boats);
 			Boatshack shack = go.AddComponent<Boatshack>();
 			shack.m_Front = Sprite("boatShackFront", go, 0f, 0f, -1f);
 			shack.m_Front.SetActive(false);
@@ -455,6 +473,14 @@ namespace Player
 			b.m_BoatNormalSprites = new[] { Resources.Load<Sprite>("game/boat") };
 			b.m_BoatCarrySprites = new[] { Resources.Load<Sprite>("game/boatCarry") };
 			return Host.Prefab(boat);
+		}
+
+		/// <summary>A workbench is built, and then turns one resource into another.</summary>
+		static ObjectBase WorkBench(GameObject go)
+		{
+			WorkBench bench = go.AddComponent<WorkBench>();
+			bench.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
+			return bench;
 		}
 
 		/// <summary>The spawner keeps its rafts hidden and sends one out now and then, as its dynamic
@@ -647,7 +673,6 @@ namespace Player
 
 		static ObjectBase NicoleBoat(GameObject go)
 		{
-			go.transform.position += new Vector3(0f, 0f, -2f);
 			ObstacleCreatureFake fake = go.AddComponent<ObstacleCreatureFake>();
 			go.AddComponent<Creature>().BalanceID = "sailboat";
 			NicoleBoat boat = go.AddComponent<NicoleBoat>();

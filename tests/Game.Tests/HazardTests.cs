@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.LevelPlay;
@@ -26,11 +27,13 @@ public class HazardTests : IDisposable
 		Assert.Equal("", Run("clickat " + point.x + " " + point.y));
 	}
 
-	/// <summary>Steps until the raider has walked off its spawner, where its pooled fellows wait.</summary>
-	static void AwayFromSpawner(Component raider, string spawner)
+	/// <summary>Nothing else is under the raider to take a click: it has walked off its spawner, where
+	/// its pooled fellows wait, and stands clear of the level's objects.</summary>
+	static bool InTheOpen(ObstacleCreature raider, string spawner)
 	{
 		Vector3 home = GameObject.Find(spawner).transform.position;
-		StepUntil(() => Vector3.Distance(raider.transform.position, home) > 60f);
+		return Vector3.Distance(raider.transform.position, home) > 60f
+			&& System.Array.TrueForAll(All<ObjectBase>(), o => o == raider.ObstacleCreatureFake || !o.GetComponent<Collider2D>() || Vector3.Distance(o.transform.position, raider.transform.position) > 60f);
 	}
 
 	// ---- raiders (job 1) ----
@@ -49,9 +52,10 @@ public class HazardTests : IDisposable
 		StepUntil(() => Obj("seedRes").FrameAssist.Frame == 1 || Obj("seedRes (1)").FrameAssist.Frame == 1);
 		Assert.False(GameWorld.Instance.TrophyBurglarsNothingDestroyed);
 
-		// The other one is clicked: the guard comes and it runs home, into its spawner's pool.
-		Burglar chased = System.Array.Find(LiveBurglars(), b => b.CurrentAction != "escape");
-		AwayFromSpawner(chased, "BurglarSpawner");
+		// Another, still looking around, is clicked: the guard comes and it runs home, into its
+		// spawner's pool.
+		Burglar chased = null;
+		StepUntil(() => (chased = System.Array.Find(LiveBurglars(), b => b.CurrentAction == null && InTheOpen(b, "BurglarSpawner"))) != null);
 		ClickAt(chased);
 		Securityguard guard = Get<Securityguard>("Securityguard1");
 		Assert.True(guard.Busy);
@@ -97,12 +101,57 @@ public class HazardTests : IDisposable
 		StepUntil(() => wolf.AttackedStand == stand && !stand.IsInvoking("respawnResource"), 1500);
 		Assert.True(stand.IsAttacked);
 
-		AwayFromSpawner(wolf, "WolfSpawner");
+		StepUntil(() => InTheOpen(wolf, "WolfSpawner"));
 		ClickAt(wolf);
 		StepUntil(() => wolf.CurrentAction == "escape");
 		Assert.False(stand.IsAttacked);
 		Assert.True(stand.IsInvoking("respawnResource"));
 		Assert.Equal("Chase away wolves (1/2)", Menu.Goals[0].Text);
+	}
+
+	[Fact]
+	public void WaspsDazeAWorkerUntilTheInsectManSendsThemBackToTheirHive()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("d03");
+		Click("ScorpionObj");
+		Assert.True(Get<Scorpion>("ScorpionObj").GettingKilled);
+		Finish("InsectStand");
+		// The first swarm killed makes the hive's swarm angry: it roams, and dazes who passes.
+		Finish("MosquitosObj");
+		Wasp swarm = System.Array.Find(All<Wasp>(), w => w.HomeHive != null);
+		Worker worker = Get<Worker>("worker1");
+		Click("Grave");
+		StepUntil(() => worker.Dazed && swarm.ParentField == worker.ParentField);
+
+		ClickAt(swarm);
+		StepUntil(() => !worker.Dazed, 600);
+		Assert.Equal(swarm.HomeHive.transform.position, swarm.transform.position);
+		StepUntil(() => Obj("Grave").FrameAssist.Frame == 1);
+	}
+
+	[Fact]
+	public void GhostsComeOutOfTheClearedGraveAndScareUntilTheHunterSendsThemOff()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("d03");
+		bool cleared = false;
+		Singleton<EventManager>.Instance.Bind(GameEvent.GhostAllCleared, this, o => cleared = true);
+		// The ghosts wait for both: a ghost hunter, and their way out through the grave.
+		Finish("GhostStand");
+		Run("frames 400");
+		Assert.False(All<Ghost>().Any(g => g.IsAlive));
+		Finish("Grave");
+
+		Ghost ghost = null;
+		StepUntil(() => (ghost = System.Array.Find(All<Ghost>(), g => g.IsAlive)) != null);
+		Assert.True(GameWorld.Instance.IsScaredMode);
+		StepUntil(() => InTheOpen(ghost, "GhostSpawner"));
+		ClickAt(ghost);
+		StepUntil(() => !ghost.IsAlive);
+		Assert.StartsWith("Chase away ghosts (1/2)", Menu.Goals[1].Text);
+		StepUntil(() => cleared || !All<Ghost>().Any(g => g.IsAlive));
+		Assert.True(cleared);
 	}
 
 	// ---- special modes (job 3) ----
@@ -126,6 +175,7 @@ public class HazardTests : IDisposable
 		StepUntil(() => Menu.SummaryFinished, 600);
 		Assert.True(GameWorld.Instance.IsLevelFinished);
 		Assert.Equal(1, ProfileData.TrophyData.TrophyCoinFrenzyFriends);
+		Assert.Equal(1, ProfileData.GetTrophyLevel("trophyRealSaveFriends"));
 		Assert.True(ProfileData.GetLevelData("a07").TrophyCoinFrenzyFriendsOnLevel);
 	}
 

@@ -5,7 +5,8 @@ using static Game.Tests.LevelPlay;
 namespace Game.Tests;
 
 /// <summary>The levels of the special objects as Player's builders make them (b04 water, a04
-/// treasures, c05 offerings): the job of playing them, and the rules of the objects beneath.</summary>
+/// treasures, c01 helicopter and chapel, c05 trading, b02 boats and rafts, b03 pier and diver,
+/// x01 sailboat): the job of playing them, and the rules of the objects beneath.</summary>
 public class SpecialObjectTests : IDisposable
 {
 	readonly ExceptionLog m_Log = new ExceptionLog();
@@ -174,7 +175,7 @@ public class SpecialObjectTests : IDisposable
 	[Fact]
 	public void TheChapelBecomesAnAltarThatAsksForAnOfferingAndThenRests()
 	{
-		Start("c05");
+		Start("c01");
 		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 5);
 		ResourceManager.Instance.ChangeResource(ResourceType.Seed, 5);
 		ResourceManager.Instance.ChangeResource(ResourceType.Wood, 5);
@@ -193,7 +194,7 @@ public class SpecialObjectTests : IDisposable
 		Assert.Equal(4 + offering[(int)ResourceType.Tool], Res(ResourceType.Tool));
 		StepUntil(() => Obj("Chapel").IsInvoking("OnTimeoutEnd"));
 		Assert.Equal(1, SaveManager.Instance.ProfileData.GetTrophyLevel("trophyRealAltar"));
-		Assert.True(Menu.Goals[0].Completed);
+		Assert.True(Menu.Goals[1].Completed);
 
 		Run("frames 850");
 		Assert.False(Obj("Chapel").isDead());
@@ -236,5 +237,130 @@ public class SpecialObjectTests : IDisposable
 		StepUntil(() => !coin.gameObject.activeSelf);
 		Assert.Equal(1, GameWorld.Instance.TrophyCoinsCollected);
 		StepUntil(() => coin.gameObject.activeSelf && coin.isDead());
+	}
+
+	/// <summary>Picks the choice of the given number in the open choice menu.</summary>
+	static void Choose(int level)
+	{
+		foreach (ChoiceMenuBtn button in UnityEngine.Object.FindObjectsOfType<ChoiceMenuBtn>())
+			if (button.ChoiceLevel == level && button.GetComponent<Collider2D>().enabled)
+			{
+				Vector3 point = (Vector3)Host.ScreenPointOf(button.gameObject);
+				Assert.Equal("", Run("clickat " + point.x + " " + point.y));
+				return;
+			}
+		Assert.Fail("no choice " + level);
+	}
+
+	[Fact]
+	public void TheHelicopterWaitsForItsPadAndFetchesTheChosenResource()
+	{
+		Start("c01");
+		Heli heli = Get<Heli>("Heli");
+		Assert.False(heli.ObstacleCreatureFake.FakeDead);
+		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 1);
+		Click("HeliPad");
+		StepUntil(() => heli.ParentField.name == "field3" && heli.ObstacleCreatureFake.FakeDead);
+
+		Click("Heli");
+		Choose(2);
+		Assert.False(heli.ObstacleCreatureFake.FakeDead);
+		StepUntil(() => heli.ParentField.name == "field3" && heli.ObstacleCreatureFake.FakeDead);
+		Assert.True(heli.ObstacleCreatureFake.SetIndicatorRed);
+		StepUntil(() => GameObject.Find("seedRes(Clone)") != null && Get<Obstacle>("seedRes(Clone)").isDead());
+		Assert.False(heli.ObstacleCreatureFake.SetIndicatorRed);
+
+		Click("seedRes(Clone)");
+		StepUntil(() => Res(ResourceType.Seed) == 1);
+		Assert.Equal(3, SaveManager.Instance.ProfileData.TrophyData.TrophyNicoleCount);
+	}
+
+	[Fact]
+	public void TheSailboatSailsOnceItsPierIsBuiltAndBringsTheChosenResource()
+	{
+		Start("x01");
+		NicoleBoat boat = Get<NicoleBoat>("Sailboat");
+		Assert.False(Get<Renderer>("Sailboat/sailor").enabled);
+		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 1);
+		Click("SailDockC");
+		StepUntil(() => !Obj("SailDockC").isDead());
+		StepUntil(() => Get<Renderer>("Sailboat/sailor").enabled && boat.transform.position == Get<Transform>("fields/field4").position);
+
+		Click("Sailboat");
+		Choose(2);
+		StepUntil(() => GameObject.Find("woodRes(Clone)") != null && Get<Obstacle>("woodRes(Clone)").isDead());
+		Click("woodRes(Clone)");
+		StepUntil(() => Res(ResourceType.Wood) == 1);
+	}
+
+	[Fact]
+	public void TheBoatShackOpensTheWaterBeyondIt()
+	{
+		Start("b02");
+		Assert.False(Get<Field>("fields/field8").IsReachable);
+		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 1);
+		Click("BoatShackB");
+		StepUntil(() => !Obj("BoatShackB").isDead());
+		Assert.True(Get<Field>("fields/field8").IsReachable);
+		Assert.True(GameObject.Find("BoatShackB/boatShackFront").activeSelf);
+
+		Click("Buoy");
+		StepUntil(() => !Obj("Buoy").isDead());
+		Assert.Equal(1, GameWorld.Instance.TrophyCoinsBuoyCollected);
+	}
+
+	[Fact]
+	public void ARaftWaitsAtTheDockWhileItsLoadIsTakenOffAndSailsOn()
+	{
+		Start("b02");
+		// One raft at a time, as the spawner's limit says.
+		Raft raft = null;
+		StepUntil(() => (raft = UnityEngine.Object.FindObjectOfType<Raft>()) != null && raft.ParentField.name == "field13" && raft.IsInvoking("MoveToNextGoal"));
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<Raft>());
+		Obstacle load = raft.GeneratedResource();
+		Assert.True(load.isDead());
+		int wood = Res(ResourceType.Wood), tools = Res(ResourceType.Tool);
+
+		Click(raft.name + "/" + load.name);
+		Assert.False(raft.IsInvoking("MoveToNextGoal"));
+		StepUntil(() => Res(ResourceType.Wood) + Res(ResourceType.Tool) == wood + tools + 2);
+		Assert.False(load.isDead());
+		StepUntil(() => raft.ParentField.name == "field12");
+	}
+
+	[Fact]
+	public void TheDiverDivesOnTheStandsOxygenFromABoat()
+	{
+		Start("b03");
+		DiverStand stand = Get<DiverStand>("DiverStand");
+		Diver diver = Get<Diver>("Diver1");
+		Assert.False(Obj("Shipwreck").canAffordAction());
+
+		Click("OxygenStation");
+		StepUntil(() => stand.CheckStandOxygenCount(-1, false));
+		Assert.True(Obj("OxygenStation").isDead());
+		bool boarded = false;
+		Click("Shipwreck");
+		Assert.False(stand.CheckStandOxygenCount(-1, false));
+		StepUntil(() => { boarded |= diver.InBoat != null; return GameWorld.Instance.ScoreNumber >= 150; });
+		Assert.True(boarded);
+		Assert.False(Obj("Shipwreck").isDead());
+		Assert.Equal(1, SaveManager.Instance.ProfileData.TrophyData.TrophyDiveCount);
+	}
+
+	[Fact]
+	public void UpgradingThePierLaunchesItsSecondBoat()
+	{
+		Start("b03");
+		Boat[] boats = Get<Pier>("Pier").m_BoatBase;
+		Assert.True(boats[0].isSpawned());
+		Assert.False(boats[1].isSpawned());
+		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 1);
+
+		Click("Pier");
+		StepUntil(() => !Obj("Pier").isDead());
+		Assert.True(boats[1].isSpawned());
+		Assert.True(boats[1].gameObject.activeSelf);
+		Assert.True(Menu.Goals[1].Completed);
 	}
 }
