@@ -1,6 +1,7 @@
 // The levels of the raiders, their helpers and the special modes, made with LevelScenes' Layout:
-// burglars and vandals (c02), wolves and other animals (b01), insects and ghosts (d03), and the four
-// modes that a level's SpecialValue turns on. Each object is built with the parts and serialized
+// burglars and vandals (c02), wolves and other animals (b01), insects, scorpions and ghosts (d03), and
+// the four modes that a level's SpecialValue turns on: Coin Frenzy (a07), Animal Frenzy (b10), Thief
+// Mode (c10) and Explora Mode (d11). Each object is built with the parts and serialized
 // values its script reads; the rows the scripts read for them ship in config/levelManager and
 // config/balanceManager.
 using System.Collections.Generic;
@@ -467,14 +468,14 @@ namespace Player
 			return alarm;
 		}
 
-		// ---- Thief Mode (d11) ----
+		// ---- Thief Mode (c10, which the scripts' thief-mode gate puzzles name) ----
 
 		/// <summary>The thief comes out where the van stands and walks where the player clicks; loot to
 		/// take, and a guard who walks his round between two waypoints and sends the thief back to the
 		/// start when he comes near.</summary>
 		public static readonly LevelScenes.Layout ThiefMode = new LevelScenes.Layout
 		{
-			Id = "d11",
+			Id = "c10",
 			FieldType = typeof(FieldThiefMode),
 			Fields = new[]
 			{
@@ -520,14 +521,14 @@ namespace Player
 			return go.AddComponent<SecurityguardGoal>();
 		}
 
-		// ---- Explora Mode (c10) ----
+		// ---- Explora Mode (d11) ----
 
 		/// <summary>The explorer comes out of the van, which drives off, and has no home: what he picks up
 		/// goes straight to the level. The parked van ("Van", its script off) is where the finish
 		/// button shows.</summary>
 		public static readonly LevelScenes.Layout ExploraMode = new LevelScenes.Layout
 		{
-			Id = "c10",
+			Id = "d11",
 			Fields = new[]
 			{
 				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -100f, -200f },

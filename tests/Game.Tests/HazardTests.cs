@@ -5,9 +5,9 @@ using static Game.Tests.LevelPlay;
 
 namespace Game.Tests;
 
-/// <summary>The raiders and their helpers (c02 burglars, b01 wolves) and the special modes (a07 Coin
-/// Frenzy, b10 Animal Frenzy, d11 Thief Mode, c10 Explora Mode), as Player's builders make the
-/// levels, played through Player.Program's commands; and the rules beneath them.</summary>
+/// <summary>The raiders and their helpers (c02 burglars, b01 wolves, d03 wasps and ghosts) and the
+/// special modes (a07 Coin Frenzy, b10 Animal Frenzy, c10 Thief Mode, d11 Explora Mode), as Player's
+/// builders make the levels, played through Player.Program's commands; and the rules beneath them.</summary>
 public class HazardTests : IDisposable
 {
 	readonly ExceptionLog m_Log = new ExceptionLog();
@@ -202,7 +202,7 @@ public class HazardTests : IDisposable
 	public void ThiefModeEndsAsTheLootIsTakenAndCountsAThiefNeverCaught()
 	{
 		Profile(SaveManager.DifficultyModes.TimedMode);
-		StartLevel("d11");
+		StartLevel("c10");
 		Worker thief = GameWorld.Instance.ThiefModeWorker;
 		Assert.Equal("worker1", thief.name);
 		Assert.False(GameObject.Find("Van"));
@@ -221,7 +221,7 @@ public class HazardTests : IDisposable
 	public void ThiefCaughtByTheGuardGoesBackToTheStart()
 	{
 		Profile(SaveManager.DifficultyModes.TimedMode);
-		StartLevel("d11");
+		StartLevel("c10");
 		Worker thief = GameWorld.Instance.ThiefModeWorker;
 		SecurityguardThiefMode guard = Get<SecurityguardThiefMode>("SecurityGuard1");
 		thief.transform.position = guard.transform.position;
@@ -238,7 +238,7 @@ public class HazardTests : IDisposable
 	public void ExploraModeEndsThroughTheFinishButtonOnceItsGoalsAreMet()
 	{
 		Profile(SaveManager.DifficultyModes.TimedMode);
-		StartLevel("c10");
+		StartLevel("d11");
 		Assert.True(GameWorld.Instance.ExploraMode);
 		Worker explorer = Get<Worker>("worker1");
 		Assert.Null(explorer.Home);
@@ -256,6 +256,6 @@ public class HazardTests : IDisposable
 
 		Click("finishButton(Clone)/button");
 		StepUntil(() => Menu.SummaryFinished, 600);
-		Assert.True(ProfileData.GetLevelData("c10").LevelCompleted);
+		Assert.True(ProfileData.GetLevelData("d11").LevelCompleted);
 	}
 }
