@@ -7,6 +7,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+using static Player.LevelScenes;
+
 namespace Player
 {
 	public static class HazardLevels
@@ -20,16 +22,6 @@ namespace Player
 			LevelScenes.Register(AnimalFrenzy);
 			LevelScenes.Register(ThiefMode);
 			LevelScenes.Register(ExploraMode);
-		}
-
-		static LevelScenes.Placed At(string kind, string name, string balanceID, int field, int frame = 0, System.Func<GameObject, ObjectBase> make = null, string generates = null)
-		{
-			return new LevelScenes.Placed { Kind = kind, Name = name, BalanceID = balanceID, Field = field, Frame = frame, Make = make, Generates = generates };
-		}
-
-		static LevelScenes.Placed Regrown(string name, string balanceID, int field)
-		{
-			return new LevelScenes.Placed { Kind = "Obstacle", Name = name, BalanceID = balanceID, Field = field, Dy = 30f, Z = -1f };
 		}
 
 		// ---- burglars and vandals (c02) ----
@@ -364,11 +356,11 @@ namespace Player
 			Objects =
 			{
 				At("Van", "Van1", "Van", 0),
-				At("Coin", "Coin", "Coin", 2, 0, Coin),
-				At("Coin", "Coin (1)", "Coin", 4, 0, Coin),
-				At("Coin", "Coin (2)", "Coin", 8, 0, Coin),
-				At("Coin", "Coin (3)", "Coin", 9, 0, Coin),
-				At("Coin", "Coin (4)", "Coin", 10, 0, Coin),
+				At("Coin", "Coin", "Coin", 2, 0, CoinObject),
+				At("Coin", "Coin (1)", "Coin", 4, 0, CoinObject),
+				At("Coin", "Coin (2)", "Coin", 8, 0, CoinObject),
+				At("Coin", "Coin (3)", "Coin", 9, 0, CoinObject),
+				At("Coin", "Coin (4)", "Coin", 10, 0, CoinObject),
 				At("Obstacle", "Weed", "Weed", 5),
 				At("Van", "Van2", "Van", 7),
 			},
@@ -378,12 +370,6 @@ namespace Player
 				Workers(placed["Van2"]);
 			},
 		};
-
-		static ObjectBase Coin(GameObject go)
-		{
-			go.AddComponent<Animator>();
-			return go.AddComponent<Coin>();
-		}
 
 		// ---- Animal Frenzy (b10) ----
 
@@ -640,32 +626,5 @@ namespace Player
 			return GameObject.Find("/fields/field" + index).GetComponent<Field>();
 		}
 
-		static void Fields(GameObject go, params string[] nameValues)
-		{
-			List<DynamicFields.NameValue> fields = new List<DynamicFields.NameValue>();
-			for (int i = 0; i < nameValues.Length; i += 2) fields.Add(new DynamicFields.NameValue { Name = nameValues[i], Value = nameValues[i + 1] });
-			Build.Set(go.AddComponent<DynamicFields>(), "m_Fields", fields);
-		}
-
-		static GameObject Obj(string name, GameObject parent, float x, float y, float z)
-		{
-			return Build.Object(name, parent, x, y, z);
-		}
-
-		/// <summary>An object drawn by a (blank) sprite named after it, shown through its frame assist.</summary>
-		static GameObject Sprite(string name, GameObject parent, float x, float y, float z)
-		{
-			GameObject go = Obj(name, parent, x, y, z);
-			Build.Sprite(go, "game/" + name);
-			go.AddComponent<FrameAssist>();
-			return go;
-		}
-
-		static GameObject Effect(string name)
-		{
-			GameObject fx = Obj(name, null, 0f, 0f, 0f);
-			fx.AddComponent<ParticleSystem>();
-			return Host.Prefab(fx);
-		}
 	}
 }

@@ -34,13 +34,13 @@ namespace Player
 			public float Dx, Dy, Z;         // where it stands from its field's middle; the lower z in front
 		}
 
-		static Placed At(string kind, string name, string balanceID, int field, int frame = 0, string generates = null)
+		internal static Placed At(string kind, string name, string balanceID, int field, int frame = 0, System.Func<GameObject, ObjectBase> make = null, string generates = null)
 		{
-			return new Placed { Kind = kind, Name = name, BalanceID = balanceID, Field = field, Frame = frame, Generates = generates };
+			return new Placed { Kind = kind, Name = name, BalanceID = balanceID, Field = field, Frame = frame, Make = make, Generates = generates };
 		}
 
 		/// <summary>The resource a stand regrows: on the stand's own field, in front of it.</summary>
-		static Placed Regrown(string name, string balanceID, int field)
+		internal static Placed Regrown(string name, string balanceID, int field)
 		{
 			return new Placed { Kind = "Obstacle", Name = name, BalanceID = balanceID, Field = field, Dy = 30f, Z = -1f };
 		}
@@ -71,7 +71,7 @@ namespace Player
 				At("Obstacle", "Weed2", "Weed", 4),
 				At("Obstacle", "Weed3 (1)", "Weed", 7),
 				At("Obstacle", "seedRes", "seedRes", 8),
-				At("Stand", "toolResStand", "ToolStand", 6, 0, "toolResStandRes"),
+				At("Stand", "toolResStand", "ToolStand", 6, generates: "toolResStandRes"),
 				Regrown("toolResStandRes", "toolResStand", 6),
 				At("WorkerStand", "WorkerStand", "WorkerStand", 9),
 				At("Obstacle", "Stump", "Stump", 10),
@@ -601,7 +601,7 @@ namespace Player
 
 		// ---- parts ----
 
-		static GameObject Obj(string name, GameObject parent = null, float x = 0f, float y = 0f, float z = 0f)
+		internal static GameObject Obj(string name, GameObject parent = null, float x = 0f, float y = 0f, float z = 0f)
 		{
 			GameObject go = new GameObject(name);
 			if (parent != null) go.transform.SetParent(parent.transform, false);
@@ -621,7 +621,7 @@ namespace Player
 
 		/// <summary>An object drawn by a sprite (blank, named after the object), with the frame assist
 		/// that sprites are shown through.</summary>
-		static GameObject Sprite(string name, GameObject parent, float x, float y, float z)
+		internal static GameObject Sprite(string name, GameObject parent, float x, float y, float z)
 		{
 			GameObject go = Obj(name, parent, x, y, z);
 			go.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("game/" + name);
@@ -673,11 +673,25 @@ namespace Player
 			return go;
 		}
 
-		static GameObject Effect(string name)
+		internal static GameObject Effect(string name)
 		{
 			GameObject fx = Obj(name);
 			fx.AddComponent<ParticleSystem>();
 			return Host.Prefab(fx);
+		}
+
+		/// <summary>The values an object carries from its scene (DynamicFields), given as name, value, name, value, ...</summary>
+		internal static void Fields(GameObject go, params string[] nameValues)
+		{
+			List<DynamicFields.NameValue> fields = new List<DynamicFields.NameValue>();
+			for (int i = 0; i < nameValues.Length; i += 2) fields.Add(new DynamicFields.NameValue { Name = nameValues[i], Value = nameValues[i + 1] });
+			Set(go.AddComponent<DynamicFields>(), "m_Fields", fields);
+		}
+
+		internal static ObjectBase CoinObject(GameObject go)
+		{
+			go.AddComponent<Animator>();
+			return go.AddComponent<Coin>();
 		}
 
 		/// <summary>A level opened directly, with no profile made yet through the menus, plays on a

@@ -7,6 +7,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+using static Player.LevelScenes;
+
 namespace Player
 {
 	public static class SpecialObjectLevels
@@ -20,16 +22,6 @@ namespace Player
 			LevelScenes.Register(Boats);
 			LevelScenes.Register(Divers);
 			LevelScenes.Register(Sailboat);
-		}
-
-		static LevelScenes.Placed At(string kind, string name, string balanceID, int field, int frame = 0, System.Func<GameObject, ObjectBase> make = null, string generates = null)
-		{
-			return new LevelScenes.Placed { Kind = kind, Name = name, BalanceID = balanceID, Field = field, Frame = frame, Make = make, Generates = generates };
-		}
-
-		static LevelScenes.Placed Regrown(string name, string balanceID, int field)
-		{
-			return new LevelScenes.Placed { Kind = "Obstacle", Name = name, BalanceID = balanceID, Field = field, Dy = 30f, Z = -1f };
 		}
 
 		// ---- water (b04, whose tutorial points at the pump) ----
@@ -144,7 +136,7 @@ namespace Player
 			{
 				At("Van", "Van", "Van", 0),
 				At("Crate", "CrateTool", "Crate", 3, 0, go => Crate(go, "toolRes")),
-				At("Coin", "Coin", "Coin", 5, 0, Coin),
+				At("Coin", "Coin", "Coin", 5, 0, CoinObject),
 				At("Crate", "CrateSeed", "Crate", 6, 0, go => Crate(go, "seedRes")),
 				At("TheRockObstacleFake", "TheRockRight", "TheRockRight", 7, 0, RockHalf),
 				At("TheRockObstacleFake", "TheRockLeft", "TheRockLeft", 8, 0, RockHalf),
@@ -182,12 +174,6 @@ namespace Player
 			res.AddComponent<LevelObject>().BalanceID = balanceID;
 			res.AddComponent<Obstacle>();
 			return Host.Prefab(res);
-		}
-
-		static ObjectBase Coin(GameObject go)
-		{
-			go.AddComponent<Animator>();
-			return go.AddComponent<Coin>();
 		}
 
 		/// <summary>The rock shows four frames: whole, right half gone, left half gone, broken; its halves
@@ -251,7 +237,7 @@ namespace Player
 				At("Van", "Van", "Van", 0),
 				At("Trader", "Trader", "Trader", 5, 0, Trader),
 				At("CashStatue", "CashStatue", "CashStatue", 7, 0, CashStatue, "CashStatueCoin"),
-				At("Coin", "CashStatueCoin", "Coin", 6, 0, Coin),
+				At("Coin", "CashStatueCoin", "Coin", 6, 0, CoinObject),
 				At("Obstacle", "seedRes", "seedRes", 9),
 				At("Obstacle", "seedRes (1)", "seedRes", 11),
 				At("Obstacle", "seedRes (2)", "seedRes", 13),
@@ -715,32 +701,5 @@ namespace Player
 			menu.m_ChoiceSets = sets.ToArray();
 		}
 
-		static void Fields(GameObject go, params string[] nameValues)
-		{
-			List<DynamicFields.NameValue> fields = new List<DynamicFields.NameValue>();
-			for (int i = 0; i < nameValues.Length; i += 2) fields.Add(new DynamicFields.NameValue { Name = nameValues[i], Value = nameValues[i + 1] });
-			Build.Set(go.AddComponent<DynamicFields>(), "m_Fields", fields);
-		}
-
-		static GameObject Obj(string name, GameObject parent, float x, float y, float z)
-		{
-			return Build.Object(name, parent, x, y, z);
-		}
-
-		/// <summary>An object drawn by a (blank) sprite named after it, shown through its frame assist.</summary>
-		static GameObject Sprite(string name, GameObject parent, float x, float y, float z)
-		{
-			GameObject go = Obj(name, parent, x, y, z);
-			Build.Sprite(go, "game/" + name);
-			go.AddComponent<FrameAssist>();
-			return go;
-		}
-
-		static GameObject Effect(string name)
-		{
-			GameObject fx = Obj(name, null, 0f, 0f, 0f);
-			fx.AddComponent<ParticleSystem>();
-			return Host.Prefab(fx);
-		}
 	}
 }
