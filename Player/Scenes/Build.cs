@@ -11,7 +11,7 @@ namespace Player
 		public const float ViewHalfHeight = 384f;
 
 		/// <summary>An object at a local position under the parent, or a root when the parent is null.</summary>
-		public static GameObject Object(string name, GameObject parent, float x = 0f, float y = 0f, float z = 0f)
+		public static GameObject Object(string name, GameObject parent = null, float x = 0f, float y = 0f, float z = 0f)
 		{
 			GameObject go = new GameObject(name);
 			if (parent != null) go.transform.SetParent(parent.transform, false);

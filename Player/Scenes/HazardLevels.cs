@@ -148,9 +148,9 @@ namespace Player
 				crows.transform.position = new Vector3(300f, 100f, 0f);
 				Fields(crows.gameObject, "spawnChance", "100", "spawnLimit", "1", "spawnTime", "25 35");
 				crows.m_SpawnCrowPrefab = Crow("Crow");
-				MoleSpawner moles = Obj("MoleSpawner", null, 0f, 0f, 0f).AddComponent<MoleSpawner>();
+				MoleSpawner moles = Build.Object("MoleSpawner", null, 0f, 0f, 0f).AddComponent<MoleSpawner>();
 				moles.m_Mole = Mole();
-				moles.m_SpawnPoints = new[] { Obj("molePoint", moles.gameObject, -300f, 50f, 0f).transform, Obj("molePoint (1)", moles.gameObject, 150f, 0f, 0f).transform };
+				moles.m_SpawnPoints = new[] { Build.Object("molePoint", moles.gameObject, -300f, 50f, 0f).transform, Build.Object("molePoint (1)", moles.gameObject, 150f, 0f, 0f).transform };
 				moles.m_SpawnTimeRange = new Vector2(8f, 15f);
 				moles.m_StayTimeRange = new Vector2(3f, 5f);
 			},
@@ -313,8 +313,8 @@ namespace Player
 		/// <summary>A swarm: two particle systems, and a glow it puts on the worker it dazes.</summary>
 		static ObjectBase Swarm(GameObject go, string left, string right)
 		{
-			Obj(left, go, -10f, 0f, 0f).AddComponent<ParticleSystem>();
-			Obj(right, go, 10f, 0f, 0f).AddComponent<ParticleSystem>();
+			Build.Object(left, go, -10f, 0f, 0f).AddComponent<ParticleSystem>();
+			Build.Object(right, go, 10f, 0f, 0f).AddComponent<ParticleSystem>();
 			go.AddComponent<Creature>().BalanceID = "wasp";
 			ObstacleCreatureFake fake = go.AddComponent<ObstacleCreatureFake>();
 			Wasp wasp = go.AddComponent<Wasp>();
@@ -411,7 +411,7 @@ namespace Player
 				}
 				// The flowerbeds' particles when a wolf is at them.
 				Host.RegisterAsset("game/assets/common/fx/Repair", Effect("Repair"));
-				GameObject spawnerObject = Obj("WolfFrenzySpawner", null, 200f, -200f, 0f);
+				GameObject spawnerObject = Build.Object("WolfFrenzySpawner", null, 200f, -200f, 0f);
 				spawnerObject.AddComponent<HomeObject>().m_HeadPrefabs = new List<HomeHead>();
 				GameObject wolf = Wolf<WolfAnimalFrenzy>("WolfFrenzy", "WolfDynamicFrenzy");
 				WolfAnimalFrenzy frenzyWolf = wolf.GetComponent<WolfAnimalFrenzy>();
@@ -616,7 +616,7 @@ namespace Player
 		static T Spawner<T>(string name, int field) where T : Component
 		{
 			Vector3 at = FieldOf(field).transform.position;
-			GameObject go = Obj(name, null, at.x, at.y, 0f);
+			GameObject go = Build.Object(name, null, at.x, at.y, 0f);
 			go.AddComponent<HomeObject>().m_HeadPrefabs = new List<HomeHead>();
 			return go.AddComponent<T>();
 		}

@@ -105,12 +105,12 @@ namespace Player
 
 		public static void Register(Layout layout)
 		{
-			Host.RegisterScene(layout.Id, () => Build(layout));
+			Host.RegisterScene(layout.Id, () => Make(layout));
 		}
 
 		// ---- the level ----
 
-		static void Build(Layout layout)
+		static void Make(Layout layout)
 		{
 			new GameObject("LevelStart").AddComponent<ProfileGuard>();
 
@@ -122,38 +122,38 @@ namespace Player
 					Host.RegisterAsset(sheet + "/" + level, Resources.Load<Sprite>(sheet + "_" + level));
 			}
 
-			Camera main = Add<Camera>(Obj("Main Camera", null, 0f, 0f, -1000f));
+			Camera main = Build.Object("Main Camera", null, 0f, 0f, -1000f).AddComponent<Camera>();
 			main.orthographicSize = 384f;
 			main.gameObject.tag = "MainCamera";
 			main.gameObject.AddComponent<SortedRaycast>();
-			Camera gui = Add<Camera>(Obj("GuiCamera", null, 0f, 0f, -1000f));
+			Camera gui = Build.Object("GuiCamera", null, 0f, 0f, -1000f).AddComponent<Camera>();
 			gui.orthographicSize = 384f;
 			gui.gameObject.tag = "GuiCamera";
 
 			// The testers' tools: the console that shows logged errors, and the QA tools kept from scene to scene.
-			Obj("DebugConsole").AddComponent<DebugConsole>();
+			Build.Object("DebugConsole").AddComponent<DebugConsole>();
 			QAScenes.Tools();
 
 			Sprite("background", null, 0f, 0f, 100f);
 
-			Obj("ResourceManager").AddComponent<ResourceManager>();
-			Obj("ChainManager").AddComponent<ChainManager>();
-			Obj("PathfindingManager").AddComponent<PathfindingManager>();
-			Obj("SortedRaycastManager").AddComponent<SortedRaycastManager>();
+			Build.Object("ResourceManager").AddComponent<ResourceManager>();
+			Build.Object("ChainManager").AddComponent<ChainManager>();
+			Build.Object("PathfindingManager").AddComponent<PathfindingManager>();
+			Build.Object("SortedRaycastManager").AddComponent<SortedRaycastManager>();
 
 			// The menu starts before GameWorld, which hands the clock its time in its own Start.
-			GameObject menu = Obj("IngameMenu", null, 0f, 0f, -50f);
+			GameObject menu = Build.Object("IngameMenu", null, 0f, 0f, -50f);
 			menu.tag = "IngameMenu";
 			IngameMenuParts(menu.AddComponent<IngameMenu>());
 
-			GameObject world = Obj("GameWorld");
+			GameObject world = Build.Object("GameWorld");
 			world.AddComponent<GameWorld>();
-			Set(world.GetComponent<GameWorld>(), "m_AllResources", new List<Obstacle>());
+			Build.Set(world.GetComponent<GameWorld>(), "m_AllResources", new List<Obstacle>());
 
 			Field[] fields = new Field[layout.Fields.Length];
-			GameObject walk = Obj("fields");
+			GameObject walk = Build.Object("fields");
 			for (int i = 0; i < fields.Length; i++)
-				fields[i] = (Field)Obj("field" + i, walk, layout.Fields[i][0], layout.Fields[i][1]).AddComponent(layout.FieldType ?? typeof(Field));
+				fields[i] = (Field)Build.Object("field" + i, walk, layout.Fields[i][0], layout.Fields[i][1]).AddComponent(layout.FieldType ?? typeof(Field));
 			for (int i = 0; i < fields.Length; i++)
 			{
 				Field[] neighbors = new Field[layout.Neighbors[i].Length];
@@ -165,11 +165,11 @@ namespace Player
 			foreach (Placed p in layout.Objects)
 				placed[p.Name] = Place(p, fields[p.Field]);
 			foreach (Placed p in layout.Objects)
-				if (p.Generates != null) Set(placed[p.Name].GetComponent<Stand>(), "m_GeneratedResource", placed[p.Generates]);
+				if (p.Generates != null) Build.Set(placed[p.Name].GetComponent<Stand>(), "m_GeneratedResource", placed[p.Generates]);
 			if (layout.Link != null) layout.Link(placed);
 
 			// Restores the level as the player left it, when its state was saved (GameStateManager).
-			Obj("GameStateInitializer").AddComponent<GameStateInitializer>();
+			Build.Object("GameStateInitializer").AddComponent<GameStateInitializer>();
 		}
 
 		static GameObject Place(Placed p, Field field)
@@ -179,7 +179,7 @@ namespace Player
 			BoxCollider2D box = go.AddComponent<BoxCollider2D>();
 			box.size = new Vector2(60f, 60f);
 			go.AddComponent<LevelObject>().BalanceID = p.BalanceID;
-			Set(go.GetComponent<FrameAssist>(), "m_Frame", p.Frame);
+			Build.Set(go.GetComponent<FrameAssist>(), "m_Frame", p.Frame);
 			ObjectBase obj;
 			switch (p.Kind)
 			{
@@ -197,7 +197,7 @@ namespace Player
 					stand.m_UpgradeIcon = Icon("upgradeIcon", go);
 					GameObject standWorker = Sprite("standWorker", null, 0f, 0f, 0f);
 					standWorker.AddComponent<Animator>();
-					Obj("standWorkerDummy", go, 30f, 0f, -1f).AddComponent<standWorkerDummy>().standWorkerPrefab = Host.Prefab(standWorker);
+					Build.Object("standWorkerDummy", go, 30f, 0f, -1f).AddComponent<standWorkerDummy>().standWorkerPrefab = Host.Prefab(standWorker);
 					obj = stand;
 					break;
 				case "WorkerStand":
@@ -245,7 +245,7 @@ namespace Player
 		{
 			menu.m_ResourceImage = ResourceImagePrefab();
 			menu.m_CostTooltipPrefab = CostTooltipPrefab();
-			menu.m_IndicatorPrefab = Host.Prefab(Add<Indicator>(Sprite("indicator", null, 0f, 0f, 0f)).gameObject);
+			menu.m_IndicatorPrefab = Host.Prefab(Sprite("indicator", null, 0f, 0f, 0f).AddComponent<Indicator>().gameObject);
 			menu.m_ChoiceMenuPrefab = ChoiceMenuPrefab();
 			menu.m_GoalPrefab = GoalPrefab();
 			menu.m_GoalBonusPrefab = GoalBonusPrefab();
@@ -262,7 +262,7 @@ namespace Player
 			menu.m_ProgressBarPrefab = ProgressBarPrefab();
 			menu.m_FailScreenPrefab = FailScreenPrefab();
 			menu.m_finishButtonPrefab = FinishButtonPrefab();
-			menu.m_FadeObjectPrefab = Host.Prefab(Add<FadingObject>(Obj("fadeObject")).gameObject);
+			menu.m_FadeObjectPrefab = Host.Prefab(Build.Object("fadeObject").AddComponent<FadingObject>().gameObject);
 			menu.m_ChainTickPrefab = Host.Prefab(Sprite("chainTick", null, 0f, 0f, 0f));
 			menu.m_GoalEffectPrefab = Effect("goalEffect");
 			menu.m_GoalStarsPrefab = Effect("goalStars");
@@ -284,7 +284,7 @@ namespace Player
 
 		static GameObject CostTooltipPrefab()
 		{
-			GameObject tip = Obj("costTooltip", null, 0f, 0f, -60f);
+			GameObject tip = Build.Object("costTooltip", null, 0f, 0f, -60f);
 			foreach (string part in new[] { "title", "cost", "gain", "problem", "desc" }) Label(part, tip, "");
 			CostTooltip cost = tip.AddComponent<CostTooltip>();
 			cost.m_BackgroundGreenPrefab = Host.Prefab(Resizable("costTooltipGreen"));
@@ -297,7 +297,7 @@ namespace Player
 		{
 			GameObject button = Button<ChoiceMenuBtn>("choiceMenuButton", null, 0f, 0f);
 			Sprite("icon", button, 0f, 0f, -1f);
-			GameObject choice = Obj("choiceMenu", null, 0f, 0f, -55f);
+			GameObject choice = Build.Object("choiceMenu", null, 0f, 0f, -55f);
 			ChoiceMenu menu = choice.AddComponent<ChoiceMenu>();
 			menu.m_Button = Host.Prefab(button);
 			menu.m_Radius = 60f;
@@ -310,12 +310,12 @@ namespace Player
 			GameObject tile = Sprite("goalMenuTile", null, 0f, 340f, -50f);
 			tile.AddComponent<GuiResponsive>();
 			GoalMenuTile t = tile.AddComponent<GoalMenuTile>();
-			Set(t, "m_GoalIncomplete", Resources.Load<Sprite>("game/menu/goalIncomplete"));
-			Set(t, "m_GoalComplete", Resources.Load<Sprite>("game/menu/goalComplete"));
-			Set(t, "m_TickRenderer", Sprite("tick", tile, 0f, 0f, -1f).GetComponent<SpriteRenderer>());
-			Set(t, "m_Label", Label("label", tile, "").GetComponent<TMPro.TextMeshPro>());
-			Set(t, "m_IconRenderer", Sprite("icon", tile, 0f, 0f, -1f).GetComponent<SpriteRenderer>());
-			GameObject goal = Obj("goal");
+			Build.Set(t, "m_GoalIncomplete", Resources.Load<Sprite>("game/menu/goalIncomplete"));
+			Build.Set(t, "m_GoalComplete", Resources.Load<Sprite>("game/menu/goalComplete"));
+			Build.Set(t, "m_TickRenderer", Sprite("tick", tile, 0f, 0f, -1f).GetComponent<SpriteRenderer>());
+			Build.Set(t, "m_Label", Label("label", tile, "").GetComponent<TMPro.TextMeshPro>());
+			Build.Set(t, "m_IconRenderer", Sprite("icon", tile, 0f, 0f, -1f).GetComponent<SpriteRenderer>());
+			GameObject goal = Build.Object("goal");
 			goal.AddComponent<Goal>().m_GoalMenuTilePrefab = Host.Prefab(tile);
 			return Host.Prefab(goal);
 		}
@@ -415,7 +415,7 @@ namespace Player
 			}
 			GameObject skip = Button("button", dialogue, 500f, -330f);
 			skip.GetComponent<SpriteRenderer>().sortingOrder = 60;
-			Set(skip.AddComponent<GuiResponsive>(), "mOffset", new Vector2(500f, -330f));
+			Build.Set(skip.AddComponent<GuiResponsive>(), "mOffset", new Vector2(500f, -330f));
 			dialogue.AddComponent<DialogueMenu>();
 			return Host.Prefab(dialogue);
 		}
@@ -457,7 +457,7 @@ namespace Player
 
 		static GameObject SubtitlesPrefab()
 		{
-			GameObject subtitles = Obj("ingameSubtitles", null, 0f, 0f, -60f);
+			GameObject subtitles = Build.Object("ingameSubtitles", null, 0f, 0f, -60f);
 			subtitles.AddComponent<IngameSubtitles>().m_ResourcePrefab = Host.Prefab(Frame("subtitleResource", null, 0f, 0f));
 			IngameSubtitles sub = subtitles.GetComponent<IngameSubtitles>();
 			sub.m_SubtitlePosition = new Vector2(0f, 250f);
@@ -532,8 +532,8 @@ namespace Player
 		/// level's row unlocks it, placed by the menu down the left edge, and the tooltip they share.</summary>
 		static GameObject BonusMenuPrefab()
 		{
-			GameObject bonus = Obj("bonusMenu", null, -600f, 0f, -50f);
-			GameObject tip = Obj("bonusTooltip", bonus, 0f, 0f, -5f);
+			GameObject bonus = Build.Object("bonusMenu", null, -600f, 0f, -50f);
+			GameObject tip = Build.Object("bonusTooltip", bonus, 0f, 0f, -5f);
 			Sprite("background", tip, 0f, 0f, 1f);
 			foreach (string part in new[] { "bonusName", "bonusDesc", "bonusStatus" }) Label(part, tip, "");
 			tip.AddComponent<GuiResizable>();
@@ -557,7 +557,7 @@ namespace Player
 		/// buttons set.</summary>
 		static GameObject DrawnEffect(string name)
 		{
-			GameObject fx = Obj(name);
+			GameObject fx = Build.Object(name);
 			fx.AddComponent<ParticleSystem>();
 			fx.AddComponent<MeshRenderer>();
 			return Host.Prefab(fx);
@@ -594,36 +594,18 @@ namespace Player
 
 		static GameObject FinishButtonPrefab()
 		{
-			GameObject finish = Obj("finishButton", null, 0f, 0f, -40f);
+			GameObject finish = Build.Object("finishButton", null, 0f, 0f, -40f);
 			Button("button", finish, 0f, 0f);
 			return Host.Prefab(finish);
 		}
 
 		// ---- parts ----
 
-		internal static GameObject Obj(string name, GameObject parent = null, float x = 0f, float y = 0f, float z = 0f)
-		{
-			GameObject go = new GameObject(name);
-			if (parent != null) go.transform.SetParent(parent.transform, false);
-			go.transform.localPosition = new Vector3(x, y, z);
-			return go;
-		}
-
-		static T Add<T>(GameObject go) where T : Component
-		{
-			return go.AddComponent<T>();
-		}
-
-		static void Set(object target, string field, object value)
-		{
-			Host.SetField(target, field, value);
-		}
-
 		/// <summary>An object drawn by a sprite (blank, named after the object), with the frame assist
 		/// that sprites are shown through.</summary>
 		internal static GameObject Sprite(string name, GameObject parent, float x, float y, float z)
 		{
-			GameObject go = Obj(name, parent, x, y, z);
+			GameObject go = Build.Object(name, parent, x, y, z);
 			go.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("game/" + name);
 			go.AddComponent<FrameAssist>();
 			return go;
@@ -632,7 +614,7 @@ namespace Player
 		/// <summary>A background that grows with its content.</summary>
 		static GameObject Resizable(string name)
 		{
-			GameObject go = Obj(name);
+			GameObject go = Build.Object(name);
 			Sprite("background", go, 0f, 0f, 0f);
 			go.AddComponent<GuiResizable>();
 			return go;
@@ -640,7 +622,7 @@ namespace Player
 
 		static GameObject Label(string name, GameObject parent, string text)
 		{
-			GameObject go = Obj(name, parent, 0f, 0f, -1f);
+			GameObject go = Build.Object(name, parent, 0f, 0f, -1f);
 			go.AddComponent<TMPro.TextMeshPro>().text = text;
 			return go;
 		}
@@ -675,7 +657,7 @@ namespace Player
 
 		internal static GameObject Effect(string name)
 		{
-			GameObject fx = Obj(name);
+			GameObject fx = Build.Object(name);
 			fx.AddComponent<ParticleSystem>();
 			return Host.Prefab(fx);
 		}
@@ -685,7 +667,7 @@ namespace Player
 		{
 			List<DynamicFields.NameValue> fields = new List<DynamicFields.NameValue>();
 			for (int i = 0; i < nameValues.Length; i += 2) fields.Add(new DynamicFields.NameValue { Name = nameValues[i], Value = nameValues[i + 1] });
-			Set(go.AddComponent<DynamicFields>(), "m_Fields", fields);
+			Build.Set(go.AddComponent<DynamicFields>(), "m_Fields", fields);
 		}
 
 		internal static ObjectBase CoinObject(GameObject go)

@@ -98,7 +98,7 @@ namespace Player
 		{
 			WaterSpawner spawner = go.AddComponent<WaterSpawner>();
 			spawner.Dummies = new List<GameObject>();
-			for (int i = 0; i < places; i++) spawner.Dummies.Add(Obj("dummy" + i, go, 20f * i - 20f, -20f, -1f));
+			for (int i = 0; i < places; i++) spawner.Dummies.Add(Build.Object("dummy" + i, go, 20f * i - 20f, -20f, -1f));
 		}
 
 		static GameObject Waterguy()
@@ -183,7 +183,7 @@ namespace Player
 			Sprite[] frames = new Sprite[4];
 			for (int i = 0; i < frames.Length; i++) frames[i] = Resources.Load<Sprite>("game/theRock" + i);
 			Build.Set(go.GetComponent<FrameAssist>(), "m_Frames", frames);
-			Obj("rockDust", go, 0f, 0f, -1f).AddComponent<ParticleSystem>();
+			Build.Object("rockDust", go, 0f, 0f, -1f).AddComponent<ParticleSystem>();
 			return go.AddComponent<TheRock>();
 		}
 
@@ -206,8 +206,8 @@ namespace Player
 		/// <summary>The spill is drawn by its particles only.</summary>
 		static ObjectBase OilSpill(GameObject go)
 		{
-			Obj("oil", go, 0f, 0f, -1f).AddComponent<ParticleSystem>();
-			Obj("oil (1)", go, 10f, -5f, -1f).AddComponent<ParticleSystem>();
+			Build.Object("oil", go, 0f, 0f, -1f).AddComponent<ParticleSystem>();
+			Build.Object("oil (1)", go, 10f, -5f, -1f).AddComponent<ParticleSystem>();
 			return go.AddComponent<OilSpill>();
 		}
 
@@ -278,7 +278,7 @@ namespace Player
 
 		static ObjectBase CashStatue(GameObject go)
 		{
-			Obj("coinSparkle", go, 0f, 20f, -1f).AddComponent<ParticleSystem>();
+			Build.Object("coinSparkle", go, 0f, 20f, -1f).AddComponent<ParticleSystem>();
 			CashStatue statue = go.AddComponent<CashStatue>();
 			statue.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
 			statue.m_UpgradeIcon = Sprite("upgradeIcon", go, 0f, 50f, -1f);
@@ -453,7 +453,7 @@ namespace Player
 		static GameObject Boat()
 		{
 			GameObject boat = Sprite("boat", null, 0f, 0f, -4f);
-			Obj("wake", boat, 0f, 0f, 1f).AddComponent<ParticleSystem>();
+			Build.Object("wake", boat, 0f, 0f, 1f).AddComponent<ParticleSystem>();
 			boat.AddComponent<LevelObject>().BalanceID = "Boat";
 			Boat b = boat.AddComponent<Boat>();
 			b.m_BoatNormalSprites = new[] { Resources.Load<Sprite>("game/boat") };
@@ -473,7 +473,7 @@ namespace Player
 		/// fields say: the chance and time of a start, how many at once, their loads and speeds.</summary>
 		static void RaftSpawner(float x, float y)
 		{
-			GameObject go = Obj("RaftSpawner", null, x, y, 0f);
+			GameObject go = Build.Object("RaftSpawner", null, x, y, 0f);
 			Build.Sprite(go, "game/raftSpawner");
 			Fields(go, "spawnchance", "100", "spawnlimit", "1", "spawntime", "2 4", "restypes", "Wood Tool", "raftspeed", "100 150");
 			go.AddComponent<HomeObject>();
@@ -509,7 +509,7 @@ namespace Player
 			coin.AddComponent<Animator>();
 			coin.AddComponent<LevelObject>().BalanceID = "Coin";
 			coin.AddComponent<CoinRaft>();
-			Obj("Wake", raft, 0f, 0f, 1f).AddComponent<ParticleSystem>();
+			Build.Object("Wake", raft, 0f, 0f, 1f).AddComponent<ParticleSystem>();
 			return Host.Prefab(raft);
 		}
 
@@ -568,7 +568,7 @@ namespace Player
 		static ObjectBase PierBoat(GameObject go)
 		{
 			go.GetComponent<BoxCollider2D>().size = Vector2.zero;
-			Obj("wake", go, 0f, 0f, 1f).AddComponent<ParticleSystem>();
+			Build.Object("wake", go, 0f, 0f, 1f).AddComponent<ParticleSystem>();
 			Boat boat = go.AddComponent<Boat>();
 			boat.m_BoatNormalSprites = new[] { Resources.Load<Sprite>("game/boat") };
 			boat.m_BoatCarrySprites = new[] { Resources.Load<Sprite>("game/boatCarry") };
@@ -604,9 +604,9 @@ namespace Player
 			d.IsPlayerCreature = true;
 			d.CanTravelOnWater = true;
 			d.m_CarryIcon = Sprite("carryIcon", diver, 0f, 40f, 0f);
-			GameObject bubbles = Obj("diverParticles", null, 0f, 0f, -1f);
+			GameObject bubbles = Build.Object("diverParticles", null, 0f, 0f, -1f);
 			foreach (string name in new[] { "BubbleWakeBig", "BubbleWakeSmall", "CircleWake", "CircleWakeShadow" })
-				Obj(name, bubbles, 0f, 0f, 0f).AddComponent<ParticleSystem>();
+				Build.Object(name, bubbles, 0f, 0f, 0f).AddComponent<ParticleSystem>();
 			bubbles.AddComponent<DiverParticles>();
 			d.m_WaterParticlesPrefab = Host.Prefab(bubbles);
 			return Host.Prefab(diver);
@@ -663,8 +663,8 @@ namespace Player
 			go.AddComponent<Creature>().BalanceID = "sailboat";
 			NicoleBoat boat = go.AddComponent<NicoleBoat>();
 			boat.CanTravelOnWater = true;
-			Obj("NicoleWake", go, 0f, -40f, 1f).AddComponent<ParticleSystem>();
-			Obj("NicoleKilwater", go, 0f, -40f, 1f).AddComponent<ParticleSystem>();
+			Build.Object("NicoleWake", go, 0f, -40f, 1f).AddComponent<ParticleSystem>();
+			Build.Object("NicoleKilwater", go, 0f, -40f, 1f).AddComponent<ParticleSystem>();
 			GameObject sailor = Sprite("sailor", go, 15f, 0f, -1f);
 			sailor.AddComponent<Animator>();
 			sailor.AddComponent<NicoleWorker>().m_Direction = "sw";
