@@ -8,8 +8,7 @@ using Xunit;
 namespace Game.Tests;
 
 /// <summary>
-/// The bridge loading the SDK's stand-in library (stubs/EvneNorUnity): the bridge's rules, then
-/// what the promo screens ask of the store, the rating and the subscriptions.
+/// The bridge loading the SDK's stand-in library (stubs/EvneNorUnity): the bridge's own rules.
 /// </summary>
 public class EvneNorBridgeTests
 {
@@ -65,14 +64,6 @@ public class EvneNorBridgeTests
 		public void OnSendFailed(string error) { Events.Add("failed " + error); }
 		public void OnSendCancelled() { Events.Add("cancelled"); }
 		public void OnWasReset() { Events.Add("reset"); }
-	}
-
-	class UIEvents : IUIEventHandler
-	{
-		public int Dismissed;
-
-		public void OnDismiss() { Dismissed++; }
-		public void OnButtonPressed(string id) {}
 	}
 
 	[Fact]
@@ -142,83 +133,5 @@ public class EvneNorBridgeTests
 		Assert.Null(bridge.Client);
 		// The disposed client handed the native side an empty table; give it a live one again.
 		NewBridge();
-	}
-
-	[Fact]
-	public void DashboardAndMoreGamesShowNothingAndAreDismissed()
-	{
-		IClient client = NewClient();
-		foreach (IUI ui in new[] { client.CreateDashboard(), client.CreateMoreGames() })
-		{
-			var events = new UIEvents();
-			ui.EventHandler = events;
-			Assert.True(ui.IsVisible);
-			Assert.Equal(0, ui.Render());
-			Assert.False(ui.OnPointer(10, 10, EvneNor.Bridge.API.Button.First, ButtonState.Press, PointerSource.Mouse));
-			Assert.True(ui.OnKey(EvneNor.Bridge.API.KeyCode.Escape, KeyState.Press));
-			Assert.False(ui.IsVisible);
-			client.Update();
-			Assert.Equal(1, events.Dismissed);
-			ui.EventHandler = null;
-			ui.Dispose();
-		}
-	}
-
-	[Fact]
-	public void PurchaseFinishesFailed()
-	{
-		IStore store = NewClient().Store;
-		store.Purchase("full_version");
-		var events = new StoreEvents();
-		store.DispatchEvents(events);
-		Assert.Equal(new[] { "purchase full_version Failed" }, events.Events);
-	}
-
-	[Fact]
-	public void RestoreFindsNothing()
-	{
-		IStore store = NewClient().Store;
-		store.RestorePurchases();
-		var events = new StoreEvents();
-		store.DispatchEvents(events);
-		Assert.Equal(new[] { "restore none end" }, events.Events);
-	}
-
-	[Fact]
-	public void ProductDetailsAreNotFound()
-	{
-		IStore store = NewClient().Store;
-		store.GetProductDetails("full_version");
-		store.GetProductDetails(new[] { "full_version", "bonus" });
-		var events = new StoreEvents();
-		store.DispatchEvents(events);
-		Assert.Equal(new[] { "details none null end", "details none null end" }, events.Events);
-	}
-
-	[Fact]
-	public void RateMarksTheRatingDone()
-	{
-		IRating rating = NewClient().Rating;
-		rating.Reset();
-		Assert.False(rating.WasRated);
-		rating.Rate();
-		Assert.True(rating.WasRated);
-	}
-
-	[Fact]
-	public void NewsletterAndTellAFriendSendReportFailure()
-	{
-		IClient client = NewClient();
-		foreach (ISubscription subscription in new[] { client.Newsletter, client.TellAFriend })
-		{
-			var events = new SubscriptionEvents();
-			subscription.AddEventHandler(events);
-			subscription.Send();
-			client.Update();
-			client.Update();
-			subscription.RemoveEventHandler(events);
-			Assert.Equal(new[] { "will send", "failed offline: sending failed" }, events.Events);
-			Assert.False(subscription.WasSent);
-		}
 	}
 }

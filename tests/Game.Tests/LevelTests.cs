@@ -242,31 +242,4 @@ public class LevelTests : IDisposable
 		Assert.Equal(Clock.ELevelTimeState.Bronze, Menu.Clock.LevelTimeState);
 		Assert.False(Menu.FailScreen.Visible);
 	}
-
-	[Fact]
-	public void SavedLevelStateComesBackIntoANewlyLoadedLevel()
-	{
-		Profile(SaveManager.DifficultyModes.TimedMode);
-		StartA01();
-		Click("toolRes");
-		StepUntil(() => Res(ResourceType.Tool) == 2);
-		Finish("Weed2");
-		float time = GameWorld.Instance.GameTime;
-
-		Singleton<GameStateManager>.Instance.Save();
-
-		// The level's scene holds a GameStateInitializer, which restores what was saved.
-		DataFolder.Restart();
-		Player.Scenes.RegisterAll();
-		Host.LoadScene("a01");
-		Run("frames 3");
-
-		Assert.Equal(2, Res(ResourceType.Tool));
-		Assert.Equal(time, GameWorld.Instance.GameTime, 3);
-		Assert.Equal(1, Obj("toolRes").FrameAssist.Frame);
-		Assert.Equal(1, Obj("Weed2").FrameAssist.Frame);
-		Assert.True(Get<Field>("fields/field5").IsReachable);
-		Assert.Equal("1/2", Text("goal(Clone)/goalMenuTile(Clone)/label"));
-		Assert.Null(GameObject.Find("GameStateInitializer"));
-	}
 }

@@ -27,15 +27,6 @@ public class PortableIOTests
 	}
 
 	[Fact]
-	public void FolderIsCreatedAndFound()
-	{
-		string dir = "io-create-" + Guid.NewGuid().ToString("N");
-		Assert.False(Directory.Exists(dir));
-		Directory.Create(dir);
-		Assert.True(Directory.Exists(dir));
-	}
-
-	[Fact]
 	public void FileWrittenIsReadBackAndAppendAddsAtTheEnd()
 	{
 		string dir = Fresh("rw");

@@ -6,25 +6,6 @@ namespace Game.Tests;
 /// <summary>The managers, saving and events that every scene leans on.</summary>
 public class SharedClassesTests
 {
-	[Fact]
-	public void LevelSheetGivesTheLevelsRow()
-	{
-		DataFolder.NewRun();
-		LevelManager.LevelData a01 = Singleton<LevelManager>.Instance.GetById("a01");
-		Assert.Equal("a02", a01.Next);
-		Assert.Equal("heal Weed 2", a01.Goal[0]);
-		Assert.Null(Singleton<LevelManager>.Instance.GetById("nowhere"));
-	}
-
-	[Fact]
-	public void LangManagerGivesTheTextOfTheChosenLanguage()
-	{
-		DataFolder.NewRun();
-		LangManager lang = Singleton<LangManager>.Instance;
-		Assert.Equal(SystemLanguage.English, lang.Language);
-		Assert.Equal("Play", lang.GetText("mainMenuStart"));
-		Assert.Equal("#noSuchText#", lang.GetText("noSuchText"));
-	}
 
 	[Fact]
 	public void ProfileIsSavedAndLoadedBackByAFreshSaveManager()

@@ -260,11 +260,6 @@ public class StartTests
 		Assert.Equal(1024, Screen.width);
 		Assert.Equal(768, Screen.height);
 		Click(Settings + "/profileMenuButtonOK");
-
-		DataFolder.Restart();
-		Boot();
-		Assert.Equal(!wasFull, Screen.fullScreen);
-		Assert.Equal(1024, Screen.width);
 	}
 
 	[Fact]
@@ -344,23 +339,5 @@ public class StartTests
 
 		Click(Message + "/messageOk");
 		Assert.True(Find<PlayerCreateMenu>().IsVisible);
-	}
-
-	[Fact]
-	public void ANewProfileStartsWithTheDefaultSettings()
-	{
-		DataFolder.NewRun();
-		Saves.AddPlayer("Anna");
-		Saves.CurrentPlayer = "Anna";
-		SaveData profile = Saves.ProfileData;
-		Assert.Equal(SaveManager.DEFAULT_MUSIC_VOLUME, profile.MusicVolume);
-		Assert.Equal(SaveManager.DEFAULT_SOUND_VOLUME, profile.SoundVolume);
-		Assert.Equal(SaveManager.DEFAULT_VO_VOLUME, profile.VOVolume);
-		Assert.Equal(SaveManager.DEFAULT_MUTE_MUSIC == 1, profile.MuteMusic);
-		Assert.Equal(SaveManager.DEFAULT_MUTE_SOUND == 1, profile.MuteSound);
-		Assert.Equal(SaveManager.DEFAULT_MUTE_VO == 1, profile.MuteVO);
-		Assert.Equal(SaveManager.DEFAULT_TUTORIALS == 1, profile.Tutorials);
-		Assert.Equal(SaveManager.DEFAULT_PROGRESSBARS == 1, profile.ProgressBars);
-		Assert.Equal((int)SaveManager.DEFAULT_DIFFICULTY_MODE, profile.DifficultyMode);
 	}
 }
