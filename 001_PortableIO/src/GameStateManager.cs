@@ -31,7 +31,8 @@ public class GameStateManager : Singleton<GameStateManager>
 
 	/// <summary>
 	/// Stores the context of each StateBehaviour of the scene that has a UniqueID under that id,
-	/// together with the loaded level's name.
+	/// together with the loaded level's name. The components of one object share its id, so they
+	/// share one context, as LoadInternal hands that one context to each of them.
 	/// </summary>
 	public void Save()
 	{
@@ -43,9 +44,12 @@ public class GameStateManager : Singleton<GameStateManager>
 			{
 				continue;
 			}
-			StateContext ctx = new StateContext();
+			StateContext ctx;
+			if (!gameState.TryGetValue(id, out ctx))
+			{
+				ctx = gameState[id] = new StateContext();
+			}
 			behaviour.Save(ctx);
-			gameState[id] = ctx;
 		}
 		new GameStateSave(gameState).Save();
 	}

@@ -57,6 +57,24 @@ public class LevelJobsTests : IDisposable
 		Assert.Equal("1/2", Text("goal(Clone)/goalMenuTile(Clone)/label"));
 	}
 
+	/// <summary>A raft is an ObstacleCreatureFake and a Raft on one object, under one id: the
+	/// context saved for it holds what each of them saved.</summary>
+	[Fact]
+	public void ContinuingB02RestoresBothComponentsOfItsRafts()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("b02");
+		int frame = UnityEngine.Object.FindObjectOfType<Raft>().GetComponent<ObstacleCreatureFake>().FrameAssist.Frame;
+
+		LeaveForTheMainMenu("pauseButtonMainMenu");
+		Click("MainMenu/mainStartBtn");
+		Click("ConfirmMenu(Clone)/confirmYes");
+		StepUntil(() => Application.loadedLevelName == "b02" && GameWorld.Instance != null, 60);
+		Run("frames 5");
+
+		Assert.Equal(frame, UnityEngine.Object.FindObjectOfType<Raft>().GetComponent<ObstacleCreatureFake>().FrameAssist.Frame);
+	}
+
 	[Fact]
 	public void DecliningToContinueDropsTheSavedLevel()
 	{
