@@ -3,6 +3,7 @@ using UnityEngine;
 using EvneNor.Bridge;
 using EvneNor.Bridge.API;
 using EvneNor.Bridge.API.Internal;
+using EvneNor.Bridge.Wrapper;
 
 /// <summary>
 /// The scripts' door to the promotion SDK: hands each call on to the bridge's client. The client
@@ -55,12 +56,14 @@ public static class EvneNorClient
 	}
 
 	/// <summary>
-	/// Ends the client for the rest of the run.
+	/// Ends the client's session. The bridge holds one client a run, which its Dispose would leave
+	/// unable to start again, so only the native side is finalized and the next Initialize starts
+	/// a new session.
 	/// </summary>
 	public static void Dispose()
 	{
 		m_IsInitialized = false;
-		Client.Dispose();
+		Natives.FinalizeClient();
 	}
 
 	public static void Update()

@@ -85,7 +85,7 @@ public class PromoTests
 		Assert.Equal("menu", Application.loadedLevelName);
 	}
 
-	/// <summary>testScene in one go, as the bridge's client starts only once a run: the dashboard and
+	/// <summary>testScene in one go: the dashboard and
 	/// more-games screens open and close, the store sells and restores nothing and finds no product,
 	/// Rate marks the rating done, and the newsletter and tell-a-friend sends fail. The clicks are at
 	/// the screen pixels (from the bottom left of the 1280x720 window) where the screens lay out their
@@ -137,6 +137,25 @@ public class PromoTests
 		}
 		Run("frames 1");
 		Assert.Contains("button: Next Scene", Gui());
+	}
+
+	/// <summary>Next Scene loads testScene again: the tester leaving ends the SDK's session, and the
+	/// new one starts it again and opens its dashboard.</summary>
+	[Fact]
+	public void NextSceneStartsTheSdkAgainInTheNewTestScreen()
+	{
+		DataFolder.NewRun();
+		Player.Scenes.RegisterAll();
+		Host.LoadScene("testScene");
+		Host.Step();
+		PromoTester first = UnityEngine.Object.FindObjectOfType<PromoTester>();
+		ClickAt(80, 690);  // Back
+		ClickAt(80, 390);  // Next Scene
+		Run("frames 2");
+
+		Assert.False(first);
+		Assert.True(EvneNorClient.IsInitialized);
+		Assert.Equal(new[] { "button: Back" }, Gui());
 	}
 
 	[Fact]
