@@ -29,21 +29,23 @@ public class SortedRaycast : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The object whose collider is in front under the mouse, or null.
+	/// The object whose collider is in front under the mouse, as seen by the camera this raycaster
+	/// sits on, or null. A collider on the "Ignore Raycast" layer is passed through.
 	/// </summary>
 	public GameObject Raycast()
 	{
-		Camera mainCamera = Camera.main;
-		if (mainCamera == null)
+		Camera raycastCamera = GetComponent<Camera>();
+		if (raycastCamera == null || !raycastCamera.enabled)
 		{
 			return null;
 		}
-		Vector2 point = mainCamera.ScreenToWorldPoint(Input.mousePosition);
+		Vector2 point = raycastCamera.ScreenToWorldPoint(Input.mousePosition);
+		int ignoredLayer = LayerMask.NameToLayer("Ignore Raycast");
 
 		GameObject front = null;
 		foreach (Collider2D collider in FindObjectsOfType<Collider2D>())
 		{
-			if (!collider.enabled || !collider.gameObject.activeInHierarchy || !collider.OverlapPoint(point))
+			if (!collider.enabled || !collider.gameObject.activeInHierarchy || collider.gameObject.layer == ignoredLayer || !collider.OverlapPoint(point))
 			{
 				continue;
 			}

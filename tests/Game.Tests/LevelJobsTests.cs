@@ -265,6 +265,24 @@ public class LevelJobsTests : IDisposable
 		Assert.True(Obj("Weed2").areAnyCreaturesSent());
 	}
 
+	[Fact]
+	public void AClickPassesThroughAnObjectTheTutorialBlocks()
+	{
+		TutorialsOn();
+		StartLevel("a01");
+		WaitForHint("tut_a01_1");
+		Click("tutorial(Clone)/tutorialOkButton");
+		WaitForHint("tut_a01_1b");
+		// The hint leaves toolRes clickable and moves Weed2 to Ignore Raycast; toolRes is put behind Weed2.
+		Vector3 weed = Obj("Weed2").transform.position;
+		Obj("toolRes").transform.position = new Vector3(weed.x, weed.y, weed.z + 1f);
+
+		Click("Weed2");
+
+		Assert.True(Obj("toolRes").areAnyCreaturesSent());
+		Assert.False(Obj("Weed2").areAnyCreaturesSent());
+	}
+
 	// ---- dialogues (job 6) ----
 
 	const string Dialogue = "dialogueMenu(Clone)";

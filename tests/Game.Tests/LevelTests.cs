@@ -180,6 +180,20 @@ public class LevelTests : IDisposable
 		Assert.Equal(0, Obj("toolRes").FrameAssist.Frame);
 	}
 
+	[Fact]
+	public void TheBriefingListsTheGoalsOnceTheyHaveStarted()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		Player.Scenes.RegisterAll();
+		Host.LoadScene("a01");
+		Run("frames 5");
+
+		// IngameMenu.Start makes the goals and hands them to the briefing by a zero-delay Invoke.
+		string screen = Run("screen");
+		Assert.Contains("briefingMenu(Clone)/briefGoal(Clone)/briefGoalText \"Clear the weeds (0/2)\"", screen);
+		Assert.Contains("briefingMenu(Clone)/briefGoal(Clone)/briefGoalText \"Build the tool stand", screen);
+	}
+
 	// ---- the rules beneath ----
 
 	[Fact]

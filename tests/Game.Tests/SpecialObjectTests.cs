@@ -242,6 +242,7 @@ public class SpecialObjectTests : IDisposable
 	/// <summary>Picks the choice of the given number in the open choice menu.</summary>
 	static void Choose(int level)
 	{
+		Host.Step();   // a button's collider comes on with its zero-delay Invoke, on the frame after the menu opens
 		foreach (ChoiceMenuBtn button in UnityEngine.Object.FindObjectsOfType<ChoiceMenuBtn>())
 			if (button.ChoiceLevel == level && button.GetComponent<Collider2D>().enabled)
 			{
