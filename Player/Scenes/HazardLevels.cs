@@ -567,7 +567,7 @@ namespace Player
 		}
 
 		/// <summary>A player's helper: a creature of the given script and balance row.</summary>
-		static GameObject Helper<T>(string name, string creatureID) where T : CreatureBase
+		internal static GameObject Helper<T>(string name, string creatureID) where T : CreatureBase
 		{
 			GameObject guy = Sprite(name, null, 0f, 0f, -5f);
 			guy.AddComponent<Creature>().BalanceID = creatureID;
@@ -578,7 +578,7 @@ namespace Player
 		}
 
 		/// <summary>A stand that houses helpers: built (frame 1) it has one from the start.</summary>
-		static ObjectBase Creaturestand<T>(GameObject go, GameObject helper) where T : Creaturestand
+		internal static ObjectBase Creaturestand<T>(GameObject go, GameObject helper) where T : Creaturestand
 		{
 			go.AddComponent<HomeObject>().m_HeadPrefabs = new List<HomeHead>();
 			T stand = go.AddComponent<T>();

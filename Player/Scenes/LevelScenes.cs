@@ -192,13 +192,7 @@ namespace Player
 					obj = van;
 					break;
 				case "Stand":
-					Stand stand = go.AddComponent<Stand>();
-					stand.m_BuildIcon = Icon("buildIcon", go);
-					stand.m_UpgradeIcon = Icon("upgradeIcon", go);
-					GameObject standWorker = Sprite("standWorker", null, 0f, 0f, 0f);
-					standWorker.AddComponent<Animator>();
-					Build.Object("standWorkerDummy", go, 30f, 0f, -1f).AddComponent<standWorkerDummy>().standWorkerPrefab = Host.Prefab(standWorker);
-					obj = stand;
+					obj = StandParts(go, go.AddComponent<Stand>());
 					break;
 				case "WorkerStand":
 					WorkerStand home = go.AddComponent<WorkerStand>();
@@ -232,6 +226,17 @@ namespace Player
 		static GameObject Head()
 		{
 			return Host.Prefab(Sprite("workerHead", null, 0f, 0f, 0f));
+		}
+
+		/// <summary>A stand's build and upgrade icons, and the placeholder its worker is made from.</summary>
+		internal static T StandParts<T>(GameObject go, T stand) where T : Stand
+		{
+			stand.m_BuildIcon = Icon("buildIcon", go);
+			stand.m_UpgradeIcon = Icon("upgradeIcon", go);
+			GameObject standWorker = Sprite("standWorker", null, 0f, 0f, 0f);
+			standWorker.AddComponent<Animator>();
+			Build.Object("standWorkerDummy", go, 30f, 0f, -1f).AddComponent<standWorkerDummy>().standWorkerPrefab = Host.Prefab(standWorker);
+			return stand;
 		}
 
 		static GameObject Icon(string name, GameObject parent)

@@ -167,7 +167,7 @@ namespace Player
 			return crate;
 		}
 
-		static GameObject Resource(string balanceID)
+		internal static GameObject Resource(string balanceID)
 		{
 			GameObject res = Sprite(balanceID, null, 0f, 0f, 0f);
 			Build.Box(res, 60f, 60f);
@@ -691,7 +691,7 @@ namespace Player
 
 		/// <summary>A set of icons of the in-game choice menu, under the name of the object it is shown
 		/// for; the objects' choices index the icons.</summary>
-		static void ChoiceSet(string name, params string[] icons)
+		internal static void ChoiceSet(string name, params string[] icons)
 		{
 			ChoiceMenu menu = ((GameObject)Object.FindObjectOfType<IngameMenu>().m_ChoiceMenuPrefab).GetComponent<ChoiceMenu>();
 			ChoiceMenu.ChoiceSet set = new ChoiceMenu.ChoiceSet { Name = name, Icons = new Sprite[icons.Length] };

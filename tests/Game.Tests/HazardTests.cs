@@ -20,13 +20,6 @@ public class HazardTests : IDisposable
 
 	static Burglar[] LiveBurglars() { return System.Array.FindAll(All<Burglar>(), b => b.IsAlive); }
 
-	/// <summary>Clicks where the object is now: the raiders are clones of one name, and they move.</summary>
-	static void ClickAt(Component target)
-	{
-		Vector3 point = Host.ScreenPointOf(target.gameObject).Value;
-		Assert.Equal("", Run("clickat " + point.x + " " + point.y));
-	}
-
 	/// <summary>Nothing else is under the raider to take a click: it has walked off its spawner, where
 	/// its pooled fellows wait, and stands clear of the level's objects.</summary>
 	static bool InTheOpen(ObstacleCreature raider, string spawner)

@@ -25,6 +25,26 @@ static class LevelPlay
 	/// <summary>Finishes the object's work at once, as the first commit's fix-all does.</summary>
 	public static void Finish(string name) { ((Obstacle)Obj(name)).OnFixAllButtonPressed(); }
 
+	/// <summary>Clicks where the object is now: for objects that are clones of one name, or that move.</summary>
+	public static void ClickAt(Component target)
+	{
+		Vector3 point = Host.ScreenPointOf(target.gameObject).Value;
+		Assert.Equal("", Run("clickat " + point.x + " " + point.y));
+	}
+
+	/// <summary>Picks the choice of the given number in the open choice menu.</summary>
+	public static void Choose(int level)
+	{
+		foreach (ChoiceMenuBtn button in UnityEngine.Object.FindObjectsOfType<ChoiceMenuBtn>())
+			if (button.ChoiceLevel == level && button.GetComponent<Collider2D>().enabled)
+			{
+				Vector3 point = (Vector3)Host.ScreenPointOf(button.gameObject);
+				Assert.Equal("", Run("clickat " + point.x + " " + point.y));
+				return;
+			}
+		Assert.Fail("no choice " + level);
+	}
+
 	/// <summary>A profile of the given difficulty with the tutorials off, saved; then a fresh start.</summary>
 	public static void Profile(SaveManager.DifficultyModes difficulty)
 	{

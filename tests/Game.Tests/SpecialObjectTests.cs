@@ -239,19 +239,6 @@ public class SpecialObjectTests : IDisposable
 		StepUntil(() => coin.gameObject.activeSelf && coin.isDead());
 	}
 
-	/// <summary>Picks the choice of the given number in the open choice menu.</summary>
-	static void Choose(int level)
-	{
-		foreach (ChoiceMenuBtn button in UnityEngine.Object.FindObjectsOfType<ChoiceMenuBtn>())
-			if (button.ChoiceLevel == level && button.GetComponent<Collider2D>().enabled)
-			{
-				Vector3 point = (Vector3)Host.ScreenPointOf(button.gameObject);
-				Assert.Equal("", Run("clickat " + point.x + " " + point.y));
-				return;
-			}
-		Assert.Fail("no choice " + level);
-	}
-
 	[Fact]
 	public void TheHelicopterWaitsForItsPadAndFetchesTheChosenResource()
 	{
