@@ -12,6 +12,7 @@ namespace Player
 			LevelScenes.Register();
 			SpecialObjectLevels.Register();
 			HazardLevels.Register();
+			StoryLevels.Register();
 			MenuScenes.Register();
 			PromoScenes.Register();
 			QAScenes.Register();

@@ -27,8 +27,8 @@ namespace Player
 		// ---- burglars and vandals (c02) ----
 
 		/// <summary>The van, a security stand with its guard, seeds that burglars steal, a tool stand that
-		/// vandals break, a shack that hires a guard who watches the crossing, and the spawners at the
-		/// east edge.</summary>
+		/// vandals break, a shack that hires a guard who watches the crossing, the spawners at the
+		/// east edge, and an alarm whose building turns the burglars' spawner off.</summary>
 		public static readonly LevelScenes.Layout Burglars = new LevelScenes.Layout
 		{
 			Id = "c02",
@@ -37,14 +37,14 @@ namespace Player
 				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -100f, -200f },
 				new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { 200f, -200f }, new[] { -300f, -100f },
 				new[] { -100f, -100f }, new[] { 100f, -100f }, new[] { 0f, -300f }, new[] { -200f, -300f },
-				new[] { 300f, -200f },
+				new[] { 300f, -200f }, new[] { -200f, -100f },
 			},
 			Neighbors = new[]
 			{
-				new[] { 1 }, new[] { 0, 2, 7 }, new[] { 1, 3, 11 }, new[] { 2, 4, 8 },
+				new[] { 1 }, new[] { 0, 2, 7 }, new[] { 1, 3, 11, 13 }, new[] { 2, 4, 8 },
 				new[] { 3, 5, 10 }, new[] { 4, 6, 9 }, new[] { 5, 12 }, new[] { 1 },
 				new[] { 3 }, new[] { 5 }, new[] { 4 }, new[] { 2 },
-				new[] { 6 },
+				new[] { 6 }, new[] { 2 },
 			},
 			Objects =
 			{
@@ -55,6 +55,11 @@ namespace Player
 				At("Stand", "ToolStand", "ToolStand", 11, 1, null, "toolResStandRes"),
 				Regrown("toolResStandRes", "toolResStand", 11),
 				At("AutoShack", "SecurityShack", "SecurityShack", 10, 0, SecurityShack),
+				At("Alarm", "Alarm", "Alarm", 13, 0, go =>
+				{
+					Build.Object("alarmPulse", go, 0f, 20f, -1f).AddComponent<ParticleSystem>();
+					return go.AddComponent<Alarm>();
+				}),
 			},
 			Link = placed =>
 			{
@@ -65,6 +70,7 @@ namespace Player
 				burglars.m_SpawnChance = 100;
 				burglars.m_SpawnLimit = 2;
 				burglars.m_SpawnTime = new Vector2(4f, 8f);
+				placed["Alarm"].GetComponent<Alarm>().m_Spawner = burglars;
 				VandalSpawner vandals = Spawner<VandalSpawner>("VandalSpawner", 12);
 				Fields(vandals.gameObject, "spawnChance", "100", "spawnLimit", "1", "spawnTime", "20 30");
 				GameObject vandal = Raider<Vandal>("Vandal", "vandal", "VandalObjFake");

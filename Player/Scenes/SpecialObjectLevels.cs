@@ -1,9 +1,10 @@
-// The levels of the special objects, made with LevelScenes' Layout: water and the van (b04),
-// treasures (a04), the helicopter and the chapel (c01), trading (c05), boats and rafts (b02), the
-// pier and the diver (b03) and the sailboat (x01). The ids are those the tutorial names each object
-// in, c05 one in the sheet's pattern. Each object is built with the parts, serialized values and
-// dynamic fields its script reads; the rows the scripts read for them ship in config/levelManager
-// and config/balanceManager, their texts in the language sheet.
+// The levels of the special objects, made with LevelScenes' Layout: water, the van, a waterwheel
+// and a geyser (b04), treasures (a04), the helicopter and the chapel (c01), trading (c05), boats,
+// rafts, a glider shack and the water's surface (b02), the pier and the diver (b03) and the
+// sailboat (x01). The ids are those the tutorial names each object in, c05 one in the sheet's
+// pattern. Each object is built with the parts, serialized values and dynamic fields its script
+// reads; the rows the scripts read for them ship in config/levelManager and config/balanceManager,
+// their texts in the language sheet.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -28,7 +29,8 @@ namespace Player
 
 		/// <summary>The van that can be upgraded once, a water stand with its carrier, a flowerbed
 		/// that wants water before the way on opens to a pump still to build and a flowerbed beyond
-		/// it, and a tool stand that draws on a water tank, which a carrier refills.</summary>
+		/// it, a tool stand that draws on a water tank, which a carrier refills, a waterwheel that
+		/// turns once mended, and a geyser whose steam a worker stops.</summary>
 		public static readonly LevelScenes.Layout Water = new LevelScenes.Layout
 		{
 			Id = "b04",
@@ -37,12 +39,14 @@ namespace Player
 				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -200f, -300f },
 				new[] { -100f, -200f }, new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { -300f, -100f },
 				new[] { -200f, -100f }, new[] { -300f, 0f }, new[] { -100f, -300f }, new[] { 200f, -200f },
+				new[] { -400f, -100f }, new[] { -300f, -300f },
 			},
 			Neighbors = new[]
 			{
-				new[] { 1 }, new[] { 0, 2, 7 }, new[] { 1, 3, 4, 8 }, new[] { 2 },
-				new[] { 2, 5, 10 }, new[] { 4, 6 }, new[] { 5, 11 }, new[] { 1, 8, 9 },
+				new[] { 1 }, new[] { 0, 2, 7, 13 }, new[] { 1, 3, 4, 8 }, new[] { 2 },
+				new[] { 2, 5, 10 }, new[] { 4, 6 }, new[] { 5, 11 }, new[] { 1, 8, 9, 12 },
 				new[] { 7, 2 }, new[] { 7 }, new[] { 4 }, new[] { 6 },
+				new[] { 7 }, new[] { 1 },
 			},
 			Objects =
 			{
@@ -55,6 +59,12 @@ namespace Player
 				Regrown("toolResStandRes", "toolResStand", 8),
 				At("WaterTank", "WaterTank", "WaterTank", 9, 0, WaterTank),
 				At("Obstacle", "toolRes", "toolRes", 3),
+				At("AnimatedObstacle", "Waterwheel", "Waterwheel", 12, 0, go =>
+				{
+					go.AddComponent<Animator>();
+					return go.AddComponent<AnimatedObstacle>();
+				}),
+				At("ParticleObstacle", "Geyser", "Geyser", 13, 0, Geyser),
 			},
 			Link = placed =>
 			{
@@ -91,6 +101,15 @@ namespace Player
 			WaterTank tank = go.AddComponent<WaterTank>();
 			tank.m_EffectPrefab = Effect("waterTankEmpty");
 			return tank;
+		}
+
+		/// <summary>A geyser is drawn by its steam only, which a worker stops.</summary>
+		static ObjectBase Geyser(GameObject go)
+		{
+			GameObject steam = Build.Object("steam", go, 0f, 10f, -1f);
+			steam.AddComponent<ParticleSystem>();
+			steam.AddComponent<MeshRenderer>();
+			return go.AddComponent<ParticleObstacle>();
 		}
 
 		/// <summary>Where carriers stand while they fill up: one place each.</summary>
@@ -393,8 +412,8 @@ namespace Player
 
 		/// <summary>A boat shack at the shore that opens the water beyond it once built, with a buoy
 		/// out on the water, and two bigger shacks by the way; the workbenches its tutorial points at
-		/// next; and a channel where rafts come in from their spawner, moor at a dock with
-		/// a load to take off, and sail on.</summary>
+		/// next; a glider shack to mend; and a channel where rafts come in from their spawner, moor at
+		/// a dock with a load to take off, and sail on, under the water's moving surface.</summary>
 		public static readonly LevelScenes.Layout Boats = new LevelScenes.Layout
 		{
 			Id = "b02",
@@ -405,14 +424,16 @@ namespace Player
 				new[] { 100f, -100f }, new[] { 100f, -200f }, new[] { 100f, -300f }, new[] { 200f, -300f },
 				new[] { 300f, -300f }, new[] { -100f, -300f }, new[] { 0f, -300f }, new[] { -100f, -100f },
 				new[] { -200f, -100f }, new[] { -400f, -300f }, new[] { -300f, -300f }, new[] { -400f, -100f },
+				new[] { -100f, -400f },
 			},
 			Neighbors = new[]
 			{
 				new[] { 1 }, new[] { 0, 2, 6, 17, 18, 19 }, new[] { 1, 3, 4, 13, 16 }, new[] { 2 },
 				new[] { 2, 5, 15 }, new[] { 4, 7, 9 }, new[] { 1 }, new[] { 5, 8 },
 				new[] { 7, 9 }, new[] { 5, 8 }, new[] { 14, 11 }, new[] { 10, 12 },
-				new[] { 11 }, new[] { 2, 14 }, new[] { 13, 10 }, new[] { 4 },
+				new[] { 11 }, new[] { 2, 14, 20 }, new[] { 13, 10 }, new[] { 4 },
 				new[] { 2 }, new[] { 1 }, new[] { 1 }, new[] { 1 },
+				new[] { 13 },
 			},
 			Objects =
 			{
@@ -426,6 +447,7 @@ namespace Player
 				At("WorkBench", "WorkBenchTool", "WorkBenchTool", 17, 0, WorkBench),
 				At("WorkBench", "WorkBenchRock", "WorkBenchRock", 18, 0, WorkBench),
 				At("WorkBench", "WorkBenchWood", "WorkBenchWood", 19, 0, WorkBench),
+				At("Glidershack", "GliderShack", "GliderShack", 20, 0, Glidershack),
 			},
 			// The water, the workers that go on it, and the rafts' spawner with the docks on their way.
 			Link = placed =>
@@ -435,6 +457,7 @@ namespace Player
 				RaftSpawner(300f, -300f);
 				RaftGoal("RaftDock", -100f, -300f, "1", "8 10");
 				RaftGoal("RaftExit", 300f, -300f, "2", "0 0");
+				WaterWaves();
 			},
 		};
 
@@ -448,6 +471,25 @@ namespace Player
 			shack.m_Front.SetActive(false);
 			shack.m_BoatPrefab = Boat();
 			return shack;
+		}
+
+		/// <summary>The glider shack is mended, and then shows its front.</summary>
+		static ObjectBase Glidershack(GameObject go)
+		{
+			Glidershack shack = go.AddComponent<Glidershack>();
+			shack.m_Front = Sprite("gliderShackFront", go, 0f, 0f, -1f);
+			return shack;
+		}
+
+		/// <summary>The water's surface over the whole view, drawn by its texture and animation as the
+		/// level's row says; the debug menu's water toggle shows it or hides it.</summary>
+		static void WaterWaves()
+		{
+			GameObject waves = Sprite("waterWaves", null, 0f, 0f, 99f);
+			SpriteRenderer renderer = waves.GetComponent<SpriteRenderer>();
+			renderer.material.mainTexture = renderer.sprite.texture;
+			waves.AddComponent<Animator>();
+			waves.AddComponent<WaterWaves>();
 		}
 
 		static GameObject Boat()

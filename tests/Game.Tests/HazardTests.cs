@@ -5,7 +5,7 @@ using static Game.Tests.LevelPlay;
 
 namespace Game.Tests;
 
-/// <summary>The raiders and their helpers (c02 burglars, b01 wolves, d03 wasps and ghosts) and the
+/// <summary>The raiders and their helpers (c02 burglars and the alarm, b01 wolves, d03 wasps and ghosts) and the
 /// special modes (a07 Coin Frenzy, b10 Animal Frenzy, c10 Thief Mode, d11 Explora Mode), as Player's
 /// builders make the levels, played through Player.Program's commands; and the rules beneath them.</summary>
 public class HazardTests : IDisposable
@@ -81,6 +81,18 @@ public class HazardTests : IDisposable
 
 		Assert.True(spawner.IsInvoking("SpawnBurglar"));
 		StepUntil(() => LiveBurglars().Length == 2);
+	}
+
+	[Fact]
+	public void TheBuiltAlarmSoundsAndTurnsTheBurglarsSpawnerOff()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("c02");
+		Finish("Alarm");
+		Assert.True(Get<ParticleSystem>("Alarm/alarmPulse").isPlaying);
+
+		Run("frames 1200");
+		Assert.Empty(LiveBurglars());
 	}
 
 	[Fact]

@@ -4,9 +4,9 @@ using static Game.Tests.LevelPlay;
 
 namespace Game.Tests;
 
-/// <summary>The levels of the special objects as Player's builders make them (b04 water, a04
-/// treasures, c01 helicopter and chapel, c05 trading, b02 boats and rafts, b03 pier and diver,
-/// x01 sailboat): the job of playing them, and the rules of the objects beneath.</summary>
+/// <summary>The levels of the special objects as Player's builders make them (b04 water, waterwheel
+/// and geyser, a04 treasures, c01 helicopter and chapel, c05 trading, b02 boats, rafts, glider shack
+/// and the water's surface, b03 pier and diver, x01 sailboat): the job of playing them, and the rules of the objects beneath.</summary>
 public class SpecialObjectTests : IDisposable
 {
 	readonly ExceptionLog m_Log = new ExceptionLog();
@@ -94,6 +94,35 @@ public class SpecialObjectTests : IDisposable
 		Assert.Equal(1, SaveManager.Instance.ProfileData.GetTrophyLevel("trophyRealVan"));
 		Click("Van");
 		Assert.False(Obj("Van").Chained);
+	}
+
+	[Fact]
+	public void TheWaterwheelTurnsOnceMendedAndFixAllThenPassesItBy()
+	{
+		Start("b04");
+		Animator wheel = Get<Animator>("Waterwheel");
+		Assert.False(wheel.enabled);
+		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 1);
+
+		Click("Waterwheel");
+		StepUntil(() => !Obj("Waterwheel").isDead());
+		Assert.True(wheel.enabled);
+		Finish("Waterwheel");
+		Assert.Equal(0, Res(ResourceType.Tool));
+	}
+
+	[Fact]
+	public void TheGeyserIsDrawnByItsSteamWhichStopsWhenAWorkerCleansIt()
+	{
+		Start("b04");
+		ParticleSystem steam = Get<ParticleSystem>("Geyser/steam");
+		Assert.False(Get<SpriteRenderer>("Geyser").enabled);
+		Assert.True(Obj("Geyser").isDead());
+		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 1);
+
+		Click("Geyser");
+		StepUntil(() => !Obj("Geyser").isDead());
+		Assert.False(steam.enableEmission);
 	}
 
 	[Fact]
@@ -307,6 +336,34 @@ public class SpecialObjectTests : IDisposable
 		Click("Buoy");
 		StepUntil(() => !Obj("Buoy").isDead());
 		Assert.Equal(1, GameWorld.Instance.TrophyCoinsBuoyCollected);
+	}
+
+	[Fact]
+	public void TheMendedGliderShackShowsItsFrontAndCountsForItsTrophy()
+	{
+		Start("b02");
+		FrameAssist front = Get<FrameAssist>("GliderShack/gliderShackFront");
+		Assert.True(front.gameObject.activeSelf);
+		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 1);
+
+		Click("GliderShack");
+		StepUntil(() => !Obj("GliderShack").isDead());
+		Assert.Equal(1, front.Frame);
+		Assert.Equal("Particle", front.GetComponent<SpriteRenderer>().sortingLayerName);
+		Assert.Equal(1, SaveManager.Instance.ProfileData.GetTrophyLevel("trophyRealGlider"));
+	}
+
+	[Fact]
+	public void TheWaterPansAsTheLevelsRowSays()
+	{
+		Start("b02");
+		Material water = Get<SpriteRenderer>("waterWaves").material;
+		Assert.Equal(new Vector4(0.6f, 0.8f, 1f, 1f), water.GetVector("_BlendColor"));
+		Run("frames 30");
+		float pan = water.GetFloat("_PanX");
+		Assert.InRange(pan, 0.0001f, 1f);
+		Run("frames 30");
+		Assert.NotEqual(pan, water.GetFloat("_PanX"));
 	}
 
 	[Fact]

@@ -1,0 +1,127 @@
+// Levels that the scripts name and that no other builder makes, made with LevelScenes' Layout: a06,
+// whose escape the dialogue menu and the security guards' manager play, and c06, the demolition
+// level that the tutorial points at. Each object is built with the parts, serialized values and
+// dynamic fields its script reads; the rows the scripts read for them ship in config/levelManager
+// and config/balanceManager, their texts in the language and dialogue sheets.
+using UnityEngine;
+
+using static Player.LevelScenes;
+
+namespace Player
+{
+	public static class StoryLevels
+	{
+		public static void Register()
+		{
+			LevelScenes.Register(Escape);
+			LevelScenes.Register(Demolition);
+		}
+
+		// ---- the escape (a06) ----
+
+		/// <summary>The van with two workers, weeds and tools, and a switch that opens the gate before the
+		/// seeds. Once the goals are done the outro ("a06ready") has the workers run for the road while
+		/// the three hidden guards of the guards' manager come out at their start fields and run to
+		/// theirs; the level ends when all three have arrived.</summary>
+		public static readonly LevelScenes.Layout Escape = new LevelScenes.Layout
+		{
+			Id = "a06",
+			Fields = new[]
+			{
+				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -100f, -200f },
+				new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { -300f, -100f }, new[] { 0f, -100f },
+				new[] { 200f, -200f }, new[] { 200f, -100f }, new[] { 200f, -300f }, new[] { -200f, -100f },
+				new[] { -100f, -300f }, new[] { 100f, -100f }, new[] { 100f, 0f },
+			},
+			Neighbors = new[]
+			{
+				new[] { 1 }, new[] { 0, 2, 6 }, new[] { 1, 3, 11 }, new[] { 2, 4, 12 },
+				new[] { 3, 5, 7 }, new[] { 4, 8, 9, 10, 13 }, new[] { 1 }, new[] { 4 },
+				new[] { 5 }, new[] { 5 }, new[] { 5 }, new[] { 2 },
+				new[] { 3 }, new[] { 5, 14 }, new[] { 13 },
+			},
+			Objects =
+			{
+				At("Van", "Van", "Van", 0, 1),
+				At("Obstacle", "Weed", "Weed", 6),
+				At("Obstacle", "Weed (1)", "Weed", 12),
+				At("Obstacle", "toolRes", "toolRes", 11),
+				At("Gate", "Gate", "Gate", 13),
+				At("Switch", "Switch", "Switch", 7, 0, go =>
+				{
+					Fields(go, "gateobj", "Gate");
+					return go.AddComponent<Switch>();
+				}),
+				At("Obstacle", "seedRes", "seedRes", 14),
+			},
+			Link = placed =>
+			{
+				// The guards start on their own fields beyond the east edge.
+				for (int i = 1; i <= 3; i++) GameObject.Find("/fields/field" + (7 + i)).name = "fieldStart" + i;
+				GameObject manager = Build.Object("SecurityGuardsManager", null, 0f, 0f, -20f);
+				manager.AddComponent<BoxCollider2D>();
+				for (int i = 1; i <= 3; i++)
+				{
+					GameObject guard = Sprite("securityguardStory" + i, manager, 200f, -100f * i, -5f);
+					guard.GetComponent<SpriteRenderer>().enabled = false;
+					guard.AddComponent<Creature>().BalanceID = "securityguard";
+					guard.AddComponent<A06SecurityguardStory>();
+				}
+				manager.AddComponent<A06SecurityGuards>();
+			},
+		};
+
+		// ---- demolition (c06, whose tutorial points at the demolition stand, the rubble and the pit) ----
+
+		/// <summary>The van, a demolition stand with its blaster, the pit where he digs up TNT for the
+		/// stand, and rubble in the way: small heaps that take one TNT each and a big one that takes two.</summary>
+		public static readonly LevelScenes.Layout Demolition = new LevelScenes.Layout
+		{
+			Id = "c06",
+			Fields = new[]
+			{
+				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -100f, -200f },
+				new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { -300f, -100f }, new[] { -200f, -300f },
+				new[] { -100f, -100f }, new[] { -100f, -300f }, new[] { 0f, -100f }, new[] { 0f, -300f },
+				new[] { 200f, -200f },
+			},
+			Neighbors = new[]
+			{
+				new[] { 1 }, new[] { 0, 2, 6 }, new[] { 1, 3, 7 }, new[] { 2, 4, 8, 9 },
+				new[] { 3, 5, 10, 11 }, new[] { 4, 12 }, new[] { 1 }, new[] { 2 },
+				new[] { 3 }, new[] { 3 }, new[] { 4 }, new[] { 4 },
+				new[] { 5 },
+			},
+			Objects =
+			{
+				At("Van", "Van", "Van", 0),
+				At("Demostand", "DemoStand", "DemoStand", 6, 1, Demostand),
+				At("Obstacle", "DemoPit", "DemoPit", 7),
+				At("Obstacle", "DemoSmall (1)", "DemoSmall", 8),
+				At("Obstacle", "DemoSmallB (1)", "DemoSmallB", 9),
+				At("Obstacle", "DemoSmall (2)", "DemoSmall", 10),
+				At("Obstacle", "DemoSmallB (3)", "DemoSmallB", 11),
+				At("Obstacle", "DemoSmallB (4)", "DemoSmallB", 5),
+				At("Obstacle", "DemoBig", "DemoBig", 12),
+			},
+		};
+
+		/// <summary>The stand counts its TNT on its "Counter"; built (frame 1) it has its blaster from the start.</summary>
+		static ObjectBase Demostand(GameObject go)
+		{
+			Sprite("Counter", go, 20f, 30f, -1f);
+			go.AddComponent<HomeObject>().m_HeadPrefabs = new System.Collections.Generic.List<HomeHead>();
+			Demostand stand = go.AddComponent<Demostand>();
+			stand.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
+			GameObject guy = Sprite("demoguy", null, 0f, 0f, -5f);
+			guy.AddComponent<Creature>().BalanceID = "demoguy";
+			Demoguy blaster = guy.AddComponent<Demoguy>();
+			blaster.IsPlayerCreature = true;
+			blaster.m_CarryIcon = Sprite("carryIcon", guy, 0f, 40f, 0f);
+			blaster.SmallExplosionPrefab = Effect("explosionSmall");
+			blaster.BigExplosionPrefab = Effect("explosionBig");
+			stand.m_spawnPrefab = Host.Prefab(guy);
+			return stand;
+		}
+	}
+}

@@ -1,0 +1,84 @@
+using UnityEngine;
+using Xunit;
+using static Game.Tests.LevelPlay;
+
+namespace Game.Tests;
+
+/// <summary>The levels that the scripts name (a06 the escape, c06 demolition), as Player's builders
+/// make them, played through Player.Program's commands.</summary>
+public class StoryLevelTests : IDisposable
+{
+	readonly ExceptionLog m_Log = new ExceptionLog();
+
+	public void Dispose() { m_Log.Dispose(); }
+
+	// ---- a06 ----
+
+	[Fact]
+	public void AfterTheOutroTheHiddenGuardsRunToTheirFieldsAndTheirArrivalEndsTheLevel()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("a06");
+		A06SecurityguardStory[] guards = new A06SecurityguardStory[3];
+		for (int i = 0; i < 3; i++) guards[i] = Get<A06SecurityguardStory>("SecurityGuardsManager/securityguardStory" + (i + 1));
+		Assert.All(guards, g => Assert.False(g.GetComponent<Renderer>().enabled));
+		Assert.Equal("fieldStart1", guards[0].ParentField.name);
+
+		Finish("Weed");
+		Finish("Weed (1)");
+		Click("finishButton(Clone)/button");
+		StepUntil(() => Menu.IsDialogueMenuActive, 120);
+		SkipDialogue();
+		Assert.All(guards, g => Assert.True(g.GetComponent<Renderer>().enabled));
+		Assert.False(Menu.SummaryFinished);
+
+		StepUntil(() => Menu.SummaryFinished, 1200);
+		for (int i = 0; i < 3; i++)
+		{
+			Assert.True(guards[i].hasArrived);
+			Assert.Equal("field" + (i + 2), guards[i].ParentField.name);
+		}
+		Assert.Equal("field1", Get<Worker>("worker2").ParentField.name);
+		Assert.True(Singleton<SaveManager>.Instance.ProfileData.GetLevelData("a06").LevelCompleted);
+	}
+
+	[Fact]
+	public void TheSwitchOpensTheGateItNamesAndTheWayBehindIt()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("a06");
+		Field behind = Get<Field>("fields/field14");
+		Assert.True(Obj("Gate").isDead());
+		Assert.False(behind.IsReachable);
+
+		Click("Switch");
+		StepUntil(() => !Obj("Gate").isDead());
+		Assert.True(behind.IsReachable);
+		Click("seedRes");
+		StepUntil(() => Res(ResourceType.Seed) == 2);
+	}
+
+	// ---- c06 ----
+
+	[Fact]
+	public void TheBlasterDigsTntForTheStandAndBlowsUpRubbleWithIt()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("c06");
+		Demostand stand = Get<Demostand>("DemoStand");
+		Assert.Same(stand, GameWorld.Instance.Demostand);
+		Assert.False(Obj("DemoSmall (1)").canAffordAction());
+
+		Click("DemoPit");
+		StepUntil(() => stand.CheckStandTNTCount(-1, false));
+		Assert.True(Obj("DemoPit").isDead());
+		Assert.Equal(1, Get<FrameAssist>("DemoStand/Counter").Frame);
+
+		Click("DemoSmall (1)");
+		Assert.False(stand.CheckStandTNTCount(-1, false));
+		StepUntil(() => !Obj("DemoSmall (1)").isDead());
+		Assert.NotNull(GameObject.Find("/explosionSmall(Clone)"));
+		Assert.Equal(1, Singleton<SaveManager>.Instance.ProfileData.TrophyData.TrophyRubbleCount);
+		Assert.Equal(0, Get<FrameAssist>("DemoStand/Counter").Frame);
+	}
+}
