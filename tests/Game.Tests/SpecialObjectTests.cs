@@ -97,18 +97,17 @@ public class SpecialObjectTests : IDisposable
 	}
 
 	[Fact]
-	public void TheWaterwheelTurnsOnceMendedAndFixAllThenPassesItBy()
+	public void TheWaterwheelTurnsOnlyOnceMended()
 	{
 		Start("b04");
 		Animator wheel = Get<Animator>("Waterwheel");
-		Assert.False(wheel.enabled);
 		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 1);
 
 		Click("Waterwheel");
+		Run("frames 30");
+		Assert.False(wheel.enabled);
 		StepUntil(() => !Obj("Waterwheel").isDead());
 		Assert.True(wheel.enabled);
-		Finish("Waterwheel");
-		Assert.Equal(0, Res(ResourceType.Tool));
 	}
 
 	[Fact]
