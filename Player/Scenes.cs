@@ -13,6 +13,7 @@ namespace Player
 			SpecialObjectLevels.Register();
 			HazardLevels.Register();
 			StandLevels.Register();
+			StoryLevels.Register();
 			MenuScenes.Register();
 			PromoScenes.Register();
 			QAScenes.Register();
