@@ -53,7 +53,7 @@ namespace Player
 
 		/// <summary>The shack counts its jobs on its "ActionCounter" and shows its state on its "Lamp";
 		/// its one kind of resource grows in front of it, and each job brings that many to the van.</summary>
-		static ObjectBase AutoWorkerShack(GameObject go)
+		internal static ObjectBase AutoWorkerShack(GameObject go)
 		{
 			Sprite("ActionCounter", go, 20f, 30f, -1f);
 			Sprite("Lamp", go, -20f, 30f, -1f);

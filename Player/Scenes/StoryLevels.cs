@@ -20,8 +20,8 @@ namespace Player
 
 		// ---- the escape (a06) ----
 
-		/// <summary>The van with two workers, weeds and tools, and a switch that opens the gate before the
-		/// seeds. Once the goals are done the outro ("a06ready") has the workers run for the road while
+		/// <summary>The van with two workers, weeds and tools, the auto worker's shack that the tutorial
+		/// points at, and a switch that opens the gate before the seeds. Once the goals are done the outro ("a06ready") has the workers run for the road while
 		/// the three hidden guards of the guards' manager come out at their start fields and run to
 		/// theirs; the level ends when all three have arrived.</summary>
 		public static readonly LevelScenes.Layout Escape = new LevelScenes.Layout
@@ -32,14 +32,14 @@ namespace Player
 				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -100f, -200f },
 				new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { -300f, -100f }, new[] { 0f, -100f },
 				new[] { 200f, -200f }, new[] { 200f, -100f }, new[] { 200f, -300f }, new[] { -200f, -100f },
-				new[] { -100f, -300f }, new[] { 100f, -100f }, new[] { 100f, 0f },
+				new[] { -100f, -300f }, new[] { 100f, -100f }, new[] { 100f, 0f }, new[] { -100f, -100f },
 			},
 			Neighbors = new[]
 			{
-				new[] { 1 }, new[] { 0, 2, 6 }, new[] { 1, 3, 11 }, new[] { 2, 4, 12 },
+				new[] { 1 }, new[] { 0, 2, 6 }, new[] { 1, 3, 11 }, new[] { 2, 4, 12, 15 },
 				new[] { 3, 5, 7 }, new[] { 4, 8, 9, 10, 13 }, new[] { 1 }, new[] { 4 },
 				new[] { 5 }, new[] { 5 }, new[] { 5 }, new[] { 2 },
-				new[] { 3 }, new[] { 5, 14 }, new[] { 13 },
+				new[] { 3 }, new[] { 5, 14 }, new[] { 13 }, new[] { 3 },
 			},
 			Objects =
 			{
@@ -54,6 +54,8 @@ namespace Player
 					return go.AddComponent<Switch>();
 				}),
 				At("Obstacle", "seedRes", "seedRes", 14),
+				At("AutoWorkerStand", "AutoWorkerShack", "AutoWorkerShack", 15, 0, StandLevels.AutoWorkerShack, "AutoWorkerShackRes"),
+				Regrown("AutoWorkerShackRes", "toolResStand", 15),
 			},
 			Link = placed =>
 			{
