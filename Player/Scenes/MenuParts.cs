@@ -41,9 +41,10 @@ namespace Player
 			return part;
 		}
 
-		public static GameObject Placed(Component part, float x, float y)
+		public static T Placed<T>(T part, float x, float y) where T : Component
 		{
-			return Placed(part.gameObject, x, y);
+			Placed(part.gameObject, x, y);
+			return part;
 		}
 
 		/// <summary>A sprite sheet: its frames registered under the folder, as Resources.LoadAll finds them.</summary>

@@ -1,7 +1,9 @@
 // The menu scene ("mainMenu" and the level-map aliases all load it): MenuWrapper and the main menu
-// with its view, buttons, welcome board and decorations, and the dialog prefabs MainMenu makes.
-// The level map (LevelMenu) that MenuWrapper also holds is not built here yet.
+// with its view, buttons, welcome board and decorations, and the dialog prefabs MainMenu makes;
+// the level map (LevelMenu) that MenuWrapper also holds is LevelMapScene's, joined to it in MenuScenes.
 using UnityEngine;
+
+using static Player.MenuParts;
 
 namespace Player
 {
@@ -71,19 +73,6 @@ namespace Player
 			Build.Set(view, "m_DecoLensFlare", Build.Object("decoLensFlare", root).AddComponent<ParticleSystem>());
 			Build.Set(view, "m_DecoStars", Build.Object("decoStars", root).AddComponent<ParticleSystem>());
 			Build.Set(view, "m_DecoBeam", Build.Object("decoBeam", root).AddComponent<ParticleSystem>());
-		}
-
-		static T Placed<T>(T part, float x, float y) where T : Component
-		{
-			Placed(part.gameObject, x, y);
-			return part;
-		}
-
-		static GameObject Placed(GameObject part, float x, float y)
-		{
-			part.transform.position = new Vector3(x, y, part.transform.position.z);
-			Build.Set(part.AddComponent<GuiResponsive>(), "mOffset", new Vector2(x, y));
-			return part;
 		}
 	}
 }
