@@ -187,11 +187,45 @@ public class Field : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Closes the field, as behind a gate standing on from.
+	/// Closes the way past from (the field of a gate that closes) into this field: what is reached
+	/// only that way is no longer reachable; what is also reached from from's other neighbours stays.
 	/// </summary>
 	public void makeBlocking(Field from)
 	{
-		IsReachable = false;
+		List<Field> near = new List<Field> { from };
+		foreach (Field neighbor in from.Neighbors)
+		{
+			if (neighbor != null && neighbor != this)
+			{
+				neighbor.collectReachable(near);
+			}
+		}
+		List<Field> behind = new List<Field> { from };
+		collectReachable(behind);
+		foreach (Field field in behind)
+		{
+			field.IsReachable = near.Contains(field);
+		}
+	}
+
+	private void collectReachable(List<Field> found)
+	{
+		if (!IsReachable || found.Contains(this))
+		{
+			return;
+		}
+		found.Add(this);
+		if (hasBlockingObject())
+		{
+			return;
+		}
+		foreach (Field neighbor in Neighbors)
+		{
+			if (neighbor != null)
+			{
+				neighbor.collectReachable(found);
+			}
+		}
 	}
 
 	/// <summary>

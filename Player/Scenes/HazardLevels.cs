@@ -55,6 +55,7 @@ namespace Player
 				At("Stand", "ToolStand", "ToolStand", 11, 1, null, "toolResStandRes"),
 				Regrown("toolResStandRes", "toolResStand", 11),
 				At("AutoShack", "SecurityShack", "SecurityShack", 10, 0, SecurityShack),
+				At("Obstacle", "Weed", "Weed", 12, 0, VandalsWay),
 			},
 			Link = placed =>
 			{
@@ -77,6 +78,13 @@ namespace Player
 		static ObjectBase Stealable(GameObject go)
 		{
 			go.tag = "Stealable";
+			return go.AddComponent<Obstacle>();
+		}
+
+		/// <summary>The weed on the vandals' way, by their spawner: once it is cut, no more vandals come.</summary>
+		static ObjectBase VandalsWay(GameObject go)
+		{
+			Fields(go, "deactivateburglarspawner", "VandalSpawner");
 			return go.AddComponent<Obstacle>();
 		}
 
@@ -467,13 +475,21 @@ namespace Player
 			{
 				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -100f, -200f },
 				new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { 0f, -100f }, new[] { 0f, 0f },
-				new[] { -100f, -100f },
+				new[] { -100f, -100f }, new[] { -300f, -300f }, new[] { -200f, -300f }, new[] { -100f, -300f },
+				new[] { 0f, -300f }, new[] { -400f, -300f }, new[] { -300f, -400f }, new[] { -200f, -400f },
+				new[] { -100f, -400f }, new[] { 0f, -400f }, new[] { -400f, -400f }, new[] { -300f, -100f },
+				new[] { -200f, -100f }, new[] { -400f, -100f }, new[] { 100f, -100f }, new[] { -100f, 0f },
+				new[] { 100f, 0f },
 			},
 			Neighbors = new[]
 			{
-				new[] { 1 }, new[] { 0, 2 }, new[] { 1, 3, 8 }, new[] { 2, 4 },
-				new[] { 3, 5, 6 }, new[] { 4 }, new[] { 4, 7, 8 }, new[] { 6 },
-				new[] { 2, 6 },
+				new[] { 1 }, new[] { 0, 2, 9, 13, 19, 21 }, new[] { 1, 3, 8, 10, 20 }, new[] { 2, 4, 11 },
+				new[] { 3, 5, 6, 12, 22 }, new[] { 4 }, new[] { 4, 7, 8, 24 }, new[] { 6 },
+				new[] { 2, 6, 23 }, new[] { 1, 14 }, new[] { 2, 15 }, new[] { 3, 16 },
+				new[] { 4, 17 }, new[] { 1, 18 }, new[] { 9 }, new[] { 10, 16 },
+				new[] { 11, 15 }, new[] { 12 }, new[] { 13 }, new[] { 1 },
+				new[] { 2 }, new[] { 1 }, new[] { 4 }, new[] { 8 },
+				new[] { 6 },
 			},
 			Objects =
 			{
@@ -482,6 +498,17 @@ namespace Player
 				At("Obstacle", "ThiefLoot (1)", "ThiefLoot", 7),
 				At("SecurityguardGoal", "SecurityguardGoal", "SecurityguardGoal", 6, 0, go => Waypoint(go, 1)),
 				At("SecurityguardGoal", "SecurityguardGoal (1)", "SecurityguardGoal", 8, 0, go => Waypoint(go, 2)),
+				At("ExploraModeGate", "Gate1", "ExploraGate", 9, 0, go => Gate(go, 14)),
+				At("ExploraModeGate", "Gate4", "ExploraGate", 10, 0, go => Gate(go, 15)),
+				At("ExploraModeGate", "GateX", "ExploraGate", 11, 0, go => Gate(go, 16)),
+				At("ExploraModeGate", "GateBlue3", "ExploraGate", 12, 0, go => Gate(go, 17)),
+				At("ExploraModeGate", "GateBlue4", "ExploraGate", 13, 0, go => Gate(go, 18, 1)),
+				At("Switch", "Switch1", "ExploraSwitch", 19, 0, go => Switch(go, "exploraswitchgates", "Gate1 Gate4")),
+				At("Switch", "Switch2", "ExploraSwitch", 20, 0, go => Switch(go, "exploraswitchgates", "Gate4 GateX")),
+				At("Switch", "Switch3", "ExploraSwitch", 21, 0, go => Switch(go, "exploraswitchgates", "GateX GateBlue3")),
+				At("Switch", "SwitchX", "ExploraSwitch", 22, 0, go => Switch(go, "exploraswitchgates", "GateX", "exploraignoreadd", "1")),
+				At("Switch", "SwitchBlue1", "ExploraSwitch", 23, 0, go => Switch(go, "exploraswitchgates", "GateBlue3 GateBlue4")),
+				At("Switch", "SwitchBlue2", "ExploraSwitch", 24, 0, go => Switch(go, "exploraswitchgates", "GateBlue4")),
 			},
 			Link = placed =>
 			{
@@ -499,6 +526,25 @@ namespace Player
 				guard.AddComponent<SecurityguardThiefMode>();
 			},
 		};
+
+		/// <summary>A gate, closed (frame 0) on its field: it opens and closes by switches only, so it takes
+		/// no click. Its way leads on to the field behind it, which closing it closes too, unless the
+		/// level's ignore count has reached the gate's own (0: never).</summary>
+		static ObjectBase Gate(GameObject go, int behind, int ignore = 0)
+		{
+			go.GetComponent<BoxCollider2D>().size = Vector2.zero;
+			ExploraModeGate gate = go.AddComponent<ExploraModeGate>();
+			gate.ExploraBlockDir = FieldOf(behind);
+			gate.ExploraIgnore = ignore;
+			return gate;
+		}
+
+		/// <summary>A switch, with the gates it switches as its dynamic fields say.</summary>
+		static ObjectBase Switch(GameObject go, params string[] fields)
+		{
+			Fields(go, fields);
+			return go.AddComponent<Switch>();
+		}
 
 		/// <summary>A waypoint of the guard's round: its number and how long he waits there.</summary>
 		static ObjectBase Waypoint(GameObject go, int number)
@@ -519,13 +565,15 @@ namespace Player
 			{
 				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -100f, -200f },
 				new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { -200f, -100f }, new[] { -100f, -300f },
-				new[] { -400f, -100f },
+				new[] { -400f, -100f }, new[] { -300f, -300f }, new[] { -300f, -100f }, new[] { -300f, 0f },
+				new[] { -100f, -100f }, new[] { -100f, 0f }, new[] { -200f, -300f }, new[] { 0f, -100f },
 			},
 			Neighbors = new[]
 			{
-				new[] { 1 }, new[] { 0, 2 }, new[] { 1, 3, 6 }, new[] { 2, 4, 7 },
+				new[] { 1 }, new[] { 0, 2, 9, 10 }, new[] { 1, 3, 6, 14 }, new[] { 2, 4, 7, 12, 15 },
 				new[] { 3, 5 }, new[] { 4 }, new[] { 2 }, new[] { 3 },
-				new[] { 0 },
+				new[] { 0 }, new[] { 1 }, new[] { 1, 11 }, new[] { 10 },
+				new[] { 3, 13 }, new[] { 12 }, new[] { 2 }, new[] { 3 },
 			},
 			Objects =
 			{
@@ -541,12 +589,38 @@ namespace Player
 					van.enabled = false;
 					return van;
 				}),
+				At("Switch", "Switch", "ExploraSwitch", 9, 0, go => Switch(go, "gateobj", "Gate1")),
+				At("ExploraModeGate", "Gate1", "ExploraGate", 10, 0, go => Gate(go, 11)),
+				At("Obstacle", "seedRes (1)", "seedRes", 11),
+				At("Obstacle", "GateLever", "GateLever", 14, 0, go =>
+				{
+					Fields(go, "gateid", "Gate2");
+					return go.AddComponent<Obstacle>();
+				}),
+				At("ExploraModeGate", "Gate2", "ExploraGate", 12, 0, go => Gate(go, 13)),
+				At("Obstacle", "woodRes", "woodRes", 13),
+				At("Obstacle", "Steamer", "Steamer", 15, 0, go =>
+				{
+					Fields(go, "cloudid", "Cloud1 Cloud2");
+					return go.AddComponent<Obstacle>();
+				}),
 			},
 			Link = placed =>
 			{
 				Workers(placed["Van1"]);
+				// The clouds over the far fields, in front of what stands there, until the steamer blows them off.
+				Cloud(placed["seedRes (1)"], "Cloud1");
+				Cloud(placed["woodRes"], "Cloud2");
 			},
 		};
+
+		static void Cloud(GameObject over, string name)
+		{
+			Vector3 at = over.transform.position;
+			GameObject cloud = Sprite(name, null, at.x, at.y, -20f);
+			Build.Box(cloud, 120f, 120f);
+			cloud.AddComponent<Cloud>();
+		}
 
 		// ---- parts ----
 

@@ -262,6 +262,7 @@ namespace Player
 			menu.m_ProgressBarPrefab = ProgressBarPrefab();
 			menu.m_FailScreenPrefab = FailScreenPrefab();
 			menu.m_finishButtonPrefab = FinishButtonPrefab();
+			menu.m_StoryMenuPrefab = StoryMenuPrefab();
 			menu.m_FadeObjectPrefab = Host.Prefab(Build.Object("fadeObject").AddComponent<FadingObject>().gameObject);
 			menu.m_ChainTickPrefab = Host.Prefab(Sprite("chainTick", null, 0f, 0f, 0f));
 			menu.m_GoalEffectPrefab = Effect("goalEffect");
@@ -590,6 +591,19 @@ namespace Player
 			Button("retryButton", fail, -150f, -150f);
 			Button("menuButton", fail, 150f, -150f);
 			return Host.Prefab(fail);
+		}
+
+		/// <summary>The story screen that a found clue shows: the victim's photo, what was found and the
+		/// mystery, and the button that goes on; its texts are text meshes.</summary>
+		static GameObject StoryMenuPrefab()
+		{
+			GameObject story = Sprite("storyMenu", null, 0f, 0f, -80f);
+			story.AddComponent<StoryMenu>().m_Heads = new List<Sprite> { Resources.Load<Sprite>("game/menu/storyJill"), Resources.Load<Sprite>("game/menu/storyVictim") };
+			Build.Object("text", Button("storyButton", story, 0f, -250f), 0f, 0f, -1f).AddComponent<TextMesh>();
+			Build.Object("storyDiscoveryText", story, 0f, 200f, -1f).AddComponent<TextMesh>();
+			Build.Object("storyMysteryText", story, 0f, 0f, -1f).AddComponent<TextMesh>();
+			Sprite("storyPhoto", story, -300f, 0f, -1f);
+			return Host.Prefab(story);
 		}
 
 		static GameObject FinishButtonPrefab()

@@ -135,7 +135,11 @@ namespace Player
 			Objects =
 			{
 				At("Van", "Van", "Van", 0),
-				At("Crate", "CrateTool", "Crate", 3, 0, go => Crate(go, "toolRes")),
+				At("Crate", "CrateTool", "Crate", 3, 0, go =>
+				{
+					Fields(go, "addbonus", "fastRun");
+					return Crate(go, "toolRes");
+				}),
 				At("Coin", "Coin", "Coin", 5, 0, CoinObject),
 				At("Crate", "CrateSeed", "Crate", 6, 0, go => Crate(go, "seedRes")),
 				At("TheRockObstacleFake", "TheRockRight", "TheRockRight", 7, 0, RockHalf),
@@ -193,9 +197,11 @@ namespace Player
 			return go.AddComponent<TheRockObstacleFake>();
 		}
 
-		/// <summary>The chest's lock is an object of its own, which glows with the chest.</summary>
+		/// <summary>The chest's lock is an object of its own, which glows with the chest; what lies in the
+		/// chest is a clue to the island's mystery, shown on the story screen.</summary>
 		static ObjectBase LockedChest(GameObject go)
 		{
+			Fields(go, "triggerstory", "Jill storyMysteryA04");
 			GameObject lockObject = Sprite("Lock", go, 0f, 10f, -1f);
 			lockObject.AddComponent<ObjectBase>();
 			LockedChest chest = go.AddComponent<LockedChest>();
@@ -256,9 +262,10 @@ namespace Player
 		/// takes its time in milliseconds; its icons show them.</summary>
 		static ObjectBase Trader(GameObject go)
 		{
+			Fields(go, "tradeio", "seed -2 tool 1", "tradetime", "2000");
 			Trader trader = go.AddComponent<Trader>();
+			// The icons show the trade of the trader's own value.
 			trader.m_TradeIO = "seed -2 tool 1";
-			trader.m_TradeTime = 2000f;
 			trader.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
 			trader.m_SwitchIcon = Sprite("tradeIcon", go, 0f, 0f, -1f);
 			trader.m_PlusIcon = Sprite("tradePlus", go, 0f, 0f, -1f);
@@ -336,16 +343,16 @@ namespace Player
 		};
 
 		/// <summary>The offering asked for is drawn each time within the scene's bounds: "type min max"
-		/// for each resource and "min max" for the sum; a prayer takes its time in seconds, and the
-		/// altar then rests for its timeout.</summary>
+		/// for each resource and "min max" for the sum; a prayer takes its time in milliseconds, and
+		/// the altar then rests for its timeout.</summary>
 		static ObjectBase Chapel(GameObject go)
 		{
+			Fields(go, "praycosts", "wood 0 1 seed 0 2 tool 0 2", "praysum", "1 3", "praytime", "2000");
 			Chapel chapel = go.AddComponent<Chapel>();
 			chapel.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
 			chapel.m_FireObject = Sprite("altarFire", go, 0f, 0f, -1f);
-			chapel.m_PrayCosts = "wood 0 1 seed 0 2 tool 0 2";
-			chapel.m_PraySum = "1 3";
-			chapel.m_PrayTime = 2f;
+			chapel.m_PrayCosts = "";
+			chapel.m_PraySum = "";
 			chapel.m_PrayTimeout = 30f;
 			return chapel;
 		}

@@ -67,6 +67,20 @@ public class HazardTests : IDisposable
 	}
 
 	[Fact]
+	public void CuttingTheWeedOnTheVandalsWayStopsTheVandals()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("c02");
+		VandalSpawner spawner = Get<VandalSpawner>("VandalSpawner");
+		Assert.True(spawner.IsInvoking("SpawnVandal"));
+		Finish("Weed");
+
+		// The spawn already drawn comes to nothing, and no other is drawn.
+		StepUntil(() => !spawner.IsInvoking("SpawnVandal"), 1000);
+		Assert.DoesNotContain(All<Vandal>(), v => v.IsAlive);
+	}
+
+	[Fact]
 	public void BurglarSpawnerStopsAtItsLimitAndStartsAgainWhenOneIsHome()
 	{
 		Profile(SaveManager.DifficultyModes.TimedMode);
@@ -232,6 +246,81 @@ public class HazardTests : IDisposable
 		Assert.Equal(1, GameWorld.Instance.ThiefModeTrophyCaughtCounter);
 		StepUntil(() => !thief.ThiefModeEscaping);
 		Assert.Same(thief.ThiefModeStartingPosition, thief.ParentField);
+	}
+
+	static bool Reachable(int field) { return Get<Field>("fields/field" + field).IsReachable; }
+
+	static bool Open(string gate) { return !Obj(gate).isDead(); }
+
+	/// <summary>Uses the switch, and waits for it to be set back for the next try.</summary>
+	static void Use(string lever)
+	{
+		Finish(lever);
+		if (!GameWorld.Instance.ExploraPuzzleSolved) StepUntil(() => Obj(lever).isDead(), 60);
+	}
+
+	[Fact]
+	public void ASwitchTogglesItsGatesAndAClosedGateClosesOnlyTheWayThatLedThroughIt()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("c10");
+		Assert.False(Reachable(14) || Reachable(15) || Reachable(16));
+		Use("Switch1");
+		Assert.True(Open("Gate1") && Open("Gate4"));
+		Assert.True(Reachable(14) && Reachable(15) && Reachable(16));
+
+		// Gate4 closes as GateX opens: the fields behind it are still reached through GateX.
+		Use("Switch2");
+		Assert.False(Open("Gate4"));
+		Assert.True(Reachable(15) && Reachable(16));
+		// Gate1 closes: the field behind it was reached through it alone.
+		Use("Switch1");
+		Assert.False(Open("Gate1"));
+		Assert.False(Reachable(14));
+		Assert.True(Reachable(15) && Reachable(9));
+	}
+
+	[Fact]
+	public void TheSwitchXLeavesTheWayBehindALaterGateOpenAndAllGatesOpenSolveThePuzzle()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("c10");
+		Use("SwitchBlue2");
+		Assert.True(Reachable(18));
+		Use("SwitchX");
+		Assert.Equal(1, GameWorld.Instance.ExploraIgnore);
+		Use("SwitchBlue2");
+		Assert.False(Open("GateBlue4"));
+		Assert.True(Reachable(18));
+
+		Use("Switch1");
+		Use("SwitchBlue1");
+		Assert.True(GameWorld.Instance.ExploraPuzzleSolved);
+		Assert.All(new[] { "Switch1", "Switch2", "Switch3", "SwitchX", "SwitchBlue1", "SwitchBlue2" }, s => Assert.False(Obj(s).isDead()));
+		Assert.Equal(3, ProfileData.GetTrophyLevel("trophyRealPuzzleC10"));
+	}
+
+	[Fact]
+	public void ExploraModesSwitchAndLeverOpenTheirGatesAndTheSteamerBlowsTheCloudsOff()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("d11");
+		Assert.False(Reachable(11) || Reachable(13));
+		Click("Switch");
+		StepUntil(() => Open("Gate1"));
+		Assert.True(Reachable(11));
+		Click("GateLever");
+		StepUntil(() => Open("Gate2"));
+		Assert.True(Reachable(13));
+
+		// The clouds over the fields behind take the clicks until the steamer is worked.
+		Assert.Equal("", Run("click seedRes (1)"));
+		Assert.False(Obj("seedRes (1)").Chained);
+		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 1);
+		Click("Steamer");
+		StepUntil(() => GameObject.Find("Cloud1") == null && GameObject.Find("Cloud2") == null);
+		Click("seedRes (1)");
+		StepUntil(() => !Obj("seedRes (1)").isDead());
 	}
 
 	[Fact]

@@ -163,6 +163,30 @@ public class SpecialObjectTests : IDisposable
 	}
 
 	[Fact]
+	public void TheChestsClueShowsTheStoryScreenUntilItsButtonGoesOn()
+	{
+		Start("a04");
+		Finish("ChestSilverLocked");
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal("A clue to the mystery!", Get<TextMesh>("storyMenu(Clone)/storyDiscoveryText").text);
+		Assert.StartsWith("In the chest lies a torn photo of Jill", Get<TextMesh>("storyMenu(Clone)/storyMysteryText").text);
+
+		Click("storyMenu(Clone)/storyButton");
+		Assert.Equal(1f, Time.timeScale);
+		Assert.False(Get<Renderer>("storyMenu(Clone)/storyPhoto").enabled);
+	}
+
+	[Fact]
+	public void TheToolCrateGivesTheBonusItHolds()
+	{
+		Start("a04");
+		BonusButton button = GameObject.Find("bonusMenu(Clone)").transform.Find("bonusFastRunButton").GetComponent<BonusButton>();
+		Assert.False(button.Visible);
+		Finish("CrateTool");
+		Assert.True(button.Visible);
+	}
+
+	[Fact]
 	public void ACoinIsCollectedOnceForItsScore()
 	{
 		Start("a04");
