@@ -212,8 +212,9 @@ namespace Player
 			go.AddComponent<CircleCollider2D>().radius = 25f;
 			go.AddComponent<LevelObject>().BalanceID = "Crow";
 			go.AddComponent<Creature>().BalanceID = "crow";
-			go.AddComponent<CrowFake>();
+			// The crow answers the raycast before its fake: it is sorted in front of the seed it sits on.
 			go.AddComponent<Crow>();
+			go.AddComponent<CrowFake>();
 			return Host.Prefab(go);
 		}
 

@@ -124,6 +124,24 @@ public class HazardTests : IDisposable
 	}
 
 	[Fact]
+	public void ACrowSittingOnASeedIsDrivenOffByTheHunterAndTheSeedStays()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("b01");
+		Finish("AnimalStand");
+		// The crows go for the seed by their spawner, behind a sitting wolf.
+		Finish("WolfStatic (2)");
+		Crow crow = null;
+		StepUntil(() => (crow = System.Array.Find(All<Crow>(), c => c.IsAlive && c.IsInvoking("StealAction"))) != null);
+
+		int chased = ProfileData.TrophyData.TrophyAnimalCount;
+		ClickAt(crow);
+		StepUntil(() => !crow.IsAlive, 1500);
+		Assert.Equal(chased + 1, ProfileData.TrophyData.TrophyAnimalCount);
+		Assert.True(Obj("seedRes (1)").isDead());
+	}
+
+	[Fact]
 	public void WaspsDazeAWorkerUntilTheInsectManSendsThemBackToTheirHive()
 	{
 		Profile(SaveManager.DifficultyModes.TimedMode);
@@ -210,6 +228,19 @@ public class HazardTests : IDisposable
 		Assert.True(GameWorld.Instance.IsLevelFinished);
 		StepUntil(() => Menu.SummaryFinished, 600);
 		Assert.Equal(3, ProfileData.GetTrophyLevel("trophyRealChalFailDefend"));
+	}
+
+	[Fact]
+	public void AFrenzyWolfClickedIsDrivenOffByAHunterFromTheVan()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("b10");
+		WolfAnimalFrenzy wolf = null;
+		StepUntil(() => (wolf = System.Array.Find(All<WolfAnimalFrenzy>(), w => w.IsAlive && InTheOpen(w, "WolfFrenzySpawner"))) != null);
+
+		ClickAt(wolf);
+		StepUntil(() => Menu.Goals[0].Text.Contains("1/3"), 1500);
+		StepUntil(() => !wolf.IsAlive);
 	}
 
 	[Fact]

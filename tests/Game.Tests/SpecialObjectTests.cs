@@ -334,6 +334,21 @@ public class SpecialObjectTests : IDisposable
 	}
 
 	[Fact]
+	public void ABuiltWorkBenchTurnsAToolIntoTwoWood()
+	{
+		Start("b02");
+		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 2);
+		Click("WorkBenchWood");
+		StepUntil(() => Obj("WorkBenchWood").ObjectLevelObject.BalanceID == "WorkBenchWoodWorking");
+		Assert.Equal(1, Res(ResourceType.Tool));
+
+		StepUntil(() => Get<Worker>("worker1").IsAtHome);
+		Click("WorkBenchWood");
+		StepUntil(() => Res(ResourceType.Wood) == 2);
+		Assert.Equal(0, Res(ResourceType.Tool));
+	}
+
+	[Fact]
 	public void ARaftWaitsAtTheDockWhileItsLoadIsTakenOffAndSailsOn()
 	{
 		Start("b02");
