@@ -28,7 +28,7 @@ namespace Player
 
 		/// <summary>The van, a security stand with its guard, seeds that burglars steal, a tool stand that
 		/// vandals break, a shack that hires a guard who watches the crossing, and the spawners at the
-		/// east edge.</summary>
+		/// east edge, the vandals' behind a weed.</summary>
 		public static readonly LevelScenes.Layout Burglars = new LevelScenes.Layout
 		{
 			Id = "c02",
@@ -467,7 +467,8 @@ namespace Player
 
 		/// <summary>The thief comes out where the van stands and walks where the player clicks; loot to
 		/// take, and a guard who walks his round between two waypoints and sends the thief back to the
-		/// start when he comes near.</summary>
+		/// start when he comes near. Off the way, the gate puzzle that the scripts name: switches that
+		/// each switch their gates, open or closed, until all five gates are open.</summary>
 		public static readonly LevelScenes.Layout ThiefMode = new LevelScenes.Layout
 		{
 			Id = "c10",
@@ -479,18 +480,18 @@ namespace Player
 				new[] { -100f, -100f }, new[] { -300f, -300f }, new[] { -200f, -300f }, new[] { -100f, -300f },
 				new[] { 0f, -300f }, new[] { -400f, -300f }, new[] { -300f, -400f }, new[] { -200f, -400f },
 				new[] { -100f, -400f }, new[] { 0f, -400f }, new[] { -400f, -400f }, new[] { -300f, -100f },
-				new[] { -200f, -100f }, new[] { -400f, -100f }, new[] { 100f, -100f }, new[] { -100f, 0f },
-				new[] { 100f, 0f },
+				new[] { -200f, -100f }, new[] { -400f, -100f }, new[] { 100f, -100f }, new[] { 100f, -300f },
+				new[] { -500f, -200f },
 			},
 			Neighbors = new[]
 			{
-				new[] { 1 }, new[] { 0, 2, 9, 13, 19, 21 }, new[] { 1, 3, 8, 10, 20 }, new[] { 2, 4, 11 },
-				new[] { 3, 5, 6, 12, 22 }, new[] { 4 }, new[] { 4, 7, 8, 24 }, new[] { 6 },
-				new[] { 2, 6, 23 }, new[] { 1, 14 }, new[] { 2, 15 }, new[] { 3, 16 },
+				new[] { 1, 24 }, new[] { 0, 2, 9, 13, 19, 21 }, new[] { 1, 3, 8, 10, 20 }, new[] { 2, 4, 11 },
+				new[] { 3, 5, 6, 12, 22, 23 }, new[] { 4 }, new[] { 4, 7, 8 }, new[] { 6 },
+				new[] { 2, 6 }, new[] { 1, 14 }, new[] { 2, 15 }, new[] { 3, 16 },
 				new[] { 4, 17 }, new[] { 1, 18 }, new[] { 9 }, new[] { 10, 16 },
 				new[] { 11, 15 }, new[] { 12 }, new[] { 13 }, new[] { 1 },
-				new[] { 2 }, new[] { 1 }, new[] { 4 }, new[] { 8 },
-				new[] { 6 },
+				new[] { 2 }, new[] { 1 }, new[] { 4 }, new[] { 4 },
+				new[] { 0 },
 			},
 			Objects =
 			{
@@ -558,7 +559,8 @@ namespace Player
 
 		/// <summary>The explorer comes out of the van, which drives off, and has no home: what he picks up
 		/// goes straight to the level. The parked van ("Van", its script off) is where the finish
-		/// button shows.</summary>
+		/// button shows. A gate that a switch opens and one that a lever opens, each before a resource,
+		/// and clouds over what lies behind them until the steamer blows them off.</summary>
 		public static readonly LevelScenes.Layout ExploraMode = new LevelScenes.Layout
 		{
 			Id = "d11",

@@ -113,7 +113,7 @@ namespace Player
 
 		// ---- treasures (a04, whose tutorial points at the locked chest) ----
 
-		/// <summary>Crates holding tools and seeds, a coin, a balloon, an oil spill, and the rock,
+		/// <summary>Crates holding tools (and a bonus) and seeds, a coin, a balloon, an oil spill, and the rock,
 		/// broken in two halves, in the way of the locked silver chest.</summary>
 		public static readonly LevelScenes.Layout Treasures = new LevelScenes.Layout
 		{
