@@ -1,9 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// Base of the managers. Instance is the one T in the scene, or, when the scene has none, a new
-/// object carrying T made on first use. Managers are also StateBehaviours, so one can keep its
-/// part of a saved level (ResourceManager does).
+/// Base of the managers. Instance is the one T, or, when there is none, a new object carrying T
+/// made on first use. The first T to wake is kept across scene loads; a second copy that a scene
+/// brings is removed. A manager whose own Awake does not call this one's is not kept and lives for
+/// its scene. Managers are also StateBehaviours, so one can keep its part of a saved level
+/// (ResourceManager does).
 /// </summary>
 public class Singleton<T> : StateBehaviour where T : MonoBehaviour
 {
@@ -36,7 +38,8 @@ public class Singleton<T> : StateBehaviour where T : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Registers this object as the instance unless a live one is already known.
+	/// Registers this object as the instance and keeps it across loads, unless a live one is
+	/// already known: then this copy is removed.
 	/// </summary>
 	public virtual void Awake()
 	{
@@ -47,6 +50,13 @@ public class Singleton<T> : StateBehaviour where T : MonoBehaviour
 		{
 			m_Instance = this as T;
 		}
+		if (m_Instance != this)
+		{
+			// At once, so that nothing of the scene finds the copy before it goes.
+			DestroyImmediate(gameObject);
+			return;
+		}
+		DontDestroyOnLoad(gameObject);
 	}
 
 	protected virtual void OnApplicationQuit()

@@ -341,6 +341,10 @@ public class StartTests
 		Assert.Equal("Your profile could not be read\nand has been removed.", Text(Message + "/messageText"));
 		Assert.Equal(0, Saves.GeneralData.PlayerCount);
 		Assert.Empty(SaveFiles("Anna"));
+		// The SaveManager of the first scene is kept: the menu's scene makes no new profile in its
+		// place and opens on the main menu, not the level map.
+		Assert.Null(Saves.ProfileData);
+		Assert.True(Find<MainMenu>().IsEnabled);
 
 		Click(Message + "/messageOk");
 		Assert.True(Find<PlayerCreateMenu>().IsVisible);
