@@ -30,8 +30,9 @@ namespace UnityEngine
 		public static void LoadLevel(string name) { Host.RequestLoad(name); }
 		public static AsyncOperation LoadLevelAsync(string name) { return Host.RequestLoadAsync(name); }
 
-		/// <summary>Ends the run: the host stops stepping frames.</summary>
-		public static void Quit() { PlayerPrefs.Save(); Host.QuitRequested = true; }
+		/// <summary>Ends the run at the end of this frame: OnApplicationQuit goes to every object, the
+		/// prefs are saved, and the host stops stepping frames.</summary>
+		public static void Quit() { Host.RequestQuit(); }
 
 		public static bool HasProLicense() { return false; }
 

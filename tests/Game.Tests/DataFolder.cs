@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Runtime.CompilerServices;
 
 // The engine stand-in and the scripts keep static state, so the tests run one at a time.
@@ -22,12 +23,16 @@ static class DataFolder
 	public static void NewRun()
 	{
 		Init();
-		UnityEngine.Host.Reset();
+		Restart();
 	}
 
 	/// <summary>The engine emptied but the data folder kept: as the program started again.</summary>
 	public static void Restart()
 	{
 		UnityEngine.Host.Reset();
+		// A quit ended the process, and with it the managers' note that the application was quitting.
+		foreach (Type type in typeof(Singleton<>).Assembly.GetTypes())
+			if (type.BaseType != null && type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(Singleton<>))
+				type.BaseType.GetField("m_IsQuitting", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, false);
 	}
 }

@@ -299,9 +299,12 @@ public class StartTests
 		Assert.True(GameObject.Find("/" + Confirm).GetComponent<ConfirmMenu>().Visible);
 		Assert.Equal("Are you sure you want\nto quit the game?", Text(Confirm + "/confirmText"));
 		Assert.False(Host.QuitRequested);
+		string lastSave = SaveFiles("Anna")[0];
 
 		Click(Confirm + "/confirmYes");
 		Assert.True(Host.QuitRequested);
+		// The profile is saved once more on the way out.
+		Assert.NotEqual(lastSave, SaveFiles("Anna")[0]);
 	}
 
 	[Fact]
