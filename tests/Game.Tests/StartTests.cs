@@ -294,9 +294,12 @@ public class StartTests
 		Assert.True(GameObject.Find("/" + Confirm).GetComponent<ConfirmMenu>().Visible);
 		Assert.Equal("Are you sure you want\nto quit the game?", Text(Confirm + "/confirmText"));
 		Assert.False(Host.QuitRequested);
+		string lastSave = SaveFiles("Anna")[0];
 
 		Click(Confirm + "/confirmYes");
 		Assert.True(Host.QuitRequested);
+		// The profile is saved once more on the way out.
+		Assert.NotEqual(lastSave, SaveFiles("Anna")[0]);
 	}
 
 	[Fact]
@@ -336,6 +339,10 @@ public class StartTests
 		Assert.Equal("Your profile could not be read\nand has been removed.", Text(Message + "/messageText"));
 		Assert.Equal(0, Saves.GeneralData.PlayerCount);
 		Assert.Empty(SaveFiles("Anna"));
+		// The SaveManager of the first scene is kept: the menu's scene makes no new profile in its
+		// place and opens on the main menu, not the level map.
+		Assert.Null(Saves.ProfileData);
+		Assert.True(Find<MainMenu>().IsEnabled);
 
 		Click(Message + "/messageOk");
 		Assert.True(Find<PlayerCreateMenu>().IsVisible);
