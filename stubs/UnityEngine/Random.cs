@@ -1,5 +1,5 @@
 // Stand-in for the game engine: the engine's random numbers, seeded from the clock unless the
-// stand-in seeds it.
+// host seeds it (Host.Reset, for the tests).
 using System;
 
 namespace UnityEngine
