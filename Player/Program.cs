@@ -37,7 +37,7 @@ namespace Player
 					Host.Step(int.Parse(rest));
 					return "";
 				case "click":
-					GameObject target = GameObject.Find("/" + rest.TrimStart('/'));
+					GameObject target = Clickable(rest.TrimStart('/'));
 					Vector3? point = target == null ? null : Host.ScreenPointOf(target);
 					if (point == null) return "no collider to click at " + rest;
 					Click(point.Value.x, point.Value.y);
@@ -64,6 +64,15 @@ namespace Player
 				default:
 					return "unknown command: " + verb;
 			}
+		}
+
+		/// <summary>The first active object at the path with its collider on: of several of one name, the
+		/// one that can be clicked.</summary>
+		static GameObject Clickable(string path)
+		{
+			foreach (Collider2D collider in UnityEngine.Object.FindObjectsOfType<Collider2D>())
+				if (collider.enabled && Host.PathOf(collider.gameObject) == path) return collider.gameObject;
+			return null;
 		}
 
 		/// <summary>The mouse moves over the point, then presses and releases across frames.</summary>

@@ -473,8 +473,8 @@ namespace Player
 
 		static GameObject MenuButtonPrefab()
 		{
-			GameObject button = Frame<MenuButton>("menuButton", null, 600f, 340f);
-			button.AddComponent<GuiResponsive>();
+			GameObject button = Button<MenuButton>("menuButton", null, 600f, 340f);
+			Build.Set(button.AddComponent<GuiResponsive>(), "mOffset", new Vector2(600f, 340f));
 			button.GetComponent<MenuButton>().m_PauseMenuPrefab = PauseMenuPrefab();
 			return Host.Prefab(button);
 		}

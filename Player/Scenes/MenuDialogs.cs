@@ -93,9 +93,11 @@ namespace Player
 
 		public static GameObject CreditsMenu()
 		{
-			GameObject root = Build.Object("CreditsMenu", null, 0f, 0f, -20f);
-			// Sized to the view by the menu; a click on it turns the page.
-			GameObject background = Build.Object("background", root);
+			// On the GUI plane (z 0), where the menu puts its Close button; the main menu's colliders are
+			// off while it shows.
+			GameObject root = Build.Object("CreditsMenu", null);
+			// Sized to the view by the menu, behind the Close button; a click on it turns the page.
+			GameObject background = Build.Object("background", root, 0f, 0f, 1f);
 			Build.Box(background, 1f, 1f);
 			background.AddComponent<CreditsMenuBg>();
 			GuiBehavior back = Build.Button("btnBack", root, 0f, -300f);

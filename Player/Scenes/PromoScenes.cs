@@ -12,9 +12,6 @@ namespace Player
 			Host.RegisterScene("paywall", PaywallScene);
 			Host.RegisterScene("paywallSurvey", PaywallSurveyScene);
 			Host.RegisterScene("testScene", TestScene);
-			// Paywall's Exit loads "mainMenu" by itself, not through LoadingMenu: the menu scene by its old
-			// name, which loads the menu scene as it stands.
-			Host.RegisterScene("mainMenu", delegate { Application.LoadLevel("menu"); });
 		}
 
 		/// <summary>The paywall: logo, the full game's points, Unlock now, Already paid, Exit, and the

@@ -153,7 +153,7 @@ public class LevelTests : IDisposable
 	}
 
 	[Fact]
-	public void EscapePausesResumeGoesOnAndRestartStartsOver()
+	public void EscapeOrThePauseButtonPausesResumeGoesOnAndRestartStartsOver()
 	{
 		Profile(SaveManager.DifficultyModes.TimedMode);
 		StartA01();
@@ -170,7 +170,9 @@ public class LevelTests : IDisposable
 		Assert.False(Menu.MenuButton.PauseMenu.Visible);
 		StepUntil(() => Res(ResourceType.Tool) == 2);
 
-		Run("key Escape");
+		// The pause button pauses as Escape does.
+		Click("menuButton(Clone)");
+		Assert.True(Menu.MenuButton.PauseMenu.Visible);
 		Click("pauseMenu(Clone)/pauseButtonRestart");
 		Click("confirmMenu(Clone)/confirmYes");
 		StepUntil(() => Application.loadedLevelName == "a01" && Menu != null && Menu.Clock != null, 60);

@@ -66,7 +66,7 @@ public class PromoTests
 
 		Click("Paywall/exit");
 		Run("frames 10");
-		Assert.Equal("menu", Application.loadedLevelName);
+		Assert.Equal("mainMenu", Application.loadedLevelName);
 		Assert.Equal("Welcome, Anna!", Text("MainMenu/playerBoard/welcomeLabel"));
 	}
 

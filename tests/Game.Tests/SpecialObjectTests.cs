@@ -112,7 +112,8 @@ public class SpecialObjectTests : IDisposable
 		StepUntil(() => Res(ResourceType.Seed) == 2);
 		Assert.False(seeds.isDead());
 		Click("CrateSeed");
-		Click("seedRes(Clone)");
+		// The emptied seeds take no click.
+		Assert.Equal("no collider to click at seedRes(Clone)", Run("click seedRes(Clone)"));
 		Assert.False(Obj("CrateSeed").Chained);
 		Assert.False(seeds.Chained);
 		Run("frames 300");

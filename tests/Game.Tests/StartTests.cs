@@ -177,8 +177,13 @@ public class StartTests
 		DataFolder.NewRun();
 		Boot();
 		CreateProfile("Anna");
-		foreach (string name in new[] { "Ben", "Cleo", "Dan", "Eve" })
-			CreateFromList(name);
+		CreateFromList("Ben");
+		// The list stays open after each profile made from it.
+		foreach (string name in new[] { "Cleo", "Dan", "Eve" })
+		{
+			Click(List + "/playerListCreateBtn");
+			CreateProfile(name);
+		}
 		Assert.Equal(5, Saves.GeneralData.PlayerCount);
 		Assert.Equal("Eve", Text(List + "/playerListPlayer5/label"));
 
@@ -279,14 +284,17 @@ public class StartTests
 		Assert.False(Find<MainMenu>().IsEnabled);
 		Assert.Contains("creditsText(Clone) \"Made by the game's development team\"", Host.Screen());
 
-		Click("CreditsMenu(Clone)/background");
-		Run("frames 10");
-		Assert.Contains("creditsText(Clone) \"Thanks for playing!\"", Host.Screen());
-
+		// Close on the first page closes, rather than turning the page.
 		Click("CreditsMenu(Clone)/btnBack");
 		Run("frames 10");
 		Assert.False(Find<CreditsMenu>().Visible);
 		Assert.True(Find<MainMenu>().IsEnabled);
+
+		Click("MainMenu/mainCreditsBtn");
+		Run("frames 10");
+		Click("CreditsMenu(Clone)/background");
+		Run("frames 10");
+		Assert.Contains("creditsText(Clone) \"Thanks for playing!\"", Host.Screen());
 	}
 
 	[Fact]
