@@ -421,7 +421,7 @@ public class MainMenu: MonoBehaviour
     {
         GuiBehavior.MouseDelegate yesDelegate = delegate(GuiBehavior o)
         {
-            Application.Quit();
+            OnQuitConfirmed();
         };
 
         GuiBehavior.MouseDelegate noDelegate = delegate(GuiBehavior o)

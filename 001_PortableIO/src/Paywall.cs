@@ -169,7 +169,12 @@ public class Paywall : MonoBehaviour
             }
         }
 
-        Application.LoadLevel( "mainMenu" );
+        if (QuitAfterClick) {
+            Application.Quit();
+        }
+        else {
+            Application.LoadLevel( "mainMenu" );
+        }
     }
     
     void Hide() {

@@ -6,7 +6,22 @@ public class PreLoadingSplashManager : Singleton<PreLoadingSplashManager>
 	private GameObject m_LoadingSplash;
 	
 	/// <summary>
-	/// Does nothing while m_LoadingSplash is null; nothing shown here assigns it.
+	/// Makes the splash from the prefab the scene gives, hidden and kept across loads.
+	/// </summary>
+	public override void Awake()
+	{
+		base.Awake();
+
+		if (m_LoadingSplashPrefab != null)
+		{
+			m_LoadingSplash = (GameObject)Instantiate(m_LoadingSplashPrefab);
+			m_LoadingSplash.SetActive(false);
+			DontDestroyOnLoad(m_LoadingSplash);
+		}
+	}
+
+	/// <summary>
+	/// Does nothing while m_LoadingSplash is null, as for a manager made without the prefab.
 	/// </summary>
 	public void ShowLoadingSplash()
 	{
@@ -27,5 +42,9 @@ public class PreLoadingSplashManager : Singleton<PreLoadingSplashManager>
 	
 	private void OnLevelWasLoaded(int level)
 	{
+		if (m_LoadingSplash != null)
+		{
+			m_LoadingSplash.SetActive(false);
+		}
 	}
 }

@@ -381,7 +381,12 @@ public class VillaGui : MonoBehaviour
 
     private IEnumerator SetWedding(bool onStart = true)
     {
-        yield return null;
+        showGui(false);
+        FadeTo(m_OutroSplash.gameObject, 1, VILLA_OUTRO_FADE_TIME);
+        yield return new WaitForSeconds(VILLA_OUTRO_FADE_TIME + VILLA_SPLASH_TIME);
+        FadeTo(m_OutroSplash.gameObject, 0, VILLA_OUTRO_FADE_TIME);
+        yield return new WaitForSeconds(VILLA_OUTRO_FADE_TIME);
+        yield return StartCoroutine(ShowOutroSpash());
     }
 
     public void showGui(bool show)

@@ -9,6 +9,7 @@ namespace Player
 		public static void Make()
 		{
 			Build.Camera();
+			LoadingMenuScene.SplashManager();
 
 			GameObject menu = Build.Object("SplashScreen", null);
 			Build.Box(menu, 1400f, 800f);

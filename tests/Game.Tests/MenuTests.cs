@@ -414,6 +414,46 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void BuyingTheLastWeddingUpgradeMakesTheNextVisitPlayTheWeddingThenShowTheVillaAgain()
+	{
+		MakeProfile(profile =>
+		{
+			profile.UnlockRegion("A");
+			profile.VillaMoneyAmount = 400;
+			profile.DialogueVillaOneSeen = true;
+			profile.VillaTutorialSeen = true;
+			profile.AddUpgrade("villaupgarden1");
+			profile.AddUpgrade("villaupfountain1");
+			profile.TrophyData.TrophyWeddingReadinesCount = 2;
+		});
+		Load("villaMenu", "villaMenu");
+		Click("villaGui/villaStoreButton");
+		Click("villa/villaUpGazebo/villaUpgradeBuyButton(Clone)");
+		Host.Step(10);
+		Click("villaGui/villaFixWindow/villaIconBuy");
+		Host.Step(10);
+		Assert.NotNull(Find("villaGui/VillaSummary"));
+		Click("villaGui/villaMapButton");
+		StepUntil(() => Application.loadedLevelName == "menu");
+
+		// Back in the villa: the GUI hides while the outro splash fades in (1 s), holds (7 s) and fades out
+		// (1 s, at 30 frames a second); then the GUI shows again.
+		LoadingMenu.LoadScene("villaMenu");
+		StepUntil(() => Application.loadedLevelName == "villaMenu");
+		Host.Step(2);
+		Assert.Null(Find("villaGui/VillaSummary"));
+		Host.Step(30);
+		Assert.Equal(1f, Get<SpriteRenderer>("villaGui/villaOutroSplash").color.a, 3);
+		Host.Step(200);
+		Assert.Equal(1f, Get<SpriteRenderer>("villaGui/villaOutroSplash").color.a, 3);
+		Assert.Null(Find("villaGui/VillaSummary"));
+		StepUntil(() => Find("villaGui/VillaSummary") != null, 60);
+		Assert.Equal(0f, Get<SpriteRenderer>("villaGui/villaOutroSplash").color.a, 3);
+		Host.Step();
+		Assert.Equal("0", Text("villaGui/VillaSummary/villaSummaryCash"));
+	}
+
+	[Fact]
 	public void CollectorsEditionMenuOpensItsLevelsTrophiesAndCutscenesOnceTheStoryIsDone()
 	{
 		MakeProfile();

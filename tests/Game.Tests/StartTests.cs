@@ -305,6 +305,60 @@ public class StartTests
 	}
 
 	[Fact]
+	public void InTheSurveyBuildYesOnTheQuitPromptShowsThePaywallWhoseExitEndsTheGame()
+	{
+		DataFolder.NewRun();
+		Boot();
+		CreateProfile("Anna");
+		Run("key Escape");
+		try
+		{
+			if (BuildConfig.SURVEY)
+				Click(Confirm + "/confirmYes");
+			else
+			{
+				// This project builds the default variant; here is what the Yes does in the survey build
+				// (MainMenu.OnQuitConfirmed), which `dotnet test -p:SURVEY=true` takes through the prompt.
+				Paywall.QuitAfterClick = true;
+				LoadingMenu.LoadScene("paywall");
+			}
+			Run("frames 10");
+			Assert.Equal("paywall", Application.loadedLevelName);
+			Assert.False(Host.QuitRequested);
+
+			Click("Paywall/exit");
+			Assert.True(Host.QuitRequested);
+		}
+		finally { Paywall.QuitAfterClick = false; }
+	}
+
+	[Fact]
+	public void TheLoadingSplashShowsOverTheSceneLeftAndHidesOnceTheNextHasLoaded()
+	{
+		DataFolder.NewRun();
+		Boot();
+		CreateProfile("Anna");
+		Assert.Null(Find<PreLoadingSplash>());
+
+		// Play's way to the level map: the splash covers the main menu until the loading menu is in.
+		LoadingMenu.LoadScene("levelMenuWorldView");
+		PreLoadingSplash splash = Find<PreLoadingSplash>();
+		Assert.NotNull(splash);
+		Host.Step();
+		Assert.Equal("loadingMenu", Application.loadedLevelName);
+		Assert.Null(Find<PreLoadingSplash>());
+
+		// The same splash, kept across the loads, covers the map on the way to a level.
+		Run("frames 10");
+		Assert.Equal("menu", Application.loadedLevelName);
+		LoadingMenu.LoadScene("a01");
+		Assert.Same(splash, Find<PreLoadingSplash>());
+		Run("frames 10");
+		Assert.Equal("a01", Application.loadedLevelName);
+		Assert.Null(Find<PreLoadingSplash>());
+	}
+
+	[Fact]
 	public void ADamagedProfileIsRestoredFromItsBackup()
 	{
 		DataFolder.NewRun();
