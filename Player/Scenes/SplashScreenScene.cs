@@ -1,5 +1,6 @@
 // The first scene, splashScreen: the logos fade in and out in turn over a click-catching backdrop,
-// then SplashScreenMenu loads the main menu through the loading menu.
+// then SplashScreenMenu loads the main menu through the loading menu; and the loading splash's manager,
+// which that first load already asks for.
 using UnityEngine;
 
 namespace Player
