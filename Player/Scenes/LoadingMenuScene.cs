@@ -31,7 +31,6 @@ namespace Player
 
 			PreLoadingSplashManager manager = Build.Object("PreLoadingSplashManager", null).AddComponent<PreLoadingSplashManager>();
 			manager.m_LoadingSplashPrefab = Host.Prefab(splash);
-			Object.DontDestroyOnLoad(manager);
 		}
 	}
 }
