@@ -279,7 +279,7 @@ namespace Player
 
 		/// <summary>The trade is "type value" pairs, paid where negative and gained where positive, and
 		/// takes its time in milliseconds; its icons show them.</summary>
-		static ObjectBase Trader(GameObject go)
+		internal static ObjectBase Trader(GameObject go)
 		{
 			Fields(go, "tradeio", "seed -2 tool 1", "tradetime", "2000");
 			Trader trader = go.AddComponent<Trader>();

@@ -1,6 +1,7 @@
 // Levels that the scripts name and that no other builder makes, made with LevelScenes' Layout: a06,
-// whose escape the dialogue menu and the security guards' manager play, and c06, the demolition
-// level that the tutorial points at. Each object is built with the parts, serialized values and
+// whose escape the dialogue menu and the security guards' manager play, b06, whose sundial's
+// dialogue ("b06sundial") the dialogue menu ends by resuming play, and c06, the demolition level
+// that the tutorial points at. Each object is built with the parts, serialized values and
 // dynamic fields its script reads; the rows the scripts read for them ship in config/levelManager
 // and config/balanceManager, their texts in the language and dialogue sheets.
 using System.Collections.Generic;
@@ -15,6 +16,7 @@ namespace Player
 		public static void Register()
 		{
 			LevelScenes.Register(Escape);
+			LevelScenes.Register(Sundial);
 			LevelScenes.Register(Demolition);
 		}
 
@@ -71,6 +73,44 @@ namespace Player
 					guard.AddComponent<A06SecurityguardStory>();
 				}
 				manager.AddComponent<A06SecurityGuards>();
+			},
+		};
+
+		// ---- the sundial (b06) ----
+
+		/// <summary>The van, weeds, tools and seeds, the exchange outpost and the worker's shack that the
+		/// tutorial points at, and a broken sundial: mended with a tool, it plays the "b06sundial"
+		/// dialogue with the game paused, and play goes on when the dialogue ends.</summary>
+		public static readonly LevelScenes.Layout Sundial = new LevelScenes.Layout
+		{
+			Id = "b06",
+			Fields = new[]
+			{
+				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -100f, -200f },
+				new[] { 0f, -200f }, new[] { -300f, -100f }, new[] { -200f, -300f }, new[] { -100f, -100f },
+				new[] { -300f, -300f }, new[] { -100f, -300f }, new[] { -200f, -100f },
+			},
+			Neighbors = new[]
+			{
+				new[] { 1 }, new[] { 0, 2, 5, 8 }, new[] { 1, 3, 6, 10 }, new[] { 2, 4, 7, 9 },
+				new[] { 3 }, new[] { 1 }, new[] { 2 }, new[] { 3 },
+				new[] { 1 }, new[] { 3 }, new[] { 2 },
+			},
+			Objects =
+			{
+				At("Van", "Van", "Van", 0),
+				At("Obstacle", "toolRes", "toolRes", 5),
+				At("Obstacle", "toolRes (1)", "toolRes", 6),
+				At("Obstacle", "seedRes", "seedRes", 8),
+				At("Obstacle", "Weed", "Weed", 2),
+				At("Obstacle", "Weed (1)", "Weed", 7),
+				At("Trader", "ExchangeOutpost", "ExchangeOutpost", 9, 0, SpecialObjectLevels.Trader),
+				At("WorkerStand", "WorkerShack", "WorkerShack", 10),
+				At("Obstacle", "Sundial", "Sundial", 4, 0, go =>
+				{
+					Fields(go, "triggerdialogue", "b06sundial");
+					return go.AddComponent<Obstacle>();
+				}),
 			},
 		};
 

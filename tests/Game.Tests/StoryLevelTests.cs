@@ -4,7 +4,7 @@ using static Game.Tests.LevelPlay;
 
 namespace Game.Tests;
 
-/// <summary>The levels that the scripts name (a06 the escape, c06 demolition), as Player's builders
+/// <summary>The levels that the scripts name (a06 the escape, b06 the sundial, c06 demolition), as Player's builders
 /// make them, played through Player.Program's commands.</summary>
 public class StoryLevelTests : IDisposable
 {
@@ -56,6 +56,25 @@ public class StoryLevelTests : IDisposable
 		Assert.True(behind.IsReachable);
 		Click("seedRes");
 		StepUntil(() => Res(ResourceType.Seed) == 2);
+	}
+
+	// ---- b06 ----
+
+	[Fact]
+	public void TheMendedSundialPlaysItsDialogueWithTheGamePausedAndPlayGoesOnWhenItEnds()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("b06");
+		Finish("Sundial");
+		Assert.True(Menu.IsDialogueMenuActive);
+		Assert.Equal(0f, Time.timeScale);
+
+		StepUntil(() => Text("dialogueMenu(Clone)/fieldForLeft/textForLeft") != "", 120);
+		Click("dialogueMenu(Clone)");
+		StepUntil(() => Text("dialogueMenu(Clone)/fieldForRight/textForRight") != "", 120);
+		Click("dialogueMenu(Clone)");
+		StepUntil(() => !Menu.IsDialogueMenuActive, 120);
+		Assert.Equal(1f, Time.timeScale);
 	}
 
 	// ---- c06 ----
