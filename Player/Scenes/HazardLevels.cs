@@ -683,11 +683,12 @@ namespace Player
 		}
 
 		/// <summary>A raider as its spawner's prefab: the creature's script, and beside it the obstacle
-		/// the player clicks to send a helper after it.</summary>
+		/// the player clicks to send a helper after it. Its collider is off while it waits in the pool: the
+		/// obstacle turns it on as the raider comes out (FakeDead) and off as it goes home.</summary>
 		static GameObject Raider<T>(string name, string creatureID, string fakeID, string tag = null) where T : ObstacleCreature
 		{
 			GameObject go = Sprite(name, null, 0f, 0f, -4f);
-			Build.Box(go, 40f, 40f);
+			Build.Box(go, 40f, 40f).enabled = false;
 			go.AddComponent<LevelObject>().BalanceID = fakeID;
 			go.AddComponent<Creature>().BalanceID = creatureID;
 			go.AddComponent<ObstacleCreatureFake>();

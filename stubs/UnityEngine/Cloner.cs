@@ -1,5 +1,6 @@
 // Stand-in for the game engine: not the engine itself. Instantiate's copying: a hierarchy with its
-// components, serialized fields copied and references into the original pointed into the copy.
+// components, each on or off as in the original, serialized fields copied and references into the
+// original pointed into the copy.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -39,6 +40,7 @@ namespace UnityEngine
 			{
 				if (c is Transform || c.m_Destroyed) continue;
 				Component cc = (Component)Activator.CreateInstance(c.GetType(), true);
+				if (c is Behaviour b) ((Behaviour)cc).enabled = b.enabled;
 				cc.m_GameObject = copy;
 				copy.m_Components.Add(cc);
 				map[c] = cc;

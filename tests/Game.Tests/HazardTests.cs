@@ -255,10 +255,13 @@ public class HazardTests : IDisposable
 	{
 		Profile(SaveManager.DifficultyModes.TimedMode);
 		StartLevel("b10");
-		WolfAnimalFrenzy wolf = null;
-		StepUntil(() => (wolf = System.Array.Find(All<WolfAnimalFrenzy>(), w => w.IsAlive && InTheOpen(w, "WolfFrenzySpawner"))) != null);
+		WolfAnimalFrenzy[] live = null;
+		StepUntil(() => (live = System.Array.FindAll(All<WolfAnimalFrenzy>(), w => w.IsAlive)).Length > 0 && System.Array.TrueForAll(live, w => InTheOpen(w, "WolfFrenzySpawner")));
 
-		ClickAt(wolf);
+		// By name: of the pooled wolves and those in play, the click reaches one in play.
+		Click("WolfFrenzy(Clone)");
+		WolfAnimalFrenzy wolf = System.Array.Find(live, w => w.ObstacleCreatureFake.areAnyCreaturesSent());
+		Assert.NotNull(wolf);
 		StepUntil(() => Menu.Goals[0].Text.Contains("1/3"), 1500);
 		StepUntil(() => !wolf.IsAlive);
 	}
