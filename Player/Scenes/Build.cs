@@ -82,15 +82,15 @@ namespace Player
 			Host.SetField(target, field, value);
 		}
 
-		/// <summary>The scene's main camera: orthographic over the 768-unit-high layout, and the raycaster
-		/// that the sorted mouse messages to the menus go through.</summary>
-		public static Camera Camera()
+		/// <summary>A camera, orthographic over the 768-unit-high layout; the scene's main camera (by its
+		/// tag) also carries the raycaster that the sorted mouse messages to the menus go through.</summary>
+		public static Camera Camera(float z = -10f, string name = "Main Camera", string tag = "MainCamera")
 		{
-			GameObject go = Object("Main Camera", null, 0f, 0f, -10f);
-			go.tag = "MainCamera";
+			GameObject go = Object(name, null, 0f, 0f, z);
+			go.tag = tag;
 			Camera camera = go.AddComponent<Camera>();
 			camera.orthographicSize = ViewHalfHeight;
-			go.AddComponent<SortedRaycast>();
+			if (tag == "MainCamera") go.AddComponent<SortedRaycast>();
 			return camera;
 		}
 	}

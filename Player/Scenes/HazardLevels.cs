@@ -638,27 +638,12 @@ namespace Player
 		/// wolves, scorpions and wasps daze them and ghosts scare them.</summary>
 		static void Workers(GameObject van)
 		{
-			GameObject worker = Sprite("worker", null, 0f, 0f, -5f);
-			worker.AddComponent<Creature>().BalanceID = "worker";
-			Worker w = worker.AddComponent<Worker>();
-			w.IsPlayerCreature = true;
+			GameObject worker = Helper<Worker>("worker", "worker");
+			Worker w = worker.GetComponent<Worker>();
 			w.CanBeStolenFrom = true;
 			w.CanBeDazed = true;
 			w.CanBeScared = true;
-			GameObject carry = Sprite("carryIcon", worker, 0f, 40f, 0f);
-			w.m_CarryIcon = carry;
-			van.GetComponent<Van>().m_spawnPrefabs = new Object[] { Host.Prefab(worker) };
-		}
-
-		/// <summary>A player's helper: a creature of the given script and balance row.</summary>
-		internal static GameObject Helper<T>(string name, string creatureID) where T : CreatureBase
-		{
-			GameObject guy = Sprite(name, null, 0f, 0f, -5f);
-			guy.AddComponent<Creature>().BalanceID = creatureID;
-			T helper = guy.AddComponent<T>();
-			helper.IsPlayerCreature = true;
-			helper.m_CarryIcon = Sprite("carryIcon", guy, 0f, 40f, 0f);
-			return Host.Prefab(guy);
+			van.GetComponent<Van>().m_spawnPrefabs = new Object[] { worker };
 		}
 
 		/// <summary>A stand that houses helpers: built (frame 1) it has one from the start.</summary>

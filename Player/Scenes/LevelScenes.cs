@@ -122,13 +122,8 @@ namespace Player
 					Host.RegisterAsset(sheet + "/" + level, Resources.Load<Sprite>(sheet + "_" + level));
 			}
 
-			Camera main = Build.Object("Main Camera", null, 0f, 0f, -1000f).AddComponent<Camera>();
-			main.orthographicSize = 384f;
-			main.gameObject.tag = "MainCamera";
-			main.gameObject.AddComponent<SortedRaycast>();
-			Camera gui = Build.Object("GuiCamera", null, 0f, 0f, -1000f).AddComponent<Camera>();
-			gui.orthographicSize = 384f;
-			gui.gameObject.tag = "GuiCamera";
+			Build.Camera(-1000f);
+			Build.Camera(-1000f, "GuiCamera", "GuiCamera");
 
 			// The testers' tools: the console that shows logged errors, and the QA tools kept from scene to scene.
 			Build.Object("DebugConsole").AddComponent<DebugConsole>();
@@ -188,7 +183,7 @@ namespace Player
 					HomeObject vanHome = go.AddComponent<HomeObject>();
 					vanHome.m_HeadPrefabs = new List<HomeHead> { new HomeHead("worker", Head()) };
 					van.m_UpgradeIcon = Icon("upgradeIcon", go);
-					van.m_spawnPrefabs = new Object[] { WorkerPrefab() };
+					van.m_spawnPrefabs = new Object[] { Helper<Worker>("worker", "worker") };
 					obj = van;
 					break;
 				case "Stand":
@@ -200,7 +195,7 @@ namespace Player
 					standHome.m_HeadPrefabs = new List<HomeHead> { new HomeHead("worker", Head()) };
 					home.m_BuildIcon = Icon("buildIcon", go);
 					home.m_UpgradeIcon = Icon("upgradeIcon", go);
-					home.m_spawnPrefab = WorkerPrefab();
+					home.m_spawnPrefab = Helper<Worker>("worker", "worker");
 					obj = home;
 					break;
 				default:
@@ -211,16 +206,16 @@ namespace Player
 			return go;
 		}
 
-		static GameObject WorkerPrefab()
+		/// <summary>A player's creature as its home's prefab: the given script and balance row, and the
+		/// icon of what it carries.</summary>
+		internal static GameObject Helper<T>(string name, string creatureID) where T : CreatureBase
 		{
-			GameObject worker = Sprite("worker", null, 0f, 0f, -5f);
-			worker.AddComponent<Creature>().BalanceID = "worker";
-			Worker w = worker.AddComponent<Worker>();
-			w.IsPlayerCreature = true;
-			GameObject carry = Sprite("carryIcon", worker, 0f, 40f, 0f);
-			carry.AddComponent<FrameAssist>();
-			w.m_CarryIcon = carry;
-			return Host.Prefab(worker);
+			GameObject guy = Sprite(name, null, 0f, 0f, -5f);
+			guy.AddComponent<Creature>().BalanceID = creatureID;
+			T helper = guy.AddComponent<T>();
+			helper.IsPlayerCreature = true;
+			helper.m_CarryIcon = Sprite("carryIcon", guy, 0f, 40f, 0f);
+			return Host.Prefab(guy);
 		}
 
 		static GameObject Head()
@@ -284,14 +279,14 @@ namespace Player
 		{
 			GameObject image = Sprite("resourceImage", null, 0f, 0f, 0f);
 			image.AddComponent<ResourceImage>().m_Map = new List<ResourceImage.ResourceMap>();
-			Label("amount", image, "");
+			Build.Text("amount", image);
 			return Host.Prefab(image);
 		}
 
 		static GameObject CostTooltipPrefab()
 		{
 			GameObject tip = Build.Object("costTooltip", null, 0f, 0f, -60f);
-			foreach (string part in new[] { "title", "cost", "gain", "problem", "desc" }) Label(part, tip, "");
+			foreach (string part in new[] { "title", "cost", "gain", "problem", "desc" }) Build.Text(part, tip);
 			CostTooltip cost = tip.AddComponent<CostTooltip>();
 			cost.m_BackgroundGreenPrefab = Host.Prefab(Resizable("costTooltipGreen"));
 			cost.m_BackgroundRedPrefab = Host.Prefab(Resizable("costTooltipRed"));
@@ -319,7 +314,7 @@ namespace Player
 			Build.Set(t, "m_GoalIncomplete", Resources.Load<Sprite>("game/menu/goalIncomplete"));
 			Build.Set(t, "m_GoalComplete", Resources.Load<Sprite>("game/menu/goalComplete"));
 			Build.Set(t, "m_TickRenderer", Sprite("tick", tile, 0f, 0f, -1f).GetComponent<SpriteRenderer>());
-			Build.Set(t, "m_Label", Label("label", tile, "").GetComponent<TMPro.TextMeshPro>());
+			Build.Set(t, "m_Label", Build.Text("label", tile));
 			Build.Set(t, "m_IconRenderer", Sprite("icon", tile, 0f, 0f, -1f).GetComponent<SpriteRenderer>());
 			GameObject goal = Build.Object("goal");
 			goal.AddComponent<Goal>().m_GoalMenuTilePrefab = Host.Prefab(tile);
@@ -349,7 +344,7 @@ namespace Player
 			Bar("gold", clock);
 			Bar("silver", clock);
 			Sprite("tag", clock, 0f, 0f, -1f);
-			c.m_Label = Label("time", clock, "").GetComponent<TMPro.TextMeshPro>();
+			c.m_Label = Build.Text("time", clock);
 			c.m_ResFrames = new ResFrame[4];
 			for (int i = 0; i < 4; i++)
 			{
@@ -383,18 +378,18 @@ namespace Player
 			b.m_BriefFadeTime = 0.2f;
 			b.m_InitPosition = Vector2.zero;
 			Sprite("briefBgLong", brief, 0f, 0f, 1f);
-			Label("briefTitle", brief, "");
-			Label("briefChapter", brief, "");
+			Build.Text("briefTitle", brief);
+			Build.Text("briefChapter", brief);
 			GameObject bonus = Sprite("briefBonus", brief, 0f, -100f, -1f);
-			Label("label", bonus, "");
+			Build.Text("label", bonus);
 			GameObject story = Sprite("briefIntroFrameLong", brief, 0f, 100f, -1f);
-			Label("label", story, "");
+			Build.Text("label", story);
 			Sprite("briefHead", story, -200f, 0f, -1f);
 			Button("button", brief, 0f, -250f);
 
 			GameObject goal = Sprite("briefGoal", null, 0f, 0f, 0f);
 			Sprite("cross", goal, 0f, 0f, -1f);
-			Label("briefGoalText", goal, "");
+			Build.Text("briefGoalText", goal);
 			goal.AddComponent<BriefGoal>();
 			b.m_BriefGoalPrefab = Host.Prefab(goal);
 			return Host.Prefab(brief);
@@ -415,9 +410,9 @@ namespace Player
 			foreach (string side in new[] { "Left", "Right" })
 			{
 				GameObject field = Sprite("fieldFor" + side, dialogue, 0f, -300f, -1f);
-				Label("nameFor" + side, field, "");
-				Label("textFor" + side, field, "");
-				Label("continueFor" + side, field, "");
+				Build.Text("nameFor" + side, field);
+				Build.Text("textFor" + side, field);
+				Build.Text("continueFor" + side, field);
 			}
 			GameObject skip = Button("button", dialogue, 500f, -330f);
 			skip.GetComponent<SpriteRenderer>().sortingOrder = 60;
@@ -446,15 +441,15 @@ namespace Player
 			for (int i = 0; i < rewards.Length; i++)
 			{
 				GameObject line = Sprite(rewards[i], summary, 0f, 150f - 40f * i, -1f);
-				Label("summaryRewardText", line, "");
-				Label("summaryRewardAmountText", line, "");
+				Build.Text("summaryRewardText", line);
+				Build.Text("summaryRewardAmountText", line);
 				line.AddComponent<SummaryReward>();
 			}
 			Sprite("summaryAward", summary, -250f, 0f, -1f);
 			Sprite("summaryRibbon", summary, -250f, -60f, -1f);
-			Label("summaryTypeText", summary, "");
-			Label("summaryBravoText", summary, "");
-			Label("summarySuccessText", summary, "");
+			Build.Text("summaryTypeText", summary);
+			Build.Text("summaryBravoText", summary);
+			Build.Text("summarySuccessText", summary);
 			Sprite("summaryOrnament", summary, 0f, 250f, -1f);
 			Button("summaryContinueButton", summary, 150f, -250f);
 			Button("summaryRestartButton", summary, -150f, -250f);
@@ -473,7 +468,7 @@ namespace Player
 			Sprite("ingameProblemMid", subtitles, 0f, 0f, 0f);
 			Sprite("ingameProblemE", subtitles, 60f, 0f, 0f);
 			Sprite("ingameProblemW", subtitles, -60f, 0f, 0f);
-			Label("ingameSubtitlesText", subtitles, "");
+			Build.Text("ingameSubtitlesText", subtitles);
 			return Host.Prefab(subtitles);
 		}
 
@@ -503,7 +498,7 @@ namespace Player
 			confirm.AddComponent<ConfirmMenu>();
 			Button("confirmYes", confirm, -100f, -80f);
 			Button("confirmNo", confirm, 100f, -80f);
-			Label("confirmText", confirm, "");
+			Build.Text("confirmText", confirm);
 			return Host.Prefab(confirm);
 		}
 
@@ -511,7 +506,7 @@ namespace Player
 		{
 			GameObject settings = Sprite("settingsMenu", null, 0f, 0f, -120f);
 			settings.AddComponent<SettingsMenu>();
-			Label("settingsLabel", settings, "");
+			Build.Text("settingsLabel", settings);
 			Button("profileMenuButtonOK", settings, 0f, -200f);
 			return Host.Prefab(settings);
 		}
@@ -525,7 +520,7 @@ namespace Player
 			GameObject arrow = Sprite("tutorialArrow", null, 0f, 0f, 0f);
 			arrow.AddComponent<TutorialArrow>().m_ArrowLightTransform = Sprite("arrowLight", arrow, 0f, 0f, 0f).transform;
 			t.m_TutorialArrowPrefab = Host.Prefab(arrow);
-			Label("tutorialDesc", tutorial, "");
+			Build.Text("tutorialDesc", tutorial);
 			Button("tutorialOkButton", tutorial, 100f, -80f);
 			Button("tutorialSkipButton", tutorial, -100f, -80f);
 			return Host.Prefab(tutorial);
@@ -541,7 +536,7 @@ namespace Player
 			GameObject bonus = Build.Object("bonusMenu", null, -600f, 0f, -50f);
 			GameObject tip = Build.Object("bonusTooltip", bonus, 0f, 0f, -5f);
 			Sprite("background", tip, 0f, 0f, 1f);
-			foreach (string part in new[] { "bonusName", "bonusDesc", "bonusStatus" }) Label(part, tip, "");
+			foreach (string part in new[] { "bonusName", "bonusDesc", "bonusStatus" }) Build.Text(part, tip);
 			tip.AddComponent<GuiResizable>();
 			tip.AddComponent<BonusTooltip>();
 			foreach (string name in Bonuses)
@@ -573,7 +568,7 @@ namespace Player
 		{
 			GameObject trophy = Sprite("ingameTrophy", null, 0f, 300f, -60f);
 			Sprite("trophyIcon", trophy, -100f, 0f, -1f);
-			Label("trophyDescTitle", trophy, "");
+			Build.Text("trophyDescTitle", trophy);
 			IngameTrophy t = trophy.AddComponent<IngameTrophy>();
 			t.m_FadeTime = 0.5f;
 			t.m_TrophyVisibleTime = 3f;
@@ -592,7 +587,7 @@ namespace Player
 		{
 			GameObject fail = Sprite("failScreen", null, 0f, 0f, -90f);
 			fail.AddComponent<FailScreen>().m_FadeInTime = 0.3f;
-			Label("label", fail, "");
+			Build.Text("label", fail);
 			Button("retryButton", fail, -150f, -150f);
 			Button("menuButton", fail, 150f, -150f);
 			return Host.Prefab(fail);
@@ -639,13 +634,6 @@ namespace Player
 			return go;
 		}
 
-		static GameObject Label(string name, GameObject parent, string text)
-		{
-			GameObject go = Build.Object(name, parent, 0f, 0f, -1f);
-			go.AddComponent<TMPro.TextMeshPro>().text = text;
-			return go;
-		}
-
 		/// <summary>A GUI sprite that takes no clicks of its own.</summary>
 		static GameObject Frame(string name, GameObject parent, float x, float y)
 		{
@@ -656,7 +644,7 @@ namespace Player
 		{
 			GameObject go = Sprite(name, parent, x, y, parent == null ? 0f : -1f);
 			go.AddComponent<T>();
-			Label("label", go, "");
+			Build.Text("label", go);
 			return go;
 		}
 

@@ -80,7 +80,7 @@ namespace Player
 			Waterstand stand = go.AddComponent<Waterstand>();
 			stand.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
 			stand.m_UpgradeIcon = Sprite("upgradeIcon", go, 0f, 50f, -1f);
-			stand.m_spawnPrefab = Waterguy();
+			stand.m_spawnPrefab = Helper<Waterguy>("waterguy", "waterguy");
 			return stand;
 		}
 
@@ -118,16 +118,6 @@ namespace Player
 			WaterSpawner spawner = go.AddComponent<WaterSpawner>();
 			spawner.Dummies = new List<GameObject>();
 			for (int i = 0; i < places; i++) spawner.Dummies.Add(Build.Object("dummy" + i, go, 20f * i - 20f, -20f, -1f));
-		}
-
-		static GameObject Waterguy()
-		{
-			GameObject guy = Sprite("waterguy", null, 0f, 0f, -5f);
-			guy.AddComponent<Creature>().BalanceID = "waterguy";
-			Waterguy w = guy.AddComponent<Waterguy>();
-			w.IsPlayerCreature = true;
-			w.m_CarryIcon = Sprite("carryIcon", guy, 0f, 40f, 0f);
-			return Host.Prefab(guy);
 		}
 
 		// ---- treasures (a04, whose tutorial points at the locked chest) ----
@@ -647,18 +637,15 @@ namespace Player
 
 		static GameObject Diver()
 		{
-			GameObject diver = Sprite("diver", null, 0f, 0f, -5f);
-			diver.AddComponent<Creature>().BalanceID = "diver";
-			Diver d = diver.AddComponent<Diver>();
-			d.IsPlayerCreature = true;
+			GameObject diver = Helper<Diver>("diver", "diver");
+			Diver d = diver.GetComponent<Diver>();
 			d.CanTravelOnWater = true;
-			d.m_CarryIcon = Sprite("carryIcon", diver, 0f, 40f, 0f);
 			GameObject bubbles = Build.Object("diverParticles", null, 0f, 0f, -1f);
 			foreach (string name in new[] { "BubbleWakeBig", "BubbleWakeSmall", "CircleWake", "CircleWakeShadow" })
 				Build.Object(name, bubbles, 0f, 0f, 0f).AddComponent<ParticleSystem>();
 			bubbles.AddComponent<DiverParticles>();
 			d.m_WaterParticlesPrefab = Host.Prefab(bubbles);
-			return Host.Prefab(diver);
+			return diver;
 		}
 
 		// ---- the sailboat (x01, whose tutorial points at the sailboat's pier) ----

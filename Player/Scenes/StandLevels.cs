@@ -63,7 +63,7 @@ namespace Player
 			Wheel(go, stand);
 			ResourcePrefabs(stand);
 			stand.m_SwitchTypes = "tool";
-			stand.m_spawnPrefab = HazardLevels.Helper<AutoWorker>("autoWorker", "worker");
+			stand.m_spawnPrefab = Helper<AutoWorker>("autoWorker", "worker");
 			stand.m_ResourcesCount = 2;
 			stand.m_ActionsCount = 3;
 			return stand;
@@ -140,7 +140,7 @@ namespace Player
 
 		static GameObject Expert(string name, CreatureBase.ExpertType type)
 		{
-			GameObject expert = HazardLevels.Helper<Worker>(name, "worker");
+			GameObject expert = Helper<Worker>(name, "worker");
 			expert.GetComponent<Worker>().m_ExpertType = type;
 			return expert;
 		}
@@ -183,8 +183,8 @@ namespace Player
 			go.AddComponent<WaterSpawner>().Dummies = new List<GameObject>();
 			SwitchableWorkerStand stand = (SwitchableWorkerStand)HazardLevels.Creaturestand<SwitchableWorkerStand>(go, null);
 			Wheel(go, stand);
-			stand.m_WorkerPrefab = HazardLevels.Helper<Worker>("worker", "worker");
-			stand.m_AnimalHunterPrefab = HazardLevels.Helper<Animalhunter>("animalhunter", "animalhunter");
+			stand.m_WorkerPrefab = Helper<Worker>("worker", "worker");
+			stand.m_AnimalHunterPrefab = Helper<Animalhunter>("animalhunter", "animalhunter");
 			return stand;
 		}
 

@@ -116,14 +116,10 @@ namespace Player
 			go.AddComponent<HomeObject>().m_HeadPrefabs = new List<HomeHead>();
 			Demostand stand = go.AddComponent<Demostand>();
 			stand.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
-			GameObject guy = Sprite("demoguy", null, 0f, 0f, -5f);
-			guy.AddComponent<Creature>().BalanceID = "demoguy";
-			Demoguy blaster = guy.AddComponent<Demoguy>();
-			blaster.IsPlayerCreature = true;
-			blaster.m_CarryIcon = Sprite("carryIcon", guy, 0f, 40f, 0f);
-			blaster.SmallExplosionPrefab = Effect("explosionSmall");
-			blaster.BigExplosionPrefab = Effect("explosionBig");
-			stand.m_spawnPrefab = Host.Prefab(guy);
+			GameObject guy = Helper<Demoguy>("demoguy", "demoguy");
+			guy.GetComponent<Demoguy>().SmallExplosionPrefab = Effect("explosionSmall");
+			guy.GetComponent<Demoguy>().BigExplosionPrefab = Effect("explosionBig");
+			stand.m_spawnPrefab = guy;
 			return stand;
 		}
 	}
