@@ -646,23 +646,13 @@ namespace Player
 			van.GetComponent<Van>().m_spawnPrefabs = new Object[] { worker };
 		}
 
-		/// <summary>A stand that houses helpers: built (frame 1) it has one from the start.</summary>
-		internal static ObjectBase Creaturestand<T>(GameObject go, GameObject helper) where T : Creaturestand
-		{
-			go.AddComponent<HomeObject>().m_HeadPrefabs = new List<HomeHead>();
-			T stand = go.AddComponent<T>();
-			stand.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
-			stand.m_spawnPrefab = helper;
-			return stand;
-		}
-
 		/// <summary>A shack of an auto helper: its job counter and lamp are frames of its children.</summary>
 		static ObjectBase AutoShack(GameObject go, GameObject helper, string hireCosts)
 		{
 			Sprite("ActionCounter", go, 20f, 30f, -1f);
 			Sprite("Lamp", go, -20f, 30f, -1f);
 			go.AddComponent<AutoWorkerHireCost>().m_HireCosts = hireCosts;
-			AutoShack shack = (AutoShack)Creaturestand<AutoShack>(go, helper);
+			AutoShack shack = Creaturestand<AutoShack>(go, helper);
 			shack.m_FieldsToWatch = new List<Field>();
 			return shack;
 		}

@@ -218,6 +218,16 @@ namespace Player
 			return Host.Prefab(guy);
 		}
 
+		/// <summary>A stand that houses helpers: built (frame 1) it has one from the start.</summary>
+		internal static T Creaturestand<T>(GameObject go, GameObject helper) where T : Creaturestand
+		{
+			go.AddComponent<HomeObject>().m_HeadPrefabs = new List<HomeHead>();
+			T stand = go.AddComponent<T>();
+			stand.m_BuildIcon = Icon("buildIcon", go);
+			stand.m_spawnPrefab = helper;
+			return stand;
+		}
+
 		static GameObject Head()
 		{
 			return Host.Prefab(Sprite("workerHead", null, 0f, 0f, 0f));
@@ -234,7 +244,7 @@ namespace Player
 			return stand;
 		}
 
-		static GameObject Icon(string name, GameObject parent)
+		internal static GameObject Icon(string name, GameObject parent)
 		{
 			return Sprite(name, parent, 0f, 50f, -1f);
 		}

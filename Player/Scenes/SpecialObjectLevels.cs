@@ -78,8 +78,8 @@ namespace Player
 			HomeObject home = go.AddComponent<HomeObject>();
 			home.m_HeadPrefabs = new List<HomeHead> { new HomeHead("waterguy", Host.Prefab(Sprite("waterguyHead", null, 0f, 0f, 0f))) };
 			Waterstand stand = go.AddComponent<Waterstand>();
-			stand.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
-			stand.m_UpgradeIcon = Sprite("upgradeIcon", go, 0f, 50f, -1f);
+			stand.m_BuildIcon = Icon("buildIcon", go);
+			stand.m_UpgradeIcon = Icon("upgradeIcon", go);
 			stand.m_spawnPrefab = Helper<Waterguy>("waterguy", "waterguy");
 			return stand;
 		}
@@ -88,7 +88,7 @@ namespace Player
 		{
 			Spawner(go, 1);
 			Pump pump = go.AddComponent<Pump>();
-			pump.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
+			pump.m_BuildIcon = Icon("buildIcon", go);
 			return pump;
 		}
 
@@ -189,6 +189,13 @@ namespace Player
 			return Host.Prefab(res);
 		}
 
+		/// <summary>The four resources a stand grows or a helicopter or boat fetches, as templates.</summary>
+		internal static void ResourcePrefabs(Component owner)
+		{
+			foreach (string kind in new[] { "Tool", "Seed", "Wood", "Rock" })
+				Build.Set(owner, "m_" + kind + "ResPrefab", Resource(kind.ToLower() + "Res"));
+		}
+
 		/// <summary>The rock shows four frames: whole, right half gone, left half gone, broken; its halves
 		/// are invisible obstacles on the fields beside it, worked through clicks on the rock.</summary>
 		static ObjectBase Rock(GameObject go)
@@ -275,7 +282,7 @@ namespace Player
 			Trader trader = go.AddComponent<Trader>();
 			// The icons show the trade of the trader's own value.
 			trader.m_TradeIO = "seed -2 tool 1";
-			trader.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
+			trader.m_BuildIcon = Icon("buildIcon", go);
 			trader.m_SwitchIcon = Sprite("tradeIcon", go, 0f, 0f, -1f);
 			trader.m_PlusIcon = Sprite("tradePlus", go, 0f, 0f, -1f);
 			trader.m_ArrowIcon = Sprite("tradeArrow", go, 0f, 0f, -1f);
@@ -296,8 +303,8 @@ namespace Player
 		{
 			Build.Object("coinSparkle", go, 0f, 20f, -1f).AddComponent<ParticleSystem>();
 			CashStatue statue = go.AddComponent<CashStatue>();
-			statue.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
-			statue.m_UpgradeIcon = Sprite("upgradeIcon", go, 0f, 50f, -1f);
+			statue.m_BuildIcon = Icon("buildIcon", go);
+			statue.m_UpgradeIcon = Icon("upgradeIcon", go);
 			return statue;
 		}
 
@@ -327,7 +334,7 @@ namespace Player
 			Objects =
 			{
 				At("Van", "Van", "Van", 0),
-				At("HeliLanding", "HeliPad", "HeliPad", 3, 0, HeliPad),
+				At("HeliLanding", "HeliPad", "HeliPad", 3, 0, go => Dock<HeliLanding>(go, "heliSign")),
 				At("Heli", "Heli", "Heli", 3, 0, Heli),
 				At("Obstacle", "heliRes", "toolResStandOne", 4),
 				At("ObjectBase", "HeliGoal1", "HeliGoal", 6, 0, Marker),
@@ -358,7 +365,7 @@ namespace Player
 		{
 			Fields(go, "praycosts", "wood 0 1 seed 0 2 tool 0 2", "praysum", "1 3", "praytime", "2000");
 			Chapel chapel = go.AddComponent<Chapel>();
-			chapel.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
+			chapel.m_BuildIcon = Icon("buildIcon", go);
 			chapel.m_FireObject = Sprite("altarFire", go, 0f, 0f, -1f);
 			chapel.m_PrayCosts = "";
 			chapel.m_PraySum = "";
@@ -378,24 +385,21 @@ namespace Player
 			GameObject pilot = Sprite("heliPilot", go, 20f, -10f, -1f);
 			pilot.AddComponent<Animator>();
 			pilot.AddComponent<NicoleWorker>().m_Direction = "sw";
-			heli.m_ToolResPrefab = Resource("toolRes");
-			heli.m_SeedResPrefab = Resource("seedRes");
-			heli.m_WoodResPrefab = Resource("woodRes");
-			heli.m_RockResPrefab = Resource("rockRes");
+			ResourcePrefabs(heli);
 			heli.m_SwitchTypes = "tool seed wood";
 			heli.m_PreparingTime = 1f;
 			return fake;
 		}
 
-		/// <summary>The pad shows the resources the helicopter fetches.</summary>
-		static ObjectBase HeliPad(GameObject go)
+		/// <summary>The helicopter's pad or the sailboat's pier: its sign shows the resources fetched.</summary>
+		static ObjectBase Dock<T>(GameObject go, string name) where T : Obstacle
 		{
-			GameObject sign = Sprite("heliSign", go, 30f, 20f, -1f);
+			GameObject sign = Sprite(name, go, 30f, 20f, -1f);
 			NicoleSing sing = sign.AddComponent<NicoleSing>();
-			sing.m_SwitchIcon = Sprite("heliSignIcon", sign, 0f, 0f, -1f);
-			HeliLanding pad = go.AddComponent<HeliLanding>();
-			pad.m_NicoleSing = sing;
-			return pad;
+			sing.m_SwitchIcon = Sprite(name + "Icon", sign, 0f, 0f, -1f);
+			T dock = go.AddComponent<T>();
+			Build.Set(dock, "m_NicoleSing", sing);
+			return dock;
 		}
 
 		/// <summary>A spot the helicopter flies over: off the walk graph, and never clicked.</summary>
@@ -492,19 +496,26 @@ namespace Player
 		static GameObject Boat()
 		{
 			GameObject boat = Sprite("boat", null, 0f, 0f, -4f);
-			Build.Object("wake", boat, 0f, 0f, 1f).AddComponent<ParticleSystem>();
 			boat.AddComponent<LevelObject>().BalanceID = "Boat";
-			Boat b = boat.AddComponent<Boat>();
-			b.m_BoatNormalSprites = new[] { Resources.Load<Sprite>("game/boat") };
-			b.m_BoatCarrySprites = new[] { Resources.Load<Sprite>("game/boatCarry") };
+			BoatParts(boat);
 			return Host.Prefab(boat);
+		}
+
+		/// <summary>A boat's wake, and its sprites, empty and carrying.</summary>
+		static Boat BoatParts(GameObject go)
+		{
+			Build.Object("wake", go, 0f, 0f, 1f).AddComponent<ParticleSystem>();
+			Boat boat = go.AddComponent<Boat>();
+			boat.m_BoatNormalSprites = new[] { Resources.Load<Sprite>("game/boat") };
+			boat.m_BoatCarrySprites = new[] { Resources.Load<Sprite>("game/boatCarry") };
+			return boat;
 		}
 
 		/// <summary>A workbench is built, and then turns one resource into another.</summary>
 		static ObjectBase WorkBench(GameObject go)
 		{
 			WorkBench bench = go.AddComponent<WorkBench>();
-			bench.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
+			bench.m_BuildIcon = Icon("buildIcon", go);
 			return bench;
 		}
 
@@ -607,19 +618,15 @@ namespace Player
 		static ObjectBase PierBoat(GameObject go)
 		{
 			go.GetComponent<BoxCollider2D>().size = Vector2.zero;
-			Build.Object("wake", go, 0f, 0f, 1f).AddComponent<ParticleSystem>();
-			Boat boat = go.AddComponent<Boat>();
-			boat.m_BoatNormalSprites = new[] { Resources.Load<Sprite>("game/boat") };
-			boat.m_BoatCarrySprites = new[] { Resources.Load<Sprite>("game/boatCarry") };
-			return boat;
+			return BoatParts(go);
 		}
 
 		/// <summary>The pier's level is its frame; each level launches one more of its boats.</summary>
 		static ObjectBase Pier(GameObject go)
 		{
 			Pier pier = go.AddComponent<Pier>();
-			pier.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
-			pier.m_UpgradeIcon = Sprite("upgradeIcon", go, 0f, 50f, -1f);
+			pier.m_BuildIcon = Icon("buildIcon", go);
+			pier.m_UpgradeIcon = Icon("upgradeIcon", go);
 			return pier;
 		}
 
@@ -627,10 +634,7 @@ namespace Player
 		static ObjectBase DiverStand(GameObject go)
 		{
 			Sprite("Counter", go, 20f, 30f, -1f);
-			HomeObject home = go.AddComponent<HomeObject>();
-			home.m_HeadPrefabs = new List<HomeHead>();
-			DiverStand stand = go.AddComponent<DiverStand>();
-			stand.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
+			DiverStand stand = Creaturestand<DiverStand>(go, null);
 			stand.m_spawnPrefab = Diver();
 			return stand;
 		}
@@ -671,7 +675,7 @@ namespace Player
 			Objects =
 			{
 				At("Van", "Van", "Van", 0),
-				At("SailboatPier", "SailDockC", "SailDockC", 3, 0, SailDock),
+				At("SailboatPier", "SailDockC", "SailDockC", 3, 0, go => Dock<SailboatPier>(go, "sailSign")),
 				At("NicoleBoat", "Sailboat", "Nicole", 4, 0, NicoleBoat),
 				At("Obstacle", "sailboatRes", "toolResStandOne", 7),
 				At("ObjectBase", "SailGoal1", "HeliGoal", 6, 0, Marker),
@@ -704,23 +708,10 @@ namespace Player
 			GameObject sailor = Sprite("sailor", go, 15f, 0f, -1f);
 			sailor.AddComponent<Animator>();
 			sailor.AddComponent<NicoleWorker>().m_Direction = "sw";
-			boat.m_ToolResPrefab = Resource("toolRes");
-			boat.m_SeedResPrefab = Resource("seedRes");
-			boat.m_WoodResPrefab = Resource("woodRes");
-			boat.m_RockResPrefab = Resource("rockRes");
+			ResourcePrefabs(boat);
 			boat.m_SwitchTypes = "tool wood";
 			boat.m_PreparingTime = 1f;
 			return fake;
-		}
-
-		static ObjectBase SailDock(GameObject go)
-		{
-			GameObject sign = Sprite("sailSign", go, 30f, 20f, -1f);
-			NicoleSing sing = sign.AddComponent<NicoleSing>();
-			sing.m_SwitchIcon = Sprite("sailSignIcon", sign, 0f, 0f, -1f);
-			SailboatPier pier = go.AddComponent<SailboatPier>();
-			pier.m_NicoleSing = sing;
-			return pier;
 		}
 
 		// ---- parts ----

@@ -61,7 +61,7 @@ namespace Player
 			go.AddComponent<HomeObject>().m_HeadPrefabs = new List<HomeHead>();
 			AutoWorkerStand stand = StandParts(go, go.AddComponent<AutoWorkerStand>());
 			Wheel(go, stand);
-			ResourcePrefabs(stand);
+			SpecialObjectLevels.ResourcePrefabs(stand);
 			stand.m_SwitchTypes = "tool";
 			stand.m_spawnPrefab = Helper<AutoWorker>("autoWorker", "worker");
 			stand.m_ResourcesCount = 2;
@@ -114,7 +114,7 @@ namespace Player
 		static ObjectBase WorkbenchUniversal(GameObject go)
 		{
 			WorkBenchUniversal bench = go.AddComponent<WorkBenchUniversal>();
-			bench.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
+			bench.m_BuildIcon = Icon("buildIcon", go);
 			bench.m_SwitchIcon = Sprite("switchIcon", go, 0f, 0f, -2f);
 			bench.m_SwitchTypes = "tool seed wood rock";
 			bench.m_GainValue = 2;
@@ -127,7 +127,7 @@ namespace Player
 		static ObjectBase ExpertShack(GameObject go)
 		{
 			go.AddComponent<WaterSpawner>().Dummies = new List<GameObject>();
-			ExpertShack shack = (ExpertShack)HazardLevels.Creaturestand<ExpertShack>(go, null);
+			ExpertShack shack = Creaturestand<ExpertShack>(go, null);
 			Wheel(go, shack);
 			shack.m_WorkerResourceExpertPrefab = Expert("resourceExpert", CreatureBase.ExpertType.Resource);
 			shack.m_WorkerWorkbenchExpertPrefab = Expert("workbenchExpert", CreatureBase.ExpertType.Workbench);
@@ -181,7 +181,7 @@ namespace Player
 		static ObjectBase SwitchableWorkerStand(GameObject go)
 		{
 			go.AddComponent<WaterSpawner>().Dummies = new List<GameObject>();
-			SwitchableWorkerStand stand = (SwitchableWorkerStand)HazardLevels.Creaturestand<SwitchableWorkerStand>(go, null);
+			SwitchableWorkerStand stand = Creaturestand<SwitchableWorkerStand>(go, null);
 			Wheel(go, stand);
 			stand.m_WorkerPrefab = Helper<Worker>("worker", "worker");
 			stand.m_AnimalHunterPrefab = Helper<Animalhunter>("animalhunter", "animalhunter");
@@ -233,14 +233,14 @@ namespace Player
 		static ObjectBase GeneralStand(GameObject go)
 		{
 			StandGeneral stand = StandParts(go, go.AddComponent<StandGeneral>());
-			ResourcePrefabs(stand);
+			SpecialObjectLevels.ResourcePrefabs(stand);
 			return stand;
 		}
 
 		static ObjectBase Storage(GameObject go)
 		{
 			Storage storage = go.AddComponent<Storage>();
-			storage.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
+			storage.m_BuildIcon = Icon("buildIcon", go);
 			return storage;
 		}
 
@@ -267,13 +267,6 @@ namespace Player
 				Build.Set(stand, "m_" + part, wheel);
 			}
 			Build.Set(stand, "m_SwitchIcon", Sprite("switchIcon", go, 0f, 0f, -2f));
-		}
-
-		/// <summary>The four resources a stand can grow, as templates.</summary>
-		static void ResourcePrefabs(Stand stand)
-		{
-			foreach (string kind in new[] { "Tool", "Seed", "Wood", "Rock" })
-				Build.Set(stand, "m_" + kind + "ResPrefab", SpecialObjectLevels.Resource(kind.ToLower() + "Res"));
 		}
 	}
 }

@@ -3,7 +3,6 @@
 // level that the tutorial points at. Each object is built with the parts, serialized values and
 // dynamic fields its script reads; the rows the scripts read for them ship in config/levelManager
 // and config/balanceManager, their texts in the language and dialogue sheets.
-using System.Collections.Generic;
 using UnityEngine;
 
 using static Player.LevelScenes;
@@ -113,9 +112,7 @@ namespace Player
 		static ObjectBase Demostand(GameObject go)
 		{
 			Sprite("Counter", go, 20f, 30f, -1f);
-			go.AddComponent<HomeObject>().m_HeadPrefabs = new List<HomeHead>();
-			Demostand stand = go.AddComponent<Demostand>();
-			stand.m_BuildIcon = Sprite("buildIcon", go, 0f, 50f, -1f);
+			Demostand stand = Creaturestand<Demostand>(go, null);
 			GameObject guy = Helper<Demoguy>("demoguy", "demoguy");
 			guy.GetComponent<Demoguy>().SmallExplosionPrefab = Effect("explosionSmall");
 			guy.GetComponent<Demoguy>().BigExplosionPrefab = Effect("explosionBig");
