@@ -180,8 +180,7 @@ namespace Player
 			{
 				case "Van":
 					Van van = go.AddComponent<Van>();
-					HomeObject vanHome = go.AddComponent<HomeObject>();
-					vanHome.m_HeadPrefabs = new List<HomeHead> { new HomeHead("worker", Head()) };
+					go.AddComponent<HomeObject>().m_HeadPrefabs = Heads("worker");
 					van.m_UpgradeIcon = Icon("upgradeIcon", go);
 					van.m_spawnPrefabs = new Object[] { Helper<Worker>("worker", "worker") };
 					obj = van;
@@ -191,8 +190,7 @@ namespace Player
 					break;
 				case "WorkerStand":
 					WorkerStand home = go.AddComponent<WorkerStand>();
-					HomeObject standHome = go.AddComponent<HomeObject>();
-					standHome.m_HeadPrefabs = new List<HomeHead> { new HomeHead("worker", Head()) };
+					go.AddComponent<HomeObject>().m_HeadPrefabs = Heads("worker");
 					home.m_BuildIcon = Icon("buildIcon", go);
 					home.m_UpgradeIcon = Icon("upgradeIcon", go);
 					home.m_spawnPrefab = Helper<Worker>("worker", "worker");
@@ -228,9 +226,10 @@ namespace Player
 			return stand;
 		}
 
-		static GameObject Head()
+		/// <summary>The head a home shows for its creature of that kind.</summary>
+		internal static List<HomeHead> Heads(string creature)
 		{
-			return Host.Prefab(Sprite("workerHead", null, 0f, 0f, 0f));
+			return new List<HomeHead> { new HomeHead(creature, Host.Prefab(Sprite(creature + "Head", null, 0f, 0f, 0f))) };
 		}
 
 		/// <summary>A stand's build and upgrade icons, and the placeholder its worker is made from.</summary>

@@ -75,8 +75,7 @@ namespace Player
 		static ObjectBase WaterStand(GameObject go)
 		{
 			Spawner(go, 1);
-			HomeObject home = go.AddComponent<HomeObject>();
-			home.m_HeadPrefabs = new List<HomeHead> { new HomeHead("waterguy", Host.Prefab(Sprite("waterguyHead", null, 0f, 0f, 0f))) };
+			go.AddComponent<HomeObject>().m_HeadPrefabs = Heads("waterguy");
 			Waterstand stand = go.AddComponent<Waterstand>();
 			stand.m_BuildIcon = Icon("buildIcon", go);
 			stand.m_UpgradeIcon = Icon("upgradeIcon", go);
