@@ -22,9 +22,10 @@ namespace Player
 		// ---- the escape (a06) ----
 
 		/// <summary>The van with two workers, weeds and tools, the auto worker's shack that the tutorial
-		/// points at, and a switch that opens the gate before the seeds. Once the goals are done the outro ("a06ready") has the workers run for the road while
-		/// the three hidden guards of the guards' manager come out at their start fields and run to
-		/// theirs; the level ends when all three have arrived.</summary>
+		/// points at, and a switch that opens the gate before the seeds. Once the goals are done the
+		/// outro ("a06ready") has the workers run for the road while the three hidden guards of the
+		/// guards' manager come out at their start fields and run to theirs; the level ends when all
+		/// three have arrived.</summary>
 		public static readonly LevelScenes.Layout Escape = new LevelScenes.Layout
 		{
 			Id = "a06",
