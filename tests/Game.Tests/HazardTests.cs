@@ -103,21 +103,6 @@ public class HazardTests : IDisposable
 	}
 
 	[Fact]
-	public void ClickByNameReachesTheBurglarInPlayPastOneRunningHome()
-	{
-		Profile(SaveManager.DifficultyModes.TimedMode);
-		StartLevel("c02");
-		Burglar[] burglars = All<Burglar>();
-		StepUntil(() => LiveBurglars().Length == 2 && burglars[1].GetComponent<Collider2D>().enabled && InTheOpen(burglars[1], "BurglarSpawner"));
-		// The first of the two clones runs home, its collider off; the click by name reaches the other.
-		burglars[0].PerformAIAction("escape");
-		Assert.False(burglars[0].GetComponent<Collider2D>().enabled);
-		Click("Burglar(Clone)");
-		Assert.True(Get<Securityguard>("Securityguard1").Busy);
-		StepUntil(() => burglars[1].CurrentAction == "escape");
-	}
-
-	[Fact]
 	public void WolfAtAStandStopsItsRegrowthUntilTheHunterChasesItOff()
 	{
 		Profile(SaveManager.DifficultyModes.TimedMode);

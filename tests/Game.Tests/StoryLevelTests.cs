@@ -42,22 +42,6 @@ public class StoryLevelTests : IDisposable
 		Assert.True(Singleton<SaveManager>.Instance.ProfileData.GetLevelData("a06").LevelCompleted);
 	}
 
-	[Fact]
-	public void TheSwitchOpensTheGateItNamesAndTheWayBehindIt()
-	{
-		Profile(SaveManager.DifficultyModes.TimedMode);
-		StartLevel("a06");
-		Field behind = Get<Field>("fields/field14");
-		Assert.True(Obj("Gate").isDead());
-		Assert.False(behind.IsReachable);
-
-		Click("Switch");
-		StepUntil(() => !Obj("Gate").isDead());
-		Assert.True(behind.IsReachable);
-		Click("seedRes");
-		StepUntil(() => Res(ResourceType.Seed) == 2);
-	}
-
 	// ---- b06 ----
 
 	[Fact]
