@@ -41,13 +41,13 @@ namespace Player
 
 		/// <summary>The QA tools (QAToolsManager), held by the levels and the QA test scene: one object kept
 		/// from scene to scene, as its language, resolution, HUD and panel choices last the session and
-		/// its buttons set them before loading the next scene. The first of those scenes makes it.</summary>
+		/// its buttons set them before loading the next scene. The first of those scenes makes it; as a
+		/// manager it is kept across loads.</summary>
 		public static void Tools()
 		{
 			if (Object.FindObjectOfType<QAToolsManager>() != null) return;
 			GameObject tools = Build.Object("QAToolsManager", null);
 			tools.AddComponent<QAToolsManager>();
-			Object.DontDestroyOnLoad(tools);
 		}
 	}
 }
