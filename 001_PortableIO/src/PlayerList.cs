@@ -260,10 +260,10 @@ public class PlayerList : MonoBehaviour
         }
         else
         {
-            // Selects the first slot and makes it current; updateButtons then refreshes labels
-            // after the removal.
+            // Selects the first slot and makes the first remaining name current; updateButtons then
+            // refreshes labels after the removal.
             selectCurrentProfile(0);
-            SaveManager.Instance.CurrentPlayer = m_CurrentProfile.GetComponentInChildren<TextMeshPro>().text;
+            SaveManager.Instance.CurrentPlayer = SaveManager.Instance.GeneralData.PlayerName1;
         }
         updateButtons();
     }

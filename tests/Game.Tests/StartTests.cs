@@ -144,6 +144,23 @@ public class StartTests
 	}
 
 	[Fact]
+	public void DeletingTheFirstSlotsProfileMakesTheNextOneCurrent()
+	{
+		DataFolder.NewRun();
+		Boot();
+		CreateProfile("Anna");
+		CreateFromList("Ben");
+		Click(List + "/playerListPlayer1");
+		Click(List + "/playerListDeleteBtn");
+		Click(Confirm + "/confirmYes");
+		Assert.Equal("Ben", Saves.CurrentPlayer);
+		Assert.Empty(SaveFiles("Anna"));
+
+		Click(List + "/playerListSelectBtn");
+		Assert.Equal("Welcome, Ben!", Welcome);
+	}
+
+	[Fact]
 	public void ANameTakenInAnyCaseGetsTheMessageMenuAndNoSecondProfile()
 	{
 		DataFolder.NewRun();
