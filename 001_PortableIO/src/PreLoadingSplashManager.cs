@@ -6,22 +6,8 @@ public class PreLoadingSplashManager : Singleton<PreLoadingSplashManager>
 	private GameObject m_LoadingSplash;
 	
 	/// <summary>
-	/// Makes the splash from the prefab the scene gives, hidden and kept across loads.
-	/// </summary>
-	public override void Awake()
-	{
-		base.Awake();
-
-		if (m_LoadingSplashPrefab != null)
-		{
-			m_LoadingSplash = (GameObject)Instantiate(m_LoadingSplashPrefab);
-			m_LoadingSplash.SetActive(false);
-			DontDestroyOnLoad(m_LoadingSplash);
-		}
-	}
-
-	/// <summary>
-	/// Does nothing while m_LoadingSplash is null, as for a manager made without the prefab.
+	/// Does nothing while m_LoadingSplash is null, as for a manager made without the prefab
+	/// or on the splash scene, before the splash is made.
 	/// </summary>
 	public void ShowLoadingSplash()
 	{
@@ -40,8 +26,17 @@ public class PreLoadingSplashManager : Singleton<PreLoadingSplashManager>
 		m_LoadingSplash.SetActive(true);
 	}
 	
+	/// <summary>
+	/// Makes the splash from the prefab the scene gave once the splash scene is left, so that
+	/// PreLoadingSplash.Awake sets its picture and text; it is kept across loads, hidden.
+	/// </summary>
 	private void OnLevelWasLoaded(int level)
 	{
+		if (m_LoadingSplash == null && m_LoadingSplashPrefab != null && Application.loadedLevelName != "splashScreen")
+		{
+			m_LoadingSplash = (GameObject)Instantiate(m_LoadingSplashPrefab);
+			DontDestroyOnLoad(m_LoadingSplash);
+		}
 		if (m_LoadingSplash != null)
 		{
 			m_LoadingSplash.SetActive(false);

@@ -367,6 +367,7 @@ public class StartTests
 		LoadingMenu.LoadScene("levelMenuWorldView");
 		PreLoadingSplash splash = Find<PreLoadingSplash>();
 		Assert.NotNull(splash);
+		Assert.Contains("PreLoadingSplash(Clone)/loadingText \"Loading...\"", Host.Screen());
 		Host.Step();
 		Assert.Equal("loadingMenu", Application.loadedLevelName);
 		Assert.Null(Find<PreLoadingSplash>());
