@@ -265,6 +265,9 @@ namespace Player
 			menu.m_SummaryMenuPrefab = SummaryMenuPrefab();
 			menu.m_IngameSubtitlesPrefab = SubtitlesPrefab();
 			menu.m_MenuButtonPrefab = MenuButtonPrefab();
+			// The guide and its button, as the level map has them; IngameMenu makes them in the CE build.
+			menu.m_GuideMenuPrefab = Host.Prefab(MenuParts.Guide(null).gameObject);
+			menu.m_GuideButtonPrefab = Host.Prefab(MenuParts.Placed(MenuParts.IconButton("levelGuideButton", null, 500f, 340f), 500f, 340f).gameObject);
 			menu.m_TutorialPrefab = TutorialPrefab();
 			menu.m_BonusMenuPrefab = BonusMenuPrefab();
 			menu.m_TrophyPrefab = TrophyPrefab();
