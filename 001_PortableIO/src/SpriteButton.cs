@@ -79,7 +79,9 @@ public class SpriteButton : GuiBehavior
 		string pushFramePath = Singleton<LangManager>.Instance.LocalizationFolder + "/Img/" + m_LocalizedSpriteName_OnMouseOver;
 		m_NormalFrame = Resources.Load<Sprite>(normalFramePath);
         m_PushFrame = Resources.Load<Sprite>(pushFramePath);
-        // Shows the normal frame right after a language change, dropping any pushed state.
+        // Shows the normal frame right after a language change, dropping any pushed state. The
+        // renderer is looked up here too, as the menu can localize the button before its Awake.
+        m_Renderer = transform.GetComponent<SpriteRenderer>();
         m_Renderer.sprite = m_NormalFrame;
 		
 		// Runs after the sprites are set so base localization sees the new frames.

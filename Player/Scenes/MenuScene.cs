@@ -17,8 +17,8 @@ namespace Player
 			wrapperObject.tag = "MenuWrapper";
 			MenuWrapper wrapper = wrapperObject.AddComponent<MenuWrapper>();
 
-			GameObject promoButtons = PromoScenes.MainMenuButtons();
 			GameObject menuObject = Build.Object("MainMenu", null);
+			GameObject promoButtons = PromoScenes.MainMenuButtons(menuObject);
 			MainMenu menu = menuObject.AddComponent<MainMenu>();
 			Build.Set(wrapper, "m_MainMenu", menu);
 			Build.Set(menu, "m_MenuWrapper", wrapper);

@@ -77,13 +77,12 @@ namespace Player
 		}
 
 		/// <summary>The main menu's promotion buttons (more games, newsletter, rate), each showing its
-		/// language's art, with the discount tag on more games. They stand under a root of their own that
-		/// the menu scene makes before the main menu, so that they wake first: the view localizes every
-		/// active button in its Awake, and a SpriteButton needs its own Awake before that. Active only
-		/// in the build with the promotion SDK on; elsewhere the view would hide them anyway.</summary>
-		public static GameObject MainMenuButtons()
+		/// language's art, with the discount tag on more games. They stand under the main menu, whose input
+		/// switch turns their colliders off with its own. Active only in the build with the promotion SDK
+		/// on; elsewhere the view would hide them anyway.</summary>
+		public static GameObject MainMenuButtons(GameObject menu)
 		{
-			GameObject root = Build.Object("mmAMPromoButtons", null);
+			GameObject root = Build.Object("mmAMPromoButtons", menu);
 			root.SetActive(BuildConfig.ENABLE_EVNENOR);
 			string[] names = { "mmAMMoreGamesButton", "mmAMPromoButton", "mmAMRateMe" };
 			foreach (string name in names)

@@ -169,10 +169,10 @@ public class PromoTests
 		foreach (Transform button in root.transform) button.gameObject.SetActive(true);
 		Run("frames 2");
 
-		SpriteRenderer moreGames = GameObject.Find("/mmAMPromoButtons/mmAMMoreGamesButton").GetComponent<SpriteRenderer>();
+		SpriteRenderer moreGames = GameObject.Find("/MainMenu/mmAMPromoButtons/mmAMMoreGamesButton").GetComponent<SpriteRenderer>();
 		Assert.Equal("ambutton_more_games_local", moreGames.sprite.name);
-		Assert.Equal("ambutton_newsletter_local", GameObject.Find("/mmAMPromoButtons/mmAMPromoButton").GetComponent<SpriteRenderer>().sprite.name);
-		Assert.Equal("ambutton_rate_local", GameObject.Find("/mmAMPromoButtons/mmAMRateMe").GetComponent<SpriteRenderer>().sprite.name);
+		Assert.Equal("ambutton_newsletter_local", GameObject.Find("/MainMenu/mmAMPromoButtons/mmAMPromoButton").GetComponent<SpriteRenderer>().sprite.name);
+		Assert.Equal("ambutton_rate_local", GameObject.Find("/MainMenu/mmAMPromoButtons/mmAMRateMe").GetComponent<SpriteRenderer>().sprite.name);
 		// No discount is known, so the discount tag shows its language's art and hides.
 		Transform tag = moreGames.transform.Find("discountTag");
 		Assert.False(tag.gameObject.activeSelf);
@@ -185,7 +185,7 @@ public class PromoTests
 
 		foreach (Transform button in root.transform)
 		{
-			Click("mmAMPromoButtons/" + button.name);
+			Click("MainMenu/mmAMPromoButtons/" + button.name);
 			Run("frames 10");
 			Assert.Equal("menu", Application.loadedLevelName);
 			Assert.True(UnityEngine.Object.FindObjectOfType<MainMenu>().IsEnabled);
