@@ -144,6 +144,23 @@ public class StartTests
 	}
 
 	[Fact]
+	public void DeletingTheFirstSlotsProfileMakesTheNextOneCurrent()
+	{
+		DataFolder.NewRun();
+		Boot();
+		CreateProfile("Anna");
+		CreateFromList("Ben");
+		Click(List + "/playerListPlayer1");
+		Click(List + "/playerListDeleteBtn");
+		Click(Confirm + "/confirmYes");
+		Assert.Equal("Ben", Saves.CurrentPlayer);
+		Assert.Empty(SaveFiles("Anna"));
+
+		Click(List + "/playerListSelectBtn");
+		Assert.Equal("Welcome, Ben!", Welcome);
+	}
+
+	[Fact]
 	public void ANameTakenInAnyCaseGetsTheMessageMenuAndNoSecondProfile()
 	{
 		DataFolder.NewRun();
@@ -350,6 +367,7 @@ public class StartTests
 		LoadingMenu.LoadScene("levelMenuWorldView");
 		PreLoadingSplash splash = Find<PreLoadingSplash>();
 		Assert.NotNull(splash);
+		Assert.Contains("PreLoadingSplash(Clone)/loadingText \"Loading...\"", Host.Screen());
 		Host.Step();
 		Assert.Equal("loadingMenu", Application.loadedLevelName);
 		Assert.Null(Find<PreLoadingSplash>());
