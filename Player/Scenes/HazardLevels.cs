@@ -596,6 +596,7 @@ namespace Player
 				{
 					go.AddComponent<HomeObject>().m_HeadPrefabs = new List<HomeHead>();
 					Van van = go.AddComponent<Van>();
+					van.m_VanIndicator = VanHint(go);
 					van.enabled = false;
 					return van;
 				}),

@@ -182,6 +182,7 @@ namespace Player
 					Van van = go.AddComponent<Van>();
 					go.AddComponent<HomeObject>().m_HeadPrefabs = Heads("worker");
 					van.m_UpgradeIcon = Icon("upgradeIcon", go);
+					van.m_VanIndicator = VanHint(go);
 					van.m_spawnPrefabs = new Object[] { Helper<Worker>("worker", "worker") };
 					obj = van;
 					break;
@@ -248,12 +249,26 @@ namespace Player
 			return Sprite(name, parent, 0f, 50f, -1f);
 		}
 
+		/// <summary>The van's pulsing hint: a white van in the frame of the van's level over it, and a
+		/// circle behind it.</summary>
+		internal static GameObject VanHint(GameObject van)
+		{
+			GameObject hint = Build.Object("vanIndicator", van);
+			VanIndicator v = hint.AddComponent<VanIndicator>();
+			v.m_VanWhite = Sprite("vanWhite", hint, 0f, 0f, 0f);
+			v.m_WhiteOffset = new Vector3(0f, 0f, -1f);
+			v.m_VanCircle = Sprite("vanCircle", hint, 0f, 0f, 0f);
+			v.m_CircleOffset = new Vector3(0f, 0f, 1f);
+			return hint;
+		}
+
 		// ---- the in-game menu ----
 
 		static void IngameMenuParts(IngameMenu menu)
 		{
 			menu.m_ResourceImage = ResourceImagePrefab();
 			menu.m_CostTooltipPrefab = CostTooltipPrefab();
+			menu.m_GoalTooltipPrefab = GoalTooltipPrefab();
 			menu.m_IndicatorPrefab = Host.Prefab(Sprite("indicator", null, 0f, 0f, 0f).AddComponent<Indicator>().gameObject);
 			menu.m_ChoiceMenuPrefab = ChoiceMenuPrefab();
 			menu.m_GoalPrefab = GoalPrefab();
@@ -272,6 +287,7 @@ namespace Player
 			menu.m_FailScreenPrefab = FailScreenPrefab();
 			menu.m_finishButtonPrefab = FinishButtonPrefab();
 			menu.m_StoryMenuPrefab = StoryMenuPrefab();
+			menu.m_PathIndicatorPrefab = PathIndicatorPrefab();
 			menu.m_FadeObjectPrefab = Host.Prefab(Build.Object("fadeObject").AddComponent<FadingObject>().gameObject);
 			menu.m_ChainTickPrefab = Host.Prefab(Sprite("chainTick", null, 0f, 0f, 0f));
 			menu.m_GoalEffectPrefab = Effect("goalEffect");
@@ -303,6 +319,18 @@ namespace Player
 			return Host.Prefab(tip);
 		}
 
+		/// <summary>The goal tiles' tooltip: the goal's description on a background that grows with it,
+		/// below the tile.</summary>
+		static GameObject GoalTooltipPrefab()
+		{
+			GameObject tip = Resizable("goalTooltip");
+			GoalTooltip t = tip.AddComponent<GoalTooltip>();
+			Build.Set(t, "m_DescLabel", Build.Text("desc", tip));
+			Build.Set(t, "m_FadeTime", 0.2f);
+			Build.Set(t, "m_TooltipOffsetY", -70f);
+			return Host.Prefab(tip);
+		}
+
 		static GameObject ChoiceMenuPrefab()
 		{
 			GameObject button = Button<ChoiceMenuBtn>("choiceMenuButton", null, 0f, 0f);
@@ -318,7 +346,9 @@ namespace Player
 		internal static GameObject GoalPrefab()
 		{
 			GameObject tile = Sprite("goalMenuTile", null, 0f, 340f, -50f);
-			tile.AddComponent<GuiResponsive>();
+			// Along the top, placed by its GuiResponsive; the collider takes the mouse for the goal's tooltip.
+			Build.Set(tile.AddComponent<GuiResponsive>(), "mOffset", new Vector2(0f, 340f));
+			Build.Box(tile, 60f, 60f);
 			GoalMenuTile t = tile.AddComponent<GoalMenuTile>();
 			Build.Set(t, "m_GoalIncomplete", Resources.Load<Sprite>("game/menu/goalIncomplete"));
 			Build.Set(t, "m_GoalComplete", Resources.Load<Sprite>("game/menu/goalComplete"));
@@ -613,6 +643,16 @@ namespace Player
 			Build.Object("storyMysteryText", story, 0f, 0f, -1f).AddComponent<TextMesh>();
 			Sprite("storyPhoto", story, -300f, 0f, -1f);
 			return Host.Prefab(story);
+		}
+
+		/// <summary>The dots that blink the way from a worker's home to an object it can't reach yet.</summary>
+		static GameObject PathIndicatorPrefab()
+		{
+			GameObject dot = Sprite("pathDot", null, 0f, 0f, 0f);
+			dot.AddComponent<PathDot>();
+			GameObject path = Build.Object("pathIndicator");
+			path.AddComponent<PathIndicator>().m_PathDotPrefab = Host.Prefab(dot);
+			return Host.Prefab(path);
 		}
 
 		static GameObject FinishButtonPrefab()

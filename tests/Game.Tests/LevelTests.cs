@@ -196,6 +196,48 @@ public class LevelTests : IDisposable
 		Assert.Contains("briefingMenu(Clone)/briefGoal(Clone)/briefGoalText \"Build the tool stand", screen);
 	}
 
+	// ---- the goal tooltip, the way's blink and the van's hint (issue 21) ----
+
+	[Fact]
+	public void AGoalTileShowsItsDescriptionWhileTheMouseIsOverAndHidesItOnRelease()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartA01();
+		TextMeshPro desc = Get<TextMeshPro>("goalTooltip(Clone)/desc");
+		Vector3 tile = Host.ScreenPointOf(GameObject.Find("/goal(Clone)/goalMenuTile(Clone)")).Value;
+		Host.MoveMouse(tile.x, tile.y);
+		Run("frames 10");
+		Assert.Equal("Clear the weeds ", desc.text);
+		Assert.Equal(1f, desc.color.a);
+
+		Click("goal(Clone)/goalMenuTile(Clone)");
+		Run("frames 10");
+		Assert.Equal(0f, desc.color.a);
+	}
+
+	[Fact]
+	public void ClickingWhatCantBeReachedYetBlinksTheWayFromTheVan()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartA01();
+		Click("seedRes");
+		Assert.NotEmpty(PathIndicator.Instance.GetComponentsInChildren<PathDot>());
+		StepUntil(() => PathIndicator.Instance.GetComponentsInChildren<PathDot>().Length == 0, 90);
+	}
+
+	[Fact]
+	public void TheVansHintStopsAsTheLevelStartsAndPulsesAgainAtTheFinish()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartA01();
+		SpriteRenderer white = Get<SpriteRenderer>("Van/vanIndicator/vanWhite");
+		Assert.False(white.enabled);
+		foreach (string done in new[] { "Weed2", "toolResStand", "Weed3 (1)" }) Finish(done);
+		Run("frames 10");
+		Assert.True(white.enabled);
+		Assert.True(white.color.a > 0f);
+	}
+
 	// ---- the rules beneath ----
 
 	[Fact]

@@ -91,6 +91,7 @@ public class SpecialObjectTests : IDisposable
 
 		Assert.False(Obj("Van").isDead());
 		Assert.Equal(1, Obj("Van").FrameAssist.Frame);
+		Assert.Equal(1, Get<FrameAssist>("Van/vanIndicator/vanWhite").Frame);
 		Assert.Equal(1, SaveManager.Instance.ProfileData.GetTrophyLevel("trophyRealVan"));
 		Click("Van");
 		Assert.False(Obj("Van").Chained);
