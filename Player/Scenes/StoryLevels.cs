@@ -21,7 +21,7 @@ namespace Player
 
 		// ---- the escape (a06) ----
 
-		/// <summary>The van with two workers, weeds and tools, the auto worker's shack that the tutorial
+		/// <summary>The van with its worker, weeds and tools, the auto worker's shack that the tutorial
 		/// points at, and a switch that opens the gate before the seeds. Once the goals are done the
 		/// outro ("a06ready") has the workers run for the road while the three hidden guards of the
 		/// guards' manager come out at their start fields and run to theirs; the level ends when all
@@ -45,7 +45,7 @@ namespace Player
 			},
 			Objects =
 			{
-				At("Van", "Van", "Van", 0, 1),
+				At("Van", "Van", "Van", 0),
 				At("Obstacle", "Weed", "Weed", 6),
 				At("Obstacle", "Weed (1)", "Weed", 12),
 				At("Obstacle", "toolRes", "toolRes", 11),
