@@ -30,7 +30,7 @@ public class GameStateManager : Singleton<GameStateManager>
 	}
 
 	/// <summary>
-	/// Stores the context of each StateBehaviour of the scene that has a UniqueID under that id,
+	/// Stores the context of each StateBehaviour of the scene that has a LevelID under that id,
 	/// together with the loaded level's name. The components of one object share its id, so they
 	/// share one context, as LoadInternal hands that one context to each of them.
 	/// </summary>
@@ -39,7 +39,7 @@ public class GameStateManager : Singleton<GameStateManager>
 		GameState gameState = new GameState();
 		foreach (StateBehaviour behaviour in FindObjectsOfType<StateBehaviour>())
 		{
-			string id = behaviour.UniqueID;
+			string id = behaviour.LevelID;
 			if (id == null)
 			{
 				continue;
@@ -55,12 +55,18 @@ public class GameStateManager : Singleton<GameStateManager>
 	}
 
 	/// <summary>
-	/// Gives each StateBehaviour of the scene the context saved under its UniqueID, or calls its
-	/// StateContextNotFound, then runs every Postload. Does nothing when no state is saved, or when
-	/// the saved state is of another level.
+	/// Takes the LevelID of each StateBehaviour of the scene as the level is made, then gives each
+	/// the context saved under it, or calls its StateContextNotFound, then runs every Postload.
+	/// Loads nothing when no state is saved, or when the saved state is of another level.
 	/// </summary>
 	public void LoadInternal()
 	{
+		// Taken before any Load, so objects that loading creates or destroys do not change the set.
+		StateBehaviour[] behaviours = FindObjectsOfType<StateBehaviour>();
+		foreach (StateBehaviour behaviour in behaviours)
+		{
+			_ = behaviour.LevelID;
+		}
 		string path = PlayerFilePath(CurrentPlayer);
 		if (!PortableIO.File.Exists(path) || PlayerPrefs.GetString(PlayerPrefsKey(CurrentPlayer)) != Application.loadedLevelName)
 		{
@@ -73,11 +79,9 @@ public class GameStateManager : Singleton<GameStateManager>
 		GameState gameState = (GameState)bformatter.Deserialize(stream);
 		stream.Close();
 
-		// Taken before any Load, so objects that loading creates or destroys do not change the set.
-		StateBehaviour[] behaviours = FindObjectsOfType<StateBehaviour>();
 		foreach (StateBehaviour behaviour in behaviours)
 		{
-			string id = behaviour.UniqueID;
+			string id = behaviour.LevelID;
 			StateContext ctx;
 			if (id != null && gameState.TryGetValue(id, out ctx))
 			{

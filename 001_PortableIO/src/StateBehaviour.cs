@@ -31,6 +31,26 @@ public class StateBehaviour : RaycastMonoBehavior
 		get { return string.Format("{0}_{1}_{2}", name, (int)transform.position.x, (int)transform.position.y); }
 	}
 
+	bool m_LevelIDTaken;
+	string m_LevelID;
+
+	/// <summary>
+	/// The UniqueID as GameStateManager first took it: when the level was made (or at the first
+	/// save, for an object made later), so the state is found again wherever the object has moved.
+	/// </summary>
+	public string LevelID
+	{
+		get
+		{
+			if (!m_LevelIDTaken)
+			{
+				m_LevelID = UniqueID;
+				m_LevelIDTaken = true;
+			}
+			return m_LevelID;
+		}
+	}
+
 	public virtual void Save(StateContext ctx)
 	{
 	}

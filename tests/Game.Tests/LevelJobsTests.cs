@@ -58,13 +58,17 @@ public class LevelJobsTests : IDisposable
 	}
 
 	/// <summary>A raft is an ObstacleCreatureFake and a Raft on one object, under one id: the
-	/// context saved for it holds what each of them saved.</summary>
+	/// context saved for it holds what each of them saved. Saved at the dock, it is found again
+	/// when it is made anew at its spawner, and so is the load it carries.</summary>
 	[Fact]
-	public void ContinuingB02RestoresBothComponentsOfItsRafts()
+	public void ContinuingB02RestoresItsRaftsWhereverTheyHadSailed()
 	{
 		Profile(SaveManager.DifficultyModes.TimedMode);
 		StartLevel("b02");
-		int frame = UnityEngine.Object.FindObjectOfType<Raft>().GetComponent<ObstacleCreatureFake>().FrameAssist.Frame;
+		Raft raft = UnityEngine.Object.FindObjectOfType<Raft>();
+		StepUntil(() => raft.transform.position.x == -100f);
+		int frame = raft.GetComponent<ObstacleCreatureFake>().FrameAssist.Frame;
+		string load = raft.GeneratedResource().name;
 
 		LeaveForTheMainMenu("pauseButtonMainMenu");
 		Click("MainMenu/mainStartBtn");
@@ -72,7 +76,9 @@ public class LevelJobsTests : IDisposable
 		StepUntil(() => Application.loadedLevelName == "b02" && GameWorld.Instance != null, 60);
 		Run("frames 5");
 
-		Assert.Equal(frame, UnityEngine.Object.FindObjectOfType<Raft>().GetComponent<ObstacleCreatureFake>().FrameAssist.Frame);
+		raft = UnityEngine.Object.FindObjectOfType<Raft>();
+		Assert.Equal(frame, raft.GetComponent<ObstacleCreatureFake>().FrameAssist.Frame);
+		Assert.True(raft.transform.Find(load).GetComponent<Obstacle>().isDead());
 	}
 
 	[Fact]
