@@ -40,12 +40,10 @@ namespace Player
 					GameObject target = Clickable(rest.TrimStart('/'));
 					Vector3? point = target == null ? null : Host.ScreenPointOf(target);
 					if (point == null) return "no collider to click at " + rest;
-					Click(point.Value.x, point.Value.y);
-					return "";
+					return Click(point.Value.x, point.Value.y);
 				case "clickat":
 					string[] xy = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-					Click(float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture));
-					return "";
+					return Click(float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture));
 				case "key":
 					KeyCode key;
 					if (!Enum.TryParse(rest, true, out key)) return "no such key: " + rest;
@@ -75,15 +73,18 @@ namespace Player
 			return null;
 		}
 
-		/// <summary>The mouse moves over the point, then presses and releases across frames.</summary>
-		static void Click(float x, float y)
+		/// <summary>The mouse moves over the point, then presses and releases across frames; a point
+		/// outside the window is no click that the game gets.</summary>
+		static string Click(float x, float y)
 		{
+			if (x < 0f || y < 0f || x >= Screen.width || y >= Screen.height) return "out of the view: " + x + " " + y;
 			Host.MoveMouse(x, y);
 			Host.Step();
 			Host.SetMouseButton(0, true);
 			Host.Step();
 			Host.SetMouseButton(0, false);
 			Host.Step();
+			return "";
 		}
 	}
 }

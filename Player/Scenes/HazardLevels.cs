@@ -160,7 +160,8 @@ namespace Player
 				wolves.m_SpawnLimit = 2;
 				wolves.m_SpawnTime = new Vector2(6f, 12f);
 				CrowSpawner crows = Spawner<CrowSpawner>("CrowSpawner", 6);
-				crows.transform.position = new Vector3(300f, 100f, 0f);
+				// Out of the view to the right, where the crows fly in from (and off to), so none waits on screen.
+				crows.transform.position = new Vector3(800f, 100f, 0f);
 				Fields(crows.gameObject, "spawnChance", "100", "spawnLimit", "1", "spawnTime", "25 35");
 				crows.m_SpawnCrowPrefab = Crow("Crow");
 				MoleSpawner moles = Build.Object("MoleSpawner", null, 0f, 0f, 0f).AddComponent<MoleSpawner>();
