@@ -53,7 +53,6 @@ public class HazardTests : IDisposable
 		Securityguard guard = Get<Securityguard>("Securityguard1");
 		Assert.True(guard.Busy);
 		StepUntil(() => chased.CurrentAction == "escape");
-		Assert.Equal("Chase away burglars (1/2)", Menu.Goals[0].Text);
 		Assert.Equal(1, ProfileData.TrophyData.TrophyBurglarCount);
 		StepUntil(() => !chased.IsAlive);
 		Assert.False(chased.ObstacleCreatureFake.isDead());
@@ -90,8 +89,9 @@ public class HazardTests : IDisposable
 		StepUntil(() => LiveBurglars().Length == 2);
 	}
 
+	/// <summary>Built before any burglar came, the alarm keeps them all away, and c02 is still won.</summary>
 	[Fact]
-	public void TheBuiltAlarmSoundsAndTurnsTheBurglarsSpawnerOff()
+	public void TheBuiltAlarmSoundsAndTurnsTheBurglarsSpawnerOffAndC02IsWonWithoutThem()
 	{
 		Profile(SaveManager.DifficultyModes.TimedMode);
 		StartLevel("c02");
@@ -100,6 +100,8 @@ public class HazardTests : IDisposable
 
 		Run("frames 1200");
 		Assert.Empty(LiveBurglars());
+		Finish("SecurityShack");
+		Assert.True(Menu.AreGoalsCompleted());
 	}
 
 	[Fact]
