@@ -56,7 +56,7 @@ namespace UnityEngine
 
 		internal override bool ContainsLocal(Vector2 p)
 		{
-			return Math.Abs(p.x) <= size.x * 0.5f && Math.Abs(p.y) <= size.y * 0.5f;
+			return Math.Abs(p.x) < size.x * 0.5f && Math.Abs(p.y) < size.y * 0.5f;
 		}
 
 		internal override Vector2[] LocalOutline()

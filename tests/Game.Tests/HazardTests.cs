@@ -341,6 +341,17 @@ public class HazardTests : IDisposable
 		Assert.Equal(3, ProfileData.GetTrophyLevel("trophyRealPuzzleC10"));
 	}
 
+	/// <summary>A gate's collider is of zero size, so a click on it reaches nothing: it opens by its switch alone.</summary>
+	[Fact]
+	public void AGateTakesNoClick()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("d11");
+		Click("Gate1");
+		Run("frames 600");
+		Assert.False(Open("Gate1"));
+	}
+
 	[Fact]
 	public void ExploraModesSwitchAndLeverOpenTheirGatesAndTheSteamerBlowsTheCloudsOff()
 	{
