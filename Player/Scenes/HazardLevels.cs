@@ -568,7 +568,8 @@ namespace Player
 		/// <summary>The explorer comes out of the van, which drives off, and has no home: what he picks up
 		/// goes straight to the level. The parked van ("Van", its script off) is where the finish
 		/// button shows. A gate that a switch opens and one that a lever opens, each before a resource,
-		/// and clouds over what lies behind them until the steamer blows them off.</summary>
+		/// and clouds over what lies behind them until the steamer blows them off: behind the lever's
+		/// gate the tools that, with the first ones, pay for the steamer and both weeds.</summary>
 		public static readonly LevelScenes.Layout ExploraMode = new LevelScenes.Layout
 		{
 			Id = "d11",
@@ -609,7 +610,7 @@ namespace Player
 					return go.AddComponent<Obstacle>();
 				}),
 				At("ExploraModeGate", "Gate2", "ExploraGate", 12, 0, go => Gate(go, 13)),
-				At("Obstacle", "woodRes", "woodRes", 13),
+				At("Obstacle", "toolRes (1)", "toolRes", 13),
 				At("Obstacle", "Steamer", "Steamer", 15, 0, go =>
 				{
 					Fields(go, "cloudid", "Cloud1 Cloud2");
@@ -621,7 +622,7 @@ namespace Player
 				Workers(placed["Van1"]);
 				// The clouds over the far fields, in front of what stands there, until the steamer blows them off.
 				Cloud(placed["seedRes (1)"], "Cloud1");
-				Cloud(placed["woodRes"], "Cloud2");
+				Cloud(placed["toolRes (1)"], "Cloud2");
 			},
 		};
 

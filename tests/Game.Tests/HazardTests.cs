@@ -368,11 +368,19 @@ public class HazardTests : IDisposable
 		// The clouds over the fields behind take the clicks until the steamer is worked.
 		Assert.Equal("", Run("click seedRes (1)"));
 		Assert.False(Obj("seedRes (1)").Chained);
-		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 1);
+		Click("toolRes");
+		StepUntil(() => Res(ResourceType.Tool) == 2);
 		Click("Steamer");
 		StepUntil(() => GameObject.Find("Cloud1") == null && GameObject.Find("Cloud2") == null);
 		Click("seedRes (1)");
 		StepUntil(() => !Obj("seedRes (1)").isDead());
+
+		// With the tools found behind the clouds, both weeds are cut: the level is done.
+		Click("toolRes (1)");
+		StepUntil(() => Res(ResourceType.Tool) == 3);
+		Click("Weed");
+		Click("Weed (1)");
+		StepUntil(() => Menu.AreGoalsCompleted());
 	}
 
 	[Fact]
