@@ -131,7 +131,7 @@ namespace Player
 				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -200f, -300f },
 				new[] { -100f, -200f }, new[] { -100f, -300f }, new[] { -300f, -100f }, new[] { 0f, -200f },
 				new[] { -100f, -100f }, new[] { 0f, -100f }, new[] { 100f, -100f }, new[] { -300f, -300f },
-				new[] { -400f, -300f }, new[] { -200f, -100f }, new[] { -100f, -400f }, new[] { -300f, 0f },
+				new[] { -400f, -300f }, new[] { -200f, -100f }, new[] { -100f, -350f }, new[] { -300f, 0f },
 			},
 			Neighbors = new[]
 			{
@@ -424,7 +424,7 @@ namespace Player
 				new[] { 100f, -100f }, new[] { 100f, -200f }, new[] { 100f, -300f }, new[] { 200f, -300f },
 				new[] { 300f, -300f }, new[] { -100f, -300f }, new[] { 0f, -300f }, new[] { -100f, -100f },
 				new[] { -200f, -100f }, new[] { -400f, -300f }, new[] { -300f, -300f }, new[] { -400f, -100f },
-				new[] { -100f, -400f },
+				new[] { -100f, -350f },
 			},
 			Neighbors = new[]
 			{
