@@ -160,7 +160,8 @@ namespace Player
 				wolves.m_SpawnLimit = 2;
 				wolves.m_SpawnTime = new Vector2(6f, 12f);
 				CrowSpawner crows = Spawner<CrowSpawner>("CrowSpawner", 6);
-				crows.transform.position = new Vector3(300f, 100f, 0f);
+				// Out of the view to the right, where the crows fly in from (and off to), so none waits on screen.
+				crows.transform.position = new Vector3(800f, 100f, 0f);
 				Fields(crows.gameObject, "spawnChance", "100", "spawnLimit", "1", "spawnTime", "25 35");
 				crows.m_SpawnCrowPrefab = Crow("Crow");
 				MoleSpawner moles = Build.Object("MoleSpawner", null, 0f, 0f, 0f).AddComponent<MoleSpawner>();
@@ -254,7 +255,7 @@ namespace Player
 				new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { 200f, -200f }, new[] { -300f, -100f },
 				new[] { -200f, -100f }, new[] { -200f, 0f }, new[] { 0f, -100f }, new[] { 0f, -300f },
 				new[] { 100f, -100f }, new[] { 200f, -100f }, new[] { -300f, -300f }, new[] { 300f, -200f },
-				new[] { -100f, -100f }, new[] { 100f, -300f }, new[] { 200f, -300f }, new[] { -300f, -400f },
+				new[] { -100f, -100f }, new[] { 100f, -300f }, new[] { 200f, -300f }, new[] { -300f, -350f },
 			},
 			Neighbors = new[]
 			{
@@ -485,8 +486,8 @@ namespace Player
 				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -100f, -200f },
 				new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { 0f, -100f }, new[] { 0f, 0f },
 				new[] { -100f, -100f }, new[] { -300f, -300f }, new[] { -200f, -300f }, new[] { -100f, -300f },
-				new[] { 0f, -300f }, new[] { -400f, -300f }, new[] { -300f, -400f }, new[] { -200f, -400f },
-				new[] { -100f, -400f }, new[] { 0f, -400f }, new[] { -400f, -400f }, new[] { -300f, -100f },
+				new[] { 0f, -300f }, new[] { -400f, -300f }, new[] { -300f, -350f }, new[] { -200f, -350f },
+				new[] { -100f, -350f }, new[] { 0f, -350f }, new[] { -400f, -350f }, new[] { -300f, -100f },
 				new[] { -200f, -100f }, new[] { -400f, -100f }, new[] { 100f, -100f }, new[] { 100f, -300f },
 				new[] { -500f, -200f },
 			},
@@ -567,7 +568,8 @@ namespace Player
 		/// <summary>The explorer comes out of the van, which drives off, and has no home: what he picks up
 		/// goes straight to the level. The parked van ("Van", its script off) is where the finish
 		/// button shows. A gate that a switch opens and one that a lever opens, each before a resource,
-		/// and clouds over what lies behind them until the steamer blows them off.</summary>
+		/// and clouds over what lies behind them until the steamer blows them off: behind the lever's
+		/// gate the tools that, with the first ones, pay for the steamer and both weeds.</summary>
 		public static readonly LevelScenes.Layout ExploraMode = new LevelScenes.Layout
 		{
 			Id = "d11",
@@ -609,7 +611,7 @@ namespace Player
 					return go.AddComponent<Obstacle>();
 				}),
 				At("ExploraModeGate", "Gate2", "ExploraGate", 12, 0, go => Gate(go, 13)),
-				At("Obstacle", "woodRes", "woodRes", 13),
+				At("Obstacle", "toolRes (1)", "toolRes", 13),
 				At("Obstacle", "Steamer", "Steamer", 15, 0, go =>
 				{
 					Fields(go, "cloudid", "Cloud1 Cloud2");
@@ -621,7 +623,7 @@ namespace Player
 				Workers(placed["Van1"]);
 				// The clouds over the far fields, in front of what stands there, until the steamer blows them off.
 				Cloud(placed["seedRes (1)"], "Cloud1");
-				Cloud(placed["woodRes"], "Cloud2");
+				Cloud(placed["toolRes (1)"], "Cloud2");
 			},
 		};
 

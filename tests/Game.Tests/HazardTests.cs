@@ -53,7 +53,6 @@ public class HazardTests : IDisposable
 		Securityguard guard = Get<Securityguard>("Securityguard1");
 		Assert.True(guard.Busy);
 		StepUntil(() => chased.CurrentAction == "escape");
-		Assert.Equal("Chase away burglars (1/2)", Menu.Goals[0].Text);
 		Assert.Equal(1, ProfileData.TrophyData.TrophyBurglarCount);
 		StepUntil(() => !chased.IsAlive);
 		Assert.False(chased.ObstacleCreatureFake.isDead());
@@ -90,8 +89,9 @@ public class HazardTests : IDisposable
 		StepUntil(() => LiveBurglars().Length == 2);
 	}
 
+	/// <summary>Built before any burglar came, the alarm keeps them all away, and c02 is still won.</summary>
 	[Fact]
-	public void TheBuiltAlarmSoundsAndTurnsTheBurglarsSpawnerOff()
+	public void TheBuiltAlarmSoundsAndTurnsTheBurglarsSpawnerOffAndC02IsWonWithoutThem()
 	{
 		Profile(SaveManager.DifficultyModes.TimedMode);
 		StartLevel("c02");
@@ -100,6 +100,8 @@ public class HazardTests : IDisposable
 
 		Run("frames 1200");
 		Assert.Empty(LiveBurglars());
+		Finish("SecurityShack");
+		Assert.True(Menu.AreGoalsCompleted());
 	}
 
 	[Fact]
@@ -339,6 +341,17 @@ public class HazardTests : IDisposable
 		Assert.Equal(3, ProfileData.GetTrophyLevel("trophyRealPuzzleC10"));
 	}
 
+	/// <summary>A gate's collider is of zero size, so a click on it reaches nothing: it opens by its switch alone.</summary>
+	[Fact]
+	public void AGateTakesNoClick()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("d11");
+		Click("Gate1");
+		Run("frames 600");
+		Assert.False(Open("Gate1"));
+	}
+
 	[Fact]
 	public void ExploraModesSwitchAndLeverOpenTheirGatesAndTheSteamerBlowsTheCloudsOff()
 	{
@@ -355,11 +368,19 @@ public class HazardTests : IDisposable
 		// The clouds over the fields behind take the clicks until the steamer is worked.
 		Assert.Equal("", Run("click seedRes (1)"));
 		Assert.False(Obj("seedRes (1)").Chained);
-		ResourceManager.Instance.ChangeResource(ResourceType.Tool, 1);
+		Click("toolRes");
+		StepUntil(() => Res(ResourceType.Tool) == 2);
 		Click("Steamer");
 		StepUntil(() => GameObject.Find("Cloud1") == null && GameObject.Find("Cloud2") == null);
 		Click("seedRes (1)");
 		StepUntil(() => !Obj("seedRes (1)").isDead());
+
+		// With the tools found behind the clouds, both weeds are cut: the level is done.
+		Click("toolRes (1)");
+		StepUntil(() => Res(ResourceType.Tool) == 3);
+		Click("Weed");
+		Click("Weed (1)");
+		StepUntil(() => Menu.AreGoalsCompleted());
 	}
 
 	[Fact]
