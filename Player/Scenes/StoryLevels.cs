@@ -23,9 +23,9 @@ namespace Player
 
 		/// <summary>The van with two workers, weeds and tools, the auto worker's shack that the tutorial
 		/// points at, and a switch that opens the gate before the seeds. Once the goals are done the
-		/// outro ("a06ready") has the workers run for the road while the three hidden guards of the
-		/// guards' manager come out at their start fields and run to theirs; the level ends when all
-		/// three have arrived.</summary>
+		/// outro ("a06ready") shows the hangar, its map taken, closes it and sets up the escape: the
+		/// workers run for the road while the three hidden guards of the guards' manager come out at
+		/// their start fields and run to theirs; the level ends when all three have arrived.</summary>
 		public static readonly LevelScenes.Layout Escape = new LevelScenes.Layout
 		{
 			Id = "a06",
@@ -73,6 +73,12 @@ namespace Player
 					guard.AddComponent<A06SecurityguardStory>();
 				}
 				manager.AddComponent<A06SecurityGuards>();
+
+				// The hangar the outro shows, with and without its map; both start faded out.
+				GameObject hangar = Build.Object("a06Hangar", null, 0f, 0f, -30f);
+				Sprite("hangarMap", hangar, 0f, 0f, 0f);
+				Sprite("hangarNoMap", hangar, 0f, 0f, 0f);
+				hangar.AddComponent<A06Hangar>();
 			},
 		};
 

@@ -42,6 +42,33 @@ public class StoryLevelTests : IDisposable
 		Assert.True(Singleton<SaveManager>.Instance.ProfileData.GetLevelData("a06").LevelCompleted);
 	}
 
+	[Fact]
+	public void TheOutroShowsTheHangarTakesItsMapClosesItAndSetsUpTheEscapeBeforeItsLastLine()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("a06");
+		SpriteRenderer map = Get<SpriteRenderer>("a06Hangar/hangarMap");
+		SpriteRenderer noMap = Get<SpriteRenderer>("a06Hangar/hangarNoMap");
+		Finish("Weed");
+		Finish("Weed (1)");
+		Click("finishButton(Clone)/button");
+		StepUntil(() => Text("dialogueMenu(Clone)/fieldForLeft/textForLeft") != "", 120);
+		Assert.Equal(0f, map.color.a);
+
+		Click("dialogueMenu(Clone)");
+		StepUntil(() => map.color.a == 1f && Text("dialogueMenu(Clone)/fieldForRight/textForRight") != "", 60);
+		Click("dialogueMenu(Clone)");
+		Assert.Equal(0f, map.color.a);
+		Assert.Equal(1f, noMap.color.a);
+		StepUntil(() => Text("dialogueMenu(Clone)/fieldForLeft/textForLeft").StartsWith("We have"), 60);
+		Click("dialogueMenu(Clone)");
+		StepUntil(() => noMap.color.a == 0f && Text("dialogueMenu(Clone)/fieldForRight/textForRight").StartsWith("Leave"), 60);
+		Assert.NotNull(GameObject.Find("/Van"));
+		Click("dialogueMenu(Clone)");
+		Assert.Null(GameObject.Find("/Van"));
+		StepUntil(() => Text("dialogueMenu(Clone)/fieldForRight/textForRight").StartsWith("Too late"), 60);
+	}
+
 	// ---- b06 ----
 
 	[Fact]
