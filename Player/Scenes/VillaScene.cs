@@ -15,6 +15,13 @@ namespace Player
 		static readonly string[] s_Upgrades = { "villaUpGarden", "villaUpFountain", "villaUpPool", "villaUpGazebo", "villaUpCribBedding", "villaUpCribBeddingSec" };
 		static readonly float[][] s_Places = { new[] { -350f, -150f }, new[] { 0f, -180f }, new[] { 350f, -150f }, new[] { 0f, 120f }, new[] { -300f, 150f }, new[] { 300f, 100f } };
 
+		/// <summary>The house's pieces, each with a variant for each of the house's levels: the base and its
+		/// roof, whose levels are chosen in the choice menu, and the pieces that follow them (the base's
+		/// second piece, the extension and the garage follow the base; their roofs, the base's roof).</summary>
+		static readonly string[] s_House = { "villaUpHouseBase", "villaUpHouseBaseB", "villaUpHouseBaseRoof", "villaUpHouseExtension", "villaUpExtensionRoof", "villaUpGarage", "villaUpGarageRoof" };
+		static readonly float[][] s_HousePlaces = { new[] { -120f, 0f }, new[] { -40f, 0f }, new[] { -80f, 70f }, new[] { 100f, 0f }, new[] { 100f, 60f }, new[] { 220f, -30f }, new[] { 220f, 40f } };
+		const int HouseLevels = 3;
+
 		public static void Make()
 		{
 			Build.Camera();
@@ -23,6 +30,8 @@ namespace Player
 			Build.Sprite(villa, "game/menu/villaMenu/images/villaBg");
 			for (int i = 0; i < s_Upgrades.Length; i++)
 				Piece(s_Upgrades[i], villa, s_Places[i][0], s_Places[i][1]);
+			for (int i = 0; i < s_House.Length; i++)
+				Piece(s_House[i], villa, s_HousePlaces[i][0], s_HousePlaces[i][1], HouseLevels);
 
 			GameObject root = Build.Object("villaGui", null);
 			MenuParts.VillaSummary(root, "VillaSummary", -560f, -320f);
@@ -66,15 +75,21 @@ namespace Player
 			MenuParts.Sheet("game/assets/common/images/trophies/trophyRealBirth_3x1", 3);
 		}
 
-		/// <summary>A piece: its art, and its one variant, which shows once it is bought.</summary>
-		static GameObject Piece(string name, GameObject parent, float x, float y)
+		/// <summary>A piece: its art, and the variant that shows once it is bought: its one variant ("A"), or
+		/// with levels the variant of its level (name and level, e.g. villaUpGarage2).</summary>
+		static GameObject Piece(string name, GameObject parent, float x, float y, int levels = 0)
 		{
 			GameObject go = Build.Object(name, parent, x, y, -1f);
 			Build.Sprite(go, "game/menu/villaMenu/images/" + name);
-			GameObject variant = Build.Object(name + "A", go);
-			Build.Sprite(variant, "game/menu/villaMenu/images/" + name + "A");
+			GameObject[] variants = new GameObject[System.Math.Max(levels, 1)];
+			for (int i = 0; i < variants.Length; i++)
+			{
+				string variant = name + (levels == 0 ? "A" : (i + 1).ToString());
+				variants[i] = Build.Object(variant, go);
+				Build.Sprite(variants[i], "game/menu/villaMenu/images/" + variant);
+			}
 			VillaUpgradeElement element = go.AddComponent<VillaUpgradeElement>();
-			Build.Set(element, "m_Upgrades", new[] { variant });
+			Build.Set(element, "m_Upgrades", variants);
 			return go;
 		}
 
@@ -127,7 +142,13 @@ namespace Player
 			ChoiceMenu menu = go.AddComponent<ChoiceMenu>();
 			menu.m_Button = Host.Prefab(button);
 			menu.m_Radius = 80f;
-			menu.m_ChoiceSets = new[] { new ChoiceMenu.ChoiceSet { Name = "villa", Icons = MenuParts.Frames("game/menu/choiceMenu/images/villaChoice", 4) } };
+			// A piece with a choice shows the icons of the set named after it.
+			menu.m_ChoiceSets = new[]
+			{
+				new ChoiceMenu.ChoiceSet { Name = "villa", Icons = MenuParts.Frames("game/menu/choiceMenu/images/villaChoice", 4) },
+				new ChoiceMenu.ChoiceSet { Name = "villaUpHouseBase", Icons = MenuParts.Frames("game/menu/choiceMenu/images/villaUpHouseBase", HouseLevels) },
+				new ChoiceMenu.ChoiceSet { Name = "villaUpHouseBaseRoof", Icons = MenuParts.Frames("game/menu/choiceMenu/images/villaUpHouseBaseRoof", HouseLevels) },
+			};
 			return Host.Prefab(go);
 		}
 	}

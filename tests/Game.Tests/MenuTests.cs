@@ -414,6 +414,49 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void TheHouseIsBoughtAndRaisedThroughItsChoiceMenuItsRoofsAndSecondBaseFollowAndTheChoiceIsKept()
+	{
+		MakeProfile(profile =>
+		{
+			profile.VillaMoneyAmount = 3000;
+			profile.DialogueVillaOneSeen = true;
+			profile.VillaTutorialSeen = true;
+		});
+		Load("villaMenu", "villaMenu");
+		Click("villaGui/villaStoreButton");
+		Assert.Null(Find("villa/villaUpHouseBaseRoof/villaUpgradeBuyButton(Clone)"));
+		System.Action<string, int> buy = (piece, level) =>
+		{
+			Click("villa/" + piece + "/villaUpgradeBuyButton(Clone)");
+			Host.Step(10);
+			if (level > 0) Choose(level);
+			Click("villaGui/villaFixWindow/villaIconBuy");
+			Host.Step(10);
+		};
+		System.Func<string, int> level = piece => Get<VillaUpgradeElement>("villa/" + piece).UpgradeLevel;
+
+		buy("villaUpHouseBase", 2);
+		buy("villaUpHouseBaseRoof", 1);
+		Assert.Equal(2, level("villaUpHouseBaseB"));
+		buy("villaUpHouseExtension", 0);
+		Assert.Equal(new[] { 2, 1 }, new[] { level("villaUpHouseExtension"), level("villaUpExtensionRoof") });
+		Assert.Equal(600, Profile().VillaMoneyAmount);
+		Assert.Equal(3, Profile().TrophyData.TrophyVillaUpgrades);
+
+		// Raised a level, free of charge: what follows the base is raised with it.
+		buy("villaUpHouseBase", 3);
+		Assert.Equal(new[] { 3, 3, 3 }, new[] { level("villaUpHouseBase"), level("villaUpHouseBaseB"), level("villaUpHouseExtension") });
+		Assert.Equal(600, Profile().VillaMoneyAmount);
+
+		Click("villaGui/villaMapButton");
+		StepUntil(() => Application.loadedLevelName == "menu");
+		Load("villaMenu", "villaMenu");
+		Assert.Equal(new[] { 3, 3, 1 }, new[] { level("villaUpHouseBase"), level("villaUpHouseExtension"), level("villaUpExtensionRoof") });
+		Assert.Equal(1f, Get<SpriteRenderer>("villa/villaUpHouseBase/villaUpHouseBase3").color.a);
+		Assert.Equal(0f, Get<SpriteRenderer>("villa/villaUpHouseBase/villaUpHouseBase2").color.a);
+	}
+
+	[Fact]
 	public void BuyingTheLastWeddingUpgradeMakesTheNextVisitPlayTheWeddingThenShowTheVillaAgain()
 	{
 		MakeProfile(profile =>
