@@ -426,7 +426,10 @@ namespace Player
 			GameObject skip = Button("button", dialogue, 500f, -330f);
 			skip.GetComponent<SpriteRenderer>().sortingOrder = 60;
 			Build.Set(skip.AddComponent<GuiResponsive>(), "mOffset", new Vector2(500f, -330f));
-			dialogue.AddComponent<DialogueMenu>();
+			// The bursts of the finale's outro (e09), at its plants and its cabinet.
+			DialogueMenu menu = dialogue.AddComponent<DialogueMenu>();
+			menu.BoomFlower = Effect("BoomFlower");
+			menu.BoomFlowerGrow = Effect("BoomFlowerGrow");
 			return Host.Prefab(dialogue);
 		}
 

@@ -1,7 +1,8 @@
 // Levels that the scripts name and that no other builder makes, made with LevelScenes' Layout: a06,
 // whose escape the dialogue menu and the security guards' manager play, b06, whose sundial's
-// dialogue ("b06sundial") the dialogue menu ends by resuming play, and c06, the demolition level
-// that the tutorial points at. Each object is built with the parts, serialized values and
+// dialogue ("b06sundial") the dialogue menu ends by resuming play, c06, the demolition level
+// that the tutorial points at, and e09, the finale whose plants and cabinet the dialogue menu's
+// outro bursts. Each object is built with the parts, serialized values and
 // dynamic fields its script reads; the rows the scripts read for them ship in config/levelManager
 // and config/balanceManager, their texts in the language and dialogue sheets.
 using UnityEngine;
@@ -17,6 +18,7 @@ namespace Player
 			LevelScenes.Register(Escape);
 			LevelScenes.Register(Sundial);
 			LevelScenes.Register(Demolition);
+			LevelScenes.Register(Finale);
 		}
 
 		// ---- the escape (a06) ----
@@ -148,6 +150,60 @@ namespace Player
 				At("Obstacle", "DemoBig", "DemoBig", 12),
 			},
 		};
+
+		// ---- the finale (e09) ----
+
+		/// <summary>The last level: its opening dialogue ("e09begin") leads straight into play. The van,
+		/// tools and seeds, weeds in the way, a tool stand, the garden of twelve grown plants
+		/// (WoodEPlant1-3, RockEPlant1-3, SpecialEPlant1-3, PotEPlant1-3) and the cabinet with the
+		/// diamond (frame 0; frame 1 without it). Its outro ("e09outro") bursts the plants, takes the
+		/// diamond and grows the plants back.</summary>
+		public static readonly LevelScenes.Layout Finale = new LevelScenes.Layout
+		{
+			Id = "e09",
+			Fields = new[]
+			{
+				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -100f, -200f },
+				new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { -300f, -100f }, new[] { -100f, -100f },
+				new[] { 0f, -100f }, new[] { -300f, 0f }, new[] { -200f, 0f }, new[] { -100f, 0f },
+				new[] { 0f, 0f }, new[] { 100f, 0f }, new[] { 200f, 0f }, new[] { -300f, 100f },
+				new[] { -200f, 100f }, new[] { -100f, 100f }, new[] { 0f, 100f }, new[] { 100f, 100f },
+				new[] { 200f, 100f },
+			},
+			Neighbors = new[]
+			{
+				new[] { 1 }, new[] { 6, 0, 2 }, new[] { 1, 3 }, new[] { 7, 2, 4 },
+				new[] { 8, 3, 5 }, new[] { 4 }, new[] { 9, 1 }, new[] { 3 },
+				new[] { 12, 4 }, new[] { 15, 6, 10 }, new[] { 16, 9, 11 }, new[] { 17, 10, 12 },
+				new[] { 18, 8, 11, 13 }, new[] { 19, 12, 14 }, new[] { 20, 13 }, new[] { 9, 16 },
+				new[] { 10, 15, 17 }, new[] { 11, 16, 18 }, new[] { 12, 17, 19 }, new[] { 13, 18, 20 },
+				new[] { 14, 19 },
+			},
+			Objects =
+			{
+				At("Van", "Van", "Van", 0),
+				At("Obstacle", "toolRes", "toolRes", 2),
+				At("Obstacle", "seedRes", "seedRes", 6),
+				At("Obstacle", "Weed", "Weed", 3),
+				At("Obstacle", "Weed (1)", "Weed", 7),
+				At("Stand", "toolResStand", "ToolStand", 5, generates: "toolResStandRes"),
+				Regrown("toolResStandRes", "toolResStand", 5),
+				Grown("WoodEPlant1", 9), Grown("WoodEPlant2", 10), Grown("WoodEPlant3", 11),
+				Grown("RockEPlant1", 12), Grown("RockEPlant2", 13), Grown("RockEPlant3", 14),
+				Grown("SpecialEPlant1", 15), Grown("SpecialEPlant2", 16), Grown("SpecialEPlant3", 17),
+				Grown("PotEPlant1", 18), Grown("PotEPlant2", 19), Grown("PotEPlant3", 20),
+			},
+			Link = placed =>
+			{
+				FrameAssist cabinet = Sprite("e09Cabinet", null, 300f, -100f, 0f).GetComponent<FrameAssist>();
+				cabinet.Frames = MenuParts.Frames("game/e09Cabinet", 2);
+			},
+		};
+
+		static LevelScenes.Placed Grown(string name, int field)
+		{
+			return At("Plant", name, "flowerPlant", field, 1, go => go.AddComponent<Plant>());
+		}
 
 		/// <summary>The stand counts its TNT on its "Counter"; built (frame 1) it has its blaster from the start.</summary>
 		static ObjectBase Demostand(GameObject go)

@@ -4,7 +4,7 @@ using static Game.Tests.LevelPlay;
 
 namespace Game.Tests;
 
-/// <summary>The levels that the scripts name (a06 the escape, b06 the sundial, c06 demolition), as Player's builders
+/// <summary>The levels that the scripts name (a06 the escape, b06 the sundial, c06 demolition, e09 the finale), as Player's builders
 /// make them, played through Player.Program's commands.</summary>
 public class StoryLevelTests : IDisposable
 {
@@ -83,5 +83,70 @@ public class StoryLevelTests : IDisposable
 		Assert.NotNull(GameObject.Find("/explosionSmall(Clone)"));
 		Assert.Equal(1, Singleton<SaveManager>.Instance.ProfileData.TrophyData.TrophyRubbleCount);
 		Assert.Equal(0, Get<FrameAssist>("DemoStand/Counter").Frame);
+	}
+
+	// ---- e09 ----
+
+	[Fact]
+	public void TheFinalesOutroBurstsItsPlantsTakesTheDiamondAndRegrowsThemThenTheLastCutsceneLeadsToTheBabies()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		SaveData profile = Singleton<SaveManager>.Instance.ProfileData;
+		profile.IntroViewed = true;
+		profile.UnlockRegion("E");
+		profile.GetLevelData("e09").LevelUnlocked = true;
+		profile.SelectedLevel = "e09";
+		// The villa's second dialogue was seen after c09: the second bed stands ready.
+		profile.GetLevelData("c09").LevelCompleted = true;
+		profile.DialogueVillaOneSeen = profile.DialogueVillaTwoSeen = true;
+		Player.Scenes.RegisterAll();
+		LoadingMenu.LoadScene("levelMenuWorldView");
+		StepUntil(() => Application.loadedLevelName == "menu");
+		Host.Step(40);
+		Click("LevelMenu/E/regionButton");
+		Host.Step(10);
+		Click("LevelMenu/E/levels/e09");
+		StepUntil(() => Application.loadedLevelName == "e09" && IngameMenu.Instance != null && Menu.BriefingMenu != null);
+		Host.Step(5);
+		Assert.True(Menu.IsDialogueMenuActive);
+		SkipDialogue();
+		Assert.False(Menu.BriefingMenu.m_Visible);
+		Run("clickat 1000 600");
+		Finish("Weed");
+		Finish("Weed (1)");
+		Finish("toolResStand");
+		Click("finishButton(Clone)/button");
+
+		Plant[] plants = UnityEngine.Object.FindObjectsOfType<Plant>();
+		FrameAssist cabinet = Get<FrameAssist>("e09Cabinet");
+		Assert.Equal(12, plants.Length);
+		StepUntil(() => plants.All(p => p.FrameAssist.Frame == 0), 120);
+		StepUntil(() => Get<Collider2D>("dialogueMenu(Clone)/button").enabled, 120);
+		for (int click = 1; click <= 6; click++)
+		{
+			Click("dialogueMenu(Clone)");
+			Host.Step(40);
+			Assert.Equal(click >= 2 ? 1 : 0, cabinet.Frame);
+			Assert.All(plants, p => Assert.Equal(click >= 4 ? 1 : 0, p.FrameAssist.Frame));
+		}
+		StepUntil(() => Menu.SummaryFinished);
+		Assert.True(profile.GetLevelData("e09").LevelCompleted);
+		Assert.True(profile.GetLevelData("x01").LevelUnlocked);
+
+		Click("summaryMenu(Clone)/summaryContinueButton");
+		StepUntil(() => Application.loadedLevelName == "cutsceneMenu");
+		Assert.Equal("CutOutro_0", Get<SpriteRenderer>("cutsceneObj1").sprite.name);
+		StepUntil(() => Application.loadedLevelName == "villaMenu", 600);
+		Host.Step(5);
+		Assert.NotNull(GameObject.Find("/villa/villaUpBaby"));
+		Assert.NotNull(GameObject.Find("/villa/villaUpBabySec"));
+		Assert.True(profile.HasUpgrade("villaUpBaby"));
+
+		// The extras of the collector's edition are open to this profile, which isn't gold.
+		LoadingMenu.LoadScene("CEMenu");
+		StepUntil(() => Application.loadedLevelName == "CEMenu");
+		Host.Step(3);
+		Assert.Null(GameObject.Find("/CELevelMenu/CEExtrasLockedInfo"));
+		Assert.NotNull(GameObject.Find("/CELevelMenu/levels/x01"));
 	}
 }
