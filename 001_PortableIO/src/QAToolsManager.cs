@@ -120,6 +120,8 @@ public class QAToolsManager : Singleton<QAToolsManager>
 		// The language is stored and reloaded before the scene reload, so the reloaded scene picks
 		// up the new strings.
 		LangManager.Instance.Reload();
+		Singleton<DialogueManager>.Instance.Load();
+		Singleton<GuideManager>.Instance.Load();
 		
 		// force reload of things that use localized clips - extra strings for user progress may need updating
 		LoadingMenu.LoadScene(Application.loadedLevelName, string.Empty);

@@ -133,6 +133,40 @@ public class QAToolsTests : IDisposable
 		Assert.True(tools.DebugGUIVisible);
 	}
 
+	/// <summary>What LangManager reads once the QA tools' panel has switched a gold profile to that language:
+	/// without the gold build it reads EN-US whatever the choice, so that language's sheets are served at
+	/// EN-US's paths.</summary>
+	static void ServeLanguage(string code)
+	{
+		foreach (string sheet in new[] { "lang", "dialogueManager", "guideManager" })
+			Host.RegisterAsset("localization/EN-US/" + sheet, Resources.Load<TextAsset>("localization/" + code + "/" + sheet));
+	}
+
+	[Fact]
+	public void ALanguageSwitchReloadsTheDialoguesAndTheGuidePages()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		Player.Scenes.RegisterAll();
+		Host.LoadScene("a01");
+		Host.Step();
+		Func<bool> firstLine = () => Menu.IsDialogueMenuActive && Get<Collider2D>("dialogueMenu(Clone)/button").enabled;
+		StepUntil(firstLine, 120);
+		Assert.Equal("Look at this garden! Weeds everywhere.", Text("dialogueMenu(Clone)/fieldForLeft/textForLeft"));
+		Assert.StartsWith("The map shows", Singleton<GuideManager>.Instance.GetData("mapp1").Text);
+
+		// The panel's language button, which the panel shows to gold profiles only.
+		ServeLanguage("RU");
+		GameWorld world = GameWorld.Instance;
+		typeof(QAToolsManager).GetMethod("SetLanguage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
+			.Invoke(Singleton<QAToolsManager>.Instance, new object[] { SystemLanguage.Russian });
+		StepUntil(() => GameWorld.Instance != null && GameWorld.Instance != world, 60);
+		Host.Step();
+		StepUntil(firstLine, 120);
+
+		Assert.Equal("Посмотри на этот сад! Везде сорняки.", Text("dialogueMenu(Clone)/fieldForLeft/textForLeft"));
+		Assert.StartsWith("На карте", Singleton<GuideManager>.Instance.GetData("mapp1").Text);
+	}
+
 	[Fact]
 	public void LocalizationTesterShowsEachKeyInItsPanelAndPagesThroughThem()
 	{
