@@ -143,6 +143,28 @@ public class QAToolsTests : IDisposable
 	}
 
 	[Fact]
+	public void A01InAnotherLanguageFindsEveryRowItReadsAndReachesItsSummary()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		ServeLanguage("ZH-HANS");
+		List<string> errors = new List<string>();
+		Application.LogCallback log = (message, stack, type) => { if (type == LogType.Error) errors.Add(message); };
+		Application.logMessageReceived += log;
+		StartLevel("a01");
+		foreach (string done in new[] { "Weed2", "toolResStand", "Weed3 (1)" }) Finish(done);
+		Click("finishButton(Clone)/button");
+		SkipDialogue();
+		StepUntil(() => Menu.SummaryFinished);
+		Application.logMessageReceived -= log;
+
+		Assert.Empty(errors);
+		Assert.Equal("金牌时间！", Text("summaryMenu(Clone)/summaryTypeText"));
+		// The reward line splits at the full-width colon.
+		Assert.Equal("总分：", Text("summaryMenu(Clone)/summaryRewardTotal/summaryRewardText"));
+		Assert.True(Singleton<SaveManager>.Instance.ProfileData.GetLevelData("a01").LevelCompleted);
+	}
+
+	[Fact]
 	public void ALanguageSwitchReloadsTheDialoguesAndTheGuidePages()
 	{
 		Profile(SaveManager.DifficultyModes.TimedMode);
