@@ -133,6 +133,62 @@ public class QAToolsTests : IDisposable
 		Assert.True(tools.DebugGUIVisible);
 	}
 
+	/// <summary>What LangManager reads once the QA tools' panel has switched a gold profile to that language:
+	/// without the gold build it reads EN-US whatever the choice, so that language's sheets are served at
+	/// EN-US's paths.</summary>
+	static void ServeLanguage(string code)
+	{
+		foreach (string sheet in new[] { "lang", "dialogueManager", "guideManager" })
+			Host.RegisterAsset("localization/EN-US/" + sheet, Resources.Load<TextAsset>("localization/" + code + "/" + sheet));
+	}
+
+	[Fact]
+	public void A01InAnotherLanguageFindsEveryRowItReadsAndReachesItsSummary()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		ServeLanguage("ZH-HANS");
+		List<string> errors = new List<string>();
+		Application.LogCallback log = (message, stack, type) => { if (type == LogType.Error) errors.Add(message); };
+		Application.logMessageReceived += log;
+		StartLevel("a01");
+		foreach (string done in new[] { "Weed2", "toolResStand", "Weed3 (1)" }) Finish(done);
+		Click("finishButton(Clone)/button");
+		SkipDialogue();
+		StepUntil(() => Menu.SummaryFinished);
+		Application.logMessageReceived -= log;
+
+		Assert.Empty(errors);
+		Assert.Equal("金牌时间！", Text("summaryMenu(Clone)/summaryTypeText"));
+		// The reward line splits at the full-width colon.
+		Assert.Equal("总分：", Text("summaryMenu(Clone)/summaryRewardTotal/summaryRewardText"));
+		Assert.True(Singleton<SaveManager>.Instance.ProfileData.GetLevelData("a01").LevelCompleted);
+	}
+
+	[Fact]
+	public void ALanguageSwitchReloadsTheDialoguesAndTheGuidePages()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		Player.Scenes.RegisterAll();
+		Host.LoadScene("a01");
+		Host.Step();
+		Func<bool> firstLine = () => Menu.IsDialogueMenuActive && Get<Collider2D>("dialogueMenu(Clone)/button").enabled;
+		StepUntil(firstLine, 120);
+		Assert.Equal("Look at this garden! Weeds everywhere.", Text("dialogueMenu(Clone)/fieldForLeft/textForLeft"));
+		Assert.StartsWith("The map shows", Singleton<GuideManager>.Instance.GetData("mapp1").Text);
+
+		// The panel's language button, which the panel shows to gold profiles only.
+		ServeLanguage("RU");
+		GameWorld world = GameWorld.Instance;
+		typeof(QAToolsManager).GetMethod("SetLanguage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
+			.Invoke(Singleton<QAToolsManager>.Instance, new object[] { SystemLanguage.Russian });
+		StepUntil(() => GameWorld.Instance != null && GameWorld.Instance != world, 60);
+		Host.Step();
+		StepUntil(firstLine, 120);
+
+		Assert.Equal("Посмотри на этот сад! Везде сорняки.", Text("dialogueMenu(Clone)/fieldForLeft/textForLeft"));
+		Assert.StartsWith("На карте", Singleton<GuideManager>.Instance.GetData("mapp1").Text);
+	}
+
 	[Fact]
 	public void LocalizationTesterShowsEachKeyInItsPanelAndPagesThroughThem()
 	{
