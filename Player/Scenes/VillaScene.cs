@@ -11,9 +11,14 @@ namespace Player
 {
 	static class VillaScene
 	{
-		/// <summary>The pieces and where they stand in the villa picture.</summary>
-		static readonly string[] s_Upgrades = { "villaUpGarden", "villaUpFountain", "villaUpPool", "villaUpGazebo", "villaUpCribBedding", "villaUpCribBeddingSec" };
-		static readonly float[][] s_Places = { new[] { -350f, -150f }, new[] { 0f, -180f }, new[] { 350f, -150f }, new[] { 0f, 120f }, new[] { -300f, 150f }, new[] { 300f, 100f } };
+		/// <summary>The pieces and where they stand in the villa picture: with the house's four that are bought,
+		/// the 23 purchases that VillaGui counts as the full villa (the villa trophy's gold).</summary>
+		static readonly string[] s_Upgrades = { "villaUpGarden", "villaUpFountain", "villaUpPool", "villaUpGazebo", "villaUpCribBedding", "villaUpCribBeddingSec",
+			"villaUpPalmTree", "villaUpOliveTree", "villaUpLemonTree", "villaUpHedge", "villaUpFlowerBed", "villaUpBench", "villaUpSwing", "villaUpPond",
+			"villaUpFence", "villaUpGate", "villaUpLanterns", "villaUpPergola", "villaUpMailbox" };
+		static readonly float[][] s_Places = { new[] { -350f, -150f }, new[] { 0f, -180f }, new[] { 350f, -150f }, new[] { 0f, 120f }, new[] { -300f, 150f }, new[] { 300f, 100f },
+			new[] { -600f, -290f }, new[] { -450f, -290f }, new[] { -300f, -290f }, new[] { -150f, -290f }, new[] { 0f, -290f }, new[] { 150f, -290f }, new[] { 300f, -290f }, new[] { 450f, -290f },
+			new[] { -450f, 250f }, new[] { -150f, 250f }, new[] { 150f, 250f }, new[] { 450f, 250f }, new[] { 600f, 250f } };
 
 		/// <summary>The house's pieces, each with a variant for each of the house's levels: the base and its
 		/// roof, whose levels are chosen in the choice menu, and the pieces that follow them (the base's

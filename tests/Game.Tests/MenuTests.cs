@@ -414,7 +414,7 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void TheHouseIsBoughtAndRaisedThroughItsChoiceMenuItsRoofsAndSecondBaseFollowAndTheChoiceIsKept()
+	public void TheHouseIsBoughtAndRaisedThroughItsChoiceMenuItsRoofsAndSecondBaseFollowTheChoiceIsKeptAndTheFullVillaEarnsGold()
 	{
 		MakeProfile(profile =>
 		{
@@ -454,6 +454,15 @@ public class MenuTests : IDisposable
 		Assert.Equal(new[] { 3, 3, 1 }, new[] { level("villaUpHouseBase"), level("villaUpHouseExtension"), level("villaUpExtensionRoof") });
 		Assert.Equal(1f, Get<SpriteRenderer>("villa/villaUpHouseBase/villaUpHouseBase3").color.a);
 		Assert.Equal(0f, Get<SpriteRenderer>("villa/villaUpHouseBase/villaUpHouseBase2").color.a);
+
+		// The rest of the villa, each piece as it is offered: 23 purchases, the villa trophy's gold.
+		Profile().VillaMoneyAmount = 12000;
+		Click("villaGui/villaStoreButton");
+		VillaUpgradeBuyButton next;
+		while ((next = UnityEngine.Object.FindObjectsOfType<VillaUpgradeBuyButton>().FirstOrDefault(b => !b.Upgrade.IsBought)) != null)
+			buy(next.Upgrade.name, 0);
+		Assert.Equal(23, Profile().TrophyData.TrophyVillaUpgrades);
+		Assert.Equal(3, Profile().GetTrophyLevel("trophyRealVilla"));
 	}
 
 	[Fact]
