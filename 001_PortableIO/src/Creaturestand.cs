@@ -26,9 +26,9 @@ public class Creaturestand : LevelingObstacle
 		m_HomeObject.RegisterOnHomeReturnDelegate(callback);
 		
 		// The level comes from the frame of the frame assist, and one creature is spawned at start
-		// for any built hut, except an expert shack.
+		// for any built hut, except an expert shack and a switchable stand, which spawn their own.
 		setLevel(m_FrameAssist.Frame,true);
-		if(m_level>0 && !(this is ExpertShack)) 
+		if(m_level>0 && !(this is ExpertShack) && !(this is SwitchableWorkerStand)) 
 			SpawnCreature(false);
 	}
 

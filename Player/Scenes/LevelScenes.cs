@@ -307,6 +307,12 @@ namespace Player
 		{
 			GameObject button = Button<ChoiceMenuBtn>("choiceMenuButton", null, 0f, 0f);
 			Sprite("icon", button, 0f, 0f, -1f);
+			// The description of the expert a button of the expert shack's menu hires, on mouse over.
+			GameObject tip = Build.Object("choiceMenuButtonTooltip", button, 0f, 0f, -5f);
+			Sprite("background", tip, 0f, 0f, 1f);
+			Build.Text("Desc", tip);
+			tip.AddComponent<GuiResizable>();
+			tip.AddComponent<ChoiceMenuButtonTooltip>().m_FadeTime = 0.2f;
 			GameObject choice = Build.Object("choiceMenu", null, 0f, 0f, -55f);
 			ChoiceMenu menu = choice.AddComponent<ChoiceMenu>();
 			menu.m_Button = Host.Prefab(button);

@@ -26,9 +26,15 @@ namespace Player
 			Paywall paywall = root.AddComponent<Paywall>();
 
 			Build.Sprite(Build.Object("logo", root, 0f, 250f), null);
+			// The gallery shows the full game's points one at a time, fading from one to the next.
 			GameObject gallery = Build.Object("descriptionGallery", root, 0f, 60f);
+			FadingGallery fading = gallery.AddComponent<FadingGallery>();
+			fading.m_FadingElements = new Transform[4];
 			for (int i = 1; i <= 4; i++)
-				Build.Text("label" + i, gallery, 0f, 105f - 70f * i);
+				fading.m_FadingElements[i - 1] = Build.Text("label" + i, gallery).gameObject.AddComponent<FadingGalleryElement>().transform;
+			fading.m_FadeInTime = 0.5f;
+			fading.m_FadeOutTime = 0.5f;
+			fading.m_WaitTime = 3f;
 			Build.Button("unlockNow", root, 0f, -230f, 300f, 70f);
 
 			GameObject paid = Build.Object("alreadyPaid", root, 0f, -310f, -1f);

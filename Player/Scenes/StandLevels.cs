@@ -110,13 +110,14 @@ namespace Player
 		};
 
 		/// <summary>The bench shows the resources it makes on copies of its icon; once built, each job
-		/// makes two of the one chosen.</summary>
+		/// makes two of the one chosen. They are listed as the workbench expert reads them, his second
+		/// and third crosswise (Worker.StartExpertWork).</summary>
 		static ObjectBase WorkbenchUniversal(GameObject go)
 		{
 			WorkBenchUniversal bench = go.AddComponent<WorkBenchUniversal>();
 			bench.m_BuildIcon = Icon("buildIcon", go);
 			bench.m_SwitchIcon = Sprite("switchIcon", go, 0f, 0f, -2f);
-			bench.m_SwitchTypes = "tool seed wood rock";
+			bench.m_SwitchTypes = "tool rock wood seed";
 			bench.m_GainValue = 2;
 			return bench;
 		}

@@ -61,7 +61,7 @@ public class StandLevelTests : IDisposable
 		Click("WorkbenchUniversal");
 		StepUntil(() => bench.Level == 1);
 
-		// The third of tool, seed, wood and rock.
+		// The third of tool, rock, wood and seed.
 		Click("WorkbenchUniversal");
 		Choose(3);
 		StepUntil(() => Res(ResourceType.Wood) == 2);
