@@ -23,6 +23,13 @@ public class AutoAnimalHunter : Animalhunter
         Singleton<EventManager>.Instance.Bind(GameEvent.WolfArrivedOnField, this, delegate (object param) { this.OnWolfArrivedOnField(param as CreatureOnField); });
     }
 
+    /// <summary>
+    /// The auto hunter chases only the wolves that come onto the fields its shack watches.
+    /// </summary>
+    public override void StartExpertWork()
+    {
+    }
+
     public void OnWolfArrivedOnField(CreatureOnField data)
     {
         // Handles one wolf at a time; the flag is cleared when the action finishes.

@@ -31,6 +31,13 @@ public class AutoSecurityGuy : Securityguard
         }
     }
 
+    /// <summary>
+    /// The auto guard chases only what comes onto the fields its shack watches.
+    /// </summary>
+    public override void StartExpertWork()
+    {
+    }
+
     public void OnBurglarArrivedOnField(CreatureOnField data)
     {
         if(!m_IsSendToWork)

@@ -52,7 +52,7 @@ public class InsectGuy : Worker
 		float num = float.MaxValue;
 		foreach (Wasp wasp2 in wasps)
 		{
-			if (wasp2.ObstacleCreatureFake.FakeDead && findPath(wasp2.ObstacleCreatureFake))
+			if (wasp2.ObstacleCreatureFake.FakeDead && findPath(wasp2.ObstacleCreatureFake, true))
 			{
 				// m_cachedDistanceToTarget is read right after findPath, which it depends on for
 				// this wasp.

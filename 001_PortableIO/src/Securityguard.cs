@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// A worker type whose expert work does nothing.
+/// A worker type whose expert work is chasing off the nearest burglar in view.
 /// </summary>
 public class Securityguard : Worker {
 
@@ -15,6 +15,22 @@ public class Securityguard : Worker {
 	}
 
 	public override void StartExpertWork () {
+		if (m_ExpertType == ExpertType.Security) {
+			List<Burglar> burglars;
+			GetBurglarList(out burglars);
+			Burglar burglar;
+			FindShortestPath(out burglar, burglars);
+			// One action is spent only when a burglar no one is sent after was targeted.
+			if (burglar != null && !burglar.ObstacleCreatureFake.areAnyCreaturesSent()) {
+				burglar.ObstacleCreatureFake.startAction(this);
+				burglar.ObstacleCreatureFake.SwitchChainTick(true);
+				ActionCount--;
+			}
+			TMPro.TextMeshPro actionCountText = m_Home.GetComponentInChildren<TMPro.TextMeshPro>();
+			if (actionCountText != null) {
+				actionCountText.text = "Actions : " + ActionCount;
+			}
+		}
 	}
 
 	/// <summary>

@@ -29,7 +29,8 @@ namespace Player
 		/// <summary>The van, a security stand with its guard, seeds that burglars steal, a tool stand that
 		/// vandals break, a shack that hires a guard who watches the crossing, the spawners at the
 		/// east edge, the vandals' behind a weed, and an alarm whose building turns the burglars'
-		/// spawner off.</summary>
+		/// spawner off; by the van, an expert shack that hires a resource or a security expert, and a
+		/// switchable stand of a worker or a guard.</summary>
 		public static readonly LevelScenes.Layout Burglars = new LevelScenes.Layout
 		{
 			Id = "c02",
@@ -38,14 +39,14 @@ namespace Player
 				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -100f, -200f },
 				new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { 200f, -200f }, new[] { -300f, -100f },
 				new[] { -100f, -100f }, new[] { 100f, -100f }, new[] { 0f, -300f }, new[] { -200f, -300f },
-				new[] { 300f, -200f }, new[] { -200f, -100f },
+				new[] { 300f, -200f }, new[] { -200f, -100f }, new[] { -300f, -300f }, new[] { -100f, -300f },
 			},
 			Neighbors = new[]
 			{
-				new[] { 1 }, new[] { 0, 2, 7 }, new[] { 1, 3, 11, 13 }, new[] { 2, 4, 8 },
+				new[] { 1 }, new[] { 0, 2, 7, 14 }, new[] { 1, 3, 11, 13 }, new[] { 2, 4, 8, 15 },
 				new[] { 3, 5, 10 }, new[] { 4, 6, 9 }, new[] { 5, 12 }, new[] { 1 },
 				new[] { 3 }, new[] { 5 }, new[] { 4 }, new[] { 2 },
-				new[] { 6 }, new[] { 2 },
+				new[] { 6 }, new[] { 2 }, new[] { 1 }, new[] { 3 },
 			},
 			Objects =
 			{
@@ -62,10 +63,13 @@ namespace Player
 					return go.AddComponent<Alarm>();
 				}),
 				At("Obstacle", "Weed", "Weed", 12, 0, VandalsWay),
+				At("ExpertShack", "ExpertShack", "ExpertShack", 14, 0, SecurityExperts),
+				At("SwitchableWorkerStand", "SwitchableWorkerStand", "SwitchableWorkerStand", 15, 0, GuardOrWorker),
 			},
 			Link = placed =>
 			{
 				Workers(placed["Van"]);
+				StandLevels.WorkerChoices();
 				placed["SecurityShack"].GetComponent<AutoShack>().m_FieldToWatch = FieldOf(4);
 				BurglarSpawner burglars = Spawner<BurglarSpawner>("BurglarSpawner", 6);
 				burglars.m_SpawnPrefab = Raider<Burglar>("Burglar", "burglar", "BurglarObjFake", "Burglar");
@@ -105,6 +109,26 @@ namespace Player
 		static ObjectBase SecurityShack(GameObject go)
 		{
 			return AutoShack(go, Helper<AutoSecurityGuy>("autoSecurityGuy", "securityguard"), "tool 1");
+		}
+
+		/// <summary>Hired for a tool, the security expert chases off the nearest burglar in view, one
+		/// after another.</summary>
+		static ObjectBase SecurityExperts(GameObject go)
+		{
+			ExpertShack shack = StandLevels.Shack(go);
+			shack.m_HireCosts = "tool 1 1";
+			shack.m_PraySum = "1 1";
+			shack.m_WorkerResourceExpertPrefab = StandLevels.Expert<Worker>("resourceExpert", "worker", CreatureBase.ExpertType.Resource);
+			shack.m_SecurityExpertPrefab = StandLevels.Expert<Securityguard>("securityExpert", "securityguard", CreatureBase.ExpertType.Security);
+			return shack;
+		}
+
+		static ObjectBase GuardOrWorker(GameObject go)
+		{
+			SwitchableWorkerStand stand = StandLevels.Switchable(go);
+			stand.m_WorkerPrefab = Helper<Worker>("worker", "worker");
+			stand.m_SecurityPrefab = Helper<Securityguard>("securityguard", "securityguard");
+			return stand;
 		}
 
 		// ---- wolves and other animals (b01, whose tutorial points at the animal stand and the wolf) ----
@@ -244,7 +268,9 @@ namespace Player
 
 		/// <summary>The van, an insect stand to build and an animal stand with its hunter, mosquitos on the
 		/// ways, a wasp hive whose swarm turns angry once a swarm is killed, a scorpion by the road, and a
-		/// ghost stand with a grave whose clearing lets the ghosts out.</summary>
+		/// ghost stand with a grave whose clearing lets the ghosts out; by the van, an expert shack that
+		/// hires an insect or an animal expert, and a switchable stand of an insect man or a ghost
+		/// hunter.</summary>
 		public static readonly LevelScenes.Layout Insects = new LevelScenes.Layout
 		{
 			Id = "d03",
@@ -255,14 +281,16 @@ namespace Player
 				new[] { -200f, -100f }, new[] { -200f, 0f }, new[] { 0f, -100f }, new[] { 0f, -300f },
 				new[] { 100f, -100f }, new[] { 200f, -100f }, new[] { -300f, -300f }, new[] { 300f, -200f },
 				new[] { -100f, -100f }, new[] { 100f, -300f }, new[] { 200f, -300f }, new[] { -300f, -400f },
+				new[] { -200f, -300f }, new[] { -400f, -300f },
 			},
 			Neighbors = new[]
 			{
-				new[] { 1 }, new[] { 0, 2, 7, 14 }, new[] { 1, 3, 8 }, new[] { 2, 4, 16 },
+				new[] { 1 }, new[] { 0, 2, 7, 14, 21 }, new[] { 1, 3, 8, 20 }, new[] { 2, 4, 16 },
 				new[] { 3, 5, 10, 11 }, new[] { 4, 6, 12, 17 }, new[] { 5, 15, 18 }, new[] { 1 },
 				new[] { 2, 9 }, new[] { 8 }, new[] { 4 }, new[] { 4 },
 				new[] { 5, 13 }, new[] { 12 }, new[] { 1, 19 }, new[] { 6 },
 				new[] { 3 }, new[] { 5 }, new[] { 6 }, new[] { 14 },
+				new[] { 2 }, new[] { 1 },
 			},
 			Objects =
 			{
@@ -280,10 +308,13 @@ namespace Player
 				At("Wasp", "MosquitosObj (3)", "Mosquitos", 17, 0, Mosquitos),
 				At("Wasp", "MosquitosObj (4)", "Mosquitos", 18, 0, Mosquitos),
 				At("Wasp", "MosquitosObj (5)", "Mosquitos", 19, 0, Mosquitos),
+				At("ExpertShack", "ExpertShack", "ExpertShack", 20, 0, InsectOrAnimalExperts),
+				At("SwitchableWorkerStand", "SwitchableWorkerStand", "SwitchableWorkerStand", 21, 0, InsectOrGhostHunter),
 			},
 			Link = placed =>
 			{
 				Workers(placed["Van"]);
+				StandLevels.WorkerChoices();
 				GhostSpawner ghosts = Spawner<GhostSpawner>("GhostSpawner", 15);
 				Fields(ghosts.gameObject, "spawnChance", "100", "spawnLimit", "2", "spawnTime", "5 10");
 				ghosts.m_SpawnPrefab = Raider<Ghost>("Ghost", "ghost", "Ghost");
@@ -298,6 +329,26 @@ namespace Player
 		static ObjectBase Ghoststand(GameObject go)
 		{
 			return Creaturestand<Ghoststand>(go, Helper<Ghosthunter>("ghosthunter", "ghosthunter"));
+		}
+
+		/// <summary>Hired for a tool, the insect expert sprays the hive's wasps, and the animal expert
+		/// chases off the nearest animal a hunter chases, one after another.</summary>
+		static ObjectBase InsectOrAnimalExperts(GameObject go)
+		{
+			ExpertShack shack = StandLevels.Shack(go);
+			shack.m_HireCosts = "tool 1 1";
+			shack.m_PraySum = "1 1";
+			shack.m_InsectguyExpertPrefab = StandLevels.Expert<InsectGuy>("insectExpert", "insectguy", CreatureBase.ExpertType.Insect);
+			shack.m_AnimalHunterExpertPrefab = StandLevels.Expert<Animalhunter>("animalExpert", "animalhunter", CreatureBase.ExpertType.Animal);
+			return shack;
+		}
+
+		static ObjectBase InsectOrGhostHunter(GameObject go)
+		{
+			SwitchableWorkerStand stand = StandLevels.Switchable(go);
+			stand.m_InsectguyPrefab = Helper<InsectGuy>("insectguy", "insectguy");
+			stand.m_GhostHunterPrefab = Helper<Ghosthunter>("ghosthunter", "ghosthunter");
+			return stand;
 		}
 
 		/// <summary>A grave whose clearing tells the ghost spawner that its way is open.</summary>

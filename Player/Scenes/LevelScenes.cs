@@ -129,7 +129,8 @@ namespace Player
 			Build.Object("DebugConsole").AddComponent<DebugConsole>();
 			QAScenes.Tools();
 
-			Sprite("background", null, 0f, 0f, 100f);
+			// The background spans the view: GameWorld takes the world's bounds from it.
+			Sprite("background", null, 0f, 0f, 100f).transform.localScale = new Vector3(2f * Build.ViewHalfHeight * 16f / 9f, 2f * Build.ViewHalfHeight, 100f) / 100f;
 
 			Build.Object("ResourceManager").AddComponent<ResourceManager>();
 			Build.Object("ChainManager").AddComponent<ChainManager>();

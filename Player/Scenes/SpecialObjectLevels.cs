@@ -30,7 +30,9 @@ namespace Player
 		/// <summary>The van that can be upgraded once, a water stand with its carrier, a flowerbed
 		/// that wants water before the way on opens to a pump still to build and a flowerbed beyond
 		/// it, a tool stand that draws on a water tank, which a carrier refills, a waterwheel that
-		/// turns once mended, and a geyser whose steam a worker stops.</summary>
+		/// turns once mended, and a geyser whose steam a worker stops; by them, a plant that wants
+		/// water once planted, an expert shack that hires a resource or a water expert, and a
+		/// switchable stand of a worker or a water carrier.</summary>
 		public static readonly LevelScenes.Layout Water = new LevelScenes.Layout
 		{
 			Id = "b04",
@@ -39,14 +41,16 @@ namespace Player
 				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -200f, -300f },
 				new[] { -100f, -200f }, new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { -300f, -100f },
 				new[] { -200f, -100f }, new[] { -300f, 0f }, new[] { -100f, -300f }, new[] { 200f, -200f },
-				new[] { -400f, -100f }, new[] { -300f, -300f },
+				new[] { -400f, -100f }, new[] { -300f, -300f }, new[] { -100f, -100f }, new[] { -400f, -300f },
+				new[] { 0f, -300f },
 			},
 			Neighbors = new[]
 			{
-				new[] { 1 }, new[] { 0, 2, 7, 13 }, new[] { 1, 3, 4, 8 }, new[] { 2 },
-				new[] { 2, 5, 10 }, new[] { 4, 6 }, new[] { 5, 11 }, new[] { 1, 8, 9, 12 },
+				new[] { 1 }, new[] { 0, 2, 7, 13, 15 }, new[] { 1, 3, 4, 8 }, new[] { 2 },
+				new[] { 2, 5, 10, 14, 16 }, new[] { 4, 6 }, new[] { 5, 11 }, new[] { 1, 8, 9, 12 },
 				new[] { 7, 2 }, new[] { 7 }, new[] { 4 }, new[] { 6 },
-				new[] { 7 }, new[] { 1 },
+				new[] { 7 }, new[] { 1 }, new[] { 4 }, new[] { 1 },
+				new[] { 4 },
 			},
 			Objects =
 			{
@@ -65,10 +69,14 @@ namespace Player
 					return go.AddComponent<AnimatedObstacle>();
 				}),
 				At("ParticleObstacle", "Geyser", "Geyser", 13, 0, Geyser),
+				At("ExpertShack", "ExpertShack", "ExpertShack", 14, 0, WaterExperts),
+				At("SwitchableWorkerStand", "SwitchableWorkerStand", "SwitchableWorkerStand", 15, 0, CarrierOrWorker),
+				At("Plant", "waterPlant", "waterPlant", 16, 0, go => go.AddComponent<Plant>()),
 			},
 			Link = placed =>
 			{
 				placed["WaterTank"].GetComponent<WaterTank>().m_ConnectTo = placed["ToolStand"].GetComponent<Obstacle>();
+				StandLevels.WorkerChoices();
 			},
 		};
 
@@ -80,6 +88,26 @@ namespace Player
 			stand.m_BuildIcon = Icon("buildIcon", go);
 			stand.m_UpgradeIcon = Icon("upgradeIcon", go);
 			stand.m_spawnPrefab = Helper<Waterguy>("waterguy", "waterguy");
+			return stand;
+		}
+
+		/// <summary>Hired for a tool, the water expert fills up at the shack and waters the plants that
+		/// want water, one after another.</summary>
+		static ObjectBase WaterExperts(GameObject go)
+		{
+			ExpertShack shack = StandLevels.Shack(go);
+			shack.m_HireCosts = "tool 1 1";
+			shack.m_PraySum = "1 1";
+			shack.m_WorkerResourceExpertPrefab = StandLevels.Expert<Worker>("resourceExpert", "worker", CreatureBase.ExpertType.Resource);
+			shack.m_WaterguyExpertPrefab = StandLevels.Expert<Waterguy>("waterExpert", "waterguy", CreatureBase.ExpertType.Water);
+			return shack;
+		}
+
+		static ObjectBase CarrierOrWorker(GameObject go)
+		{
+			SwitchableWorkerStand stand = StandLevels.Switchable(go);
+			stand.m_WorkerPrefab = Helper<Worker>("worker", "worker");
+			stand.m_WaterguyPrefab = Helper<Waterguy>("waterguy", "waterguy");
 			return stand;
 		}
 

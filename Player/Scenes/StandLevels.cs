@@ -105,7 +105,7 @@ namespace Player
 			{
 				Fields(placed["Van"], "resgentime", "20", "resgentypes", "tool seed");
 				SpecialObjectLevels.ChoiceSet("WorkBenchUniversal", "tool", "seed", "rock", "wood");
-				SpecialObjectLevels.ChoiceSet("ExpertShack", "expertResource", "expertWater", "expertAnimal", "expertWorkbench", "expertSecurity", "expertInsect");
+				WorkerChoices();
 			},
 		};
 
@@ -122,16 +122,23 @@ namespace Player
 			return bench;
 		}
 
-		/// <summary>Built, the shack hires an expert for a price drawn within its bounds ("type min max"
-		/// for each resource, "min max" for the sum); the expert works for the hire time, and the
-		/// shack then rests for its timeout.</summary>
 		static ObjectBase ExpertShack(GameObject go)
+		{
+			ExpertShack shack = Shack(go);
+			shack.m_WorkerResourceExpertPrefab = Expert<Worker>("resourceExpert", "worker", CreatureBase.ExpertType.Resource);
+			shack.m_WorkerWorkbenchExpertPrefab = Expert<Worker>("workbenchExpert", "worker", CreatureBase.ExpertType.Workbench);
+			return shack;
+		}
+
+		/// <summary>Built, the shack hires the expert chosen of its prefabs (at most four, told apart by
+		/// their names) for a price drawn within its bounds ("type min max" for each resource, "min
+		/// max" for the sum); the expert works for the hire time, and the shack then rests for its
+		/// timeout. A water expert fills up at it.</summary>
+		internal static ExpertShack Shack(GameObject go)
 		{
 			go.AddComponent<WaterSpawner>().Dummies = new List<GameObject>();
 			ExpertShack shack = Creaturestand<ExpertShack>(go, null);
 			Wheel(go, shack);
-			shack.m_WorkerResourceExpertPrefab = Expert("resourceExpert", CreatureBase.ExpertType.Resource);
-			shack.m_WorkerWorkbenchExpertPrefab = Expert("workbenchExpert", CreatureBase.ExpertType.Workbench);
 			shack.m_HireCosts = "seed 1 2 tool 0 1";
 			shack.m_PraySum = "1 2";
 			shack.m_HireTime = 30f;
@@ -139,11 +146,20 @@ namespace Player
 			return shack;
 		}
 
-		static GameObject Expert(string name, CreatureBase.ExpertType type)
+		/// <summary>A creature of the given script and balance row that works as an expert of its type.</summary>
+		internal static GameObject Expert<T>(string name, string creatureID, CreatureBase.ExpertType type) where T : CreatureBase
 		{
-			GameObject expert = Helper<Worker>(name, "worker");
-			expert.GetComponent<Worker>().m_ExpertType = type;
+			GameObject expert = Helper<T>(name, creatureID);
+			expert.GetComponent<T>().m_ExpertType = type;
 			return expert;
+		}
+
+		/// <summary>The icons of the expert shack's and the switchable stand's menus, indexed by the kind
+		/// each tells from its prefabs' names.</summary>
+		internal static void WorkerChoices()
+		{
+			SpecialObjectLevels.ChoiceSet("ExpertShack", "expertResource", "expertWater", "expertAnimal", "expertWorkbench", "expertSecurity", "expertInsect");
+			SpecialObjectLevels.ChoiceSet("SwitchableWorkerStand", "worker", "waterguy", "animalhunter", "ghosthunter", "securityguard", "insectguy");
 		}
 
 		// ---- the switchable worker stands (e01, whose tutorial points at them) ----
@@ -173,19 +189,26 @@ namespace Player
 			},
 			Link = placed =>
 			{
-				SpecialObjectLevels.ChoiceSet("SwitchableWorkerStand", "worker", "waterguy", "animalhunter", "ghosthunter", "securityguard", "insectguy");
+				WorkerChoices();
 			},
 		};
 
-		/// <summary>The kinds a stand can house are the prefabs it is given, told apart by their names;
-		/// a stand built in the scene starts with the first.</summary>
 		static ObjectBase SwitchableWorkerStand(GameObject go)
+		{
+			SwitchableWorkerStand stand = Switchable(go);
+			stand.m_WorkerPrefab = Helper<Worker>("worker", "worker");
+			stand.m_AnimalHunterPrefab = Helper<Animalhunter>("animalhunter", "animalhunter");
+			return stand;
+		}
+
+		/// <summary>The kinds a stand can house (two to four) are the prefabs it is given, told apart by
+		/// their names; a stand built in the scene starts with the first, one still to build with the
+		/// kind chosen. A water carrier fills up at it.</summary>
+		internal static SwitchableWorkerStand Switchable(GameObject go)
 		{
 			go.AddComponent<WaterSpawner>().Dummies = new List<GameObject>();
 			SwitchableWorkerStand stand = Creaturestand<SwitchableWorkerStand>(go, null);
 			Wheel(go, stand);
-			stand.m_WorkerPrefab = Helper<Worker>("worker", "worker");
-			stand.m_AnimalHunterPrefab = Helper<Animalhunter>("animalhunter", "animalhunter");
 			return stand;
 		}
 

@@ -6,7 +6,8 @@ namespace Game.Tests;
 
 /// <summary>The levels of the stands that hire, switch and store as Player's builders make them (a05
 /// the auto worker's shack, d01 the universal workbench and the expert shack, e01 the switchable
-/// worker stands, e03 the general stands, the storage and its power-up stand): the rule of each.</summary>
+/// worker stands, e03 the general stands, the storage and its power-up stand; d03 and b04 the other
+/// experts and worker kinds of the expert shack and the switchable stand): the rule of each.</summary>
 public class StandLevelTests : IDisposable
 {
 	readonly ExceptionLog m_Log = new ExceptionLog();
@@ -120,6 +121,54 @@ public class StandLevelTests : IDisposable
 		Assert.Equal(1, stand.SwitchCurWorkerId);
 		Assert.Equal(1, ResourceManager.Instance.GetHumanResourceCount(HumanResourceType.Animalhunter));
 		Assert.Equal(1, SaveManager.Instance.ProfileData.TrophyData.TrophySwitcherCount);
+	}
+
+	[Fact]
+	public void ABuiltSwitchableStandStartsWithOneWorker()
+	{
+		Start("e01");
+		// The van's worker and the built stand's.
+		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<Worker>().Length);
+	}
+
+	// ---- the expert shack and the switchable stand where the other kinds' work is (d03, b04) ----
+
+	[Fact]
+	public void TheInsectExpertSendsTheRoamingSwarmBackToItsHive()
+	{
+		Start("d03");
+		ExpertShack shack = Get<ExpertShack>("ExpertShack");
+		Click("ExpertShack");
+		StepUntil(() => shack.Level == 1);
+		Click("ExpertShack");
+		Choose(1);
+		StepUntil(() => shack.m_State == ExpertShack.ExpertShackState.Active);
+
+		// The first swarm killed sets the hive's swarm roaming; the expert goes after it unasked.
+		Finish("MosquitosObj");
+		Wasp swarm = System.Array.Find(UnityEngine.Object.FindObjectsOfType<Wasp>(), w => w.HomeHive != null);
+		StepUntil(() => swarm.ObstacleCreatureFake.areAnyCreaturesSent());
+		Assert.True(Get<InsectGuy>("insectExpert(Clone)").Busy);
+		StepUntil(() => swarm.transform.position == swarm.HomeHive.transform.position);
+	}
+
+	[Fact]
+	public void AStandBuiltForAWaterCarrierHousesOneWhoFillsUpThereAndCarries()
+	{
+		Start("b04");
+		Add(ResourceType.Tool, 1);
+		FrameAssist water = Get<FrameAssist>("WaterTank/Tank");
+		Click("SwitchableWorkerStand");
+		Choose(2);
+		Waterguy carrier = null;
+		StepUntil(() => (carrier = System.Array.Find(UnityEngine.Object.FindObjectsOfType<Waterguy>(), w => w.Home.name == "SwitchableWorkerStand")) != null);
+		StepUntil(() => carrier.GetWater() == 1);
+
+		// The water stand's carrier, nearer the bed, waters it; the stand's carries to the tank.
+		Click("Flowerbed");
+		Click("WaterTank");
+		StepUntil(() => water.Frame == 5);
+		Assert.Equal(0, carrier.GetWater());
 	}
 
 	// ---- e03 ----
