@@ -129,7 +129,8 @@ namespace Player
 			Build.Object("DebugConsole").AddComponent<DebugConsole>();
 			QAScenes.Tools();
 
-			Sprite("background", null, 0f, 0f, 100f);
+			// The background spans the view: GameWorld takes the world's bounds from it.
+			Sprite("background", null, 0f, 0f, 100f).transform.localScale = new Vector3(2f * Build.ViewHalfHeight * 16f / 9f, 2f * Build.ViewHalfHeight, 100f) / 100f;
 
 			Build.Object("ResourceManager").AddComponent<ResourceManager>();
 			Build.Object("ChainManager").AddComponent<ChainManager>();
@@ -338,6 +339,12 @@ namespace Player
 		{
 			GameObject button = Button<ChoiceMenuBtn>("choiceMenuButton", null, 0f, 0f);
 			Sprite("icon", button, 0f, 0f, -1f);
+			// The description of the expert a button of the expert shack's menu hires, on mouse over.
+			GameObject tip = Build.Object("choiceMenuButtonTooltip", button, 0f, 0f, -5f);
+			Sprite("background", tip, 0f, 0f, 1f);
+			Build.Text("Desc", tip);
+			tip.AddComponent<GuiResizable>();
+			tip.AddComponent<ChoiceMenuButtonTooltip>().m_FadeTime = 0.2f;
 			GameObject choice = Build.Object("choiceMenu", null, 0f, 0f, -55f);
 			ChoiceMenu menu = choice.AddComponent<ChoiceMenu>();
 			menu.m_Button = Host.Prefab(button);
