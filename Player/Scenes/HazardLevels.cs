@@ -115,9 +115,7 @@ namespace Player
 		/// after another.</summary>
 		static ObjectBase SecurityExperts(GameObject go)
 		{
-			ExpertShack shack = StandLevels.Shack(go);
-			shack.m_HireCosts = "tool 1 1";
-			shack.m_PraySum = "1 1";
+			ExpertShack shack = StandLevels.Shack(go, "tool 1 1", "1 1");
 			shack.m_WorkerResourceExpertPrefab = StandLevels.Expert<Worker>("resourceExpert", "worker", CreatureBase.ExpertType.Resource);
 			shack.m_SecurityExpertPrefab = StandLevels.Expert<Securityguard>("securityExpert", "securityguard", CreatureBase.ExpertType.Security);
 			return shack;
@@ -336,9 +334,7 @@ namespace Player
 		/// chases off the nearest animal a hunter chases, one after another.</summary>
 		static ObjectBase InsectOrAnimalExperts(GameObject go)
 		{
-			ExpertShack shack = StandLevels.Shack(go);
-			shack.m_HireCosts = "tool 1 1";
-			shack.m_PraySum = "1 1";
+			ExpertShack shack = StandLevels.Shack(go, "tool 1 1", "1 1");
 			shack.m_InsectguyExpertPrefab = StandLevels.Expert<InsectGuy>("insectExpert", "insectguy", CreatureBase.ExpertType.Insect);
 			shack.m_AnimalHunterExpertPrefab = StandLevels.Expert<Animalhunter>("animalExpert", "animalhunter", CreatureBase.ExpertType.Animal);
 			return shack;

@@ -95,9 +95,7 @@ namespace Player
 		/// want water, one after another.</summary>
 		static ObjectBase WaterExperts(GameObject go)
 		{
-			ExpertShack shack = StandLevels.Shack(go);
-			shack.m_HireCosts = "tool 1 1";
-			shack.m_PraySum = "1 1";
+			ExpertShack shack = StandLevels.Shack(go, "tool 1 1", "1 1");
 			shack.m_WorkerResourceExpertPrefab = StandLevels.Expert<Worker>("resourceExpert", "worker", CreatureBase.ExpertType.Resource);
 			shack.m_WaterguyExpertPrefab = StandLevels.Expert<Waterguy>("waterExpert", "waterguy", CreatureBase.ExpertType.Water);
 			return shack;

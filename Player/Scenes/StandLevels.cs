@@ -134,13 +134,13 @@ namespace Player
 		/// their names) for a price drawn within its bounds ("type min max" for each resource, "min
 		/// max" for the sum); the expert works for the hire time, and the shack then rests for its
 		/// timeout. A water expert fills up at it.</summary>
-		internal static ExpertShack Shack(GameObject go)
+		internal static ExpertShack Shack(GameObject go, string hireCosts = "seed 1 2 tool 0 1", string praySum = "1 2")
 		{
 			go.AddComponent<WaterSpawner>().Dummies = new List<GameObject>();
 			ExpertShack shack = Creaturestand<ExpertShack>(go, null);
 			Wheel(go, shack);
-			shack.m_HireCosts = "seed 1 2 tool 0 1";
-			shack.m_PraySum = "1 2";
+			shack.m_HireCosts = hireCosts;
+			shack.m_PraySum = praySum;
 			shack.m_HireTime = 30f;
 			shack.m_HireTimeout = 20f;
 			return shack;
