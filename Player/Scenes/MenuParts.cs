@@ -33,17 +33,25 @@ namespace Player
 			return polygon;
 		}
 
-		/// <summary>A part that a GuiResponsive keeps at its offset from the middle of the view.</summary>
-		public static GameObject Placed(GameObject part, float x, float y)
+		/// <summary>A part that a GuiResponsive keeps at its offset from the middle of the view; a side part
+		/// at its offset from the nearer side of a 16:9 view, so that it keeps to a narrower window.</summary>
+		public static GameObject Placed(GameObject part, float x, float y, bool side = false)
 		{
 			part.transform.position = new Vector3(x, y, part.transform.position.z);
-			Build.Set(part.AddComponent<GuiResponsive>(), "mOffset", new Vector2(x, y));
+			GuiResponsive responsive = part.AddComponent<GuiResponsive>();
+			if (side)
+			{
+				Build.Set(responsive, "mAnchor", x < 0f ? GuiResponsive.GuiAnchor.MiddleLeft : GuiResponsive.GuiAnchor.MiddleRight);
+				Build.Set(responsive, "mBounds", false);
+				x -= Mathf.Sign(x) * Build.ViewHalfHeight * 16f / 9f;
+			}
+			Build.Set(responsive, "mOffset", new Vector2(x, y));
 			return part;
 		}
 
-		public static T Placed<T>(T part, float x, float y) where T : Component
+		public static T Placed<T>(T part, float x, float y, bool side = false) where T : Component
 		{
-			Placed(part.gameObject, x, y);
+			Placed(part.gameObject, x, y, side);
 			return part;
 		}
 
