@@ -143,7 +143,7 @@ public class QAToolsTests : IDisposable
 	}
 
 	[Fact]
-	public void A01InAnotherLanguageFindsEveryRowItReadsAndReachesItsSummary()
+	public void A01InAnotherLanguageFindsEveryRowItReadsToItsSummaryAndTheVillasFirstVisit()
 	{
 		Profile(SaveManager.DifficultyModes.TimedMode);
 		ServeLanguage("ZH-HANS");
@@ -155,13 +155,25 @@ public class QAToolsTests : IDisposable
 		Click("finishButton(Clone)/button");
 		SkipDialogue();
 		StepUntil(() => Menu.SummaryFinished);
-		Application.logMessageReceived -= log;
-
-		Assert.Empty(errors);
 		Assert.Equal("金牌时间！", Text("summaryMenu(Clone)/summaryTypeText"));
 		// The reward line splits at the full-width colon.
 		Assert.Equal("总分：", Text("summaryMenu(Clone)/summaryRewardTotal/summaryRewardText"));
 		Assert.True(Singleton<SaveManager>.Instance.ProfileData.GetLevelData("a01").LevelCompleted);
+
+		// The way back visits the villa for the first time: its dialogue, then the store and a piece's window.
+		Click("summaryMenu(Clone)/summaryContinueButton");
+		StepUntil(() => Application.loadedLevelName == "villaMenu", 600);
+		Host.Step();
+		StepUntil(() => Get<Collider2D>("dialogueMenu/button").enabled, 120);
+		Click("dialogueMenu/button");
+		Host.Step(30);
+		Click("villaGui/villaStoreButton");
+		Click("villa/villaUpPalmTree/villaUpgradeBuyButton(Clone)");
+		Host.Step(10);
+		Application.logMessageReceived -= log;
+
+		Assert.Empty(errors);
+		Assert.Equal("棕榈树", Text("villaGui/villaFixWindow/villaUpgradeName"));
 	}
 
 	[Fact]
