@@ -98,7 +98,6 @@ public class Goal : StateBehaviour
     public override void Load(StateContext ctx)
     {
         base.Load(ctx);
-        this.m_Completed = System.Convert.ToBoolean(ctx["completed"]);
         this.m_Amount = System.Convert.ToInt32(ctx["amount"]);
         // Recomputes completion after loading, which can fire OnComplete again for a goal that is
         // already met.

@@ -57,6 +57,22 @@ public class LevelJobsTests : IDisposable
 		Assert.Equal("1/2", Text("goal(Clone)/goalMenuTile(Clone)/label"));
 	}
 
+	[Fact]
+	public void ALevelLeftWithEveryGoalMetShowsItsFinishButtonWhenContinued()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		StartLevel("a01");
+		foreach (string done in new[] { "Weed2", "toolResStand", "Weed3 (1)" }) Finish(done);
+
+		LeaveForTheMainMenu("pauseButtonMainMenu");
+		Click("MainMenu/mainStartBtn");
+		Click("ConfirmMenu(Clone)/confirmYes");
+		StepUntil(() => Application.loadedLevelName == "a01" && Menu != null && Menu.FinishButton != null, 60);
+		Click("finishButton(Clone)/button");
+		SkipDialogue();
+		StepUntil(() => Menu.SummaryFinished);
+	}
+
 	/// <summary>A raft is an ObstacleCreatureFake and a Raft on one object, under one id: the
 	/// context saved for it holds what each of them saved. Saved at the dock, it is found again
 	/// when it is made anew at its spawner, and so is the load it carries.</summary>
