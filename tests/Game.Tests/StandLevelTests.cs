@@ -171,6 +171,22 @@ public class StandLevelTests : IDisposable
 		Assert.Equal(0, carrier.GetWater());
 	}
 
+	[Fact]
+	public void AStandBuiltForAWorkerIsSwitchedToAWaterCarrierByItsWheel()
+	{
+		Start("b04");
+		Add(ResourceType.Tool, 1);
+		SwitchableWorkerStand stand = Get<SwitchableWorkerStand>("SwitchableWorkerStand");
+		Click("SwitchableWorkerStand");
+		Choose(1);
+		StepUntil(() => stand.Level == 1);
+
+		Click("SwitchableWorkerStand");
+		Choose(2);
+		StepUntil(() => System.Array.Exists(UnityEngine.Object.FindObjectsOfType<Waterguy>(), w => w.Home.name == "SwitchableWorkerStand"));
+		Assert.Equal(1, stand.SwitchCurWorkerId);
+	}
+
 	// ---- e03 ----
 
 	[Fact]
