@@ -160,30 +160,34 @@ namespace Player
 		// ---- the finale (e09) ----
 
 		/// <summary>The last level: its opening dialogue ("e09begin") leads straight into play. The van,
-		/// tools and seeds, weeds in the way, a tool stand, the garden of twelve grown plants
-		/// (WoodEPlant1-3, RockEPlant1-3, SpecialEPlant1-3, PotEPlant1-3) and the cabinet with the
-		/// diamond (frame 0; frame 1 without it). Its outro ("e09outro") bursts the plants, takes the
-		/// diamond and grows the plants back.</summary>
+		/// tools and seeds, weeds in the way, a tool stand, the garden of twelve flowerbeds that the
+		/// player plants with one of two flowers (WoodEPlant1-3, RockEPlant1-3, SpecialEPlant1-3,
+		/// PotEPlant1-3) and the cabinet with the diamond (frame 0; frame 1 without it). Its outro
+		/// ("e09outro") bursts the plants, takes the diamond and grows the plants back.</summary>
 		public static readonly LevelScenes.Layout Finale = new LevelScenes.Layout
 		{
 			Id = "e09",
+			// The beds (9-14, 15-20) are each off the path (21-26) between their rows: a bed that
+			// can be planted anew stays to be worked on (Plant.isDead), so no way leads across one.
 			Fields = new[]
 			{
 				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -100f, -200f },
 				new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { -300f, -100f }, new[] { -100f, -100f },
 				new[] { 0f, -100f }, new[] { -300f, 0f }, new[] { -200f, 0f }, new[] { -100f, 0f },
-				new[] { 0f, 0f }, new[] { 100f, 0f }, new[] { 200f, 0f }, new[] { -300f, 100f },
-				new[] { -200f, 100f }, new[] { -100f, 100f }, new[] { 0f, 100f }, new[] { 100f, 100f },
-				new[] { 200f, 100f },
+				new[] { 0f, 0f }, new[] { 100f, 0f }, new[] { 200f, 0f }, new[] { -300f, 200f },
+				new[] { -200f, 200f }, new[] { -100f, 200f }, new[] { 0f, 200f }, new[] { 100f, 200f },
+				new[] { 200f, 200f }, new[] { -300f, 100f }, new[] { -200f, 100f }, new[] { -100f, 100f },
+				new[] { 0f, 100f }, new[] { 100f, 100f }, new[] { 200f, 100f }, new[] { -400f, 0f },
 			},
 			Neighbors = new[]
 			{
 				new[] { 1 }, new[] { 6, 0, 2 }, new[] { 1, 3 }, new[] { 7, 2, 4 },
-				new[] { 8, 3, 5 }, new[] { 4 }, new[] { 9, 1 }, new[] { 3 },
-				new[] { 12, 4 }, new[] { 15, 6, 10 }, new[] { 16, 9, 11 }, new[] { 17, 10, 12 },
-				new[] { 18, 8, 11, 13 }, new[] { 19, 12, 14 }, new[] { 20, 13 }, new[] { 9, 16 },
-				new[] { 10, 15, 17 }, new[] { 11, 16, 18 }, new[] { 12, 17, 19 }, new[] { 13, 18, 20 },
-				new[] { 14, 19 },
+				new[] { 8, 3, 5 }, new[] { 4 }, new[] { 27, 1 }, new[] { 3 },
+				new[] { 12, 4 }, new[] { 21 }, new[] { 22 }, new[] { 23 },
+				new[] { 24, 8 }, new[] { 25 }, new[] { 26 }, new[] { 21 },
+				new[] { 22 }, new[] { 23 }, new[] { 24 }, new[] { 25 },
+				new[] { 26 }, new[] { 15, 27, 9, 22 }, new[] { 16, 21, 10, 23 }, new[] { 17, 22, 11, 24 },
+				new[] { 18, 23, 12, 25 }, new[] { 19, 24, 13, 26 }, new[] { 20, 25, 14 }, new[] { 21, 6 },
 			},
 			Objects =
 			{
@@ -194,21 +198,22 @@ namespace Player
 				At("Obstacle", "Weed (1)", "Weed", 7),
 				At("Stand", "toolResStand", "ToolStand", 5, generates: "toolResStandRes"),
 				Regrown("toolResStandRes", "toolResStand", 5),
-				Grown("WoodEPlant1", 9), Grown("WoodEPlant2", 10), Grown("WoodEPlant3", 11),
-				Grown("RockEPlant1", 12), Grown("RockEPlant2", 13), Grown("RockEPlant3", 14),
-				Grown("SpecialEPlant1", 15), Grown("SpecialEPlant2", 16), Grown("SpecialEPlant3", 17),
-				Grown("PotEPlant1", 18), Grown("PotEPlant2", 19), Grown("PotEPlant3", 20),
+				Bed("WoodEPlant1", 9), Bed("WoodEPlant2", 10), Bed("WoodEPlant3", 11),
+				Bed("RockEPlant1", 12), Bed("RockEPlant2", 13), Bed("RockEPlant3", 14),
+				Bed("SpecialEPlant1", 15), Bed("SpecialEPlant2", 16), Bed("SpecialEPlant3", 17),
+				Bed("PotEPlant1", 18), Bed("PotEPlant2", 19), Bed("PotEPlant3", 20),
 			},
 			Link = placed =>
 			{
 				FrameAssist cabinet = Sprite("e09Cabinet", null, 300f, -100f, 0f).GetComponent<FrameAssist>();
 				cabinet.Frames = MenuParts.Frames("game/e09Cabinet", 2);
+				SpecialObjectLevels.ChoiceSet("flowerPlant", "flowerPlant1", "flowerPlant2");
 			},
 		};
 
-		static LevelScenes.Placed Grown(string name, int field)
+		static LevelScenes.Placed Bed(string name, int field)
 		{
-			return At("Plant", name, "flowerPlant", field, 1, go => go.AddComponent<Plant>());
+			return At("Plant", name, "flowerPlant", field, 0, go => go.AddComponent<Plant>());
 		}
 
 		/// <summary>The stand counts its TNT on its "Counter"; built (frame 1) it has its blaster from the start.</summary>

@@ -115,7 +115,7 @@ public class StoryLevelTests : IDisposable
 	// ---- e09 ----
 
 	[Fact]
-	public void TheFinalesOutroBurstsItsPlantsTakesTheDiamondAndRegrowsThemThenTheLastCutsceneLeadsToTheBabies()
+	public void TheFinalesBedsPlantedAsItsDesignAsksEarnItsBonusThroughTheOutroThatBurstsAndRegrowsThemThenTheLastCutsceneLeadsToTheBabies()
 	{
 		Profile(SaveManager.DifficultyModes.TimedMode);
 		SaveData profile = Singleton<SaveManager>.Instance.ProfileData;
@@ -139,12 +139,31 @@ public class StoryLevelTests : IDisposable
 		SkipDialogue();
 		Assert.False(Menu.BriefingMenu.m_Visible);
 		Run("clickat 1000 600");
+
+		// The design asks every bed grown as the first flower: neutral until all are, failed while
+		// one is grown as the second.
+		Plant[] plants = UnityEngine.Object.FindObjectsOfType<Plant>();
+		GoalBonus bonus = Get<GoalBonus>("goalBonus(Clone)");
+		SpriteRenderer banner = Get<SpriteRenderer>("goalBonus(Clone)/background");
+		Finish("seedRes");   // the way to the garden
+		foreach (Plant plant in plants)
+		{
+			Assert.Same(bonus.m_NeutralBackground, banner.sprite);
+			Finish(plant.name);
+		}
+		Assert.Same(bonus.m_GoodBackground, banner.sprite);
+		foreach (int flower in new[] { 2, 1 })
+		{
+			Click("WoodEPlant1");
+			Choose(flower);
+			StepUntil(() => Get<Plant>("WoodEPlant1").GrownLevel == flower);
+			Assert.Same(flower == 2 ? bonus.m_BadBackground : bonus.m_GoodBackground, banner.sprite);
+		}
 		Finish("Weed");
 		Finish("Weed (1)");
 		Finish("toolResStand");
 		Click("finishButton(Clone)/button");
 
-		Plant[] plants = UnityEngine.Object.FindObjectsOfType<Plant>();
 		FrameAssist cabinet = Get<FrameAssist>("e09Cabinet");
 		Assert.Equal(12, plants.Length);
 		StepUntil(() => plants.All(p => p.FrameAssist.Frame == 0), 120);
@@ -158,6 +177,8 @@ public class StoryLevelTests : IDisposable
 		}
 		StepUntil(() => Menu.SummaryFinished);
 		Assert.True(profile.GetLevelData("e09").LevelCompleted);
+		Assert.True(Menu.SummaryMenu.E09HackBDG);
+		Assert.True(profile.GetLevelData("e09").BonusRewardEarned);
 		Assert.True(profile.GetLevelData("x01").LevelUnlocked);
 
 		Click("summaryMenu(Clone)/summaryContinueButton");
