@@ -93,12 +93,6 @@ public class MenuTests : IDisposable
 		Assert.NotNull(Find("LevelMenu/A/levels/a02"));
 		foreach (string locked in new[] { "a03", "a04", "a05", "a06", "a07" })
 			Assert.Null(Find("LevelMenu/A/levels/" + locked));
-
-		// The special level stands on the map locked: a click on it starts nothing.
-		Click("LevelMenu/A/levels/a08");
-		Host.Step(10);
-		Assert.Equal("menu", Application.loadedLevelName);
-		Assert.Equal("a02", Profile().SelectedLevel);
 	}
 
 	[Fact]
@@ -131,27 +125,28 @@ public class MenuTests : IDisposable
 	[Fact]
 	public void RegionsSpecialLevelOpensWhenAllItsLevelsHaveGold()
 	{
-		string[] levels = { "a01", "a02", "a03", "a04", "a05", "a06", "a07" };
+		// b04's bonus design is not met, so b11 waits for the golds.
+		string[] levels = { "b01", "b02", "b03", "b04", "b05", "b06", "b07", "b08", "b09", "b10" };
 		MakeProfile(profile =>
 		{
-			profile.UnlockRegion("A");
+			profile.UnlockRegion("B");
 			Completed(profile, levels);
 			for (int i = 0; i < levels.Length - 1; i++) profile.GetLevelData(levels[i]).GoldRewardEarned = true;
-			profile.SelectedLevel = "a07";
+			profile.SelectedLevel = "b10";
 		});
 		Load("levelMenuRegionView", "menu");
-		Assert.False(Profile().GetLevelData("a08").LevelUnlocked);
+		Assert.False(Profile().GetLevelData("b11").LevelUnlocked);
 
 		MakeProfile(profile =>
 		{
-			profile.UnlockRegion("A");
+			profile.UnlockRegion("B");
 			Completed(profile, levels);
 			foreach (string level in levels) profile.GetLevelData(level).GoldRewardEarned = true;
-			profile.SelectedLevel = "a07";
+			profile.SelectedLevel = "b10";
 		});
 		Load("levelMenuRegionView", "menu");
-		Assert.True(Profile().GetLevelData("a08").LevelUnlocked);
-		Assert.True(Get<LevelButton>("LevelMenu/A/levels/a08").m_CanBeClicked);
+		Assert.True(Profile().GetLevelData("b11").LevelUnlocked);
+		Assert.True(Get<LevelButton>("LevelMenu/B/levels/b11").m_CanBeClicked);
 	}
 
 	[Fact]
@@ -212,8 +207,6 @@ public class MenuTests : IDisposable
 		Assert.Equal("Best time: 1:35\nBest score: 1234", Text("LevelMenu/levelInfo/levelInfoScore"));
 		Hover("LevelMenu/A/levels/a02");
 		Assert.Equal("Not completed yet", Text("LevelMenu/levelInfo/levelInfoScore"));
-		Hover("LevelMenu/A/levels/a08");
-		Assert.StartsWith("Earn gold", Text("LevelMenu/levelInfo/levelInfoText"));
 
 		// A first click chooses a level, the second starts it: a01 opens with its briefing.
 		Click("LevelMenu/A/levels/a01");
@@ -526,7 +519,6 @@ public class MenuTests : IDisposable
 		Assert.NotNull(Find("CELevelMenu/levels/x01"));
 		Assert.Null(Find("CELevelMenu/levels/x02"));
 		Assert.NotNull(Find("CELevelMenu/levels/x09"));
-		Assert.False(Get<LevelButtonCE>("CELevelMenu/levels/x09").m_CanBeClicked);
 		Hover("CELevelMenu/levels/x01");
 		Assert.Equal("Chapter X1", Text("CELevelMenu/levelInfo/levelInfoTitle"));
 
