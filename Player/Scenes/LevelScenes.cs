@@ -98,9 +98,20 @@ namespace Player
 			"trophyRealWatering", "trophyRealWolfes", "trophyRealWorkbench", "trophyRealWorkerStand",
 		};
 
+		/// <summary>The levels of the map whose rows ask for what a01's asks (two weeds and a tool stand),
+		/// and that no other builder makes: each is made with a01's layout under its own id, without the
+		/// tutorial steps of its own id.</summary>
+		static readonly string[] LikeA01 =
+		{
+			"a02", "a03", "a08", "b05", "b07", "b08", "b09", "b11", "c03", "c04", "c07", "c08", "c09", "c11",
+			"d02", "d04", "d05", "d06", "d07", "d08", "d09", "d10", "d12", "e02", "e04", "e05", "e06", "e07",
+			"e08", "e10", "x02", "x03", "x04", "x05", "x06", "x07", "x08", "x09",
+		};
+
 		public static void Register()
 		{
 			Register(A01);
+			foreach (string id in LikeA01) Host.RegisterScene(id, () => { Make(A01); new GameObject("LevelStartUntutored").AddComponent<Untutored>(); });
 		}
 
 		public static void Register(Layout layout)
@@ -743,6 +754,23 @@ namespace Player
 		{
 			go.AddComponent<Animator>();
 			return go.AddComponent<Coin>();
+		}
+
+		/// <summary>A level made with a01's layout under another id: the tutorial steps of that id (a02's,
+		/// a03's, b05's, ...) point at that level's own objects, which this layout doesn't hold, so they
+		/// are not started, and the level starts as after a skipped tutorial, its objects taking clicks.</summary>
+		class Untutored : MonoBehaviour
+		{
+			void Start()
+			{
+				EventManager.Instance.Unbind(Tutorial.Instance);
+				EventManager.Instance.Bind(GameEvent.LevelStarted, this, o => ObjectBase.IgnoreCollisionsOnObjects = false);
+			}
+
+			void OnDestroy()
+			{
+				if (EventManager.Instance) EventManager.Instance.Unbind(this);
+			}
 		}
 
 		/// <summary>A level opened directly, with no profile made yet through the menus, plays on a

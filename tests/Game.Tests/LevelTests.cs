@@ -196,6 +196,46 @@ public class LevelTests : IDisposable
 		Assert.Contains("briefingMenu(Clone)/briefGoal(Clone)/briefGoalText \"Build the tool stand", screen);
 	}
 
+	// ---- the levels made with a01's layout under their own ids (issue 25) ----
+
+	[Fact]
+	public void A02FollowsA01ThroughItsSummaryAndTheMapAndIsPlayedToItsSummary()
+	{
+		Profile(SaveManager.DifficultyModes.TimedMode);
+		// The tutorials on, as a new profile has them; the map's tutorial and the villa's first visit seen.
+		SaveData profile = Singleton<SaveManager>.Instance.ProfileData;
+		profile.Tutorials = profile.MapTutorialSeen = profile.VillaFirstTime = true;
+		StartA01();
+		Finish("Weed2");
+		Finish("Weed3 (1)");
+		Finish("toolResStand");
+		Click("finishButton(Clone)/button");
+		LevelPlay.SkipDialogue();
+		StepUntil(() => Menu.SummaryFinished);
+		Click("summaryMenu(Clone)/summaryContinueButton");
+		StepUntil(() => Application.loadedLevelName == "menu");
+		Host.Step(40);
+
+		Click("LevelMenu/A/regionButton");
+		Host.Step(10);
+		Click("LevelMenu/A/levels/a02");
+		StepUntil(() => Application.loadedLevelName == "a02" && IngameMenu.Instance != null && Menu.BriefingMenu != null);
+		Host.Step(5);
+		Click("briefingMenu(Clone)/button");
+		Run("frames 10");
+		Run("clickat 1000 600");
+		// No tutorial step of a02's own waits on objects that a01's layout doesn't hold: the objects take clicks.
+		Click("toolRes");
+		StepUntil(() => Res(ResourceType.Tool) == 2);
+		Finish("Weed2");
+		Finish("Weed3 (1)");
+		Finish("toolResStand");
+		Click("finishButton(Clone)/button");
+		StepUntil(() => Menu.SummaryFinished);
+		Assert.True(profile.GetLevelData("a02").LevelCompleted);
+		Assert.True(profile.GetLevelData("a03").LevelUnlocked);
+	}
+
 	// ---- the goal tooltip, the way's blink and the van's hint (issue 21) ----
 
 	[Fact]
