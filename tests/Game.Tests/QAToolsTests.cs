@@ -151,7 +151,13 @@ public class QAToolsTests : IDisposable
 		Application.LogCallback log = (message, stack, type) => { if (type == LogType.Error) errors.Add(message); };
 		Application.logMessageReceived += log;
 		StartLevel("a01");
+		// The mouse rests on each object for its tooltip: at the start (no way there, too few workers), and once the
+		// goals are done (too few resources; the tools that the stand has grown).
+		Action hoverAll = () => { foreach (ObjectBase o in UnityEngine.Object.FindObjectsOfType<ObjectBase>()) if (Host.ScreenPointOf(o.gameObject) is Vector3 p) { Host.MoveMouse(p.x, p.y); Host.Step(15); } };
+		hoverAll();
 		foreach (string done in new[] { "Weed2", "toolResStand", "Weed3 (1)" }) Finish(done);
+		StepUntil(() => Obj("toolResStandRes").isDead());
+		hoverAll();
 		Click("finishButton(Clone)/button");
 		SkipDialogue();
 		StepUntil(() => Menu.SummaryFinished);
