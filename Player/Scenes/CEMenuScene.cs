@@ -20,12 +20,12 @@ namespace Player
 			LevelMenuCE menu = root.AddComponent<LevelMenuCE>();
 			LevelMenuCEView view = root.GetComponent<LevelMenuCEView>();
 
-			Build.Set(view, "m_MainMenuButton", MenuParts.IconButton("levelMainMenuButton", root, -600f, 330f));
-			Build.Set(view, "m_CutscenesButton", MenuParts.IconButton("levelCutscenesButton", root, 300f, 330f));
-			Build.Set(view, "m_VillaButton", MenuParts.IconButton("levelVillaButton", root, 400f, 330f));
-			Build.Set(view, "m_TrophyButton", MenuParts.IconButton("levelTrophiesButton", root, 500f, 330f));
-			Build.Set(view, "m_GuideButton", MenuParts.IconButton("levelGuideButton", root, 600f, 330f));
-			Build.Set(view, "m_PlayButton", MenuParts.IconButton("levelPlayButton", root, 580f, -320f));
+			Build.Set(view, "m_MainMenuButton", LevelMapScene.Top("levelMainMenuButton", root, -600f, 330f));
+			Build.Set(view, "m_CutscenesButton", LevelMapScene.Top("levelCutscenesButton", root, 300f, 330f));
+			Build.Set(view, "m_VillaButton", LevelMapScene.Top("levelVillaButton", root, 400f, 330f));
+			Build.Set(view, "m_TrophyButton", LevelMapScene.Top("levelTrophiesButton", root, 500f, 330f));
+			Build.Set(view, "m_GuideButton", LevelMapScene.Top("levelGuideButton", root, 600f, 330f));
+			Build.Set(view, "m_PlayButton", LevelMapScene.Top("levelPlayButton", root, 580f, -320f));
 			Build.Set(view, "m_LevelInfo", MenuParts.LevelInfoPanel(root));
 			Build.Set(view, "m_ButtonTooltip", MenuParts.Tooltip(root));
 

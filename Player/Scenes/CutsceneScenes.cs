@@ -36,7 +36,7 @@ namespace Player
 			Build.Text("cutsceneCaption", root, 0f, -330f);
 			GuiBehavior skip = MenuParts.IconButton("cutsceneSkipButton", root, 560f, -330f, 160f, 50f);
 			Build.Text("label", skip.gameObject);
-			MenuParts.Placed(skip, 560f, -330f);
+			MenuParts.Placed(skip, 560f, -330f, true);
 			root.AddComponent<CutsceneMenu>();
 		}
 
@@ -57,7 +57,7 @@ namespace Player
 			GameObject root = Build.Object("cutsceneSelectionMenu", null);
 			Build.Sprite(root, "game/menu/cutsceneSelectionMenu/images/cutsceneSelectionBg");
 			GuiBehavior map = MenuParts.IconButton("cutMapButton", root, -600f, 330f);
-			MenuParts.Placed(map, -600f, 330f);
+			MenuParts.Placed(map, -600f, 330f, true);
 			GameObject buttons = Build.Object("playButtons", root);
 			for (int i = 0; i < cutscenes.Length; i++)
 			{

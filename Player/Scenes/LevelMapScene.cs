@@ -92,10 +92,10 @@ namespace Player
 			Build.Set(menu, "m_MenuWrapper", wrapper);
 		}
 
-		static GuiBehavior Top(string name, GameObject parent, float x, float y)
+		internal static GuiBehavior Top(string name, GameObject parent, float x, float y)
 		{
 			GuiBehavior button = MenuParts.IconButton(name, parent, x, y);
-			MenuParts.Placed(button, x, y);
+			MenuParts.Placed(button, x, y, true);
 			return button;
 		}
 
@@ -137,8 +137,8 @@ namespace Player
 			LevelButton[] levels = new LevelButton[layout.Levels.Length];
 			for (int i = 0; i < levels.Length; i++)
 			{
-				// Nodes run left to right across the map in a wave.
-				float x = -540f + 1080f * i / (levels.Length - 1);
+				// Nodes run left to right across the map in a wave, inside the 4:3 width.
+				float x = -470f + 940f * i / (levels.Length - 1);
 				float y = (i % 2 == 0 ? -60f : 60f) + (i == levels.Length - 1 ? 180f : 0f);
 				levels[i] = MenuParts.LevelButton<LevelButton>(layout.Levels[i], group, x, y);
 			}

@@ -283,7 +283,7 @@ namespace Player
 			menu.m_MenuButtonPrefab = MenuButtonPrefab();
 			// The guide and its button, as the level map has them; IngameMenu makes them in the CE build.
 			menu.m_GuideMenuPrefab = Host.Prefab(MenuParts.Guide(null).gameObject);
-			menu.m_GuideButtonPrefab = Host.Prefab(MenuParts.Placed(MenuParts.IconButton("levelGuideButton", null, 500f, 340f), 500f, 340f).gameObject);
+			menu.m_GuideButtonPrefab = Host.Prefab(MenuParts.Placed(MenuParts.IconButton("levelGuideButton", null, 500f, 340f), 500f, 340f, true).gameObject);
 			menu.m_TutorialPrefab = TutorialPrefab();
 			menu.m_BonusMenuPrefab = BonusMenuPrefab();
 			menu.m_TrophyPrefab = TrophyPrefab();
@@ -527,7 +527,7 @@ namespace Player
 		static GameObject MenuButtonPrefab()
 		{
 			GameObject button = Button<MenuButton>("menuButton", null, 600f, 340f);
-			Build.Set(button.AddComponent<GuiResponsive>(), "mOffset", new Vector2(600f, 340f));
+			MenuParts.Placed(button, 600f, 340f, true);
 			button.GetComponent<MenuButton>().m_PauseMenuPrefab = PauseMenuPrefab();
 			return Host.Prefab(button);
 		}
@@ -595,12 +595,13 @@ namespace Player
 			{
 				GameObject button = Button("bonus" + char.ToUpper(name[0]) + name.Substring(1) + "Button", bonus, 0f, 0f);
 				button.SetActive(false);
-				button.AddComponent<GuiResponsive>();
+				MenuParts.Placed(button, -600f, 0f, true);
 				Sprite("bonusButtonActive", button, 0f, 0f, -1f);
 				button.AddComponent<BonusButton>().m_BonusName = name;
 			}
 			BonusMenu b = bonus.AddComponent<BonusMenu>();
-			b.m_BtnPositionOffset = new Vector2(-600f, -80f);
+			// The column keeps to the left side: BonusMenu gives each button this offset from it.
+			b.m_BtnPositionOffset = new Vector2(bonus.GetComponentInChildren<GuiResponsive>(true).Offset.x, -80f);
 			b.m_ActivationEffectPrefab = DrawnEffect("bonusActivation");
 			b.m_RespawnEffectPrefab = DrawnEffect("bonusRespawn");
 			return Host.Prefab(bonus);

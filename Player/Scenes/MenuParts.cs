@@ -244,7 +244,7 @@ namespace Player
 			Polygon(skip, 160f, 50f);
 			Build.Text("label", skip);
 			skip.AddComponent<GuiBehavior>();
-			Build.Set(skip.AddComponent<GuiResponsive>(), "mOffset", new Vector2(560f, 330f));
+			Placed(skip, 560f, 330f, true);
 			return go.AddComponent<DialogueMenu>();
 		}
 
@@ -259,7 +259,7 @@ namespace Player
 			Build.Sprite(meter, "gui/weddingReadiness");
 			meter.AddComponent<FrameAssist>().Frames = Frames("gui/weddingReadiness", 8);
 			wedding.AddComponent<WeddingReadiness>();
-			Placed(go, x, y);
+			Placed(go, x, y, true);
 			return go.AddComponent<VillaSummary>();
 		}
 	}

@@ -46,7 +46,7 @@ namespace Player
 			alreadyPaid.m_Paywall = paywall;
 
 			GuiBehavior exit = Build.Button("exit", root, 590f, 330f, 80f, 80f);
-			Build.Set(exit.gameObject.AddComponent<GuiResponsive>(), "mOffset", new Vector2(590f, 330f));
+			MenuParts.Placed(exit, 590f, 330f, true);
 
 			GameObject loading = Build.Object("LoadingIndicator", root, 0f, 0f, -5f);
 			GuiBehavior resume = Build.Button("continueButton", loading, 0f, -100f);

@@ -36,7 +36,7 @@ namespace Player
 			GameObject root = Build.Object("trophyMenu", null);
 			Build.Sprite(root, "game/menu/trophyMenu/images/trophyMenuBg");
 			GuiBehavior map = MenuParts.IconButton("trophyMapButton", root, -600f, 330f);
-			MenuParts.Placed(map, -600f, 330f);
+			MenuParts.Placed(map, -600f, 330f, true);
 			Build.Text("label", Build.Object("trophyText", root, 0f, 320f));
 
 			GameObject desc = Build.Object("trophyDesc", root, -52.5f, -541f, -5f);

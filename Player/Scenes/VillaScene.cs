@@ -12,13 +12,14 @@ namespace Player
 	static class VillaScene
 	{
 		/// <summary>The pieces and where they stand in the villa picture: with the house's four that are bought,
-		/// the 23 purchases that VillaGui counts as the full villa (the villa trophy's gold).</summary>
+		/// the 23 purchases that VillaGui counts as the full villa (the villa trophy's gold); all inside the 4:3 width,
+		/// clear of the side buttons there.</summary>
 		static readonly string[] s_Upgrades = { "villaUpGarden", "villaUpFountain", "villaUpPool", "villaUpGazebo", "villaUpCribBedding", "villaUpCribBeddingSec",
 			"villaUpPalmTree", "villaUpOliveTree", "villaUpLemonTree", "villaUpHedge", "villaUpFlowerBed", "villaUpBench", "villaUpSwing", "villaUpPond",
 			"villaUpFence", "villaUpGate", "villaUpLanterns", "villaUpPergola", "villaUpMailbox" };
 		static readonly float[][] s_Places = { new[] { -350f, -150f }, new[] { 0f, -180f }, new[] { 350f, -150f }, new[] { 0f, 120f }, new[] { -300f, 150f }, new[] { 300f, 100f },
-			new[] { -600f, -290f }, new[] { -450f, -290f }, new[] { -300f, -290f }, new[] { -150f, -290f }, new[] { 0f, -290f }, new[] { 150f, -290f }, new[] { 300f, -290f }, new[] { 450f, -290f },
-			new[] { -450f, 250f }, new[] { -150f, 250f }, new[] { 150f, 250f }, new[] { 450f, 250f }, new[] { 600f, 250f } };
+			new[] { -470f, -150f }, new[] { -450f, -290f }, new[] { -300f, -290f }, new[] { -150f, -290f }, new[] { 0f, -290f }, new[] { 150f, -290f }, new[] { 300f, -290f }, new[] { 470f, -150f },
+			new[] { -450f, 250f }, new[] { -150f, 250f }, new[] { 150f, 250f }, new[] { 450f, 250f }, new[] { 0f, 250f } };
 
 		/// <summary>The house's pieces, each with a variant for each of the house's levels: the base and its
 		/// roof, whose levels are chosen in the choice menu, and the pieces that follow them (the base's
@@ -41,9 +42,9 @@ namespace Player
 			GameObject root = Build.Object("villaGui", null);
 			MenuParts.VillaSummary(root, "VillaSummary", -560f, -320f);
 			FixWindow(root);
-			MenuParts.Placed(MenuParts.IconButton("villaMapButton", root, -600f, 330f), -600f, 330f);
-			MenuParts.IconButton("villaStoreButton", root, 600f, -320f, 120f, 80f);
-			MenuParts.IconButton("villaBackButton", root, 600f, -320f, 120f, 80f);
+			MenuParts.Placed(MenuParts.IconButton("villaMapButton", root, -600f, 330f), -600f, 330f, true);
+			MenuParts.Placed(MenuParts.IconButton("villaStoreButton", root, 600f, -320f, 120f, 80f), 600f, -320f, true);
+			MenuParts.Placed(MenuParts.IconButton("villaBackButton", root, 600f, -320f, 120f, 80f), 600f, -320f, true);
 			Build.Sprite(Build.Object("villaCurtain", root, 0f, 0f, -20f), "game/menu/villaMenu/images/villaCurtain");
 			Build.Sprite(Build.Object("villaOutroSplash", root, 0f, 0f, -21f), "game/menu/villaMenu/images/villaOutroSplash");
 
