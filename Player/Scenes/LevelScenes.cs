@@ -385,8 +385,7 @@ namespace Player
 		/// names one.</summary>
 		internal static GameObject GoalBonusPrefab()
 		{
-			GameObject banner = Frame("goalBonus", null, 0f, 290f);
-			banner.AddComponent<GuiResponsive>();
+			GameObject banner = MenuParts.Placed(Frame("goalBonus", null, 0f, 290f), 0f, 290f);
 			banner.AddComponent<BoxCollider2D>().size = new Vector2(400f, 40f);
 			Sprite("background", banner, 0f, 0f, 1f);
 			GoalBonus goal = banner.AddComponent<GoalBonus>();
@@ -398,8 +397,7 @@ namespace Player
 
 		static GameObject ClockPrefab()
 		{
-			GameObject clock = Frame("clock", null, -500f, 340f);
-			clock.AddComponent<GuiResponsive>();
+			GameObject clock = MenuParts.Placed(Frame("clock", null, -500f, 340f), -500f, 340f, true);
 			Clock c = clock.AddComponent<Clock>();
 			Bar("gold", clock);
 			Bar("silver", clock);
@@ -423,8 +421,7 @@ namespace Player
 
 		static GameObject ScorePrefab()
 		{
-			GameObject score = Frame("score", null, 500f, 340f);
-			score.AddComponent<GuiResponsive>();
+			GameObject score = MenuParts.Placed(Frame("score", null, 500f, 340f), 500f, 340f, true);
 			score.AddComponent<Score>();
 			return Host.Prefab(score);
 		}
