@@ -136,6 +136,11 @@ public class MenuTests : IDisposable
 		});
 		Load("levelMenuRegionView", "menu");
 		Assert.False(Profile().GetLevelData("b11").LevelUnlocked);
+		// The special level stands on the map locked: a click on it starts nothing.
+		Click("LevelMenu/B/levels/b11");
+		Host.Step(10);
+		Assert.Equal("menu", Application.loadedLevelName);
+		Assert.Equal("b10", Profile().SelectedLevel);
 
 		MakeProfile(profile =>
 		{
