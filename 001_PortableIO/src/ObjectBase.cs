@@ -254,12 +254,14 @@ public class ObjectBase : StateBehaviour
 		}
 
 		m_CollisionLayer = gameObject.layer;
-		s_CollisionSet.Add(this);
-		applyCollisionLayer();
 	}
 
 	protected virtual void Start()
 	{
+		// Joined here: an object whose Start doesn't run this one (the mole, which is clicked
+		// whenever it is up) is left out of IgnoreCollisionsOnObjects.
+		s_CollisionSet.Add(this);
+		applyCollisionLayer();
 		m_CreatureTypesList = readCreatureTypes();
 		resetCreatureCounters();
 

@@ -792,8 +792,8 @@ public class Tutorial : MonoBehaviour
                 else if (objName == "toolResStand")
                 {
                     // This flag makes the hint fire only once, even if the stand finishes its
-                    // action again. A level without a bonus goal has no banner to point at.
-                    if (!tut_a01_3 && Singleton<LevelManager>.Instance.CurrentLevel.BonusDesignGoal != string.Empty)
+                    // action again.
+                    if (!tut_a01_3)
                     {
                         tut_a01_3 = true;
                         Vector3 gpos;

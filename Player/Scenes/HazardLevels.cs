@@ -186,11 +186,7 @@ namespace Player
 				crows.transform.position = new Vector3(800f, 100f, 0f);
 				Fields(crows.gameObject, "spawnChance", "100", "spawnLimit", "1", "spawnTime", "25 35");
 				crows.m_SpawnCrowPrefab = Crow("Crow");
-				MoleSpawner moles = Build.Object("MoleSpawner", null, 0f, 0f, 0f).AddComponent<MoleSpawner>();
-				moles.m_Mole = Mole();
-				moles.m_SpawnPoints = new[] { Build.Object("molePoint", moles.gameObject, -300f, 50f, 0f).transform, Build.Object("molePoint (1)", moles.gameObject, 150f, 0f, 0f).transform };
-				moles.m_SpawnTimeRange = new Vector2(8f, 15f);
-				moles.m_StayTimeRange = new Vector2(3f, 5f);
+				Moles(-300f, 50f, 150f, 0f);
 			},
 		};
 
@@ -246,6 +242,16 @@ namespace Player
 			go.AddComponent<Crow>();
 			go.AddComponent<CrowFake>();
 			return Host.Prefab(go);
+		}
+
+		/// <summary>The mole spawner with its mole and two spawn points (a01's tutorial shows the mole at the second).</summary>
+		internal static void Moles(float x0, float y0, float x1, float y1)
+		{
+			MoleSpawner moles = Build.Object("MoleSpawner", null, 0f, 0f, 0f).AddComponent<MoleSpawner>();
+			moles.m_Mole = Mole();
+			moles.m_SpawnPoints = new[] { Build.Object("molePoint", moles.gameObject, x0, y0, 0f).transform, Build.Object("molePoint (1)", moles.gameObject, x1, y1, 0f).transform };
+			moles.m_SpawnTimeRange = new Vector2(8f, 15f);
+			moles.m_StayTimeRange = new Vector2(3f, 5f);
 		}
 
 		/// <summary>The mole: a click while it is up pays its bonus; its mound shows where it dug.</summary>

@@ -92,9 +92,11 @@ namespace Player
 			Build.Set(menu, "m_MenuWrapper", wrapper);
 		}
 
+		/// <summary>A button of the map's own: its polygon collider is off while the map is hidden
+		/// (LevelMenu.EnablePolygonInput), so that it takes no click meant for the main menu.</summary>
 		internal static GuiBehavior Top(string name, GameObject parent, float x, float y)
 		{
-			GuiBehavior button = MenuParts.IconButton(name, parent, x, y);
+			GuiBehavior button = MenuParts.IconButton(name, parent, x, y, polygon: true);
 			MenuParts.Placed(button, x, y, true);
 			return button;
 		}

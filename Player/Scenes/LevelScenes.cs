@@ -46,8 +46,8 @@ namespace Player
 		}
 
 		/// <summary>The first level: the van with its worker, resources to pick up, weeds in the way, a tool
-		/// stand that regrows tools, a worker stand and a stump that takes two workers; named as a01's
-		/// tutorial looks them up.</summary>
+		/// stand that regrows tools, a worker stand, a stump that takes two workers, the pot that the bonus
+		/// design asks to be planted, a coin and the mole spawner; named as a01's tutorial looks them up.</summary>
 		public static readonly Layout A01 = new Layout
 		{
 			Id = "a01",
@@ -55,13 +55,15 @@ namespace Player
 			{
 				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -300f, -100f },
 				new[] { -100f, -200f }, new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { -300f, 0f },
-				new[] { -300f, 100f }, new[] { 0f, -300f }, new[] { -200f, -100f },
+				new[] { -300f, 100f }, new[] { 0f, -300f }, new[] { -200f, -100f }, new[] { 0f, -100f },
+				new[] { -400f, 0f },
 			},
 			Neighbors = new[]
 			{
 				new[] { 1 }, new[] { 0, 2, 3 }, new[] { 1, 4, 9 }, new[] { 1, 7, 10 },
-				new[] { 2, 5, 10 }, new[] { 4, 6, 9 }, new[] { 5 }, new[] { 3, 8 },
-				new[] { 7 }, new[] { 5, 2 }, new[] { 3, 4 },
+				new[] { 2, 5, 10 }, new[] { 4, 6, 9, 11 }, new[] { 5 }, new[] { 3, 8, 12 },
+				new[] { 7 }, new[] { 5, 2 }, new[] { 3, 4 }, new[] { 5 },
+				new[] { 7 },
 			},
 			Objects =
 			{
@@ -75,7 +77,10 @@ namespace Player
 				Regrown("toolResStandRes", "toolResStand", 6),
 				At("WorkerStand", "WorkerStand", "WorkerStand", 9),
 				At("Obstacle", "Stump", "Stump", 10),
+				At("Plant", "PotAPlant1", "flowerPlant", 11, 0, go => go.AddComponent<Plant>()),
+				At("Coin", "Coin (1)", "Coin", 12, 0, CoinObject),
 			},
+			Link = placed => HazardLevels.Moles(200f, 0f, 200f, 100f),
 		};
 
 		/// <summary>The trophies the scripts award.</summary>
@@ -98,9 +103,9 @@ namespace Player
 			"trophyRealWatering", "trophyRealWolfes", "trophyRealWorkbench", "trophyRealWorkerStand",
 		};
 
-		/// <summary>The levels of the map whose rows ask for what a01's asks (two weeds and a tool stand),
-		/// and that no other builder makes: each is made with a01's layout under its own id, without the
-		/// tutorial steps of its own id.</summary>
+		/// <summary>The levels of the map whose rows ask for a01's first two goals (two weeds and a tool
+		/// stand) and name its bonus design, and that no other builder makes: each is made with a01's
+		/// layout under its own id, without the tutorial steps of its own id.</summary>
 		static readonly string[] LikeA01 =
 		{
 			"a02", "a03", "a08", "b05", "b07", "b08", "b09", "b11", "c03", "c04", "c07", "c08", "c09", "c11",

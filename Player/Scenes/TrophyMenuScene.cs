@@ -16,7 +16,7 @@ namespace Player
 
 		static readonly string[] s_TrophiesCE =
 		{
-			"trophyCEMole", "trophyCEGhost", "trophyCECoins", "trophyCEGoldTimes",
+			"trophyCEMole", "trophyCEGhost", "trophyCECoins", "trophyCEGoldTimes", "trophyCEBonusDesign",
 		};
 
 		public static void Make()

@@ -62,7 +62,7 @@ public class LevelJobsTests : IDisposable
 	{
 		Profile(SaveManager.DifficultyModes.TimedMode);
 		StartLevel("a01");
-		foreach (string done in new[] { "Weed2", "toolResStand", "Weed3 (1)" }) Finish(done);
+		foreach (string done in new[] { "Weed2", "toolResStand", "Weed3 (1)", "Coin (1)" }) Finish(done);
 
 		LeaveForTheMainMenu("pauseButtonMainMenu");
 		Click("MainMenu/mainStartBtn");
@@ -257,7 +257,7 @@ public class LevelJobsTests : IDisposable
 	}
 
 	[Fact]
-	public void TheA01TutorialLeadsThroughTheFirstActions()
+	public void TheA01TutorialLeadsThroughEveryHintToASummaryWithTheBonus()
 	{
 		TutorialsOn();
 		StartLevel("a01");
@@ -279,11 +279,33 @@ public class LevelJobsTests : IDisposable
 		Click("Weed3 (1)");
 		WaitForHint("tut_a01_2c");
 		Click("toolResStand");
-		// The stand meets the last goal: the hint points at the finish button.
+		WaitForHint("tut_a01_3");
+		Click("tutorial(Clone)/tutorialOkButton");
+		WaitForHint("tut_a01_3b");
+		Click("PotAPlant1");
+		WaitForHint("tut_a01_3c");
+		Click("tutorial(Clone)/tutorialOkButton");
+		WaitForHint("tut_a01_7");
+		Click("Mole");
+		WaitForHint("tut_a01_8");
+		Click("tutorial(Clone)/tutorialOkButton");
+		WaitForHint("tut_a01_9");
+		Click("tutorial(Clone)/tutorialOkButton");
+		Click("Coin (1)");
 		WaitForHint("tut_a01_12");
 		Click("finishButton(Clone)/button");
 		SkipDialogue();
 		StepUntil(() => Menu.SummaryFinished);
+		SaveData profile = Singleton<SaveManager>.Instance.ProfileData;
+		Assert.True(profile.GetLevelData("a01").BonusRewardEarned);
+
+		// Region A's other designs are unmet: its special level a08 stays shut on the map (the villa's first visit seen).
+		profile.VillaFirstTime = true;
+		Click("summaryMenu(Clone)/summaryContinueButton");
+		StepUntil(() => Application.loadedLevelName == "menu");
+		Host.Step(40);
+		Assert.True(profile.IsRegionUnlocked("A"));
+		Assert.False(profile.GetLevelData("a08").LevelUnlocked);
 	}
 
 	[Fact]
@@ -298,7 +320,7 @@ public class LevelJobsTests : IDisposable
 		Assert.False(Tutorial.Instance.Shown);
 		Click("toolRes");
 		Click("seedRes (1)");
-		StepUntil(() => Res(ResourceType.Tool) == 2 && Res(ResourceType.Seed) == 2);
+		StepUntil(() => Res(ResourceType.Tool) == 2 && Res(ResourceType.Seed) == 3);
 		Run("frames 30");
 		Assert.False(Tutorial.Instance.Shown);
 		Click("Weed2");
@@ -365,7 +387,7 @@ public class LevelJobsTests : IDisposable
 		Click("briefingMenu(Clone)/button");
 		Run("frames 10");
 		Run("clickat 1000 600");
-		foreach (string done in new[] { "Weed2", "toolResStand", "Weed3 (1)" }) Finish(done);
+		foreach (string done in new[] { "Weed2", "toolResStand", "Weed3 (1)", "Coin (1)" }) Finish(done);
 		Click("finishButton(Clone)/button");
 		WaitForFirstLine();
 		Assert.Equal("Mother: The garden is clear, and the stand is working. Well done! [DialMother]", Line("Right"));
@@ -404,7 +426,7 @@ public class LevelJobsTests : IDisposable
 		StartLevel("a01");
 		Click("toolRes");
 		Click("seedRes (1)");
-		StepUntil(() => Res(ResourceType.Tool) == 2 && Res(ResourceType.Seed) == 2);
+		StepUntil(() => Res(ResourceType.Tool) == 2 && Res(ResourceType.Seed) == 3);
 
 		Click("WorkerStand");
 		StepUntil(() => IngameTrophy.Instance.Shown);

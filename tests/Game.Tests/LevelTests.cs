@@ -100,7 +100,7 @@ public class LevelTests : IDisposable
 		StartA01();
 		Click("toolRes");
 		Click("seedRes (1)");
-		StepUntil(() => Res(ResourceType.Tool) == 2 && Res(ResourceType.Seed) == 2);
+		StepUntil(() => Res(ResourceType.Tool) == 2 && Res(ResourceType.Seed) == 3);
 		Assert.Equal("2", Text("clock(Clone)/resFrame0/label"));
 		Click("Weed2");
 		StepUntil(() => Res(ResourceType.Tool) == 1);
@@ -108,7 +108,9 @@ public class LevelTests : IDisposable
 		Click("toolResStand");
 		Click("Weed3 (1)");
 		Assert.Equal(0, Res(ResourceType.Tool));
-		Assert.Equal(0, Res(ResourceType.Seed));
+		Assert.Equal(1, Res(ResourceType.Seed));
+		StepUntil(() => Obj("Coin (1)").IsReachable);
+		Click("Coin (1)");
 		StepUntil(() => Menu.AreGoalsCompleted());
 		Assert.Equal("2/2", Text("goal(Clone)/goalMenuTile(Clone)/label"));
 
@@ -209,6 +211,7 @@ public class LevelTests : IDisposable
 		Finish("Weed2");
 		Finish("Weed3 (1)");
 		Finish("toolResStand");
+		Finish("Coin (1)");
 		Click("finishButton(Clone)/button");
 		LevelPlay.SkipDialogue();
 		StepUntil(() => Menu.SummaryFinished);
@@ -272,7 +275,7 @@ public class LevelTests : IDisposable
 		StartA01();
 		SpriteRenderer white = Get<SpriteRenderer>("Van/vanIndicator/vanWhite");
 		Assert.False(white.enabled);
-		foreach (string done in new[] { "Weed2", "toolResStand", "Weed3 (1)" }) Finish(done);
+		foreach (string done in new[] { "Weed2", "toolResStand", "Weed3 (1)", "Coin (1)" }) Finish(done);
 		Run("frames 10");
 		Assert.True(white.enabled);
 		Assert.True(white.color.a > 0f);
@@ -287,10 +290,11 @@ public class LevelTests : IDisposable
 		StartA01();
 		Finish("Weed2");
 		Finish("toolResStand");
-		Assert.Equal(1, Menu.GetGoalsCompletedCount());
+		Finish("Weed3 (1)");
+		Assert.Equal(2, Menu.GetGoalsCompletedCount());
 		Assert.Null(Menu.FinishButton);
 
-		Finish("Weed3 (1)");
+		Finish("Coin (1)");
 
 		Assert.True(Menu.AreGoalsCompleted());
 		Assert.NotNull(Menu.FinishButton);
@@ -304,7 +308,7 @@ public class LevelTests : IDisposable
 		StartA01();
 		Run("frames 1830");
 		Assert.Equal(Clock.ELevelTimeState.Silver, Menu.Clock.LevelTimeState);
-		foreach (string done in new[] { "Weed2", "toolResStand", "Weed3 (1)" }) Finish(done);
+		foreach (string done in new[] { "Weed2", "toolResStand", "Weed3 (1)", "Coin (1)" }) Finish(done);
 		Click("finishButton(Clone)/button");
 		LevelPlay.SkipDialogue();
 		StepUntil(() => Menu.SummaryFinished);

@@ -125,7 +125,7 @@ public class MenuTests : IDisposable
 	[Fact]
 	public void RegionsSpecialLevelOpensWhenAllItsLevelsHaveGold()
 	{
-		// b04's bonus design is not met, so b11 waits for the golds.
+		// Region B's bonus designs are not met, so b11 waits for the golds.
 		string[] levels = { "b01", "b02", "b03", "b04", "b05", "b06", "b07", "b08", "b09", "b10" };
 		MakeProfile(profile =>
 		{
@@ -221,7 +221,7 @@ public class MenuTests : IDisposable
 		Host.Step(5);
 		SkipIntroDialogue();
 		Assert.True(IngameMenu.Instance.BriefingMenu.m_Visible);
-		Assert.Equal(2, IngameMenu.Instance.BriefingMenu.GetComponentsInChildren<BriefGoal>().Length);
+		Assert.Equal(3, IngameMenu.Instance.BriefingMenu.GetComponentsInChildren<BriefGoal>().Length);
 		Assert.Equal(180f, GameWorld.Instance.TimeLeft + GameWorld.Instance.GameTime, 3);
 	}
 
@@ -255,6 +255,24 @@ public class MenuTests : IDisposable
 		Assert.Equal(120f, GameWorld.Instance.TimeLeft + GameWorld.Instance.GameTime, 3);
 		DataFolder.Restart();
 		Assert.Equal((int)SaveManager.DifficultyModes.ExpertMode, Profile().DifficultyMode);
+	}
+
+	[Fact]
+	public void AtFourToThreeTheMainMenusQuitTakesItsClickAfterAVisitToTheMap()
+	{
+		MakeProfile(profile => profile.UnlockRegion("A"));
+		Load("mainMenu", "menu");
+		Screen.SetResolution(1024, 768, false);
+		Host.Step(5);
+		Click("MainMenu/mainStartBtn");
+		Host.Step(60);
+		Click("LevelMenu/levelMainMenuButton");
+		Host.Step(60);
+
+		// The hidden map's buttons, parked over the main menu's left column at 4:3, take no click.
+		Click("MainMenu/mainQuitBtn");
+		Assert.True(Get<ConfirmMenu>("ConfirmMenu(Clone)").Visible);
+		Assert.Equal("Are you sure you want\nto quit the game?", Get<TMPro.TextMeshPro>("ConfirmMenu(Clone)/confirmText").text);
 	}
 
 	[Fact]

@@ -83,7 +83,7 @@ public class QAToolsTests : IDisposable
 
 		foreach (float top in new[] { 215f, 260f, 305f, 350f, 395f }) DebugMenuButton(top);   // Add Tools, Seed, Wood, Rock, Cash
 		// a01 keeps no cash (its clock shows tools, seeds, wood and stone), so Add Cash adds nothing there.
-		Assert.Equal(new[] { 5, 5, 5, 5, 0 }, new[] { Res(ResourceType.Tool), Res(ResourceType.Seed), Res(ResourceType.Wood), Res(ResourceType.Rock), Res(ResourceType.Cash) });
+		Assert.Equal(new[] { 5, 6, 5, 5, 0 }, new[] { Res(ResourceType.Tool), Res(ResourceType.Seed), Res(ResourceType.Wood), Res(ResourceType.Rock), Res(ResourceType.Cash) });
 		DebugMenuButton(445f);                                                               // All Res
 		Assert.Equal(10, Res(ResourceType.Rock));
 		DebugMenuButton(495f);                                                               // Save
@@ -155,7 +155,7 @@ public class QAToolsTests : IDisposable
 		// goals are done (too few resources; the tools that the stand has grown).
 		Action hoverAll = () => { foreach (ObjectBase o in UnityEngine.Object.FindObjectsOfType<ObjectBase>()) if (Host.ScreenPointOf(o.gameObject) is Vector3 p) { Host.MoveMouse(p.x, p.y); Host.Step(15); } };
 		hoverAll();
-		foreach (string done in new[] { "Weed2", "toolResStand", "Weed3 (1)" }) Finish(done);
+		foreach (string done in new[] { "Weed2", "toolResStand", "Weed3 (1)", "PotAPlant1", "Coin (1)" }) Finish(done);
 		StepUntil(() => Obj("toolResStandRes").isDead());
 		hoverAll();
 		Click("finishButton(Clone)/button");
