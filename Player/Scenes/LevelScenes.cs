@@ -39,6 +39,12 @@ namespace Player
 			return new Placed { Kind = kind, Name = name, BalanceID = balanceID, Field = field, Frame = frame, Make = make, Generates = generates };
 		}
 
+		/// <summary>A flowerbed (a01's pot, e09's beds): planted with a flower it grows as that plant type.</summary>
+		internal static Placed Bed(string name, int field)
+		{
+			return At("Plant", name, "flowerPlant", field, 0, go => go.AddComponent<Plant>());
+		}
+
 		/// <summary>The resource a stand regrows: on the stand's own field, in front of it.</summary>
 		internal static Placed Regrown(string name, string balanceID, int field)
 		{
@@ -77,7 +83,7 @@ namespace Player
 				Regrown("toolResStandRes", "toolResStand", 6),
 				At("WorkerStand", "WorkerStand", "WorkerStand", 9),
 				At("Obstacle", "Stump", "Stump", 10),
-				At("Plant", "PotAPlant1", "flowerPlant", 11, 0, go => go.AddComponent<Plant>()),
+				Bed("PotAPlant1", 11),
 				At("Coin", "Coin (1)", "Coin", 12, 0, CoinObject),
 			},
 			Link = placed => HazardLevels.Moles(200f, 0f, 200f, 100f),

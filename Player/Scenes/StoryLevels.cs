@@ -211,11 +211,6 @@ namespace Player
 			},
 		};
 
-		static LevelScenes.Placed Bed(string name, int field)
-		{
-			return At("Plant", name, "flowerPlant", field, 0, go => go.AddComponent<Plant>());
-		}
-
 		/// <summary>The stand counts its TNT on its "Counter"; built (frame 1) it has its blaster from the start.</summary>
 		static ObjectBase Demostand(GameObject go)
 		{
