@@ -112,6 +112,9 @@ public class LevelMenu : MonoBehaviour
                 level.enabled = true;
             }
         }
+        // The map is hidden while it reloads: SetWorldMapView turned the region buttons' colliders
+        // on, and Show turns them back on.
+        EnablePolygonInput(false);
     }
 
     // Button delegates

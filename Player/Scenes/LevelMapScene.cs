@@ -2,8 +2,9 @@
 // top buttons to the main menu, back, cutscenes, villa, trophies and guide, the play and region
 // buttons, the level info, region info and tooltip panels, the villa money summary, the guide,
 // the tutorial bubble, and the five regions, each with its button on the world map, its minimap,
-// its map, its memorial and its level nodes. Regions and level nodes take polygon colliders,
-// which LevelMenu switches as the map shows and hides.
+// its map, its memorial and its level nodes. Region and top buttons take polygon colliders, which
+// LevelMenu switches as the map shows and hides; level nodes, Back and Play, shown only in a region's
+// view, take box colliders, as the special region show turns polygon colliders back on only where active.
 using UnityEngine;
 
 namespace Player
@@ -46,12 +47,12 @@ namespace Player
 			LevelMenuView view = root.GetComponent<LevelMenuView>();
 
 			Build.Set(view, "m_MainMenuButton", Top("levelMainMenuButton", root, -600f, 330f));
-			Build.Set(view, "m_BackButton", Top("levelBackButton", root, -600f, 330f));
+			Build.Set(view, "m_BackButton", Top("levelBackButton", root, -600f, 330f, false));
 			Build.Set(view, "m_CutscenesButton", Top("levelCutscenesButton", root, 300f, 330f));
 			Build.Set(view, "m_VillaButton", Top("levelVillaButton", root, 400f, 330f));
 			Build.Set(view, "m_TrophyButton", Top("levelTrophiesButton", root, 500f, 330f));
 			Build.Set(view, "m_GuideButton", Top("levelGuideButton", root, 600f, 330f));
-			Build.Set(view, "m_PlayButton", Top("levelPlayButton", root, 580f, -320f));
+			Build.Set(view, "m_PlayButton", Top("levelPlayButton", root, 580f, -320f, false));
 			Build.Set(view, "m_SelectRegionButton", Top("levelSelectRegionButton", root, 580f, -230f));
 
 			LevelInfo info = MenuParts.LevelInfoPanel(root);
@@ -59,7 +60,8 @@ namespace Player
 			Build.Set(view, "m_LevelInfo", info);
 			Build.Set(view, "m_ButtonTooltip", MenuParts.Tooltip(root));
 			Build.Set(view, "m_RegionInfo", RegionInfoPanel(root));
-			Build.Set(view, "m_GuideMenu", MenuParts.Guide(root));
+			// Beside the view, not under it: LevelMenu switches every polygon collider under the view.
+			Build.Set(view, "m_GuideMenu", MenuParts.Guide(null));
 			Build.Set(view, "m_VillaSummary", MenuParts.VillaSummary(root, "villaSummary", -560f, -320f).gameObject);
 
 			GameObject blur = Build.Object("mapBlur", root, 0f, 0f, 1f);
@@ -93,10 +95,11 @@ namespace Player
 		}
 
 		/// <summary>A button of the map's own: its polygon collider is off while the map is hidden
-		/// (LevelMenu.EnablePolygonInput), so that it takes no click meant for the main menu.</summary>
-		internal static GuiBehavior Top(string name, GameObject parent, float x, float y)
+		/// (LevelMenu.EnablePolygonInput), so that it takes no click meant for the main menu. Back and
+		/// Play, inactive whenever the map hides, take a box.</summary>
+		internal static GuiBehavior Top(string name, GameObject parent, float x, float y, bool polygon = true)
 		{
-			GuiBehavior button = MenuParts.IconButton(name, parent, x, y, polygon: true);
+			GuiBehavior button = MenuParts.IconButton(name, parent, x, y, polygon: polygon);
 			MenuParts.Placed(button, x, y, true);
 			return button;
 		}

@@ -80,13 +80,13 @@ namespace Player
 
 		// ---- the level map's pieces ----
 
-		/// <summary>A level's node: the art and polygon collider LevelMenu switches, the star, bonus and dev
+		/// <summary>A level's node: the art and its box collider, the star, bonus and dev
 		/// icons LevelButton shows, and the node frames for neutral, bronze, silver and gold.</summary>
 		public static T LevelButton<T>(string id, GameObject parent, float x, float y) where T : LevelButton
 		{
 			GameObject go = Build.Object(id, parent, x, y, -2f);
 			Build.Sprite(go, "game/menu/levelMenu/images/levelNode");
-			Polygon(go, 70f, 70f);
+			Build.Box(go, 70f, 70f);
 			GameObject timed = Build.Object("timedStar", go, -15f, 38.8f, -0.1f);
 			Build.Sprite(timed, "game/menu/levelMenu/images/levelStarTimed");
 			timed.AddComponent<FrameAssist>().Frames = Frames("game/menu/levelMenu/images/levelStarTimed", 3);

@@ -276,6 +276,67 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void AfterTheShowOfASpecialLevelOpenedWithTheNextRegionTheRegionsNodesBackAndPlayTakeTheirClicks()
+	{
+		// a07 done with a gold time, as all of region A: the map opens region B and a08 in one pass.
+		string[] levels = { "a01", "a02", "a03", "a04", "a05", "a06", "a07" };
+		MakeProfile(profile =>
+		{
+			profile.UnlockRegion("A");
+			Completed(profile, levels);
+			foreach (string level in levels) profile.GetLevelData(level).GoldRewardEarned = true;
+			profile.GetLevelData("b01").LevelUnlocked = true;
+			profile.SelectedLevel = "b01";
+		});
+		Load("levelMenuWorldView", "menu");
+		// The show holds region A's view for 2.1 seconds, then goes back to the world map.
+		Host.Step(200);
+		Assert.True(Profile().GetLevelData("a08").LevelUnlocked);
+
+		Click("LevelMenu/A/regionButton");
+		Host.Step(10);
+		Click("LevelMenu/levelBackButton");
+		Host.Step(10);
+		Assert.Null(Find("LevelMenu/A/levels"));
+		Click("LevelMenu/A/regionButton");
+		Host.Step(10);
+		Click("LevelMenu/A/levels/a08");
+		Assert.Equal("a08", Profile().SelectedLevel);
+		Click("LevelMenu/levelPlayButton");
+		StepUntil(() => Application.loadedLevelName == "a08");
+	}
+
+	[Fact]
+	public void AtFourToThreeTheHiddenMapAndGuideTakeNoClickAfterAProfileIsChosenOrPlayIsPressedAgain()
+	{
+		MakeProfile(profile => { profile.UnlockRegion("A"); profile.UnlockRegion("D"); profile.UnlockRegion("E"); });
+		Load("mainMenu", "menu");
+		Screen.SetResolution(1024, 768, false);
+		Host.Step(5);
+		// The profile chosen again reloads the hidden map; region D's button lies over Credits' right part.
+		Click("MainMenu/mainChangePlayerBtn");
+		Host.Step(10);
+		Click("PlayerList(Clone)/playerListSelectBtn");
+		Host.Step(10);
+		Run("clickat 200 204");
+		Host.Step(10);
+		Assert.True(UnityEngine.Object.FindObjectOfType<CreditsMenu>().Visible);
+		Click("CreditsMenu(Clone)/btnBack");
+		Host.Step(10);
+
+		// The map shown by Play a second time: the hidden guide's next arrow lies inside region E's button.
+		Click("MainMenu/mainStartBtn");
+		Host.Step(60);
+		Click("LevelMenu/levelMainMenuButton");
+		Host.Step(60);
+		Click("MainMenu/mainStartBtn");
+		Host.Step(60);
+		Run("clickat 812 184");
+		Host.Step(10);
+		Assert.NotNull(Find("LevelMenu/E/levels"));
+	}
+
+	[Fact]
 	public void GuidePagesThroughItsEntries()
 	{
 		MakeProfile(profile => profile.UnlockRegion("A"));
@@ -285,20 +346,20 @@ public class MenuTests : IDisposable
 		Host.Step(2);
 		GuideMenu guide = UnityEngine.Object.FindObjectOfType<GuideMenu>();
 		Assert.True(guide.Visable);
-		Assert.StartsWith("The map shows", Text("LevelMenu/guideMenu/guideTextFrame/guideText"));
-		Assert.Null(Find("LevelMenu/guideMenu/guideLeft"));
+		Assert.StartsWith("The map shows", Text("guideMenu/guideTextFrame/guideText"));
+		Assert.Null(Find("guideMenu/guideLeft"));
 		Assert.False(Get<Collider2D>("LevelMenu/A/regionButton").enabled);
 
-		Click("LevelMenu/guideMenu/guideRight");
-		Assert.StartsWith("In a region", Text("LevelMenu/guideMenu/guideTextFrame/guideText"));
-		Assert.NotNull(Find("LevelMenu/guideMenu/guideLeft"));
-		Click("LevelMenu/guideMenu/guideRight");
-		Assert.StartsWith("Money earned", Text("LevelMenu/guideMenu/guideTextFrame/guideText"));
-		Assert.Null(Find("LevelMenu/guideMenu/guideRight"));
-		Click("LevelMenu/guideMenu/guideLeft");
-		Assert.StartsWith("In a region", Text("LevelMenu/guideMenu/guideTextFrame/guideText"));
+		Click("guideMenu/guideRight");
+		Assert.StartsWith("In a region", Text("guideMenu/guideTextFrame/guideText"));
+		Assert.NotNull(Find("guideMenu/guideLeft"));
+		Click("guideMenu/guideRight");
+		Assert.StartsWith("Money earned", Text("guideMenu/guideTextFrame/guideText"));
+		Assert.Null(Find("guideMenu/guideRight"));
+		Click("guideMenu/guideLeft");
+		Assert.StartsWith("In a region", Text("guideMenu/guideTextFrame/guideText"));
 
-		Click("LevelMenu/guideMenu/guideX");
+		Click("guideMenu/guideX");
 		Assert.False(guide.Visable);
 		Assert.True(Get<Collider2D>("LevelMenu/A/regionButton").enabled);
 	}
