@@ -62,7 +62,7 @@ namespace Player
 				new[] { -400f, -200f }, new[] { -300f, -200f }, new[] { -200f, -200f }, new[] { -300f, -100f },
 				new[] { -100f, -200f }, new[] { 0f, -200f }, new[] { 100f, -200f }, new[] { -300f, 0f },
 				new[] { -300f, 100f }, new[] { 0f, -300f }, new[] { -200f, -100f }, new[] { 0f, -100f },
-				new[] { -400f, 0f },
+				new[] { -200f, 0f },
 			},
 			Neighbors = new[]
 			{
@@ -84,6 +84,7 @@ namespace Player
 				At("WorkerStand", "WorkerStand", "WorkerStand", 9),
 				At("Obstacle", "Stump", "Stump", 10),
 				Bed("PotAPlant1", 11),
+				// East of Weed3 (1), clear of the bonus column at 4:3.
 				At("Coin", "Coin (1)", "Coin", 12, 0, CoinObject),
 			},
 			Link = placed => HazardLevels.Moles(200f, 0f, 200f, 100f),

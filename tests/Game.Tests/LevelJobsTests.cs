@@ -213,7 +213,11 @@ public class LevelJobsTests : IDisposable
 		ObjectBase weed = Obj("Weed2");
 		Assert.Equal(-2, stand.getObjectCosts()[(int)ResourceType.Seed]);
 
+		// At 4:3 the bonus column lies nearest the field's west side.
+		Screen.SetResolution(1024, 768, false);
+		Run("frames 2");
 		Click("bonusMenu(Clone)/bonusHalfPriceButton");
+		Assert.True(BonusMenu.HalfPrice);
 
 		Assert.Equal(-1, stand.getObjectCosts()[(int)ResourceType.Seed]);
 		Assert.Equal(-1, weed.getObjectCosts()[(int)ResourceType.Tool]);
