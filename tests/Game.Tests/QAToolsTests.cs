@@ -142,6 +142,14 @@ public class QAToolsTests : IDisposable
 			Host.RegisterAsset("localization/EN-US/" + sheet, Resources.Load<TextAsset>("localization/" + code + "/" + sheet));
 	}
 
+	/// <summary>The panel's language button, which the panel shows to gold profiles only: the scene reloads.</summary>
+	static void SetLanguage(string code, SystemLanguage language)
+	{
+		ServeLanguage(code);
+		typeof(QAToolsManager).GetMethod("SetLanguage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
+			.Invoke(Singleton<QAToolsManager>.Instance, new object[] { language });
+	}
+
 	[Fact]
 	public void A01InAnotherLanguageFindsEveryRowItReadsToItsSummaryAndTheVillasFirstVisit()
 	{
@@ -194,11 +202,8 @@ public class QAToolsTests : IDisposable
 		Assert.Equal("Look at this garden! Weeds everywhere.", Text("dialogueMenu(Clone)/fieldForLeft/textForLeft"));
 		Assert.StartsWith("The map shows", Singleton<GuideManager>.Instance.GetData("mapp1").Text);
 
-		// The panel's language button, which the panel shows to gold profiles only.
-		ServeLanguage("RU");
 		GameWorld world = GameWorld.Instance;
-		typeof(QAToolsManager).GetMethod("SetLanguage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
-			.Invoke(Singleton<QAToolsManager>.Instance, new object[] { SystemLanguage.Russian });
+		SetLanguage("RU", SystemLanguage.Russian);
 		StepUntil(() => GameWorld.Instance != null && GameWorld.Instance != world, 60);
 		Host.Step();
 		StepUntil(firstLine, 120);
@@ -252,5 +257,24 @@ public class QAToolsTests : IDisposable
 		Host.Step(20);
 		Assert.Equal("menu", Application.loadedLevelName);
 		Assert.False(Singleton<QAToolsManager>.Instance.IsQATestScene);
+	}
+
+	[Fact]
+	public void TheLocalizationTesterPagesThroughEachLanguagesBriefsAndBack()
+	{
+		Open("QATestScene");
+		foreach (string code in new[] { "DE", "ES", "FR", "IT", "JA", "KO", "PL", "PT-BR", "RU", "ZH-HANS" })
+		{
+			SetLanguage(code, SystemLanguage.Unknown);
+			Host.Step(30);
+			string[] levels = Singleton<LangManager>.Instance.Data.Keys.Where(k => k.Contains("_title")).Select(k => k.Replace("_title", "")).ToArray();
+			ClickGui(100f * S, 195f * S);                                                    // Brief
+			for (int i = 1; i < levels.Length; i++) ClickGui(Screen.width - 150f * S, 195f * S);  // Next
+			Host.Step();
+			Assert.Contains("gui button: " + levels[levels.Length - 1], Gui());
+			for (int i = 1; i < levels.Length; i++) ClickGui(Screen.width - 50f * S, 195f * S);   // Prev
+			Host.Step();
+			Assert.Contains("gui button: " + levels[0], Gui());
+		}
 	}
 }
