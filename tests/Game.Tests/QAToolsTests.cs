@@ -150,6 +150,12 @@ public class QAToolsTests : IDisposable
 			.Invoke(Singleton<QAToolsManager>.Instance, new object[] { language });
 	}
 
+	/// <summary>The briefs the localization tester pages through: each level with a _title row, in the sheet's order.</summary>
+	static string[] BriefIds()
+	{
+		return Singleton<LangManager>.Instance.Data.Keys.Where(k => k.Contains("_title")).Select(k => k.Replace("_title", "")).ToArray();
+	}
+
 	[Fact]
 	public void A01InAnotherLanguageFindsEveryRowItReadsToItsSummaryAndTheVillasFirstVisit()
 	{
@@ -219,7 +225,7 @@ public class QAToolsTests : IDisposable
 		LangManager lang = Singleton<LangManager>.Instance;
 
 		// Every level's briefing, one at a time in the briefing panel, with its own title and text.
-		string[] levels = lang.Data.Keys.Where(k => k.Contains("_title")).Select(k => k.Replace("_title", "")).ToArray();
+		string[] levels = BriefIds();
 		ClickGui(100f * S, 195f * S);                                                        // Brief
 		foreach (string level in levels)
 		{
@@ -267,7 +273,7 @@ public class QAToolsTests : IDisposable
 		{
 			SetLanguage(code, SystemLanguage.Unknown);
 			Host.Step(30);
-			string[] levels = Singleton<LangManager>.Instance.Data.Keys.Where(k => k.Contains("_title")).Select(k => k.Replace("_title", "")).ToArray();
+			string[] levels = BriefIds();
 			ClickGui(100f * S, 195f * S);                                                    // Brief
 			for (int i = 1; i < levels.Length; i++) ClickGui(Screen.width - 150f * S, 195f * S);  // Next
 			Host.Step();
