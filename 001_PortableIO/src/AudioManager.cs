@@ -561,10 +561,14 @@ public class AudioManager : Singleton<AudioManager> {
 
 		return true;
 	}
+	private bool IsClipOfFX(AudioClip clip, string name) {
+		if(clip == null) return false;
+		return clip.name == name || (_clipsFX.ContainsKey(name) && _clipsFX[name].Contains(clip));
+	}
 	public bool IsPlayingFX(string name) {
 		foreach(GameObject obj in _sourcesFX) {
 			if(obj.GetComponent<AudioSource>().isPlaying && 
-					obj.GetComponent<AudioSource>().clip.name == name) {
+					IsClipOfFX(obj.GetComponent<AudioSource>().clip, name)) {
 				return true;
 			}
 		}
@@ -583,7 +587,7 @@ public class AudioManager : Singleton<AudioManager> {
 		// The playing instance nearest pos is stopped; if only stopped instances match, the call
 		// still returns true.
 		for(int i = 0; i < _sourcesFX.Count; i++) {
-			if(_sourcesFX[i].GetComponent<AudioSource>().clip.name == name) {
+			if(IsClipOfFX(_sourcesFX[i].GetComponent<AudioSource>().clip, name)) {
                 if (!_sourcesFX[i].GetComponent<AudioSource>().isPlaying)
                 {
                     isStopped = true;
@@ -703,6 +707,9 @@ public class AudioManager : Singleton<AudioManager> {
 		if(name.Length > 0) {
 			if(_sourcesVO.ContainsKey(name)) {
                 _sourcesVO[name].StartFade(1, fadeTime);
+                if(_sourcesVO[name].Obj != null && !_sourcesVO[name].Obj.GetComponent<AudioSource>().isPlaying) {
+                    _sourcesVO[name].Obj.GetComponent<AudioSource>().Play();
+                }
 			} else {
 				float vol = _data.ContainsKey(name) ? _data[name].Volume : 1;
 				FadeableSource source = new FadeableSource(PATH_VO + "/" + name, vol, (MuteVO ? 0 : VolumeVO*volumeMod), (MuteMain ? 0 : VolumeMain));
@@ -797,9 +804,8 @@ public class AudioManager : Singleton<AudioManager> {
 			}
 		}
 		public bool IsFading {
-			// Uses time since level load, so a fade spanning a scene load has its window measured
-			// against a reset clock.
-			get { return _fadeTimeStart <= Time.timeSinceLevelLoad && Time.timeSinceLevelLoad <= _fadeTimeEnd; }
+			// Uses game time, so a fade spanning a scene load keeps its window.
+			get { return _fadeTimeStart <= Time.time && Time.time <= _fadeTimeEnd; }
 		}
 		/// <summary>
 		/// True only once the object is gone and removal was requested, which also covers a clip
@@ -828,7 +834,7 @@ public class AudioManager : Singleton<AudioManager> {
 			if(time > 0) {
 				_fadeVolStart = Volume;
 				_fadeVolEnd = volume;
-				_fadeTimeStart = Time.timeSinceLevelLoad;
+				_fadeTimeStart = Time.time;
 				_fadeTimeEnd = _fadeTimeStart + time;
 			} else {
 				Volume = volume;
@@ -861,7 +867,7 @@ public class AudioManager : Singleton<AudioManager> {
 			if(Obj == null || _fadeTimeEnd <= _fadeTimeStart) return;
 			// Linear progress over the fade window, e.g. start 10.0, end 12.0, now 11.5 gives
 			// 0.75, so volume is 0.25*start + 0.75*end.
-			float progress = (Time.timeSinceLevelLoad-_fadeTimeStart)/(_fadeTimeEnd-_fadeTimeStart);
+			float progress = (Time.time-_fadeTimeStart)/(_fadeTimeEnd-_fadeTimeStart);
 
 			if(progress <= 0) { 
 				Volume = _fadeVolStart;
