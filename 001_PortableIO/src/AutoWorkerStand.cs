@@ -118,10 +118,10 @@ public class AutoWorkerStand:StandSwitch
 
     public override void Load(StateContext ctx)
     {
-        // Spawns one worker per level gained by the saved state before the base load raises the
-        // level, so a loaded stand is never left without its worker.
+        // Spawns a single worker when the saved state gains a level, before the base load raises
+        // the level, so a loaded stand is never left without its worker.
         int serializedLevel = System.Convert.ToInt32(ctx["level"]);
-        for (int i = m_level; i < serializedLevel; ++i)
+        if (m_level < serializedLevel)
         {
             SpawnCreature(false);
         }
