@@ -275,9 +275,9 @@ public class BalanceManager : Singleton<BalanceManager>
 
             col++;
 
-            // A row with no usable base needs at least 17 cells to build its own data, or it is
+            // A row with no usable base needs at least 27 cells to build its own data, or it is
             // dropped without a message.
-            if (obj == null && spreadsheet[0][row].Count >= 17)
+            if (obj == null && spreadsheet[0][row].Count >= 27)
             {
                 // BaseId is the row's own id here, so a derived id shares its base's instance and
                 // its BaseId.
@@ -329,9 +329,9 @@ public class BalanceManager : Singleton<BalanceManager>
                 continue;
             }
 
-            // The check needs 5 cells, yet FastWorkMod reads index 5, so a creature row needs 6
+            // FastWorkMod reads index 5, so a creature row needs 6
             // cells.
-            if (spreadsheet[1][row].Count < 5)
+            if (spreadsheet[1][row].Count < 6)
                 continue;
 
             string id = spreadsheet[1][row][0];
@@ -396,7 +396,7 @@ public class BalanceManager : Singleton<BalanceManager>
                 continue;
             }
 
-            if (spreadsheet[3][row].Count < 6)
+            if (spreadsheet[3][row].Count < 13)
                 continue;
 
             string id = spreadsheet[3][row][0];
@@ -478,8 +478,8 @@ public class BalanceManager : Singleton<BalanceManager>
                 continue;
             }
 
-            // Only 2 cells are checked, but a trophy row is read up to index 8.
-            if (spreadsheet[5][row].Count < 2)
+            // A trophy row is read up to index 8, so it needs 9 cells.
+            if (spreadsheet[5][row].Count < 9)
                 continue;
 
             string id = spreadsheet[5][row][0];
