@@ -36,7 +36,8 @@ public class Boatshack : Obstacle
 			m_Front.SetActive(true);
 			// Front sprite drawn on the Particle layer so it covers boats inside the shack.
 			m_Front.GetComponent<SpriteRenderer>().sortingLayerName = "Particle";
-			SpawnBoats();
+			// Invoked a frame later, so each new boat's own Start has run first.
+			Invoke("SpawnBoats", 0f);
 		}
 	}
 
