@@ -187,8 +187,8 @@ public class BonusMenu : MonoBehaviour
 
 		bonusButton.Visible = true;
 
-		// Only the y of the running offset is used; x stays the fixed per-platform offset.
-		bonusButton.GetComponent <GuiResponsive>().Offset = new Vector2(m_UsedBtnPositionOffset.x, m_CurrentButtonOffset.y);
+		// Both axes of the running offset are used, so the layout follows the per-platform direction.
+		bonusButton.GetComponent <GuiResponsive>().Offset = new Vector2(m_CurrentButtonOffset.x, m_CurrentButtonOffset.y);
 		bonusButton.RespawnEffect = ((GameObject) Instantiate(m_RespawnEffectPrefab)).GetComponent<ParticleSystem>();
 		m_CurrentButtonOffset += m_UsedBtnPositionOffset;
 

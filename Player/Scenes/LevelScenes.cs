@@ -615,13 +615,13 @@ namespace Player
 			{
 				GameObject button = Button("bonus" + char.ToUpper(name[0]) + name.Substring(1) + "Button", bonus, 0f, 0f);
 				button.SetActive(false);
-				MenuParts.Placed(button, -600f, 0f, true);
+				// BonusMenu lays the column out along y; the button's own width keeps it inside the left edge.
+				Build.Set(MenuParts.Placed(button, -600f, 0f, true).GetComponent<GuiResponsive>(), "mBounds", true);
 				Sprite("bonusButtonActive", button, 0f, 0f, -1f);
 				button.AddComponent<BonusButton>().m_BonusName = name;
 			}
 			BonusMenu b = bonus.AddComponent<BonusMenu>();
-			// The column keeps to the left side: BonusMenu gives each button this offset from it.
-			b.m_BtnPositionOffset = new Vector2(bonus.GetComponentInChildren<GuiResponsive>(true).Offset.x, -80f);
+			b.m_BtnPositionOffset = new Vector2(0f, -80f);
 			b.m_ActivationEffectPrefab = DrawnEffect("bonusActivation");
 			b.m_RespawnEffectPrefab = DrawnEffect("bonusRespawn");
 			return Host.Prefab(bonus);
