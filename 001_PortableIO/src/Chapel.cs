@@ -42,8 +42,8 @@ public class Chapel : Obstacle {
 		m_PraySpecialValues = new int[6];
 
         // Inspector value is in seconds and scaled by 1000 here; a "praytime" dynamic field is
-        // used as given, unscaled. A -1 default becomes -1000 and no longer matches the -1 check
-        // in getWorkTime.
+        // used as given, unscaled. A -1 default becomes -1000, which getWorkTime treats as unset
+        // like any negative value.
         if (m_DynamicFields == null)
             m_PrayTime *= 1000;
         else
@@ -328,7 +328,7 @@ public class Chapel : Obstacle {
 	}
 	
 	protected override float getWorkTime() {
-		if (m_isChapel && m_PrayTime != -1)
+		if (m_isChapel && m_PrayTime >= 0)
 			return m_PrayTime;
 		else
 			return base.getWorkTime();
