@@ -90,8 +90,7 @@ public class ChoiceMenu : MonoBehaviour
             m_GuiCamera = m_MainCamera;
         }
         
-        // Half-extents of the main camera view in world units, used by CheckTargetPosition to keep
-        // buttons on screen.
+        // Half-extents of the main camera view in world units.
         m_ScreenHeight = Camera.main.orthographicSize;
 		m_ScreenWidth = Camera.main.orthographicSize * Camera.main.aspect;
 
@@ -715,15 +714,15 @@ public class ChoiceMenu : MonoBehaviour
     }
 
     private Vector3 CheckTargetPosition(Vector3 targetPosition, Vector3 center) {
-        float screenHeight = m_ScreenHeight;
-        float screenWidth = m_ScreenWidth;
+        float screenHeight = m_GuiCamera.orthographicSize;
+        float screenWidth = m_GuiCamera.orthographicSize * m_GuiCamera.aspect;
 
         float verticalOffset = 0.0f;
         float horizontalOffset = 0.0f;
 
-        // Final button position is twice the offset from the target, matching Expand's
+        // Final button position is twice the offset from the center, matching Expand's
         // half-then-move placement.
-        Vector3 target = 2 * targetPosition + m_Target.transform.position;
+        Vector3 target = 2 * targetPosition + center;
 
         if (target.x > screenWidth - m_ButtonRadius)
             horizontalOffset = screenWidth - m_ButtonRadius - target.x;
