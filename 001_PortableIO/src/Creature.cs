@@ -144,7 +144,14 @@ public class Creature : MonoBehaviour
 		}
 		if (state != null || normalizedTime != 0f)
 		{
-			animator.Play(state, 0);
+			if (normalizedTime != 0f)
+			{
+				animator.Play(state ?? animName, 0, normalizedTime);
+			}
+			else
+			{
+				animator.Play(state, 0);
+			}
 		}
 		// time scales clip duration, so time 2 plays at half speed and 0.5 at double; time must be
 		// nonzero.
