@@ -64,11 +64,15 @@ public class DebugConsole : MonoBehaviour
             return;
         }
 
+        Color prevBackgroundColor = GUI.backgroundColor;
+        Color prevColor = GUI.color;
         GUI.backgroundColor = Color.black;
-        GUI.color = Color.black;
+        GUI.color = Color.white;
         Rect winRect = new Rect(50, 50, Screen.width - 100, Screen.height - 100);
         // The window id is fixed, so only one console window exists per GUI.
         winRect = GUILayout.Window(12345, winRect, ConsoleWindow, "Console");
+        GUI.backgroundColor = prevBackgroundColor;
+        GUI.color = prevColor;
     }
 
     private void HandleLog(string message, string stackTrace, LogType type)
