@@ -96,7 +96,7 @@ public class DialogueManager : Singleton<DialogueManager>
                             Character = spreadsheet[page][row][col++],
                             Name = spreadsheet[page][row][col++],
                             Dialogue = spreadsheet[page][row][col++],
-                            DialSpecial = spreadsheet[page][row][col++]
+                            DialSpecial = col < spreadsheet[page][row].Count ? spreadsheet[page][row][col++] : ""
                         };
 
                         if (!_data.ContainsKey(id))
