@@ -99,14 +99,14 @@ public class EventManager : Singleton<EventManager>
 
     /// <summary>
     /// Listeners run in binding order; one that binds or unbinds for this same event while it runs
-    /// changes the list being enumerated.
+    /// changes only the list, not the copy being enumerated.
     /// </summary>
     public void Trigger(GameEvent type, object param = null)
     {
         if (m_Data[(int)type] == null)
             return;
 
-        foreach (EventData item in m_Data[(int)type])
+        foreach (EventData item in m_Data[(int)type].ToArray())
         {
             item.callback(param);
         }
