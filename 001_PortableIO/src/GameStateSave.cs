@@ -14,8 +14,8 @@ public class GameStateSave
     private BinaryFormatter bformatter;
 
     /// <summary>
-    /// The constructor deletes any old file and opens a new one at once, so the previous save is
-    /// gone even if Save is never called.
+    /// The constructor leaves any old file in place; it is replaced only once Save has serialized
+    /// the state.
     /// </summary>
     public GameStateSave(GameState Gamestate)
     {
@@ -25,14 +25,6 @@ public class GameStateSave
         gameState = Gamestate;
 
         PortableIO.Directory.Create(Path.GetDirectoryName(PlayerFilePath));
-
-        if (PortableIO.File.Exists(PlayerFilePath))
-        {
-            PortableIO.File.Delete(PlayerFilePath);
-        }
-        PortableIO.File.CreateEmpty(PlayerFilePath);
-
-        stream = PortableIO.File.GetWriteStream(PlayerFilePath);
 
         bformatter = new BinaryFormatter();
         // The binder handles type lookup when this data is read back.
@@ -46,11 +38,21 @@ public class GameStateSave
     }
 
     /// <summary>
-    /// Save can run only once per instance, because it closes the stream.
+    /// Save serializes the state first, then replaces the player's file and closes the stream.
     /// </summary>
     public void Save()
     {
-        bformatter.Serialize(stream, gameState);
+        MemoryStream buffer = new MemoryStream();
+        bformatter.Serialize(buffer, gameState);
+
+        if (PortableIO.File.Exists(PlayerFilePath))
+        {
+            PortableIO.File.Delete(PlayerFilePath);
+        }
+        PortableIO.File.CreateEmpty(PlayerFilePath);
+
+        stream = PortableIO.File.GetWriteStream(PlayerFilePath);
+        buffer.WriteTo(stream);
         stream.Close();
     }
 
