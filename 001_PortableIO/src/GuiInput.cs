@@ -123,6 +123,7 @@ public class GuiInput : MonoBehaviour
 
 	private void Awake()
 	{
+		m_TextMesh = GetComponent<TextMeshPro>();
 		if (m_IndicatorPrefab != null)
 		{
 			// The cursor is created once, parented to the field and hidden until the field is
