@@ -168,25 +168,24 @@ public class GuiResizable : MonoBehaviour {
 			}
 			
 			// Corners need both neighbouring edges and take x from the E/W edge and y from the N/S
-			// edge. Their scale is multiplied, not reset, so it compounds every time this setter
-			// runs with m_Scale other than one.
+			// edge. Their scale is set from m_Scale each time this setter runs.
 			if (m_BackgroundNE != null && m_BackgroundE != null && m_BackgroundN != null) {
-				m_BackgroundNE.transform.localScale = Vector3.Scale(m_BackgroundNE.transform.localScale, new Vector3(m_Scale.x, m_Scale.y));
+				m_BackgroundNE.transform.localScale = new Vector3(m_Scale.x, m_Scale.y);
 				m_BackgroundNE.transform.position = new Vector3(m_BackgroundE.transform.position.x, m_BackgroundN.transform.position.y);
 			}
 			
 			if (m_BackgroundSE != null && m_BackgroundE != null && m_BackgroundS != null) {
-				m_BackgroundSE.transform.localScale = Vector3.Scale(m_BackgroundSE.transform.localScale, new Vector3(m_Scale.x, m_Scale.y));
+				m_BackgroundSE.transform.localScale = new Vector3(m_Scale.x, m_Scale.y);
 				m_BackgroundSE.transform.position = new Vector3(m_BackgroundE.transform.position.x, m_BackgroundS.transform.position.y);
 			}
 			
 			if (m_BackgroundSW != null && m_BackgroundW != null && m_BackgroundS != null) {
-				m_BackgroundSW.transform.localScale = Vector3.Scale(m_BackgroundSW.transform.localScale, new Vector3(m_Scale.x, m_Scale.y));
+				m_BackgroundSW.transform.localScale = new Vector3(m_Scale.x, m_Scale.y);
 				m_BackgroundSW.transform.position = new Vector3(m_BackgroundW.transform.position.x, m_BackgroundS.transform.position.y);
 			}
 			
 			if (m_BackgroundNW != null && m_BackgroundW != null && m_BackgroundN != null) {
-				m_BackgroundNW.transform.localScale = Vector3.Scale(m_BackgroundNW.transform.localScale, new Vector3(m_Scale.x, m_Scale.y));
+				m_BackgroundNW.transform.localScale = new Vector3(m_Scale.x, m_Scale.y);
 				m_BackgroundNW.transform.position = new Vector3(m_BackgroundW.transform.position.x, m_BackgroundN.transform.position.y);
 			}
 		}
