@@ -113,6 +113,7 @@ public class GuideMenu: MonoBehaviour
 	public void show(string id){
 		showComponents(true);
 		m_LevelId = id;
+		m_CurrentPageNumber = 1;
 		setupPage();
 		// Pausing and input locking apply only inside a level, where IngameMenu exists; hide
 		// reverses each step.
