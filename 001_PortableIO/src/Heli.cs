@@ -378,7 +378,7 @@ public class Heli : ObstacleCreature
         {
             m_IsCarrying = true;
             PlayFlySFX();
-            Goto_internal(null, m_ThirdGoalField, 0);
+            Goto_internal(null, m_ThirdGoalField != null ? m_ThirdGoalField : m_LandingField, 0);
         }
         else 
         if (target == m_ThirdGoalField)
@@ -710,9 +710,9 @@ public class Heli : ObstacleCreature
 
     public void OnLandingBuild()
     {
-        // Replays arrival at the second goal so the helicopter flies the rest of its route onto
-        // the new pad. Carrying and waiting are cleared after that call.
-        OnArrival(m_SecondGoalField);
+        // Replays arrival at the second goal, or the first when there is no second, so the helicopter
+        // flies the rest of its route onto the new pad. Carrying and waiting are cleared after that call.
+        OnArrival(m_SecondGoalField != null ? m_SecondGoalField : m_FirstGoalField);
         m_IsCarrying = false;
         m_WaitForLanding = false;
     }
