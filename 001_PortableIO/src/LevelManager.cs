@@ -133,9 +133,9 @@ public class LevelManager : Singleton<LevelManager>
 		for (int j = 0, max = spreadsheet[0].Count; j < max; ++j)
 		{
 			if (spreadsheetOffset > 0) { spreadsheetOffset--; continue; }
-			// Rows need at least 42 cells, one per field read below including the id; adding a
+			// Rows need at least 57 cells, one per field read below including the id; adding a
 			// field means raising this count in both readers.
-			if (spreadsheet[0][j].Count < 42) continue;
+			if (spreadsheet[0][j].Count < 57) continue;
 		
 			// Fields are read in column order by advancing index, so column order in the sheet
 			// must match this initializer exactly, here and in Load.
@@ -247,7 +247,7 @@ public class LevelManager : Singleton<LevelManager>
 		for (int j = 0, max = spreadsheet[0].Count; j < max; ++j)
 		{
 			if (idx > 0) { idx--; continue; }
-			if (spreadsheet[0][j].Count < 42) continue;
+			if (spreadsheet[0][j].Count < 57) continue;
 
 			int index = 0;
 			
