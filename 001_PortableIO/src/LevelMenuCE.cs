@@ -55,7 +55,8 @@ public class LevelMenuCE : MonoBehaviour
 		// builds; otherwise the level buttons and extras buttons are hidden.
 		if ((Singleton<SaveManager>.Instance.IsGoldProfile || Singleton<SaveManager>.Instance.ProfileData.GetLevelData("e09").LevelCompleted) && !BuildConfig.SURVEY)
 		{
-			View.ExtrasLockedInfo.SetActive(false);
+			if (View.ExtrasLockedInfo != null)
+				View.ExtrasLockedInfo.SetActive(false);
 			CheckSpecialLevel();
 		}
 		else
