@@ -195,9 +195,9 @@ public class LevelMenuView : MonoBehaviour
         if ( m_SelectRegionButtonResponsive != null ) { m_SelectRegionButtonResponsive.IsActive = enable; }
         if ( m_VillaSummaryResponsive != null ) { m_VillaSummaryResponsive.IsActive = enable; }
 
-        // The guide button's responsive is toggled only when neither CE nor ENABLE_GUIDE is set.
-        // In CE builds with the guide enabled it is left as it is here.
-        if ( !BuildConfig.CE && !BuildConfig.ENABLE_GUIDE )
+        // The guide button's responsive is toggled only when both CE and ENABLE_GUIDE are set.
+        // In other builds the button is hidden and it is left as it is here.
+        if ( BuildConfig.CE && BuildConfig.ENABLE_GUIDE )
         { if ( m_GuideButtonResponsive != null ) { m_GuideButtonResponsive.IsActive = enable; } }
     }
 
