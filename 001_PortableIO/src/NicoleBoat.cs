@@ -455,11 +455,16 @@ public class NicoleBoat : ObstacleCreature
 			// 1.28 s at 0.08 s per tick. Example: going from 2 to 4 adds 0.125 per tick.
 			if(m_ActualSpeed != m_Speed)
 			{
-				if(m_DeltaSpeed == 0.0f)
+				if(m_DeltaSpeed == 0.0f || Mathf.Sign(m_DeltaSpeed) != Mathf.Sign(m_Speed - m_ActualSpeed))
 				{
 					m_DeltaSpeed = (m_Speed - m_ActualSpeed) / 16.0f;
 				}
 				m_ActualSpeed += m_DeltaSpeed;
+				if((m_DeltaSpeed > 0.0f && m_ActualSpeed > m_Speed) || (m_DeltaSpeed < 0.0f && m_ActualSpeed < m_Speed))
+				{
+					m_ActualSpeed = m_Speed;
+					m_DeltaSpeed = 0.0f;
+				}
 			}
 			else
 			{
