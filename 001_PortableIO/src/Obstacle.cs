@@ -99,7 +99,7 @@ public class Obstacle : ObjectBase
 		base.Load(ctx);
 		// Restores path reachability from the save. The flag was also stored as true when there is
 		// no ParentField.
-		if (Convert.ToBoolean(ctx["reachable"])) {
+		if (Convert.ToBoolean(ctx["reachable"]) && ParentField != null) {
 			ParentField.makeReachable(null);
 		}
 
@@ -291,6 +291,7 @@ public class Obstacle : ObjectBase
 			// Remaining time is the planned time minus what has already passed. For example, 4 s
 			// planned with 1 s elapsed leaves 3 s.
 			m_CurrentActionTime = m_CurrentActionTime - (curTimeDelta - m_ActionStartTime);
+			m_ActionStartTime = curTimeDelta;
 
 			// Turning the bonus on multiplies the remaining time by the modifier, and turning it
 			// off divides by it, so with 0.5 the 3 s left becomes 1.5 s, or 6 s.
