@@ -264,7 +264,6 @@ public class PathIndicator : MonoBehaviour
 
         if (m_TimeSinceStart > m_TargetTime)
         {
-            m_TimeSinceStart = 0f;
             m_Start = false;
         }
 
