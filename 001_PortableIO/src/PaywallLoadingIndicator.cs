@@ -34,9 +34,9 @@ public class PaywallLoadingIndicator : MonoBehaviour
 
     public void Hide()
     {
-        // Hide touches m_ContinueButton without a null check, unlike Awake and the delayed
-        // coroutine.
-        m_ContinueButton.SetActive(false);
+        // Hide checks m_ContinueButton for null, like Awake and the delayed coroutine.
+        if(m_ContinueButton != null)
+            m_ContinueButton.SetActive(false);
         gameObject.SetActive(false);
     }
 
@@ -45,9 +45,8 @@ public class PaywallLoadingIndicator : MonoBehaviour
         yield return StartCoroutine(Utils.WaitForRealSeconds(delayInSeconds));
         if(m_ContinueButton != null)
         {
-            // The delayed step toggles the button, so calling Show twice within the delay can
-            // leave it hidden; the hide argument plays no part.
-            if(m_ContinueButton.activeInHierarchy)
+            // The delayed step shows the button unless the hide argument is set.
+            if(hide)
             {
                 m_ContinueButton.SetActive(false);
             }
