@@ -41,13 +41,13 @@ public class PlayerCreateMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// The setter stores the value straight into m_IsHidden, so setting true hides the menu while
-    /// the getter reports the opposite.
+    /// The setter stores the inverse of the value in m_IsHidden, so the getter reports what was
+    /// set.
     /// </summary>
     public bool IsVisible
     {
         get { return !m_IsHidden; }
-        set { m_IsHidden = value; }
+        set { m_IsHidden = !value; }
     }
 
     public GuiBehavior CancelButton
