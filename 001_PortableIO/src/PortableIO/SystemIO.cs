@@ -71,7 +71,7 @@ namespace PortableIO
 
 			try
 			{
-				return System.IO.File.OpenWrite(path);
+				return System.IO.File.Open(path, FileMode.Create, FileAccess.Write, FileShare.None);
 			}
 			catch (DirectoryNotFoundException)
 			{
