@@ -61,6 +61,7 @@ public class PromoSubscription : MonoBehaviour
         // false while disabled.
         EventHandler = null;
         Subscription = null;
+        Working = false;
     }
 
     private void OnGUI()
