@@ -687,6 +687,10 @@ public class ResourceManager : Singleton<ResourceManager> {
     {
         foreach (HumanResourceType type in target.getCreatureTypesList().Keys)
         {
+            if (m_HumanResourceBase[(int)type] == null)
+            {
+                continue;
+            }
             foreach (CreatureBase creature in m_HumanResourceBase[(int)type])
             {
                 return creature;
