@@ -232,7 +232,7 @@ public static class SaveBackupUtils
 		if (numberAsStr.Length == 1)
 			return filename.Replace(extension, string.Empty) == name;
 		else
-			return numberAsStr[0] == name;
+			return filename.Substring(0, filename.LastIndexOf('_')) == name || filename.Replace(extension, string.Empty) == name;
 	}
 
 	/// <summary>
