@@ -252,10 +252,12 @@ public class SettingsMenu : MonoBehaviour
 			}
 		}
 
-		// Stores the monitor's current resolution, which may not yet reflect the size requested
-		// above.
-		Singleton<SaveManager>.Instance.GeneralData.ScreenWidth = Screen.currentResolution.width;
-		Singleton<SaveManager>.Instance.GeneralData.ScreenHeight = Screen.currentResolution.height;
+		// Stores the resolution chosen above, which the screen may not report yet.
+		Resolution chosen = ResolutionList.Count == 3
+			? ResolutionList [val >= 0.75f ? 2 : (val >= 0.25f ? 1 : 0)]
+			: (val >= 0.5f ? ResolutionList [1] : CreateResolution (SettingsMenu.LowWidth, SettingsMenu.LowHeight));
+		Singleton<SaveManager>.Instance.GeneralData.ScreenWidth = chosen.width;
+		Singleton<SaveManager>.Instance.GeneralData.ScreenHeight = chosen.height;
 		Singleton<SaveManager>.Instance.SaveGeneralData ();
 	}
 
