@@ -60,16 +60,17 @@ public class SplashScreenMenu : MonoBehaviour
         // Add all 16:9 resolutions, but priorize 4:3 because we support for old HD phones
         foreach (Resolution res in resolutions)
         {
-            if (res.width == 1024 && res.height == 768)
+            if (!got43 && res.width == 1024 && res.height == 768)
             {
+                got43 = true;
                 resList.Add(CreateResolution(res.width, res.height));
             }
-            if (res.width == 1366 && res.height == 768)
+            if (!got169 && res.width == 1366 && res.height == 768)
             {
                 got169 = true;
                 resList.Add(CreateResolution(res.width, res.height));
             }
-            if (res.width == 1920 && res.height == 1080)
+            if (!gotFullHD && res.width == 1920 && res.height == 1080)
             {
                 gotFullHD = true;
                 resList.Add(CreateResolution(res.width, res.height));
@@ -104,20 +105,23 @@ public class SplashScreenMenu : MonoBehaviour
         // If the saved resolution was not found, get new one by 1024, 1366 or full HD. iPad is given full HD here, but we can't do much about it.
         if (!savedResolutionDeleted || SaveManager.Instance.ScreenHight == 0)
         {
-            // The chosen default depends only on list size: with 1024x768, 1366x768 and 1920x1080
-            // listed (3) it takes full HD, with 2 it takes 1366x768. Exactly 3 entries from
-            // another mix still gives 1920x1080.
-            if (resList.Count == 3)
+            // The chosen default is the largest listed of full HD, 1366x768 and 1024x768; with only
+            // fallback sizes listed the first of them is taken.
+            if (gotFullHD)
             {
                 ResolutionManager.Instance.SetNewResolution(1920, 1080, true);
             }
-            else if (resList.Count == 2)
+            else if (got169)
             {
                 ResolutionManager.Instance.SetNewResolution(1366, 768, true);
             }
-            else if (resList.Count < 2)
+            else if (got43 || resList.Count == 0)
             {
                 ResolutionManager.Instance.SetNewResolution(1024, 768, true);
+            }
+            else
+            {
+                ResolutionManager.Instance.SetNewResolution(resList[0].width, resList[0].height, true);
             }
 
             SaveManager.Instance.ToggleFullscreen(Screen.fullScreen);
