@@ -426,6 +426,8 @@ public class Stand : LevelingObstacle
 
 	protected virtual void UpdateAnimationSpeed()
 	{
+		if (m_StandWorker == null)
+			return;
 		Animator animator = (Animator)m_StandWorker.GetComponent<Animator>();
 
 		if(m_TankSlowdown)
@@ -458,6 +460,7 @@ public class Stand : LevelingObstacle
 
 			float now = Time.timeSinceLevelLoad;
 			m_CurrentResSpawnTime -= now - m_ResSpawnStartTime;
+			m_ResSpawnStartTime = now;
 			if (BonusMenu.FastStand) {
 				m_CurrentResSpawnTime *= BonusMenu.Instance.GetModifier("fastStand");
 			} else {
