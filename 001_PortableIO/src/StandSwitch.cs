@@ -520,11 +520,10 @@ public class StandSwitch : Stand
 
     protected override void switchGeneratedResource()
     {
-        // With no choice yet, seed (index 1) is used. That index must exist in
-        // m_AvailableResources or the previous object stays active.
+        // With no choice yet, seed (index 1) is used, or index 0 when only one type exists.
         if (m_switchCurResId < 0)
         {
-            m_switchCurResId = 1;
+            m_switchCurResId = m_AvailableResources.Length > 1 ? 1 : 0;
         }
 
         m_ToolGenResObject.gameObject.SetActive( false );
