@@ -65,6 +65,7 @@ public class SummaryReward : MonoBehaviour
             rewardText.position = new Vector3(pos.x - amountSize, pos.y, 0f);
 
             rewardText.GetComponent<TMPro.TextMeshPro>().text = m_RewardText;
+            rewardText.GetComponent<TMPro.TextMeshPro>().ForceMeshUpdate();
             // This is needed to not touch amount part. 
             originPoistionX = rewardText.GetComponent<Renderer>().bounds.max.x;
             pos = rewardText.transform.position;
