@@ -103,7 +103,7 @@ public class TheRock : Obstacle
 			return ;
 		}
 		// With both parts reachable, FindNearest chooses between them. It keeps the part with the
-		// highest path cost, not the lowest.
+		// lowest path cost.
 		if ( reachableFakes.Count > 1 ) { StartFakeAction ( FindNearest (  ) ) ; }
 		else { StartFakeAction ( reachableFakes [ 0 ] ) ; }
 		return ;
@@ -125,7 +125,7 @@ public class TheRock : Obstacle
 				// Parts with no path from the worker's home are skipped. The result is null if
 				// none has a path.
 				if ( p == null ) { continue ; }
-				if ( longestPath == null || longestPath.TotalCost < p.TotalCost )
+				if ( longestPath == null || longestPath.TotalCost > p.TotalCost )
 				{
 					longestPath = p ;
 					result = fake ;
