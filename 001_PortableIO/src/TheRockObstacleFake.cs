@@ -83,6 +83,7 @@ public class TheRockObstacleFake : Obstacle
 			// Remaining time is the time left when the bonus toggles. Example: 10 s total, 4 s
 			// elapsed, leaves 6 s.
 			m_CurrentActionTime = m_CurrentActionTime - (current - m_ActionStartTime);
+			m_ActionStartTime = current;
 			
 			if( BonusMenu.FastWork )
 			{
