@@ -126,7 +126,7 @@ public class Trader : LevelingObstacle
 		// balance data.
 		switchSubType( m_originalBalanceID + "Trader", false, false );
 		
-		string tradeIO = m_TradeIO;
+		string tradeIO = ( m_DynamicFields != null && m_DynamicFields.HasField("tradeio") ) ? m_DynamicFields.GetValue( "tradeio" ) : m_TradeIO;
 		if( m_Icons != null )
 		{
 			int liveIndex = 0;
