@@ -170,7 +170,7 @@ public class WaterTank : Obstacle
 		if (m_ActionsLeft == 0)
 			return true;
 
-		m_ActionsLeft -= 1;
+		m_ActionsLeft = Mathf.Max(0f, m_ActionsLeft - 1);
 		// Frame rounds up, so a tank with 1 of 5 actions left still shows one unit.
 		m_TankAssist.Frame = Mathf.CeilToInt(m_ActionsLeft / m_ActionsPerUnit);
 
