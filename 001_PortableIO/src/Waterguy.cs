@@ -360,8 +360,8 @@ public class Waterguy : CreatureBase
         AddWater(m_Spawner.WaterSpawnAmount - m_Water);
 
         readyForNextAction();
-        // Start expert work if Waterguy has no actions.
-        if (m_ExpertType == ExpertType.Water && ActionCount == 0)
+        // Start expert work if Waterguy has expert actions left.
+        if (m_ExpertType == ExpertType.Water && ActionCount > 0)
         {
             StartExpertWork();
         }
