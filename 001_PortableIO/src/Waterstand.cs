@@ -40,6 +40,8 @@ public class Waterstand : LevelingObstacle
                 {
                     m_BoostInhabitant.BlockActions = false;
                     Singleton<ChainManager>.Instance.startNextChainedTask(m_BoostInhabitant);
+                    m_BoostInhabitant = null;
+                    m_WaitForBoostOff = false;
                 }
                 else
                 {
@@ -168,10 +170,10 @@ public class Waterstand : LevelingObstacle
 
     private void OnCreatureHomeArrived(CreatureBase creature)
     {
-        if (m_WaitForBoostOff)
+        if (m_WaitForBoostOff && creature == m_BoostInhabitant)
         {
-            // While a boost-off removal is pending, the next carrier to arrive is removed, not
-            // refilled.
+            // While a boost-off removal is pending, the called-home carrier is removed on arrival,
+            // not refilled.
             m_BoostInhabitant = null;
             m_WaitForBoostOff = false;
             RemoveCreature(creature);
@@ -183,13 +185,17 @@ public class Waterstand : LevelingObstacle
         {
             Waterguy waterWaiter = creature as Waterguy;
             // A returning carrier fills only when a slot is free and it is not already full; a
-            // full one with a free slot gets no new order here.
+            // full one with a free slot is sent on to its next action.
             if (m_PumpTaken < m_level)
             {
                 if (waterWaiter.GetWater() < m_WaterSpawner.WaterSpawnAmount)
                 {
                     waterWaiter.restartSpawn(m_WaterSpawner);
                     m_PumpTaken++;
+                }
+                else
+                {
+                    waterWaiter.readyForNextAction();
                 }
             }
             else
@@ -221,7 +227,7 @@ public class Waterstand : LevelingObstacle
 
     private void haltAllWaterSpawn()
     {
-        for (int i = 0; i < m_level; ++i)
+        for (int i = 0; i < m_inhabitants.Count; ++i)
         {
             m_inhabitants[i].haltWaterSpawn();
         }
@@ -260,7 +266,7 @@ public class Waterstand : LevelingObstacle
         creature.CancelInvoke();
 
         Singleton<ResourceManager>.Instance.SubtractHumanResources(creature);
-        GameObject.Destroy(creature);
+        GameObject.Destroy(creature.gameObject);
     }
 
     protected override void OnDestroy()
