@@ -135,6 +135,12 @@ public class XMLSerializableDictionary<KT, VT> : Dictionary<KT, VT>, IXmlSeriali
                         reader.Skip();
                     }
                 }
+                else
+                {
+                    reader.Skip();
+                    reader.MoveToContent();
+                    reader.Skip();
+                }
 
                 // Closes the Item element.
                 reader.ReadEndElement();
