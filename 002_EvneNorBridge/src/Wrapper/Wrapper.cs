@@ -417,6 +417,12 @@ namespace EvneNor.Bridge.Wrapper
                 Natives.ReleaseUI(m_NativeUI);
                 m_NativeUI = System.IntPtr.Zero;
             }
+            if (m_EventHandler != null)
+            {
+                m_EventHandler.Unlock();
+                m_EventHandler.Dispose();
+                m_EventHandler = null;
+            }
         }
 
         public void Dismiss()
