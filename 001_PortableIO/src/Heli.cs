@@ -725,9 +725,9 @@ public class Heli : ObstacleCreature
         if (IsInvoking("RespawnResource"))
         {
             CancelInvoke("RespawnResource");
-            m_CurrentResSpawnTime = m_UnpackTime;
             float curTime = Time.timeSinceLevelLoad;
             m_CurrentResSpawnTime -= (curTime - m_ResSpawnStartTime);
+            m_ResSpawnStartTime = curTime;
 
             if (BonusMenu.FastStand)
             {

@@ -711,10 +711,10 @@ public class NicoleBoat : ObstacleCreature
 		{
 			CancelInvoke("RespawnResource");
 			
-			m_CurrentResSpawnTime = m_UnpackTime;
 			float timeNow = Time.timeSinceLevelLoad;
 			
 			m_CurrentResSpawnTime = m_CurrentResSpawnTime - (timeNow - m_ResSpawnStartTime);
+			m_ResSpawnStartTime = timeNow;
 
 			
 			if(BonusMenu.FastStand)
