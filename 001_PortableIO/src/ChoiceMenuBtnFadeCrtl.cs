@@ -45,7 +45,6 @@ public class ChoiceMenuBtnFadeCrtl : MonoBehaviour {
         // One more UpdateColor runs after this check, snapping both materials to the exact target
         // colour.
         if (m_TimeSinceStart > m_TargetTime) {
-            m_TimeSinceStart = 0;
             m_Start = false;
         }
 
