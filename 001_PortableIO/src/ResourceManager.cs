@@ -604,6 +604,10 @@ public class ResourceManager : Singleton<ResourceManager> {
         out_creatureList = new List<CreatureBase>();
 
         int creatureTypeIdx = (int)creatureType;
+        if (m_HumanResourceBase[creatureTypeIdx] == null)
+        {
+            return;
+        }
         foreach (CreatureBase creature in m_HumanResourceBase[creatureTypeIdx])
         {
             if (creature.Busy
