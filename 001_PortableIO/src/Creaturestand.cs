@@ -206,7 +206,7 @@ public class Creaturestand : LevelingObstacle
 
 		Singleton<ResourceManager>.Instance.SubtractHumanResources(creature);
 
-		Destroy(creature);	
+		Destroy(creature.gameObject);	
 	}
 
 	
