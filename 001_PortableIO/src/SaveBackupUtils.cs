@@ -293,10 +293,12 @@ public static class SaveBackupUtils
 
 	static void SerializeBinary(string filePath, object obj)
 	{
-		var writerStream = PortableIO.File.GetWriteStream(filePath);
+		var buffer = new MemoryStream();
 		var serializer = new BinaryFormatter();
 		serializer.Binder = new VersionDeserializationBinder();
-		serializer.Serialize(writerStream, obj);
+		serializer.Serialize(buffer, obj);
+		var writerStream = PortableIO.File.GetWriteStream(filePath);
+		buffer.WriteTo(writerStream);
 		writerStream.Close();
 	}
 }
