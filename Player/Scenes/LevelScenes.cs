@@ -1,7 +1,7 @@
 // The levels: each is a scene the scripts load by its id. A level's builder makes what its scene
 // held: the cameras and managers, GameWorld, the in-game menu with its parts as prefabs, the walk
 // graph of fields and the objects standing on them. The rows the scripts read for it ship in
-// 001_PortableIO/Resources (config/levelManager, config/balanceManager, config/animationManager and
+// Game/Resources (config/levelManager, config/balanceManager, config/animationManager and
 // the language sheet).
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the promotion and store SDK's native library (EvneNorUnity), not the SDK: a plain
- * offline library exporting the SkPromo_* functions that 002_EvneNorBridge/src/Wrapper/Natives.cs
+ * offline library exporting the SkPromo_* functions that EvneNorBridge/src/Wrapper/Natives.cs
  * imports, calling back through the table that the bridge registers with SkPromo_SetDelegates.
  * It initialises; dashboards and more-games screens show nothing and can be dismissed; a purchase
  * finishes Failed, restore finds nothing, product details are not found; Rate marks the rating

@@ -1,5 +1,5 @@
 // Stand-in for the game engine: not the engine itself. Assets by path under the game's Resources
-// folder (001_PortableIO/Resources, or the folder GAME_RESOURCES_PATH names): a text file comes back
+// folder (Game/Resources, or the folder GAME_RESOURCES_PATH names): a text file comes back
 // as a TextAsset; art, sound, fonts and materials are blank placeholders named after the path
 // (missing art); the host can register an asset, such as a prefab, for a path.
 using System;
@@ -135,7 +135,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		// GAME_RESOURCES_PATH, else the first 001_PortableIO/Resources found walking up from the program.
+		// GAME_RESOURCES_PATH, else the first Game/Resources found walking up from the program.
 		static string Root
 		{
 			get
@@ -145,7 +145,7 @@ namespace UnityEngine
 				if (!string.IsNullOrEmpty(setting)) return s_Root = setting;
 				for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
 				{
-					string candidate = Path.Combine(dir.FullName, "001_PortableIO", "Resources");
+					string candidate = Path.Combine(dir.FullName, "Game", "Resources");
 					if (Directory.Exists(candidate)) return s_Root = candidate;
 				}
 				return null;
