@@ -29,7 +29,7 @@ public class HazardTests : IDisposable
 			&& System.Array.TrueForAll(All<ObjectBase>(), o => o == raider.ObstacleCreatureFake || !o.GetComponent<Collider2D>() || Vector3.Distance(o.transform.position, raider.transform.position) > 60f);
 	}
 
-	// ---- raiders (job 1) ----
+	// ---- raiders ----
 
 	[Fact]
 	public void BurglarsComeStealAndTheGuardChasesThemOff()
@@ -193,7 +193,7 @@ public class HazardTests : IDisposable
 		Assert.True(cleared);
 	}
 
-	// ---- special modes (job 3) ----
+	// ---- special modes ----
 
 	[Fact]
 	public void CoinFrenzyRunsToTheEndOfItsClockAndSavesTheFriend()

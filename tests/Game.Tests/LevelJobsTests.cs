@@ -29,7 +29,7 @@ public class LevelJobsTests : IDisposable
 		Run("frames 30");
 	}
 
-	// ---- leaving and continuing (job 3) ----
+	// ---- leaving and continuing ----
 
 	[Fact]
 	public void LeavingForTheMainMenuSavesTheLevelAndContinuingRestoresIt()
@@ -155,7 +155,7 @@ public class LevelJobsTests : IDisposable
 		Assert.True(HasSavedLevel);
 	}
 
-	// ---- bonuses (job 4) ----
+	// ---- bonuses ----
 
 	const string FastWork = "bonusMenu(Clone)/bonusFastWorkButton";
 
@@ -239,7 +239,7 @@ public class LevelJobsTests : IDisposable
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<Worker>());
 	}
 
-	// ---- the tutorial (job 5) ----
+	// ---- the tutorial ----
 
 	const string Hint = "tutorial(Clone)/tutorialDesc";
 
@@ -349,7 +349,7 @@ public class LevelJobsTests : IDisposable
 		Assert.False(Obj("Weed2").areAnyCreaturesSent());
 	}
 
-	// ---- dialogues (job 6) ----
+	// ---- dialogues ----
 
 	const string Dialogue = "dialogueMenu(Clone)";
 
@@ -419,7 +419,7 @@ public class LevelJobsTests : IDisposable
 		Assert.False(Menu.MenuButton.PauseMenu.Visible);
 	}
 
-	// ---- trophies (job 7) ----
+	// ---- trophies ----
 
 	const string Trophy = "ingameTrophy(Clone)";
 

@@ -22,7 +22,7 @@ static class LevelPlay
 
 	public static ObjectBase Obj(string name) { return Get<ObjectBase>(name); }
 
-	/// <summary>Finishes the object's work at once, as the first commit's fix-all does.</summary>
+	/// <summary>Finishes the object's work at once, as the debug menu's Fix All does.</summary>
 	public static void Finish(string name) { ((Obstacle)Obj(name)).OnFixAllButtonPressed(); }
 
 	/// <summary>Clicks where the object is now: for objects that are clones of one name, or that move.</summary>

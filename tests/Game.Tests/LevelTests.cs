@@ -15,7 +15,7 @@ public class LevelTests : IDisposable
 
 	static void StartA01() { StartLevel("a01"); }
 
-	// ---- the rules of a level's objects (issue 5) ----
+	// ---- the rules of a level's objects ----
 
 	[Fact]
 	public void ActionTheResourcesCoverIsPaidAndStarts()
@@ -91,7 +91,7 @@ public class LevelTests : IDisposable
 		Assert.Equal("Clear the weeds (1/2)", weeds.Text);
 	}
 
-	// ---- the jobs (issue 8) ----
+	// ---- the jobs ----
 
 	[Fact]
 	public void PlayingA01ToItsGoalsFinishesTheLevelAndRecordsIt()
@@ -198,7 +198,7 @@ public class LevelTests : IDisposable
 		Assert.Contains("briefingMenu(Clone)/briefGoal(Clone)/briefGoalText \"Build the tool stand", screen);
 	}
 
-	// ---- the levels made with a01's layout under their own ids (issue 25) ----
+	// ---- the levels made with a01's layout under their own ids ----
 
 	[Fact]
 	public void A02FollowsA01ThroughItsSummaryAndTheMapAndIsPlayedToItsSummary()
@@ -239,7 +239,7 @@ public class LevelTests : IDisposable
 		Assert.True(profile.GetLevelData("a03").LevelUnlocked);
 	}
 
-	// ---- the goal tooltip, the way's blink and the van's hint (issue 21) ----
+	// ---- the goal tooltip, the way's blink and the van's hint ----
 
 	[Fact]
 	public void AGoalTileShowsItsDescriptionWhileTheMouseIsOverAndHidesItOnRelease()

@@ -19,7 +19,7 @@ public class SpecialObjectTests : IDisposable
 		StartLevel(level);
 	}
 
-	// ---- the job (issue 9, job 2) ----
+	// ---- the job ----
 
 	[Fact]
 	public void WaterIsCarriedToTheBedsAndThePumpServesTheFarOne()
