@@ -240,7 +240,7 @@ public class MainMenu: MonoBehaviour
             m_MainMenuView.WelcomeMessage = m_WelcomeMessageTemplate.Replace("[PLAYERNAME]", currentName);
             // The flag is static, so the login call happens once per run of the application, not
             // on every menu load or profile change.
-            if (!s_SignShown) //[DDET-81]: Player wouldnt see login form while loading the initial cloud save
+            if (!s_SignShown) // Player wouldnt see login form while loading the initial cloud save
             {
                 Singleton<SocialManager>.Instance.LogIn(null);
                 s_SignShown = true;
