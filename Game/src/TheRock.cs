@@ -25,13 +25,13 @@ public class TheRock : Obstacle
 	{
 		// Clicks and hover are ignored while an action on the rock is under way.
 		if ( ! Dead ) { return ; }
-		List<TheRockObstacleFake> Fakes = new List<TheRockObstacleFake>() ;
-		foreach ( TheRockObstacleFake tmp in m_Fakes )
+		List<TheRockObstacleFake> reachableFakes = new List<TheRockObstacleFake>() ;
+		foreach ( TheRockObstacleFake fake in m_Fakes )
 		{
-			if ( tmp.ParentField.IsReachable ) { Fakes.Add ( tmp ) ; }
+			if ( fake.ParentField.IsReachable ) { reachableFakes.Add ( fake ) ; }
 		}
 		// The rock counts as reachable when either of its two parts can be reached.
-		if ( Fakes.Count > 0 ) { ParentField.IsReachable = true ; }
+		if ( reachableFakes.Count > 0 ) { ParentField.IsReachable = true ; }
 		else { ParentField.IsReachable = false ; }
 		base.OnSortedMouseEnter (  ) ;
 	}
@@ -80,9 +80,9 @@ public class TheRock : Obstacle
 			return ;
 		}
 		List<TheRockObstacleFake> reachableFakes = new List<TheRockObstacleFake>() ;
-		foreach ( TheRockObstacleFake tmp in m_Fakes )
+		foreach ( TheRockObstacleFake fake in m_Fakes )
 		{
-			if ( tmp.ParentField.IsReachable ) { reachableFakes.Add ( tmp ) ; }
+			if ( fake.ParentField.IsReachable ) { reachableFakes.Add ( fake ) ; }
 		}
 		if ( reachableFakes.Count < 1 )
 		{
@@ -90,14 +90,14 @@ public class TheRock : Obstacle
 			IngameMenu.Instance.showSubtitle ( IngameSubtitles.SubtitleType.NoAcess ) ;
 			ShowInactiveChoiceMenu (  ) ;
 			StartCoroutine ( startGlowEvent (  ) ) ;
-			foreach ( TheRockObstacleFake tmp2 in m_Fakes )
+			foreach ( TheRockObstacleFake fake in m_Fakes )
 			{
-				if ( ! tmp2.WasBuild )
+				if ( ! fake.WasBuild )
 				{
 					// For each part not yet built, a path is flashed from the first matching
 					// worker's home to that part.
-					CreatureBase status = Singleton<ResourceManager>.Instance.FindFirstCreature ( this ) ;
-					PathIndicator.Instance.BlinkTo ( status.Home.ParentField , tmp2.ParentField ) ;
+					CreatureBase worker = Singleton<ResourceManager>.Instance.FindFirstCreature ( this ) ;
+					PathIndicator.Instance.BlinkTo ( worker.Home.ParentField , fake.ParentField ) ;
 				}
 			}
 			return ;
@@ -114,7 +114,7 @@ public class TheRock : Obstacle
 	TheRockObstacleFake FindNearest ( )
 	{
 		CreatureBase worker = Singleton<ResourceManager>.Instance.FindFirstCreature ( this ) ;
-		PathfindingManager.Path longestPath = null ;
+		PathfindingManager.Path shortestPath = null ;
 		TheRockObstacleFake result = null ;
 		foreach ( TheRockObstacleFake fake in m_Fakes )
 		{
@@ -125,9 +125,9 @@ public class TheRock : Obstacle
 				// Parts with no path from the worker's home are skipped. The result is null if
 				// none has a path.
 				if ( p == null ) { continue ; }
-				if ( longestPath == null || longestPath.TotalCost > p.TotalCost )
+				if ( shortestPath == null || shortestPath.TotalCost > p.TotalCost )
 				{
-					longestPath = p ;
+					shortestPath = p ;
 					result = fake ;
 				}
 			}
