@@ -52,7 +52,7 @@ public class SplashScreenMenu : MonoBehaviour
         SettingsMenu.ResolutionList = new List<Resolution>();
         List<Resolution> resList = SettingsMenu.ResolutionList;
 
-        bool savedResolutionDeleted = false;
+        bool savedResolutionFound = false;
         bool gotFullHD = false;
         bool got43 = false;
         bool got169 = false;
@@ -75,11 +75,10 @@ public class SplashScreenMenu : MonoBehaviour
                 gotFullHD = true;
                 resList.Add(CreateResolution(res.width, res.height));
             }
-            // Despite the name, savedResolutionDeleted becomes true when the saved width is found
-            // among the screen resolutions; only width is compared.
+            // Only the width is compared.
             if (SaveManager.Instance.ScreenWidht == res.width)
             {
-                savedResolutionDeleted = true;
+                savedResolutionFound = true;
             }
         }
 
@@ -98,12 +97,12 @@ public class SplashScreenMenu : MonoBehaviour
             }
             if (SaveManager.Instance.ScreenWidht == res.width)
             {
-                savedResolutionDeleted = true;
+                savedResolutionFound = true;
             }
         }
 
         // If the saved resolution was not found, get new one by 1024, 1366 or full HD. iPad is given full HD here, but we can't do much about it.
-        if (!savedResolutionDeleted || SaveManager.Instance.ScreenHight == 0)
+        if (!savedResolutionFound || SaveManager.Instance.ScreenHight == 0)
         {
             // The chosen default is the largest listed of full HD, 1366x768 and 1024x768; with only
             // fallback sizes listed the first of them is taken.
