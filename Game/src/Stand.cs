@@ -343,15 +343,15 @@ public class Stand : LevelingObstacle
 		if(m_Boosted)
 		{
 			m_GenResObject.SetCustomObjectCost(null); 
-			int[] stoneInput = new int[5];
+			int[] boostedCosts = new int[5];
 			// Boost adds to each nonzero cost only; e.g. costs {2,0,1,0,0} with boost 3 become
 			// {5,0,4,0,0}. Assumes exactly five cost slots.
 			for (int i = 0; i < 5; ++i)
 				if (m_GenResObject.getObjectCosts()[i] == 0)
-					stoneInput[i] = 0;
+					boostedCosts[i] = 0;
 				else
-					stoneInput[i] = m_GenResObject.getObjectCosts()[i] + m_BoostValue;
-			m_GenResObject.SetCustomObjectCost(stoneInput);
+					boostedCosts[i] = m_GenResObject.getObjectCosts()[i] + m_BoostValue;
+			m_GenResObject.SetCustomObjectCost(boostedCosts);
 		}
 
 		Singleton<EventManager>.Instance.Trigger(GameEvent.StandStartRespawn, this);
