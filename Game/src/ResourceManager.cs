@@ -456,9 +456,9 @@ public class ResourceManager : Singleton<ResourceManager> {
 
     public void SubtractAllResources(int[] amounts ,int[] amountsSpecial,bool reverse, GameObject source = null)
     {
-        bool flag1 = SubtractResources(amounts, reverse, source);        
-        bool flag2 = SubtractSpecialResources(amountsSpecial, reverse, source);
-        if (flag1||flag2)
+        bool resourcesSubtracted = SubtractResources(amounts, reverse, source);        
+        bool specialSubtracted = SubtractSpecialResources(amountsSpecial, reverse, source);
+        if (resourcesSubtracted||specialSubtracted)
         {
 			if(source != null){
             	IngameMenu.Instance.SpawnResourceIndicators(source, amounts, amountsSpecial, reverse, false);
@@ -508,12 +508,12 @@ public class ResourceManager : Singleton<ResourceManager> {
                 SpecRes[i] += reverse ? -amounts[i] : amounts[i];
             }
         }
-        bool flag = false;
+        bool subtracted = false;
         i = amounts[(int)SpecialResourceType.Time];
         if (i < 0)
         {
             GameWorld.Instance.ModifyTime(reverse ? -i : i);
-            flag = true;
+            subtracted = true;
             if (reverse)
             {
                 if (!Singleton<AudioManager>.Instance.IsPlayingFX("g_resource_time_gain"))
@@ -526,20 +526,20 @@ public class ResourceManager : Singleton<ResourceManager> {
             }
         }
 
-        int amountTool = amounts[(int)SpecialResourceType.TNT];
-        if (amountTool < 0)
+        int amountTnt = amounts[(int)SpecialResourceType.TNT];
+        if (amountTnt < 0)
         {
-            GameWorld.Instance.Demostand.CollectTNT(amountTool, reverse);
-            flag = true;
+            GameWorld.Instance.Demostand.CollectTNT(amountTnt, reverse);
+            subtracted = true;
         }
 
         int amountOxigen = amounts[(int)SpecialResourceType.Oxygen];
         if (amountOxigen < 0)
         {
             GameWorld.Instance.DiverStand.CollectOxygen(amountOxigen,reverse);
-            flag = true;
+            subtracted = true;
         }
-        return flag;
+        return subtracted;
     }
 	
 	public ResourceType ConvertToResource(string resourceName){
