@@ -81,14 +81,12 @@ public class SettingsSlider : MonoBehaviour
 		if (m_ResolutionSlider && SettingsMenu.ResolutionList.Count < 2) {
 			gameObject.layer = LayerMask.NameToLayer ("Ignore Raycast");
 			FrameAssist frameAssist = m_ButtonTransform.GetComponent<FrameAssist>();
-			Vector3 scale = m_ButtonTransform.localPosition; 
-			Transform trans = m_ButtonTransform;
+			Vector3 buttonPosition = m_ButtonTransform.localPosition; 
 
 			Vector3 newSliderPos = new Vector3 (.5f * m_SliderSizeX + m_SliderCenterX - m_SliderSizeX * .5f,
-				                       scale.y, 
+				                       buttonPosition.y, 
 				                       0);
 			m_ButtonTransform.localPosition = newSliderPos;
-			trans.localPosition = newSliderPos;
 			frameAssist.Frame = 3;
 		}
 	}
