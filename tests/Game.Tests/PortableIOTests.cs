@@ -40,6 +40,15 @@ public class PortableIOTests
 	}
 
 	[Fact]
+	public void AShorterWriteOverALongerFileLeavesOnlyTheShorterContent()
+	{
+		string path = Fresh("overwrite") + "/a.txt";
+		Write(File.GetWriteStream(path), "a longer first content");
+		Write(File.GetWriteStream(path), "short");
+		Assert.Equal("short", ReadAll(path));
+	}
+
+	[Fact]
 	public void ListingsGiveRelativeNamesAndFullPathsByExtension()
 	{
 		string dir = Fresh("list");

@@ -285,6 +285,22 @@ public class StartTests
 	}
 
 	[Fact]
+	public void TheResolutionStopChosenIsTheScreenSizeKeptForTheNextStart()
+	{
+		DataFolder.NewRun();
+		Boot();
+		CreateProfile("Anna");
+		Click("MainMenu/mainSettingsBtn");
+		SetSlider(Settings + "/profileMenuSettingsResolutions", 0f);
+		Click(Settings + "/profileMenuButtonOK");
+
+		DataFolder.Restart();
+		Boot();
+		Assert.Equal(1024, Saves.GeneralData.ScreenWidth);
+		Assert.Equal(768, Saves.GeneralData.ScreenHeight);
+	}
+
+	[Fact]
 	public void CreditsOpenTurnThePageAndClose()
 	{
 		DataFolder.NewRun();
