@@ -125,13 +125,13 @@ public class Mole : ObjectBase
 			if (!Singleton<LevelManager>.Instance.LevelID.StartsWith("x"))
 			{
 				profileData.TrophyData.TrophyMoleCount++;
-				SocialManager instance = Singleton<SocialManager>.Instance;
+				SocialManager socialManager = Singleton<SocialManager>.Instance;
 				if (Singleton<SocialManager>.Instance.IsProgressive)
 				{
-					float num = profileData.TrophyData.TrophyMoleCount;
+					float moleCount = profileData.TrophyData.TrophyMoleCount;
 					float trophyForGold = Singleton<BalanceManager>.Instance.GetTrophyByRealId("trophyRealMole").TrophyForGold;
-					float num2 = Mathf.Clamp(num / trophyForGold * 100f, 0f, 100f);
-					instance.ReportAchievement("trophyRealMole", num2);
+					float percent = Mathf.Clamp(moleCount / trophyForGold * 100f, 0f, 100f);
+					socialManager.ReportAchievement("trophyRealMole", percent);
 				}
 				// Reported after the progressive value, so in progressive mode a report of 1
 				// follows the percentage.
@@ -147,7 +147,7 @@ public class Mole : ObjectBase
 				case 50:
 					if (!Singleton<SocialManager>.Instance.IsProgressive)
 					{
-						instance.ReportAchievement("trophyRealMole", 100.0);
+						socialManager.ReportAchievement("trophyRealMole", 100.0);
 					}
 					profileData.UnlockTrophy("trophyRealMole", 3);
 					break;
@@ -156,13 +156,13 @@ public class Mole : ObjectBase
 			else
 			{
 				profileData.TrophyData.TrophyCEMoleCount++;
-				SocialManager instance2 = Singleton<SocialManager>.Instance;
+				SocialManager socialManager = Singleton<SocialManager>.Instance;
 				if (Singleton<SocialManager>.Instance.IsProgressive)
 				{
-					float num3 = profileData.TrophyData.TrophyCEMoleCount;
-					float trophyForGold2 = Singleton<BalanceManager>.Instance.GetTrophyByRealId("trophyCEMole").TrophyForGold;
-					float num4 = Mathf.Clamp(num3 / trophyForGold2 * 100f, 0f, 100f);
-					instance2.ReportAchievement("trophyCEMole", num4);
+					float moleCount = profileData.TrophyData.TrophyCEMoleCount;
+					float trophyForGold = Singleton<BalanceManager>.Instance.GetTrophyByRealId("trophyCEMole").TrophyForGold;
+					float percent = Mathf.Clamp(moleCount / trophyForGold * 100f, 0f, 100f);
+					socialManager.ReportAchievement("trophyCEMole", percent);
 				}
 				Singleton<SocialManager>.Instance.ReportAchievement("trophyCEMole", 1.0);
 				switch (profileData.TrophyData.TrophyCEMoleCount)
@@ -176,7 +176,7 @@ public class Mole : ObjectBase
 				case 10:
 					if (!Singleton<SocialManager>.Instance.IsProgressive)
 					{
-						instance2.ReportAchievement("trophyCEMole", 100.0);
+						socialManager.ReportAchievement("trophyCEMole", 100.0);
 					}
 					profileData.UnlockTrophy("trophyCEMole", 3);
 					break;
