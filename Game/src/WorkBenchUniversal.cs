@@ -218,13 +218,13 @@ public class WorkBenchUniversal : WorkBench
         // Only the chosen type carries m_GainValue; rock and wood are then swapped.
         int[] ret = new int[5];
 
-        int tmp = m_AvailableResources[(ResourceLevel - 1)];
-        ret[tmp] = m_GainValue;
+        int gainedResource = m_AvailableResources[(ResourceLevel - 1)];
+        ret[gainedResource] = m_GainValue;
 
-        int tmp1 = ret[(int)ResourceType.Rock];
-        int tmp2 = ret[(int)ResourceType.Wood];
-        ret[(int)ResourceType.Rock] = tmp2;
-        ret[(int)ResourceType.Wood] = tmp1;
+        int rockAmount = ret[(int)ResourceType.Rock];
+        int woodAmount = ret[(int)ResourceType.Wood];
+        ret[(int)ResourceType.Rock] = woodAmount;
+        ret[(int)ResourceType.Wood] = rockAmount;
 
         return ret;
     }
