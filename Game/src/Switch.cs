@@ -46,16 +46,14 @@ public class Switch : Obstacle
 
     private void OnNormalActionFinish()
     {
-        bool played = false;
-        // played is set only when at least one gate exists, so the gate sound needs a non-empty
-        // list.
+        bool anyGateOpened = false;
         foreach (var showGate in m_GateObjects)
         {
             showGate.makeAlive();
-            played = true;
+            anyGateOpened = true;
         }
 
-        if (played)
+        if (anyGateOpened)
         {
             Singleton<AudioManager>.Instance.PlayFX(@"g_special_gate_open", transform, 1.0f);
         }
