@@ -133,22 +133,19 @@ public class TrophyDesc : MonoBehaviour
 
         if (IsUnlockTextVisible)
         {
-            Single temp = offset.y;
             Bounds midBounds = m_WhatFor.GetComponent<Renderer>().bounds;
             Vector3 midBoundsSize = midBounds.size;
-            offset.y = temp + (midBoundsSize.y + m_LabelSpacingFactor);
+            offset.y += midBoundsSize.y + m_LabelSpacingFactor;
             m_Unlock.transform.localPosition -= offset;
-            Single temp2 = offset.y;
             Bounds thirdBounds = m_Unlock.GetComponent<Renderer>().bounds;
             Vector3 thirdBoundsSize = thirdBounds.size;
-            offset.y = temp2 + thirdBoundsSize.y;
+            offset.y += thirdBoundsSize.y;
         }
         else
         {
-            Single temp = offset.y;
             Bounds midBounds = m_WhatFor.GetComponent<Renderer>().bounds;
             Vector3 midBoundsSize = midBounds.size;
-            offset.y = temp + midBoundsSize.y;
+            offset.y += midBoundsSize.y;
         }
 
         // Half the span from the title top to the lowest block's bottom, used to center the stack
