@@ -137,7 +137,7 @@ public class SortedRaycastManager : Singleton<SortedRaycastManager>
         bool mouseDown  = Input.GetMouseButtonDown(0);
         bool mouseUp    = Input.GetMouseButtonUp(0);
         // Right button release, which removes the last link of the chain.
-        bool mouse      = Input.GetMouseButtonUp(1);
+        bool rightMouseUp = Input.GetMouseButtonUp(1);
         
         m_LastActiveObject  = m_ActiveObject;
         m_ActiveObject      = Raycast();
@@ -174,7 +174,7 @@ public class SortedRaycastManager : Singleton<SortedRaycastManager>
             m_MouseDownObject = m_ActiveObject;
         }
 
-        if(mouse == true)
+        if(rightMouseUp == true)
         {
             Singleton<ChainManager>.Instance.RemoveLastFromChainList();
         }
