@@ -130,10 +130,10 @@ public class LevelInfo : MonoBehaviour {
 
         // The chest sprite is set only for types 1 and 2; any other value keeps whatever sprite
         // the icon already had.
-        if ( levelData.ChestType == 1 ) {
+        if ( levelData.ChestType == (int)LevelManager.CHEST_TYPE.Silver ) {
             m_IconChest.sprite = m_IconChestSilverSprite;
         }
-        else if ( levelData.ChestType == 2 ) {
+        else if ( levelData.ChestType == (int)LevelManager.CHEST_TYPE.Gold ) {
             m_IconChest.sprite = m_IconChestGoldSprite;
         }
 
