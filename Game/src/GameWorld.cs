@@ -338,7 +338,7 @@ public class GameWorld : StateBehaviour
         TutorialOpen = false;
         // Difficulty 0 is casual, which starts with the clock stopped. 1 and 2 select the normal
         // and harder times in Start.
-        if (Singleton<SaveManager>.Instance.ProfileData.DifficultyMode == 0)
+        if (Singleton<SaveManager>.Instance.ProfileData.DifficultyMode == (int)SaveManager.DifficultyModes.RelaxedMode)
             m_IsTimeStopped = true;
         else
             m_IsTimeStopped = false;
@@ -397,7 +397,7 @@ public class GameWorld : StateBehaviour
         else
             m_WaterTanksPresent = false;
 
-        if (Singleton<SaveManager>.Instance.ProfileData.DifficultyMode == 0)
+        if (Singleton<SaveManager>.Instance.ProfileData.DifficultyMode == (int)SaveManager.DifficultyModes.RelaxedMode)
             CasualModeHack();
     }
 
@@ -407,7 +407,7 @@ public class GameWorld : StateBehaviour
 
         LevelManager.LevelData levelData = Singleton<LevelManager>.Instance.CurrentLevel;
         Shader.WarmupAllShaders();
-        if (Singleton<SaveManager>.Instance.ProfileData.DifficultyMode == 2)
+        if (Singleton<SaveManager>.Instance.ProfileData.DifficultyMode == (int)SaveManager.DifficultyModes.ExpertMode)
         {
             // Only the time-of-day part of the parsed string is used, so "00:05:00" becomes 300
             // seconds. The date part is discarded, which means a limit of 24 hours or more can't
@@ -417,7 +417,7 @@ public class GameWorld : StateBehaviour
             m_TimeOffset = 0;
             m_IngameMenu.Clock.Initialize(m_LevelTime, m_LevelExpertTime);
         }
-        else if (Singleton<SaveManager>.Instance.ProfileData.DifficultyMode == 1)
+        else if (Singleton<SaveManager>.Instance.ProfileData.DifficultyMode == (int)SaveManager.DifficultyModes.TimedMode)
         {
             m_LevelTime = (float)DateTime.Parse(levelData.Time).TimeOfDay.TotalSeconds;
             m_LevelExpertTime = (float)DateTime.Parse(levelData.Expert).TimeOfDay.TotalSeconds;
@@ -431,7 +431,7 @@ public class GameWorld : StateBehaviour
             // clock with no limit.
             if (CoinFrenzy || AnimalFrenzy)
             {
-                if (Singleton<SaveManager>.Instance.ProfileData.DifficultyMode == 0)
+                if (Singleton<SaveManager>.Instance.ProfileData.DifficultyMode == (int)SaveManager.DifficultyModes.RelaxedMode)
                 {
                     if (CoinFrenzy || AnimalFrenzy) m_IsTimeStopped = false;
                     m_LevelTime = (float)DateTime.Parse(levelData.Time).TimeOfDay.TotalSeconds;

@@ -28,9 +28,9 @@ public class MoleSpawner : MonoBehaviour
 		{
 			return;
 		}
-		// In difficulty modes other than 0, moles stop appearing once the level timer reaches
+		// In difficulty modes other than relaxed, moles stop appearing once the level timer reaches
 		// zero.
-		if (Singleton<SaveManager>.Instance.ProfileData.DifficultyMode != 0)
+		if (Singleton<SaveManager>.Instance.ProfileData.DifficultyMode != (int)SaveManager.DifficultyModes.RelaxedMode)
 		{
 			if (GameWorld.Instance.TimeLeft <= 0f)
 			{
