@@ -102,7 +102,7 @@ public class ChainManager : Singleton<ChainManager>
     /// </summary>
     public bool startNextChainedTask(CreatureBase creature)
     {
-        if (creature.m_ExpertType != 0) { return false; }
+        if (creature.m_ExpertType != CreatureBase.ExpertType.None) { return false; }
         if (GameWorld.Instance.IsScaredMode && creature.CanBeScared) { return false;}
         if(m_ChainList.Count>0)
         {
