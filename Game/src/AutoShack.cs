@@ -192,7 +192,7 @@ public class AutoShack : Creaturestand
         if (m_AutoWorker == null)
         {
             // The worker spawns at neighbour 0 of the hut's field.
-            GameObject autoWorker = Instantiate(m_spawnPrefab, ParentField.getNeighbor(0).GetComponent<Transform>().position, Quaternion.identity) as GameObject;
+            GameObject autoWorker = Instantiate(m_spawnPrefab, ParentField.getNeighbor(D.NORTH).GetComponent<Transform>().position, Quaternion.identity) as GameObject;
             CreatureBase autoPawn = autoWorker.GetComponent<CreatureBase>();
 
             autoPawn.setHome(m_HomeObject);

@@ -81,7 +81,7 @@ public class Creaturestand : LevelingObstacle
 	/// </summary>
 	protected virtual void SpawnCreature(bool init = false)
 	{	
-		GameObject creature = Instantiate(m_spawnPrefab, ParentField.getNeighbor(0).GetComponent<Transform>().position, Quaternion.identity) as GameObject;
+		GameObject creature = Instantiate(m_spawnPrefab, ParentField.getNeighbor(D.NORTH).GetComponent<Transform>().position, Quaternion.identity) as GameObject;
 		CreatureBase creatureBase = creature.GetComponent<CreatureBase>();
 		creatureBase.setHome(m_HomeObject);
 		creatureBase.ParentField = ParentField;

@@ -713,7 +713,7 @@ public class ExpertShack : Creaturestand
         m_SwitchingHour = true;
 
         // The creature spawns on neighbor 0 of the parent field.
-        Transform neighbor = ParentField.getNeighbor(0).GetComponent<Transform>();
+        Transform neighbor = ParentField.getNeighbor(D.NORTH).GetComponent<Transform>();
         var creatureObject = Instantiate(m_spawnPrefab, neighbor.position, Quaternion.identity) as GameObject;
         var creature = creatureObject.GetComponent<CreatureBase>();
 
