@@ -549,7 +549,7 @@ public class IngameMenu : MonoBehaviour
                // Index 3 of the special values is doubled in the caller's own array, so the caller
                // sees the doubled value after this returns, and it is doubled again on every call
                // that passes the same array.
-               if (i == 3 && BonusMenu.DoubleCoins)
+               if (i == (int)SpecialResourceType.Score && BonusMenu.DoubleCoins)
                 {
                     valuesSpecial[i] = valuesSpecial[i] * 2;
                 }

@@ -279,12 +279,12 @@ public class IngameSubtitles : MonoBehaviour
                 // Special cost slot 4 is read as TNT and slot 5 as oxygen; the costs are stored as
                 // negative numbers, so the missing amount is -cost - stock, e.g. cost -3 with 1
                 // held gives 2.
-                if (obj.getObjectSpecialCosts()[4] == 0)
+                if (obj.getObjectSpecialCosts()[(int)SpecialResourceType.TNT] == 0)
                     continue;
                 if (resFrame.transform.parent == null)
                     continue;
 
-                amount = -obj.getObjectSpecialCosts()[4]
+                amount = -obj.getObjectSpecialCosts()[(int)SpecialResourceType.TNT]
                     - Singleton<ResourceManager>.Instance.GetSpecialResource(SpecialResourceType.Tnt);
 
                 if (amount <= 0)
@@ -294,12 +294,12 @@ public class IngameSubtitles : MonoBehaviour
             }
             else if (i == m_ResourceFrames.Length - 1)
             {
-                if(obj.getObjectSpecialCosts()[5] == 0)
+                if(obj.getObjectSpecialCosts()[(int)SpecialResourceType.Oxygen] == 0)
                     continue;
                 if(resFrame.transform.parent == null)
                     continue;
 
-                le = -obj.getObjectSpecialCosts()[5]
+                le = -obj.getObjectSpecialCosts()[(int)SpecialResourceType.Oxygen]
                     - Singleton<ResourceManager>.Instance.GetSpecialResource(SpecialResourceType.Oxygen);
 
                 if (le <= 0)
