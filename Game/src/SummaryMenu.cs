@@ -1079,11 +1079,11 @@ public class SummaryMenu : MonoBehaviour
                     {
                         // Plants at frames 1–3 get half the bonus, rounded down. A bonus of 25
                         // gives 12, while frame 4 or higher gives the full 25.
-                        specialBonus[3] = (int)Mathf.Floor(m_AnimalFrenzyPlantBonusScore / 2f);
+                        specialBonus[(int)SpecialResourceType.Score] = (int)Mathf.Floor(m_AnimalFrenzyPlantBonusScore / 2f);
                     }
                     else
                     {
-                        specialBonus[3] = m_AnimalFrenzyPlantBonusScore;
+                        specialBonus[(int)SpecialResourceType.Score] = m_AnimalFrenzyPlantBonusScore;
                     }
                     Singleton<ResourceManager>.Instance.AddSpecialResources(specialBonus, plants[i].gameObject);
                 }

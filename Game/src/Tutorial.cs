@@ -915,7 +915,7 @@ public class Tutorial : MonoBehaviour
 
                 // Costs are stored as negative numbers, so a tool cost of -3 needs at least 3
                 // tools.
-                if (-costs[0] > ResourceManager.Instance.GetResource(ResourceType.Tool))
+                if (-costs[(int)ResourceType.Tool] > ResourceManager.Instance.GetResource(ResourceType.Tool))
                 {
                     List<string> objs = new List<string>();
                     ObjectBase plantObject = GameObject.Find("toolResStand").GetComponent<ObjectBase>();
@@ -931,7 +931,7 @@ public class Tutorial : MonoBehaviour
                         ShowInfoTapOrClick("tut_a01_10b", m_a01TutWindowPosition, objs, false, true);
                     }
                 }
-                else if (-costs[1] > ResourceManager.Instance.GetResource(ResourceType.Seed))
+                else if (-costs[(int)ResourceType.Seed] > ResourceManager.Instance.GetResource(ResourceType.Seed))
                 {
                     ObjectBase seedObject = GameObject.Find("seedRes").GetComponent<ObjectBase>();
                     if (seedObject.isDead()) 
