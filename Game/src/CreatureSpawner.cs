@@ -32,8 +32,7 @@ public class CreatureSpawner : StateBehaviour
 	}
 	protected virtual CreatureBase SpawnCreature()
 	{
-		CreatureBase result = null;
-		return result;
+		return null;
 	}
 	protected virtual void OnDestroy()
 	{
