@@ -123,7 +123,7 @@ public class Boat : ObjectBase
             direction = direction - 16;
         m_FrameAssist.Frame = direction;
         // The wake rotation is derived from the frame index so it follows the hull.
-        m_Wake.startRotation = ((float)(Mathf.Deg2Rad) * (direction * -22.5f - 90));
+        m_Wake.startRotation = (Mathf.Deg2Rad * (direction * -22.5f - 90));
     }
 
     public void rotateForJobBy90Deg()

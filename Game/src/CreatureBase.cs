@@ -1677,7 +1677,7 @@ public class CreatureBase : StateBehaviour
 	{
 		// Creatures whose home name contains "Switch" are blocked from further actions when sent
 		// home.
-		if (((GameObject)m_Home.gameObject).name.Contains("Switch"))
+		if (m_Home.gameObject.name.Contains("Switch"))
 		{
 			BlockActions = true;
 		}

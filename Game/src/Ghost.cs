@@ -170,7 +170,7 @@ public class Ghost : ObstacleCreature
 			float trophies = BalanceManager.Instance.GetTrophyByRealId("trophyCEGhost").TrophyForGold;
 			// Progress as a percentage of the gold threshold, clamped; e.g. 5 kills with a
 			// threshold of 20 reports 25.
-			float percent = Mathf.Clamp((float)progress / trophies * 100f, 0, 100);
+			float percent = Mathf.Clamp(progress / trophies * 100f, 0, 100);
 			socialManager.ReportAchievement("trophyCEGhost", percent);
 		}
 

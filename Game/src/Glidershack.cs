@@ -37,7 +37,7 @@ public class Glidershack : Obstacle
 		{
 			float progress = saveData.TrophyData.TrophyGlidershackCount;
 			float trophies = BalanceManager.Instance.GetTrophyByRealId("trophyRealGlider").TrophyForGold;
-			float percent = Mathf.Clamp((float)progress / trophies * 100f, 0, 100);
+			float percent = Mathf.Clamp(progress / trophies * 100f, 0, 100);
 			socialManager.ReportAchievement("trophyRealGlider", percent);
 		}
 

@@ -34,7 +34,7 @@ public class PreLoadingSplashManager : Singleton<PreLoadingSplashManager>
 	{
 		if (m_LoadingSplash == null && m_LoadingSplashPrefab != null && Application.loadedLevelName != "splashScreen")
 		{
-			m_LoadingSplash = (GameObject)Instantiate(m_LoadingSplashPrefab);
+			m_LoadingSplash = Instantiate(m_LoadingSplashPrefab);
 			DontDestroyOnLoad(m_LoadingSplash);
 		}
 		if (m_LoadingSplash != null)

@@ -48,7 +48,7 @@ public class ProgressBar : MonoBehaviour
         m_GoldenBar.transform.localScale = new Vector3(0, m_GoldenBar.transform.localScale.y, m_GoldenBar.transform.localScale.z); //inicjalizacja paska - pusty
         // The bar starts empty at the left edge, e.g. width 100 puts it 50 units left of centre;
         // SetTime slides it to centre while scaling x to 1, so it grows rightwards.
-        m_GoldenBar.transform.position = new Vector3(-(float) m_Width/2, 0, 0) + transform.position;
+        m_GoldenBar.transform.position = new Vector3(-m_Width/2, 0, 0) + transform.position;
         m_isStand = false;
     }
 

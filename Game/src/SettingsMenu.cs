@@ -185,9 +185,9 @@ public class SettingsMenu : MonoBehaviour
 	/// </summary>
 	private void OnProfileChanged() 
 	{
-		m_VOSlider.SliderValue = (float)Singleton<SaveManager>.Instance.ProfileData.VOVolume;
-		m_MusicSlider.SliderValue = (float)Singleton<SaveManager>.Instance.ProfileData.MusicVolume;
-		m_SoundSlider.SliderValue = (float)Singleton<SaveManager>.Instance.ProfileData.SoundVolume;
+		m_VOSlider.SliderValue = Singleton<SaveManager>.Instance.ProfileData.VOVolume;
+		m_MusicSlider.SliderValue = Singleton<SaveManager>.Instance.ProfileData.MusicVolume;
+		m_SoundSlider.SliderValue = Singleton<SaveManager>.Instance.ProfileData.SoundVolume;
 		m_ToggleMusicButton.UpdateTick(Singleton<SaveManager>.Instance.ProfileData.MuteMusic);
 		m_ToggleFXButton.UpdateTick (Singleton<SaveManager> .Instance.ProfileData.MuteSound);
 		m_ToggleVOButton.UpdateTick (Singleton<SaveManager> .Instance.ProfileData.MuteVO);

@@ -255,7 +255,7 @@ public class Van : Obstacle
 		} else {
 			// First throws if no prefab has the name headName, so "worker" and every
 			// "worker"+character must exist in m_spawnPrefabs.
-			newObj = Instantiate (((UnityEngine.Object[])m_spawnPrefabs).First (x => x.name == headName), freeField.transform.position, Quaternion.identity) as GameObject;
+			newObj = Instantiate (m_spawnPrefabs.First (x => x.name == headName), freeField.transform.position, Quaternion.identity) as GameObject;
 		}
 		Worker newMainBase = newObj.GetComponent<Worker> ();
 		newMainBase.setHome (m_HomeObject);
