@@ -207,25 +207,25 @@ public class GameWorld : StateBehaviour
         set { m_bExploraPuzzleSolved = value; }
     }
 
-    int m_bExploraIgnore = 0;
+    int m_ExploraIgnore = 0;
     public int ExploraIgnore
     {
-        get { return m_bExploraIgnore; }
-        set { m_bExploraIgnore = value; }
+        get { return m_ExploraIgnore; }
+        set { m_ExploraIgnore = value; }
     }
 
-    int m_bExploraModeTrophyPuzzleCounter = 0;
+    int m_ExploraModeTrophyPuzzleCounter = 0;
     public int ExploraModeTrophyPuzzleCounter
     {
-        get { return m_bExploraModeTrophyPuzzleCounter; }
-        set { m_bExploraModeTrophyPuzzleCounter = value; }
+        get { return m_ExploraModeTrophyPuzzleCounter; }
+        set { m_ExploraModeTrophyPuzzleCounter = value; }
     }
 
-    int m_bThiefModeTrophyCaughtCounter = 0;
+    int m_ThiefModeTrophyCaughtCounter = 0;
     public int ThiefModeTrophyCaughtCounter
     {
-        get { return m_bThiefModeTrophyCaughtCounter; }
-        set { m_bThiefModeTrophyCaughtCounter = value; }
+        get { return m_ThiefModeTrophyCaughtCounter; }
+        set { m_ThiefModeTrophyCaughtCounter = value; }
     }
 
     int m_iTrophyStandLevelFourCount = 0;
@@ -361,7 +361,7 @@ public class GameWorld : StateBehaviour
             m_bExploraMode = true;
             m_bExploraPuzzleSolved = false;
             ThiefModeTrophyCaughtCounter = 0;
-            m_bExploraIgnore = 0;
+            m_ExploraIgnore = 0;
             // The guard list exists only in Thief Mode, so ThiefMode_CheckCatchToleration must
             // only be called there.
             m_ThiefModeSecurityGuards = new List<SecurityguardThiefMode>();
