@@ -19,8 +19,8 @@ public class Demostand : Creaturestand
 	#region Behaviour Methods
 	protected override void Awake()
 	{
-		Transform garbClips = transform.FindChild("Counter");
-		m_CounterAssist = garbClips.GetComponent<FrameAssist>();
+		Transform counter = transform.FindChild("Counter");
+		m_CounterAssist = counter.GetComponent<FrameAssist>();
 
 		m_tntCnt = 0;
 		m_isComming = 0;
