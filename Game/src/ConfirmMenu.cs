@@ -18,20 +18,20 @@ public class ConfirmMenu : MonoBehaviour
 
         // Only direct children are searched by name; missing "confirmYes" or "confirmNo" children
         // leave the behaviours null and the swap below throws.
-        foreach (Transform parent in gameObject.transform)
+        foreach (Transform child in gameObject.transform)
         {
-            switch (parent.name)
+            switch (child.name)
             {
                 case "confirmYes":
-                    parent.GetComponentInChildren<TextMeshPro>().text = lang.GetText("confirmYes");
-                    m_YesBehavior = parent.GetComponentInChildren<GuiBehavior>();
+                    child.GetComponentInChildren<TextMeshPro>().text = lang.GetText("confirmYes");
+                    m_YesBehavior = child.GetComponentInChildren<GuiBehavior>();
                     break;
                 case "confirmNo":
-                    parent.GetComponentInChildren<TextMeshPro>().text = lang.GetText("confirmNo");
-                    m_NoBehavior = parent.GetComponentInChildren<GuiBehavior>();
+                    child.GetComponentInChildren<TextMeshPro>().text = lang.GetText("confirmNo");
+                    m_NoBehavior = child.GetComponentInChildren<GuiBehavior>();
                     break;
                 case "confirmText":
-                    m_ConfirmText = parent.GetComponentInChildren<TextMeshPro>();
+                    m_ConfirmText = child.GetComponentInChildren<TextMeshPro>();
                     break;
             }//End of switch case
         }//End of foreach
