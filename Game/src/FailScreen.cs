@@ -107,9 +107,9 @@ public class FailScreen : MonoBehaviour
         }
 
         // Colliders are switched along with visibility so hidden buttons cannot be clicked.
-        foreach (Collider2D guiBehavior in gameObject.transform.GetComponentsInChildren<Collider2D>())
+        foreach (Collider2D collider in gameObject.transform.GetComponentsInChildren<Collider2D>())
         {
-            guiBehavior.enabled = isTrue;
+            collider.enabled = isTrue;
         }
 
         m_Visible = isTrue;
