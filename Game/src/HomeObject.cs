@@ -76,19 +76,19 @@ public class HomeObject : MonoBehaviour
         {
             return;
         }
-        float currentXOffset = 0;
+        float atHomeCount = 0;
         foreach (CreatureBase inhabitant in m_Inhabitants)
         {
             if(inhabitant.IsAtHome)
             {
-                currentXOffset++;
+                atHomeCount++;
             }
         }
         CreatureBase creatureRef;
         GameObject headObject;
         // Starting offset centres the row. Example: 3 at home with spacing 2 starts at -3 and
         // places heads at -3, -1 and 1.
-        float currentHeadOffset = -currentXOffset / 2 * m_XHeadSpace;
+        float currentHeadOffset = -atHomeCount / 2 * m_XHeadSpace;
         for (int headId = 0; headId < m_Heads.Count; headId++)
         {
             headObject = m_Heads[headId];
