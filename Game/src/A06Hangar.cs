@@ -10,7 +10,7 @@ public class A06Hangar : MonoBehaviour
   private GameObject m_hangarMap;
   private GameObject m_hangarNoMap;
   private float SHOWING_TIME = 0.5f;
-  private int m_type;
+  private int m_step;
 
   private void Awake()
   {
@@ -43,7 +43,7 @@ public class A06Hangar : MonoBehaviour
     
     }
 
-    m_type = 1;
+    m_step = 1;
   }
 
 	// Use this for initialization
@@ -113,17 +113,17 @@ public class A06Hangar : MonoBehaviour
 
   public void HangarContinue()
   {
-    if (m_type == 1)
+    if (m_step == 1)
       StartShowingHangar();
-    else if (m_type == 2)
+    else if (m_step == 2)
       ShowHangar();
-    else if (m_type == 3)
+    else if (m_step == 3)
       HideMap();
-    else if (m_type == 4)
+    else if (m_step == 4)
       StartHidingHangar();
-    else if (m_type == 5)
+    else if (m_step == 5)
       HideHangar();
     // Past step 5 the counter keeps growing and later calls do nothing.
-    m_type++;
+    m_step++;
   }
 }
