@@ -76,10 +76,10 @@ public class LevelingObstacle : Obstacle
 
 	public override void Load(StateContext ctx)
 	{
-		int num = Convert.ToInt32(ctx["level"]);
-		if (m_level != num)
+		int savedLevel = Convert.ToInt32(ctx["level"]);
+		if (m_level != savedLevel)
 		{
-			setLevel(num, false);
+			setLevel(savedLevel, false);
 		}
 		base.Load(ctx);
 	}
@@ -119,14 +119,14 @@ public class LevelingObstacle : Obstacle
 		{
 			SaveData profileData = Singleton<SaveManager>.Instance.ProfileData;
 			profileData.TrophyData.TrophyUpgradesCount++;
-			SocialManager instance = Singleton<SocialManager>.Instance;
+			SocialManager socialManager = Singleton<SocialManager>.Instance;
 			if (Singleton<SocialManager>.Instance.IsProgressive)
 			{
-				float num = profileData.TrophyData.TrophyUpgradesCount;
+				float upgradesCount = profileData.TrophyData.TrophyUpgradesCount;
 				float trophyForGold = Singleton<BalanceManager>.Instance.GetTrophyByRealId("trophyRealUpgrades").TrophyForGold;
 				// Progress percentage, e.g. 50 upgrades with TrophyForGold 250 reports 20.
-				float num2 = Mathf.Clamp(num / trophyForGold * 100f, 0f, 100f);
-				instance.ReportAchievement("trophyRealUpgrades", num2);
+				float percent = Mathf.Clamp(upgradesCount / trophyForGold * 100f, 0f, 100f);
+				socialManager.ReportAchievement("trophyRealUpgrades", percent);
 			}
 			// Exact equality means each tier unlocks only on the completion that reaches that
 			// count.
@@ -141,7 +141,7 @@ public class LevelingObstacle : Obstacle
 			case 250:
 				if (!Singleton<SocialManager>.Instance.IsProgressive)
 				{
-					instance.ReportAchievement("trophyRealUpgrades", 100.0);
+					socialManager.ReportAchievement("trophyRealUpgrades", 100.0);
 				}
 				profileData.UnlockTrophy("trophyRealUpgrades", 3);
 				break;
