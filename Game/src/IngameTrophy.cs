@@ -69,19 +69,19 @@ public class IngameTrophy : MonoBehaviour
 			m_TrophyQueue.Enqueue(trophyInfo);
 			return;
 		}
-		LangManager instance = Singleton<LangManager>.Instance;
-		Sprite[] array = Resources.LoadAll<Sprite>("game/assets/common/images/trophies/" + trophyRealName + "_3x1");
+		LangManager langManager = Singleton<LangManager>.Instance;
+		Sprite[] trophySprites = Resources.LoadAll<Sprite>("game/assets/common/images/trophies/" + trophyRealName + "_3x1");
 		// A missing sprite sheet drops the request without setting Shown, so the queue is not
 		// advanced by this call.
-		if (array.Length == 0)
+		if (trophySprites.Length == 0)
 		{
 			Debug.LogError("ERROR! There is no " + trophyRealName + "_3x1 asset");
 			return;
 		}
-		m_TrophyIcon.GetComponentInChildren<FrameAssist>().Frames = array;
+		m_TrophyIcon.GetComponentInChildren<FrameAssist>().Frames = trophySprites;
 		// Level is 1-based: level 1 uses frame 0, and a level above the sheet's frame count
 		// throws.
-		m_TrophyIcon.GetComponent<SpriteRenderer>().sprite = array[level - 1];
+		m_TrophyIcon.GetComponent<SpriteRenderer>().sprite = trophySprites[level - 1];
 		if (trophyRealName.Contains("CE"))
 		{
 			m_TrophyIcon.transform.localScale = new Vector3(0.5f, 0.5f, 1f);
@@ -90,7 +90,7 @@ public class IngameTrophy : MonoBehaviour
 		{
 			m_TrophyIcon.transform.localScale = new Vector3(1f, 1f, 1f);
 		}
-		m_TrophyTitleTextObj.text = instance.GetText(trophyRealName + "Name" + level);
+		m_TrophyTitleTextObj.text = langManager.GetText(trophyRealName + "Name" + level);
 		Singleton<AudioManager>.Instance.PlayFX("g_achievement", base.transform.position);
 		showComponents(true);
 		Shown = true;
