@@ -368,16 +368,16 @@ public class Chapel : Obstacle {
 		    var save = Singleton<SaveManager>.Instance.ProfileData;
 		    save.TrophyData.TrophyAltarCount++;
             
-		    var soc = Singleton<SocialManager>.Instance;
+		    var socialManager = Singleton<SocialManager>.Instance;
 		    if (Singleton<SocialManager>.Instance.IsProgressive)
 		    {
-		        float temp = save.TrophyData.TrophyAltarCount;
-                float trophy_max = Singleton<BalanceManager>.Instance.GetTrophyByRealId("trophyRealAltar").TrophyForGold;
+		        float altarCount = save.TrophyData.TrophyAltarCount;
+                float trophyForGold = Singleton<BalanceManager>.Instance.GetTrophyByRealId("trophyRealAltar").TrophyForGold;
 		        // Progress in percent, e.g. 10 uses against a gold threshold of 50 gives 20,
 		        // clamped to 0-100.
-		        float data = Mathf.Clamp(((temp / trophy_max) * 100f), 0f, 100f);
+		        float percent = Mathf.Clamp(((altarCount / trophyForGold) * 100f), 0f, 100f);
 
-		        soc.ReportAchievement("trophyRealAltar", data, true);
+		        socialManager.ReportAchievement("trophyRealAltar", percent, true);
 		    }
 
 		    // Tiers unlock on exact counts 1, 20 and 50, so each tier unlocks once, when the count
@@ -394,7 +394,7 @@ public class Chapel : Obstacle {
 
                 case 50:
                     if (!Singleton<SocialManager>.Instance.IsProgressive)
-                        soc.ReportAchievement("trophyRealAltar", 100, true);
+                        socialManager.ReportAchievement("trophyRealAltar", 100, true);
                     save.UnlockTrophy("trophyRealAltar", 3);
                     break;
 			}
