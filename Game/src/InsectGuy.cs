@@ -18,7 +18,7 @@ public class InsectGuy : Worker
 		if (m_ExpertType == ExpertType.Insect)
 		{
 			List<Wasp> wasps;
-			GetBurglarList(out wasps);
+			GetWaspList(out wasps);
 			if (wasps.Count != 0)
 			{
 				Wasp wasp;
@@ -49,18 +49,18 @@ public class InsectGuy : Worker
 	private void FindShortestPath(out Wasp wasp, List<Wasp> wasps)
 	{
 		wasp = null;
-		float num = float.MaxValue;
-		foreach (Wasp wasp2 in wasps)
+		float shortestDistance = float.MaxValue;
+		foreach (Wasp candidate in wasps)
 		{
-			if (wasp2.ObstacleCreatureFake.FakeDead && findPath(wasp2.ObstacleCreatureFake, true))
+			if (candidate.ObstacleCreatureFake.FakeDead && findPath(candidate.ObstacleCreatureFake, true))
 			{
 				// m_cachedDistanceToTarget is read right after findPath, which it depends on for
 				// this wasp.
 				float cachedDistanceToTarget = m_cachedDistanceToTarget;
-				if (num > cachedDistanceToTarget)
+				if (shortestDistance > cachedDistanceToTarget)
 				{
-					num = cachedDistanceToTarget;
-					wasp = wasp2;
+					shortestDistance = cachedDistanceToTarget;
+					wasp = candidate;
 				}
 			}
 		}
@@ -70,14 +70,13 @@ public class InsectGuy : Worker
 	/// Every object tagged "Wasp" is expected to carry a Wasp component; one without it adds a null
 	/// entry.
 	/// </summary>
-	private void GetBurglarList(out List<Wasp> wasps)
+	private void GetWaspList(out List<Wasp> wasps)
 	{
-		GameObject[] array = GameObject.FindGameObjectsWithTag("Wasp");
+		GameObject[] waspObjects = GameObject.FindGameObjectsWithTag("Wasp");
 		wasps = new List<Wasp>();
-		GameObject[] array2 = array;
-		foreach (GameObject gameObject in array2)
+		foreach (GameObject waspObject in waspObjects)
 		{
-			wasps.Add(gameObject.GetComponent<Wasp>());
+			wasps.Add(waspObject.GetComponent<Wasp>());
 		}
 	}
 }
