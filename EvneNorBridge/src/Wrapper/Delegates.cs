@@ -123,74 +123,74 @@ namespace EvneNor.Bridge.Wrapper {
 		}
 
 		public IntPtr Display_CreateImage( int width, int height, int format, IntPtr data, int size ) {
-			return ToPtr( m_Renderer.CreateImage( width, height, format, ToIntPtr( data ), size ) );
+			return m_Renderer.CreateImage( width, height, format, data, size );
 		}
 
 		public bool Display_UpdateImage( IntPtr image, Rect rect, IntPtr data, int size ) {
-			return m_Renderer.UpdateImage( ToIntPtr( image ), CastSameType<Rect, Rect>( rect ), ToIntPtr( data ), size );
+			return m_Renderer.UpdateImage( image, rect, data, size );
 		}
 
 		public void Display_DestroyImage( IntPtr image ) {
-			m_Renderer.DestroyImage( ToIntPtr( image ) );
+			m_Renderer.DestroyImage( image );
 		}
 
 		public void Display_DrawImage( IntPtr image, Matrix4 matrix, Rect rect, Color color ) {
-			m_Renderer.DrawImage( ToIntPtr( image ), CastSameType<Matrix4, Matrix4>( matrix ), CastSameType<Rect, Rect>( rect ), CastSameType<Color, Color>( color ) );
+			m_Renderer.DrawImage( image, matrix, rect, color );
 		}
 
 		public void Display_DrawPrimitive( IntPtr image, Matrix4 matrix, IntPtr vertices, IntPtr texCoords, IntPtr colors, int vertexCount ) {
-			m_Renderer.DrawPrimitive( ToIntPtr( image ), CastSameType<Matrix4, Matrix4>( matrix ), ToIntPtr( vertices ), ToIntPtr( texCoords ), ToIntPtr( colors ), vertexCount );
+			m_Renderer.DrawPrimitive( image, matrix, vertices, texCoords, colors, vertexCount );
 		}
 
 		public void Display_DrawPrimitiveIndexed( IntPtr image, Matrix4 matrix, IntPtr vertices, IntPtr texCoords, IntPtr colors, int vertexCount, IntPtr indices, int indexCount ) {
-			m_Renderer.DrawPrimitiveIndexed( ToIntPtr( image ), CastSameType<Matrix4, Matrix4>( matrix ), ToIntPtr( vertices ), ToIntPtr( texCoords ), ToIntPtr( colors ), vertexCount, ToIntPtr( indices ), indexCount );
+			m_Renderer.DrawPrimitiveIndexed( image, matrix, vertices, texCoords, colors, vertexCount, indices, indexCount );
 		}
 
 		public void UI_OnDismiss( IntPtr handler ) {
 			// The handler pointer is resolved through NativeEventHandler, so it must be a handle
 			// produced for the same handler interface.
-			var nativeHandler = NativeEventHandler<API.IUIEventHandler>.FromNativeHandle( ToIntPtr( handler ) );
+			var nativeHandler = NativeEventHandler<API.IUIEventHandler>.FromNativeHandle( handler );
 			nativeHandler.Handler.OnDismiss();
 		}
 
 		public void UI_OnButtonPress( IntPtr handler, string id ) {
-			var nativeHandler = NativeEventHandler<API.IUIEventHandler>.FromNativeHandle( ToIntPtr( handler ) );
+			var nativeHandler = NativeEventHandler<API.IUIEventHandler>.FromNativeHandle( handler );
 			nativeHandler.Handler.OnButtonPressed( id );
 		}
 
 		public void Subscription_OnWillSend( IntPtr handler ) {
-			var nativeHandler = NativeEventHandler<API.ISubscriptionEventHandler>.FromNativeHandle( ToIntPtr( handler ) );
+			var nativeHandler = NativeEventHandler<API.ISubscriptionEventHandler>.FromNativeHandle( handler );
 			nativeHandler.Handler.OnWillSend();
 		}
 
 		public void Subscription_OnWasSent( IntPtr handler ) {
-			var nativeHandler = NativeEventHandler<API.ISubscriptionEventHandler>.FromNativeHandle( ToIntPtr( handler ) );
+			var nativeHandler = NativeEventHandler<API.ISubscriptionEventHandler>.FromNativeHandle( handler );
 			nativeHandler.Handler.OnWasSent();
 		}
 
 		public void Subscription_OnSendFailed( IntPtr handler, string error ) {
-			var nativeHandler = NativeEventHandler<API.ISubscriptionEventHandler>.FromNativeHandle( ToIntPtr( handler ) );
+			var nativeHandler = NativeEventHandler<API.ISubscriptionEventHandler>.FromNativeHandle( handler );
 			nativeHandler.Handler.OnSendFailed( error );
 		}
 
 		public void Subscription_OnSendCancelled( IntPtr handler ) {
-			var nativeHandler = NativeEventHandler<API.ISubscriptionEventHandler>.FromNativeHandle( ToIntPtr( handler ) );
+			var nativeHandler = NativeEventHandler<API.ISubscriptionEventHandler>.FromNativeHandle( handler );
 			nativeHandler.Handler.OnSendCancelled();
 		}
 
 		public void Subscription_OnWasReset( IntPtr handler ) {
-			var nativeHandler = NativeEventHandler<API.ISubscriptionEventHandler>.FromNativeHandle( ToIntPtr( handler ) );
+			var nativeHandler = NativeEventHandler<API.ISubscriptionEventHandler>.FromNativeHandle( handler );
 			nativeHandler.Handler.OnWasReset();
 		}
 
 		public void Store_OnPurchaseFinished( IntPtr handler, IntPtr requestId, string productId, int type, string extraMessage ) {
-			var nativeHandler = NativeEventHandler<API.IStoreEventHandler>.FromNativeHandle( ToIntPtr( handler ) );
+			var nativeHandler = NativeEventHandler<API.IStoreEventHandler>.FromNativeHandle( handler );
 			nativeHandler.Handler.OnPurchaseFinished( Utilities.ConvertValue<API.RequestId, IntPtr>( requestId ), productId, (API.PurchaseRequestState)type, extraMessage );
 		}
 
 		public bool Store_OnRestoreProduct( IntPtr handler, IntPtr requestId, string productId, int hasNext, string extraMessage ) {
-			var nativeHandler = NativeEventHandler<API.IStoreEventHandler>.FromNativeHandle( ToIntPtr( handler ) );
-			return nativeHandler.Handler.OnRestoreProduct( Utilities.ConvertValue<API.RequestId, IntPtr>( requestId ), productId, ( hasNext == 0 ) ? false : true, extraMessage );
+			var nativeHandler = NativeEventHandler<API.IStoreEventHandler>.FromNativeHandle( handler );
+			return nativeHandler.Handler.OnRestoreProduct( Utilities.ConvertValue<API.RequestId, IntPtr>( requestId ), productId, hasNext != 0, extraMessage );
 		}
 
 		public bool Store_OnProductDetails( IntPtr handler, IntPtr requestId, string productId, IntPtr details, int hasNext, string extraMessage ) {
@@ -198,33 +198,15 @@ namespace EvneNor.Bridge.Wrapper {
 			// A zero details pointer is passed to the handler as null product details, not as a
 			// wrapper.
 			if ( !IsNull( details ) ) {
-				productDetails = new ProductDetails( ToIntPtr( details ) );
+				productDetails = new ProductDetails( details );
 			}
 
-			var nativeHandler = NativeEventHandler<API.IStoreEventHandler>.FromNativeHandle( ToIntPtr( handler ) );
-			return nativeHandler.Handler.OnProductDetails( Utilities.ConvertValue<API.RequestId, IntPtr>( requestId ), productId, productDetails, ( hasNext == 0 ) ? false : true, extraMessage );
+			var nativeHandler = NativeEventHandler<API.IStoreEventHandler>.FromNativeHandle( handler );
+			return nativeHandler.Handler.OnProductDetails( Utilities.ConvertValue<API.RequestId, IntPtr>( requestId ), productId, productDetails, hasNext != 0, extraMessage );
 		}
 
 		private bool IsNull( IntPtr ptr ) {
 			return ptr == IntPtr.Zero;
-		}
-
-		/// <summary>
-		/// Identity conversion. U is not used, and the value passes through unchanged.
-		/// </summary>
-		private static T CastSameType<T, U>( T value ) where T : struct where U : struct {
-			return value;
-		}
-
-		/// <summary>
-		/// Identity helpers. Native and managed sides both use IntPtr for images and buffers.
-		/// </summary>
-		private IntPtr ToPtr( IntPtr ptr ) {
-			return ptr;
-		}
-
-		private IntPtr ToIntPtr( IntPtr ptr ) {
-			return ptr;
 		}
 
 		/// <summary>
@@ -257,13 +239,12 @@ namespace EvneNor.Bridge.Wrapper {
 			};
 		}
 
-		private IntPtr Pin( Delegate ptr ) {
+		private IntPtr Pin( Delegate function ) {
 			// A normal GCHandle keeps the delegate reachable, and with it the function pointer
 			// stays valid. Nothing else here references the delegate once this method returns.
-			GCHandle gcHandle = GCHandle.Alloc( ptr );
+			GCHandle gcHandle = GCHandle.Alloc( function );
 			m_PinnedFunctions.Add( gcHandle );
-			IntPtr functionPtr = Marshal.GetFunctionPointerForDelegate( ptr );
-			return functionPtr;
+			return Marshal.GetFunctionPointerForDelegate( function );
 		}
 
 		private void Unpin() {
