@@ -65,27 +65,27 @@ namespace EvneNor.Bridge.Wrapper {
 
 		[StructLayout( LayoutKind.Sequential, Pack = 1, Size = ( 21 * 4 ) )]
 		public struct VTable {
-			public IntPtr Ptr00;
-			public IntPtr Ptr01;
-			public IntPtr Ptr02;
-			public IntPtr Ptr03;
-			public IntPtr Ptr04;
-			public IntPtr Ptr05;
-			public IntPtr Ptr06;
-			public IntPtr Ptr07;
-			public IntPtr Ptr08;
-			public IntPtr Ptr09;
-			public IntPtr Ptr10;
-			public IntPtr Ptr11;
-			public IntPtr Ptr12;
-			public IntPtr Ptr13;
-			public IntPtr Ptr14;
-			public IntPtr Ptr15;
-			public IntPtr Ptr16;
-			public IntPtr Ptr17;
-			public IntPtr Ptr18;
-			public IntPtr Ptr19;
-			public IntPtr Ptr20;
+			public IntPtr Host_GetWidth;
+			public IntPtr Host_GetHeight;
+			public IntPtr Display_BeginScene;
+			public IntPtr Display_EndScene;
+			public IntPtr Display_SetBlendMode;
+			public IntPtr Display_CreateImage;
+			public IntPtr Display_UpdateImage;
+			public IntPtr Display_DestroyImage;
+			public IntPtr Display_DrawImage;
+			public IntPtr Display_DrawPrimitive;
+			public IntPtr Display_DrawPrimitiveIndexed;
+			public IntPtr UI_OnDismiss;
+			public IntPtr UI_OnButtonPress;
+			public IntPtr Subscription_OnWillSend;
+			public IntPtr Subscription_OnWasSent;
+			public IntPtr Subscription_OnSendFailed;
+			public IntPtr Subscription_OnSendCancelled;
+			public IntPtr Subscription_OnWasReset;
+			public IntPtr Store_OnPurchaseFinished;
+			public IntPtr Store_OnRestoreProduct;
+			public IntPtr Store_OnProductDetails;
 		}
 
 		public IUnityRenderer Renderer {
@@ -215,27 +215,27 @@ namespace EvneNor.Bridge.Wrapper {
 		/// </summary>
 		public VTable GetVTable() {
 			return new VTable() {
-				Ptr00 = Pin( new Host_GetWidthDelegate( Host_GetWidth ) ),
-				Ptr01 = Pin( new Host_GetHeightDelegate( Host_GetHeight ) ),
-				Ptr02 = Pin( new Display_BeginSceneDelegate( Display_BeginScene ) ),
-				Ptr03 = Pin( new Display_EndSceneDelegate( Display_EndScene ) ),
-				Ptr04 = Pin( new Display_SetBlendModeDelegate( Display_SetBlendMode ) ),
-				Ptr05 = Pin( new Display_CreateImageDelegate( Display_CreateImage ) ),
-				Ptr06 = Pin( new Display_UpdateImageDelegate( Display_UpdateImage ) ),
-				Ptr07 = Pin( new Display_DestroyImageDelegate( Display_DestroyImage ) ),
-				Ptr08 = Pin( new Display_DrawImageDelegate( Display_DrawImage ) ),
-				Ptr09 = Pin( new Display_DrawPrimitiveDelegate( Display_DrawPrimitive ) ),
-				Ptr10 = Pin( new Display_DrawPrimitiveIndexedDelegate( Display_DrawPrimitiveIndexed ) ),
-				Ptr11 = Pin( new UI_OnDismissDelegate( UI_OnDismiss ) ),
-				Ptr12 = Pin( new UI_OnButtonPressDelegate( UI_OnButtonPress ) ),
-				Ptr13 = Pin( new Subscription_OnWillSendDelegate( Subscription_OnWillSend ) ),
-				Ptr14 = Pin( new Subscription_OnWasSentDelegate( Subscription_OnWasSent ) ),
-				Ptr15 = Pin( new Subscription_OnSendFailedDelegate( Subscription_OnSendFailed ) ),
-				Ptr16 = Pin( new Subscription_OnSendCancelledDelegate( Subscription_OnSendCancelled ) ),
-				Ptr17 = Pin( new Subscription_OnWasResetDelegate( Subscription_OnWasReset ) ),
-				Ptr18 = Pin( new Store_OnPurchaseFinishedDelegate( Store_OnPurchaseFinished ) ),
-				Ptr19 = Pin( new Store_OnRestoreProductDelegate( Store_OnRestoreProduct ) ),
-				Ptr20 = Pin( new Store_OnProductDetailsDelegate( Store_OnProductDetails ) ),
+				Host_GetWidth = Pin( new Host_GetWidthDelegate( Host_GetWidth ) ),
+				Host_GetHeight = Pin( new Host_GetHeightDelegate( Host_GetHeight ) ),
+				Display_BeginScene = Pin( new Display_BeginSceneDelegate( Display_BeginScene ) ),
+				Display_EndScene = Pin( new Display_EndSceneDelegate( Display_EndScene ) ),
+				Display_SetBlendMode = Pin( new Display_SetBlendModeDelegate( Display_SetBlendMode ) ),
+				Display_CreateImage = Pin( new Display_CreateImageDelegate( Display_CreateImage ) ),
+				Display_UpdateImage = Pin( new Display_UpdateImageDelegate( Display_UpdateImage ) ),
+				Display_DestroyImage = Pin( new Display_DestroyImageDelegate( Display_DestroyImage ) ),
+				Display_DrawImage = Pin( new Display_DrawImageDelegate( Display_DrawImage ) ),
+				Display_DrawPrimitive = Pin( new Display_DrawPrimitiveDelegate( Display_DrawPrimitive ) ),
+				Display_DrawPrimitiveIndexed = Pin( new Display_DrawPrimitiveIndexedDelegate( Display_DrawPrimitiveIndexed ) ),
+				UI_OnDismiss = Pin( new UI_OnDismissDelegate( UI_OnDismiss ) ),
+				UI_OnButtonPress = Pin( new UI_OnButtonPressDelegate( UI_OnButtonPress ) ),
+				Subscription_OnWillSend = Pin( new Subscription_OnWillSendDelegate( Subscription_OnWillSend ) ),
+				Subscription_OnWasSent = Pin( new Subscription_OnWasSentDelegate( Subscription_OnWasSent ) ),
+				Subscription_OnSendFailed = Pin( new Subscription_OnSendFailedDelegate( Subscription_OnSendFailed ) ),
+				Subscription_OnSendCancelled = Pin( new Subscription_OnSendCancelledDelegate( Subscription_OnSendCancelled ) ),
+				Subscription_OnWasReset = Pin( new Subscription_OnWasResetDelegate( Subscription_OnWasReset ) ),
+				Store_OnPurchaseFinished = Pin( new Store_OnPurchaseFinishedDelegate( Store_OnPurchaseFinished ) ),
+				Store_OnRestoreProduct = Pin( new Store_OnRestoreProductDelegate( Store_OnRestoreProduct ) ),
+				Store_OnProductDetails = Pin( new Store_OnProductDetailsDelegate( Store_OnProductDetails ) ),
 			};
 		}
 
