@@ -24,10 +24,10 @@ namespace EvneNor.Bridge.Wrapper
 		/// </summary>
 		public static NativeEventHandler<T> FromHandler<T> (T eventHandler) where T : class
 		{
-			foreach (var handler in m_NativeHandlerCache) {
-				var h = handler.Target as NativeEventHandler<T>;
-				if (h != null && h.Handler == eventHandler) {
-					return h;
+			foreach (var weak in m_NativeHandlerCache) {
+				var handler = weak.Target as NativeEventHandler<T>;
+				if (handler != null && handler.Handler == eventHandler) {
+					return handler;
 				}
 			}
 			
@@ -41,10 +41,10 @@ namespace EvneNor.Bridge.Wrapper
 		/// </summary>
 		public static NativeEventHandler<T> FromNativeHandle<T> (IntPtr nativeHandle) where T : class
 		{
-			foreach (var handler in m_NativeHandlerCache) {
-				var h = handler.Target as NativeEventHandler<T>;
-				if (h != null && h.Native == nativeHandle) {
-					return h;
+			foreach (var weak in m_NativeHandlerCache) {
+				var handler = weak.Target as NativeEventHandler<T>;
+				if (handler != null && handler.Native == nativeHandle) {
+					return handler;
 				}
 			}
 			
