@@ -394,9 +394,9 @@ public class Crow : ObstacleCreature {
 	private void SwitchToEscape()
 	{
 		int x = 0;
-		int z = 0;
+		int y = 0;
 
-		int rnd = 1;
+		int section = 1;
 		// Picks uniformly among the enabled sections: pick counts down over the true entries, and
 		// section 0 means left, 1 right, 2 bottom and 3 top.
 		if (m_EscapeSectionsTrueCount > 0)
@@ -409,7 +409,7 @@ public class Crow : ObstacleCreature {
 					pick--;
 					if(pick == 0)
 					{
-						rnd = j;
+						section = j;
 						break;
 					}
 				}
@@ -418,18 +418,18 @@ public class Crow : ObstacleCreature {
 		else
 		{
 			// Without configured sections, Range(1, 4) only ever gives right, bottom or top.
-			rnd = UnityEngine.Random.Range(1, 4);
+			section = UnityEngine.Random.Range(1, 4);
 		}
 
-		switch (rnd) 
+		switch (section) 
 		{
-			case 0: x = -800; z = UnityEngine.Random.Range(-500, 500); break;
-			case 1: x = 800; z = UnityEngine.Random.Range(-500, 500); break;
-			case 2: x = UnityEngine.Random.Range(-600, 600); z = -500; break;
-			case 3: x = UnityEngine.Random.Range(-600, 600); z = 500; break;
+			case 0: x = -800; y = UnityEngine.Random.Range(-500, 500); break;
+			case 1: x = 800; y = UnityEngine.Random.Range(-500, 500); break;
+			case 2: x = UnityEngine.Random.Range(-600, 600); y = -500; break;
+			case 3: x = UnityEngine.Random.Range(-600, 600); y = 500; break;
 		}
 
-		FlyTo(new Vector3(x, z, transform.position.z));
+		FlyTo(new Vector3(x, y, transform.position.z));
 	}	
 
 	private void FlyTo(ObjectBase target) {
@@ -527,7 +527,7 @@ public class Crow : ObstacleCreature {
 		
 		float smallestDistance = 0;
 		ObjectBase closestItem = null;
-		ObjectBase	dec = null;
+		ObjectBase	candidate = null;
 		float currentDistance = 0;
 
 		foreach (GameObject resource in resources) 
@@ -536,22 +536,22 @@ public class Crow : ObstacleCreature {
 			if (!resource.name.Contains("seedRes")) 
 				continue;
 			
-			dec = resource.GetComponent<ObjectBase>();
-			if (!dec.IsBeingStolen && dec.isDead() && !dec.areAnyCreaturesSent()) 
+			candidate = resource.GetComponent<ObjectBase>();
+			if (!candidate.IsBeingStolen && candidate.isDead() && !candidate.areAnyCreaturesSent()) 
 			{
 				if (closestItem != null) 
 				{
-					currentDistance = Vector3.Distance(transform.position, dec.transform.position);
+					currentDistance = Vector3.Distance(transform.position, candidate.transform.position);
 					if (currentDistance < smallestDistance) 
 					{
-						closestItem = dec;
+						closestItem = candidate;
 						smallestDistance = currentDistance;
 					}
 				}
 				else 
 				{
-					closestItem = dec;
-					smallestDistance = Vector3.Distance(transform.position, dec.transform.position);
+					closestItem = candidate;
+					smallestDistance = Vector3.Distance(transform.position, candidate.transform.position);
 				}
 			}
 		}
