@@ -50,9 +50,9 @@ public class CrowSpawner : StateBehaviour {
 			
 			//Time for spawning the next crow
 			if(d.HasField("spawntime")) {
-				Vector2 temp = Utils.ToVector2(d.GetValue("spawntime"));
-				m_SpawnTimeMin = temp.x;
-				m_SpawnTimeMax = temp.y;				
+				Vector2 spawnTime = Utils.ToVector2(d.GetValue("spawntime"));
+				m_SpawnTimeMin = spawnTime.x;
+				m_SpawnTimeMax = spawnTime.y;				
 			} else {Debug.LogError("Crow spawner error: no spawnTime values set");}
 
 			//Set to true if this crow spawns the mini version on spawn
@@ -209,11 +209,11 @@ public class CrowSpawner : StateBehaviour {
 				//Add Position Tolerance (if set)
 				if(m_CrowPosToleranceX!=-1)
 				{
-					Vector3 posTest = transform.position;
+					Vector3 spawnPosition = transform.position;
 					
-					posTest.x = UnityEngine.Random.Range(posTest.x-m_CrowPosToleranceX, posTest.x+m_CrowPosToleranceX);
-					posTest.y = UnityEngine.Random.Range(posTest.y-m_CrowPosToleranceY, posTest.y+m_CrowPosToleranceY);
-					crow.transform.position = posTest; 
+					spawnPosition.x = UnityEngine.Random.Range(spawnPosition.x-m_CrowPosToleranceX, spawnPosition.x+m_CrowPosToleranceX);
+					spawnPosition.y = UnityEngine.Random.Range(spawnPosition.y-m_CrowPosToleranceY, spawnPosition.y+m_CrowPosToleranceY);
+					crow.transform.position = spawnPosition; 
 				}
 				
 				//Enable spawned crow
