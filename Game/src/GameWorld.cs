@@ -1129,8 +1129,8 @@ public class GameWorld : StateBehaviour
 
     private void UpdateChainedTicks()
     {
-        ObjectBase[] obj = FindObjectsOfType<ObjectBase>();
-        foreach (ObjectBase objBase in obj)
+        ObjectBase[] objects = FindObjectsOfType<ObjectBase>();
+        foreach (ObjectBase objBase in objects)
             objBase.SwitchChainTick(false);
     }
 
