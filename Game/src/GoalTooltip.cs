@@ -86,11 +86,11 @@ public class GoalTooltip : MonoBehaviour {
     }
 
     // method to check whether the panel is not out of screen
-    bool IsHidenLeft(Vector2 t, Vector2 b) // t=transform, b=background
+    bool IsHidenLeft(Vector2 position, Vector2 size)
     {
         // True when the tooltip's left edge, centre minus half width, lies left of the camera's
         // left border; assumes the camera is centred on x 0.
-        if ((t.x - b.x / 2) < -Camera.main.aspect * Camera.main.orthographicSize)
+        if ((position.x - size.x / 2) < -Camera.main.aspect * Camera.main.orthographicSize)
 		{
             return true;
 		}
