@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class CashStatue : Stand {
 
-	private const float COIN_LOB_TIME = 0.75f;
+	private const float SECOND_HOP_FRACTION = 0.75f;
 
 	private Field m_CoinField;
 	private bool m_SpawnToLeft;
@@ -66,7 +66,7 @@ public class CashStatue : Stand {
 			pos2 = new Vector3(fieldPos.x, fieldPos.y + 20f, 0);
 			pos3 = new Vector3(fieldPos.x - size * 0.5f, fieldPos.y, 0);
 
-			pos4 = new Vector3(fieldPos.x - size * COIN_LOB_TIME, fieldPos.y + 10f, 0);
+			pos4 = new Vector3(fieldPos.x - size * SECOND_HOP_FRACTION, fieldPos.y + 10f, 0);
 			pos5 = new Vector3(fieldPos.x - size * 1f, fieldPos.y, 0);
 		}
 		else
@@ -76,7 +76,7 @@ public class CashStatue : Stand {
 			pos2 = new Vector3(fieldPos.x, fieldPos.y + 20f, 0);
 			pos3 = new Vector3(fieldPos.x + size * 0.5f, fieldPos.y, 0);
 			
-			pos4 = new Vector3(fieldPos.x + size * COIN_LOB_TIME, fieldPos.y + 10f, 0);
+			pos4 = new Vector3(fieldPos.x + size * SECOND_HOP_FRACTION, fieldPos.y + 10f, 0);
 			pos5 = new Vector3(fieldPos.x + size * 1f, fieldPos.y, 0);
 		}
 		
