@@ -48,11 +48,11 @@ public class AlarmLight : MonoBehaviour
         // Keeps the angle in [0, 360) by a single wrap per frame.
         if (m_CurrentAngle < 0)
         {
-            m_CurrentAngle = m_CurrentAngle += 360;
+            m_CurrentAngle += 360;
         }
         else if (m_CurrentAngle >= 360)
         {
-            m_CurrentAngle = m_CurrentAngle -= 360;
+            m_CurrentAngle -= 360;
         }
 
         // Rotating only the first child also turns the second, since it is nested under it.
