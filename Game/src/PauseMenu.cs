@@ -74,7 +74,7 @@ public class PauseMenu : MonoBehaviour
 	
 	private void Awake()
 	{
-		LangManager instance = Singleton<LangManager>.Instance;
+		LangManager lang = Singleton<LangManager>.Instance;
 		base.transform.position = this.m_InitPosition;
 		// Awake passes false, so at startup a button can only be raised (no purchase) or left in
 		// place (already purchased). Moving back down happens only on a later call after a
@@ -82,33 +82,33 @@ public class PauseMenu : MonoBehaviour
 		this.InitComponents(false);
 		if (this.m_ConfirmMenuPrefab != null)
 		{
-			UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate(this.m_ConfirmMenuPrefab) as UnityEngine.GameObject;
-			this.m_ConfirmMenu = gameObject.GetComponentInChildren<ConfirmMenu>();
+			UnityEngine.GameObject confirmMenuObject = UnityEngine.Object.Instantiate(this.m_ConfirmMenuPrefab) as UnityEngine.GameObject;
+			this.m_ConfirmMenu = confirmMenuObject.GetComponentInChildren<ConfirmMenu>();
 		}
 		// The settings menu is only created here when running on a tablet and a standalone prefab
 		// is assigned. It is then linked back so it can call OnSettingsChanged.
 		if (MobileUtils.IsTablet && this.m_StandaloneSettingsMenuPrefab != null)
 		{
-			UnityEngine.GameObject gameObject2 = UnityEngine.Object.Instantiate(this.m_StandaloneSettingsMenuPrefab) as UnityEngine.GameObject;
-			this.m_SettingsMenu = gameObject2.GetComponentInChildren<SettingsMenu>();
+			UnityEngine.GameObject settingsMenuObject = UnityEngine.Object.Instantiate(this.m_StandaloneSettingsMenuPrefab) as UnityEngine.GameObject;
+			this.m_SettingsMenu = settingsMenuObject.GetComponentInChildren<SettingsMenu>();
 			this.m_SettingsMenu.PauseMenu = this;
 		}
-		this.m_MainMenuConfirmText = instance.GetTextWithNewLines("areYouSureYouWantToExitToMenu");
-		this.m_MapConfirmText = instance.GetTextWithNewLines("areYouSureYouWantToExitToMap");
-		this.m_RestartConfirmText = instance.GetTextWithNewLines("areYouSureYouWantToRestartLevel");
+		this.m_MainMenuConfirmText = lang.GetTextWithNewLines("areYouSureYouWantToExitToMenu");
+		this.m_MapConfirmText = lang.GetTextWithNewLines("areYouSureYouWantToExitToMap");
+		this.m_RestartConfirmText = lang.GetTextWithNewLines("areYouSureYouWantToRestartLevel");
 		// A single cached delegate is reused as the cancel action for every confirm dialog.
 		this.m_EnableComponentsDelegate = new GuiBehavior.MouseDelegate((GuiBehavior b) =>
 		{
 			this.enableComponents(true);
 		});
-		BoxCollider2D component = base.GetComponent<BoxCollider2D>();
-		if (component != null)
+		BoxCollider2D screenBlocker = base.GetComponent<BoxCollider2D>();
+		if (screenBlocker != null)
 		{
-			UnityEngine.Camera component2 = UnityEngine.GameObject.FindWithTag("GuiCamera").GetComponent<UnityEngine.Camera>();
+			UnityEngine.Camera guiCamera = UnityEngine.GameObject.FindWithTag("GuiCamera").GetComponent<UnityEngine.Camera>();
 			// The backing collider is sized to the full view of the orthographic GUI camera, so it
 			// catches touches anywhere on screen while the menu is up. With orthographicSize 5 and
 			// aspect 1.5 the box is 15 by 10.
-			component.size = new Vector2(component2.orthographicSize * component2.aspect * 2f, component2.orthographicSize * 2f);
+			screenBlocker.size = new Vector2(guiCamera.orthographicSize * guiCamera.aspect * 2f, guiCamera.orthographicSize * 2f);
 		}
 		// The menu exists from scene load but starts hidden, and its colliders are off so it takes
 		// no input.
@@ -385,18 +385,16 @@ public class PauseMenu : MonoBehaviour
 	{
 		// Only renderers and colliders are switched, and the GameObject stays active. This keeps
 		// Update running, so Escape still works while the menu is hidden.
-		Renderer[] componentsInChildren = base.gameObject.GetComponentsInChildren<Renderer>();
-		Renderer[] array = componentsInChildren;
-		for (int i = 0; i < array.Length; i++)
+		Renderer[] renderers = base.gameObject.GetComponentsInChildren<Renderer>();
+		for (int i = 0; i < renderers.Length; i++)
 		{
-			Renderer renderer = array[i];
+			Renderer renderer = renderers[i];
 			renderer.enabled = isTrue;
 		}
-		Collider2D[] componentsInChildren2 = base.gameObject.GetComponentsInChildren<Collider2D>();
-		Collider2D[] array2 = componentsInChildren2;
-		for (int j = 0; j < array2.Length; j++)
+		Collider2D[] colliders = base.gameObject.GetComponentsInChildren<Collider2D>();
+		for (int j = 0; j < colliders.Length; j++)
 		{
-			Collider2D collider2D = array2[j];
+			Collider2D collider2D = colliders[j];
 			collider2D.enabled = isTrue;
 		}
 		// The root BoxCollider2D is set on its own as well. It is the full-screen blocker that
@@ -415,11 +413,10 @@ public class PauseMenu : MonoBehaviour
 	/// </summary>
 	private void enableComponents(bool isTrue)
 	{
-		Collider2D[] componentsInChildren = base.gameObject.GetComponentsInChildren<Collider2D>();
-		Collider2D[] array = componentsInChildren;
-		for (int i = 0; i < array.Length; i++)
+		Collider2D[] colliders = base.gameObject.GetComponentsInChildren<Collider2D>();
+		for (int i = 0; i < colliders.Length; i++)
 		{
-			Collider2D collider2D = array[i];
+			Collider2D collider2D = colliders[i];
 			collider2D.enabled = isTrue;
 		}
 		BoxCollider2D component = base.GetComponent<BoxCollider2D>();
@@ -472,7 +469,7 @@ public class PauseMenu : MonoBehaviour
 	
 	private void OnUnlockButtonClicked()
 	{
-		GuiBehavior.MouseDelegate okDelegate = delegate (GuiBehavior ooo)
+		GuiBehavior.MouseDelegate okDelegate = delegate (GuiBehavior button)
 		{
 			Time.timeScale = 1f;
 			LoadingMenu.LoadScene("paywall", string.Empty);
@@ -500,7 +497,7 @@ public class PauseMenu : MonoBehaviour
 	
 	private void OnRestartButtonClicked()
 	{
-		GuiBehavior.MouseDelegate okDelegate = delegate (GuiBehavior ooo)
+		GuiBehavior.MouseDelegate okDelegate = delegate (GuiBehavior button)
 		{
 			// Active bonuses are cleared before the same level reloads, so they do not carry into
 			// the restart.
@@ -528,7 +525,7 @@ public class PauseMenu : MonoBehaviour
 		// not the full name.
 		if (Application.loadedLevelName.StartsWith("x"))
 		{
-			okDelegate = delegate (GuiBehavior ooo)
+			okDelegate = delegate (GuiBehavior button)
 			{
 				Time.timeScale = 1f;
 				// Leaving keeps the level as it is, for the main menu to continue it.
@@ -538,7 +535,7 @@ public class PauseMenu : MonoBehaviour
 		}
 		else
 		{
-			okDelegate = delegate (GuiBehavior ooo)
+			okDelegate = delegate (GuiBehavior button)
 			{
 				Time.timeScale = 1f;
 				Singleton<GameStateManager>.Instance.Save();
@@ -553,7 +550,7 @@ public class PauseMenu : MonoBehaviour
 	
 	private void OnMainMenuButtonClicked()
 	{
-		GuiBehavior.MouseDelegate okDelegate = delegate (GuiBehavior ooo)
+		GuiBehavior.MouseDelegate okDelegate = delegate (GuiBehavior button)
 		{
 			Time.timeScale = 1f;
 			Singleton<GameStateManager>.Instance.Save();
