@@ -41,24 +41,24 @@ public class AutoWorkerHireCost : MonoBehaviour {
             // Values beyond the short range throw.
             int value = Convert.ToInt16(resourceArray[i + 1]);
 
-            // Slots: 0 tool, 1 seed, 2 wood, 3 rock, 4 cash; time goes to the special slot 1.
+            // Time goes to the special slots.
             if (resourceType == "wood") {
-                m_HireValues[2] = -value;
+                m_HireValues[(int)ResourceType.Wood] = -value;
 
             } else if (resourceType == "seed") {
-                m_HireValues[1] = -value;
+                m_HireValues[(int)ResourceType.Seed] = -value;
 
             } else if (resourceType == "tool") {
-                m_HireValues[0] = -value;
+                m_HireValues[(int)ResourceType.Tool] = -value;
 
             } else if (resourceType == "rock") {
-                m_HireValues[3] = -value;
+                m_HireValues[(int)ResourceType.Rock] = -value;
 
             } else if (resourceType == "cash") {
-                m_HireValues[4] = -value;
+                m_HireValues[(int)ResourceType.Cash] = -value;
 
             } else if (resourceType == "time") {
-                m_HireSpecialValues[1] = -value;
+                m_HireSpecialValues[(int)SpecialResourceType.Time] = -value;
             }
         }
     }
