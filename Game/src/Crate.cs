@@ -26,19 +26,19 @@ public class Crate : Obstacle
 		m_ResType = m_SwitchType.GetComponent<LevelObject>().BalanceID;
 		
 		if (m_ResType == "toolRes") {
-			m_ResIdx = 0;
+			m_ResIdx = (int)ResourceType.Tool;
             m_CrateIcon.GetComponent<FrameAssist>().Frame = 0;
 		}
 		if (m_ResType == "seedRes") {
-			m_ResIdx = 1;
+			m_ResIdx = (int)ResourceType.Seed;
             m_CrateIcon.GetComponent<FrameAssist>().Frame = 1;
 		}
 		if (m_ResType == "rockRes") {
-			m_ResIdx = 3;
+			m_ResIdx = (int)ResourceType.Rock;
             m_CrateIcon.GetComponent<FrameAssist>().Frame = 2;
 		}
 		if (m_ResType == "woodRes") {
-			m_ResIdx = 2;
+			m_ResIdx = (int)ResourceType.Wood;
             m_CrateIcon.GetComponent<FrameAssist>().Frame = 3;
 		}
 
