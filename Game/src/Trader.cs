@@ -256,32 +256,32 @@ public class Trader : LevelingObstacle
 				switch(resourceType)
 				{
 				case "tool":
-					m_TradeValues[0] = value;
+					m_TradeValues[(int)ResourceType.Tool] = value;
 					m_Icons[j].GetComponent<FrameAssist>().Frame = 0;
 					index = 0; break;
 				case "seed":
-					m_TradeValues[1] = value;
+					m_TradeValues[(int)ResourceType.Seed] = value;
 					m_Icons[j].GetComponent<FrameAssist>().Frame = 1;
 					index = 1; break;
 				case "wood":
-					m_TradeValues[2] = value;
+					m_TradeValues[(int)ResourceType.Wood] = value;
 					m_Icons[j].GetComponent<FrameAssist>().Frame = 3;
 					index = 3; break;
 				case "rock":
-					m_TradeValues[3] = value;
+					m_TradeValues[(int)ResourceType.Rock] = value;
 					m_Icons[j].GetComponent<FrameAssist>().Frame = 2;
 					index = 2; break;
 				case "cash":
-					m_TradeValues[4] = value;
+					m_TradeValues[(int)ResourceType.Cash] = value;
 					m_Icons[j].GetComponent<FrameAssist>().Frame = 0;
 					break;
 				case "time":
-					m_TradeSpecialValues[1] = value;	// punctual
+					m_TradeSpecialValues[(int)SpecialResourceType.Time] = value;	// punctual
 					m_Icons[j].GetComponent<SpriteRenderer>().sprite = m_TimeSprite;
 					m_Icons[j].transform.localScale = new Vector3(0.48f, 0.48f, 1f);
 					break;
 				case "score":
-					m_TradeSpecialValues[3] = value;		// ingame
+					m_TradeSpecialValues[(int)SpecialResourceType.Score] = value;		// ingame
 					m_Icons[j].GetComponent<FrameAssist>().Frame = 4;
 					index = 4;
 					break;
