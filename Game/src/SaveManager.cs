@@ -456,17 +456,17 @@ public class SaveManager : Singleton<SaveManager>
         // Snaps to 1024x768, 1366x768 or 1920x1080 depending on the current width. For example, a
         // width of 1280 gives 1366x768. Wider screens use the native resolution and are always
         // fullscreen.
-        if (Screen.width <= 1024)
+        if (Screen.width <= SettingsMenu.LowWidth)
         {
-            Singleton<ResolutionManager>.Instance.SetNewResolution(1024, 768, isTrue);
+            Singleton<ResolutionManager>.Instance.SetNewResolution(SettingsMenu.LowWidth, SettingsMenu.LowHeight, isTrue);
         }
-        else if (Screen.width <= 1366)
+        else if (Screen.width <= SettingsMenu.LowWidescreen)
         {
-            Singleton<ResolutionManager>.Instance.SetNewResolution(1366, 768, isTrue);
+            Singleton<ResolutionManager>.Instance.SetNewResolution(SettingsMenu.LowWidescreen, SettingsMenu.LowHeight, isTrue);
         }
-        else if (Screen.width <= 1920)
+        else if (Screen.width <= SettingsMenu.HighWidth)
         {
-            Singleton<ResolutionManager>.Instance.SetNewResolution(1920, 1080, isTrue);
+            Singleton<ResolutionManager>.Instance.SetNewResolution(SettingsMenu.HighWidth, SettingsMenu.HighHeight, isTrue);
         }
         else
         {
