@@ -309,17 +309,17 @@ public class SaveData : ISerializable
 
     public SaveData()
     {
-        AmbientVolume = 0.7f;
-        MasterVolume = 1f;
-        MusicVolume = 0.7f;
-        SoundVolume = 0.7f;
-        VOVolume = 0.7f;
+        AmbientVolume = SaveManager.DEFAULT_AMBIENT_VOLUME;
+        MasterVolume = SaveManager.DEFAULT_MASTER_VOLUME;
+        MusicVolume = SaveManager.DEFAULT_MUSIC_VOLUME;
+        SoundVolume = SaveManager.DEFAULT_SOUND_VOLUME;
+        VOVolume = SaveManager.DEFAULT_VO_VOLUME;
         MuteAmbient = false;
         MuteMusic = false;
         MuteSound = false;
         MuteVO = false;
         // Defaults below apply to new profiles and to any field a partial load fails to reach.
-        DifficultyMode = 1;
+        DifficultyMode = (int)SaveManager.DEFAULT_DIFFICULTY_MODE;
         ProgressBars = true;
         Tutorials = true;
         
