@@ -55,8 +55,6 @@ public class ChoiceMenu : MonoBehaviour
     private Camera m_MainCamera;
     private Camera m_GuiCamera;
     private float m_ButtonRadius;
-    private float m_ScreenWidth;
-    private float m_ScreenHeight;
 	private bool m_WasChoiceClicked;
 
     public ChoiceSet ActualSet {
@@ -90,10 +88,6 @@ public class ChoiceMenu : MonoBehaviour
             m_GuiCamera = m_MainCamera;
         }
         
-        // Half-extents of the main camera view in world units.
-        m_ScreenHeight = Camera.main.orthographicSize;
-		m_ScreenWidth = Camera.main.orthographicSize * Camera.main.aspect;
-
         // Create buttons
         m_Buttons = new ChoiceMenuBtn[4];
         for (int i = 0; i < m_Buttons.Length; ++i) {
