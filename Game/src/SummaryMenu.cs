@@ -166,10 +166,9 @@ public class SummaryMenu : MonoBehaviour
             }
         }
 		
-        // The displayed level score is captured before cash is added. Cash is added to the total
-        // here and again inside resourceLeftBonus, so it appears twice in m_TotalScore.
+        // The displayed level score is captured before the bonuses below; cash enters the total
+        // once, inside resourceLeftBonus.
         m_LevelScore = levelTotalScore;        
-        levelTotalScore += resManager.GetResource(ResourceType.Cash);
         
 
         // Time left
