@@ -99,15 +99,15 @@ public class Chapel : Obstacle {
     }
 
 	/// <summary>
-	/// Reads min/max bounds per resource and for the total offering. Dynamic fields replace the
-	/// inspector strings, but both "praycosts" and "praysum" must then exist, or the bounds are
-	/// never set.
+	/// Reads min/max bounds per resource and for the total offering. The dynamic fields "praycosts"
+	/// and "praysum" each replace their inspector string; a value found in neither leaves the bounds
+	/// unset.
 	/// </summary>
 	void setChapelValues(){
         // check if 'PrayCosts' and 'PraySum' OR DynamicFields exist
 	    if (m_DynamicFields != null)
         {
-            if (!m_DynamicFields.HasField("praycosts") || !m_DynamicFields.HasField("praysum"))
+            if ((!m_DynamicFields.HasField("praycosts") && string.IsNullOrEmpty(m_PrayCosts)) || (!m_DynamicFields.HasField("praysum") && string.IsNullOrEmpty(m_PraySum)))
             {
                 Debug.LogError("Chapel CRITICAL ERROR: No PrayCosts and/or PraySum values set!");
                 return;
