@@ -150,7 +150,9 @@ public class Creaturestand : LevelingObstacle
 		base.RegisterWaterTank(tank);
 
 		// Every inhabitant is cast to Worker here, so this loop assumes the list holds only
-		// workers.
+		// workers. A hut with no creature yet has no list; SpawnCreature registers the tank later.
+		if (m_inhabitants == null)
+			return;
 		foreach (Worker worker in m_inhabitants) {
 			if (m_RegisteredWaterTank != null)
 			{
