@@ -619,8 +619,8 @@ public class SummaryMenu : MonoBehaviour
                     if (saveData.TrophyData.TrophyCEDevRecordCount == 10)
                     {
                         saveData.UnlockTrophy("trophyCEDevScore", 3);
+                        Singleton<SocialManager>.Instance.ReportAchievement("trophyCEDevScore", 100d, true);
                     }
-                    Singleton<SocialManager>.Instance.ReportAchievement("trophyCEDevScore", 100d, true);
                 }
             }
         }
