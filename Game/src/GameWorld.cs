@@ -801,11 +801,11 @@ public class GameWorld : StateBehaviour
          {
             if (!levelData.CoinsBalloonsOnLevelCleared)
             {
+                levelData.CoinsBalloonsOnLevelCleared = true;
                 // Level ids starting with "x" (see CELevel) feed the shared CE coin counter
                 // instead. That counter awards its trophy only when it reaches exactly 7.
                 if (!lid.StartsWith("x"))
                 {
-                    levelData.CoinsBalloonsOnLevelCleared = true;
                     sdata.TrophyData.TrophyCoinsBaloonsOnLevelsCollected += 1;
                     if (Singleton<SocialManager>.Instance.IsProgressive) 
                     {
