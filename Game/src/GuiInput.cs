@@ -201,10 +201,10 @@ public class GuiInput : MonoBehaviour
 		if (m_Indicator == null) { return; }
 
 		Vector3 pos = transform.position;
-		// An empty field puts the cursor at world x 0 instead of next to the text.
+		// An empty field has no width, so the cursor sits at the field's centre plus the offset.
 		if (m_TextMesh.text == string.Empty)
 		{
-			m_Indicator.transform.position = new Vector3(0, pos.y + m_IndicatorOffset.y, 0);
+			m_Indicator.transform.position = new Vector3(pos.x + m_IndicatorOffset.x, pos.y + m_IndicatorOffset.y, 0);
 		}
 		else
 		{
