@@ -100,8 +100,8 @@ public class Creaturestand : LevelingObstacle
 			creatureBase.RegisterWaterTank(m_RegisteredWaterTank);
 		}
 
-		// Newly built huts hand the creature straight to the next chained task; restored or
-		// initial spawns do not.
+		// A creature spawned at start, on load or for a finished build is offered the next chained
+		// task; init keeps it back.
 		if(!init) {
 			Singleton<ChainManager>.Instance.startNextChainedTask(creatureBase);
 		}
